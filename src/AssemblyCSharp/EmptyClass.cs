@@ -1,0 +1,10 @@
+namespace AssemblyCSharp
+{
+	/// <summary>
+	/// Declares no members or behaviour of its own.
+	/// </summary>
+	public class EmptyClass
+	{
+	
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+/// <summary>
+/// Obsolete and empty.
+/// </summary>
+[Obsolete]
+class CaseForGun : MonoBehaviour
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using LordaDex.Screenshot;
+
+namespace LordaDex.Examples
+{
+	public class RequestAuthAtStartup : MonoBehaviour
+	{
+		void Start ()
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace UserInterface;
+
+/// <summary>
+/// hue is 0, the default.
+/// </summary>
+public enum ColorSliderType
+{
+	hue,
+	alpha
+}

@@ -1,0 +1,12 @@
+namespace Workspaces;
+
+/// <summary>
+/// none is 0, the default.
+/// </summary>
+public enum LatheTool
+{
+	none,
+	file,
+	sandPaper,
+	lappingTool
+}
