@@ -119,7 +119,7 @@ public class Attachment : MonoBehaviour, IClickable
     protected virtual void Awake()
     {
 
-        if (mGroup == AttGroup.Sight && ScopeCameraTransform == null)
+        if (mGroup == AttGroup.Scope && ScopeCameraTransform == null)
         {
             Camera c = GetComponentInChildren<Camera>();
             if (c)

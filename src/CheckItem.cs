@@ -18,7 +18,7 @@ public class CheckItem<T> where T:IChecklistable
         mContent = prefix + boss.ToChecklistString() + sufix;
     }
 
-    public CheckStatus mStatus = CheckStatus.Hidden;
+    public CheckStatus mStatus = CheckStatus.normal;
 
     private string mContent;
 

@@ -557,7 +557,7 @@ public static class Extensions
     {
         return I2.Loc.LocalizationManager.GetTranslation($"{category}/{term}");
     }
-    public static void AttachInstanceToGameObject(this FMOD.Studio.EventInstance instance, Transform t, Rigidbody rb)
+    public static void AttachInstanceToGameObject(this FMOD.Studio.EventInstance instance, Transform t, Rigidbody rb = null)
     {
         FMODUnity.RuntimeManager.AttachInstanceToGameObject(instance, t, rb);
     }

@@ -1517,7 +1517,7 @@ public class Gun : MonoBehaviour
     /// <summary>
     /// Out-of-range indices and a missing template are logged and leave the gun unchanged.
     /// </summary>
-    public void SetToConfiguration(int i, bool duringGameplay)
+    public void SetToConfiguration(int i, bool duringGameplay = false)
     {
         Debug.Log(string.Format("{0} <b>Set to configuration: {1}</b>", this, i));
         if (mTemplate)

@@ -94,10 +94,10 @@ public class GunManager : MonoBehaviour
 
         // The first Required entry in GetProgress() order decides the next step, so the order of
         // that collection sets the order of phases. When no entry is Required, FirstOrDefault
-        // gives a default pair whose Key is Phase.Default, and that case finishes the quest.
+        // gives a default pair whose Key is Phase.NONE, and that case finishes the quest.
         var NextPhase = gun.mQuest.GetProgress().FirstOrDefault(a => a.Value == PhaseStatus.Required);
 
-        if (NextPhase.Key != Phase.Default)
+        if (NextPhase.Key != Phase.NONE)
         {
             Phase NextRequired = NextPhase.Key;
             Debug.Log($"set next phase {NextRequired}");

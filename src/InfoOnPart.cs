@@ -185,9 +185,9 @@ public class InfoOnPart : IEquatable<InfoOnPart>, IComparable<InfoOnPart>, IChec
 
 
             foreach (ExtraProperty prop in ExtraProperties.Keys) {
-                // Keys at or after DamagedLimiter are not damage flags and never become faults
+                // Keys at or after NONE are not damage flags and never become faults
                 // here.
-                if (prop >= ExtraProperty.DamagedLimiter)
+                if (prop >= ExtraProperty.NONE)
                     continue;
 
                 // Value 1 marks an open problem; 2 is what SetFaultFixed writes once it is
@@ -276,7 +276,7 @@ public class InfoOnPart : IEquatable<InfoOnPart>, IComparable<InfoOnPart>, IChec
     /// </summary>
     public void SetToModifiers(ModifyVertexColors[] mod) {
         foreach(ModifyVertexColors m in mod) {
-            if (m.TargetChannel == ColChannel.red_coat) {
+            if (m.TargetChannel == ColChannel.red_coating) {
                 mCoating = (Coating)m.TargetLevel;
             } else if (m.TargetChannel == ColChannel.green_surface) {
                 mSurface = (Surface)m.TargetLevel;
@@ -450,7 +450,7 @@ public class InfoOnPart : IEquatable<InfoOnPart>, IComparable<InfoOnPart>, IChec
     public bool IsDamaged {
         get {
             foreach (ExtraProperty prop in ExtraProperties.Keys) {
-                if (prop < ExtraProperty.DamagedLimiter && ExtraProperties[prop] == 1) {
+                if (prop < ExtraProperty.NONE && ExtraProperties[prop] == 1) {
                     return true;
                 }
             }

@@ -245,10 +245,10 @@ public class Internetz :  MonoBehaviour
             for (int i = AvailableQuests.Count - 1; i >= 0; i--)
             {
                 var q = AvailableQuests[i];
-                // Only DOWNLOADS quests age here. DecreaseLifetime runs only for them, because &&
+                // Only Normal quests age here. DecreaseLifetime runs only for them, because &&
                 // short-circuits, and a true result means the quest expired and is removed and
                 // destroyed.
-                if (q.mQuestID == QuestIDs.DOWNLOADS && q.DecreaseLifetime())
+                if (q.mQuestID == Quests.QuestID.Normal && q.DecreaseLifetime())
                 {
                     AvailableQuests.Remove(q);
                     Destroy(q.gameObject);

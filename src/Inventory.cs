@@ -1,5 +1,4 @@
 using Controllers;
-using Crosstales.FB;
 using System;
 using System.Collections.Generic;
 using System.Linq;

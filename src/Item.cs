@@ -1,6 +1,5 @@
 using Controllers;
 using FMODUnity;
-using NaughtyAttributes;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

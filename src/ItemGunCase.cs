@@ -132,7 +132,7 @@ public class ItemGunCase : MonoBehaviour, IClickable, IGoalSprite {
 
                 if (Quest.CURRENT_QUEST != null) {
                     ManageEvents.ShowCursorHints.Invoke(new List<KeyDisplayData>(){
-                        new KeyDisplayData("GAME_UI/L_CURSOR_HINT_CANT_OPEN_SECOND_CASE", true)}
+                        new KeyDisplayData("GAME_UI/L_CURSOR_HINT_CANT_OPEN_SECOND_CASE", true, false)}
                     );
                     return true;
                 }
@@ -157,9 +157,9 @@ public class ItemGunCase : MonoBehaviour, IClickable, IGoalSprite {
         if (Quest.CURRENT_QUEST != null) return false;
         if (!open) {
 
-            // In the Pack phase a click offers to start the job; in any other phase the player is
+            // In the NONE phase a click offers to start the job; in any other phase the player is
             // told to send the gun to the client.
-            if (mQuest.CurrentPhase == Phase.Pack) UserTryUnpack();
+            if (mQuest.CurrentPhase == Phase.NONE) UserTryUnpack();
             else SendToClientInfo();
             return true;
         } 
@@ -575,7 +575,7 @@ public class ItemGunCase : MonoBehaviour, IClickable, IGoalSprite {
     }
     IEnumerator OpenAfterLoadSave(Save.SaveGunContainer save) {
         yield return StartCoroutine(SetCaseOpen());
-        if (save.phase == Phase.Pack) {
+        if (save.phase == Phase.NONE) {
             CaseAnimator.enabled = true;
             CaseAnimator.SetBool(animBoolPlayerLeft, true); // open case with gun inside
         }

@@ -1,12 +1,9 @@
 using System.Collections.Generic;
-using FPSGame;
 using UnityEngine;
-using Assets.Scripts.Achievements;
 using System;
 using FMODUnity;
 using Image = UnityEngine.UI.Image;
 using Text = UnityEngine.UI.Text;
-using RayFire;
 
 [System.Serializable]
 public class PatternColorData

@@ -269,7 +269,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         // Scanning outside a workspace also asks for the quest info window, even if the scan is
         // then rejected.
         if (Player.INSTANCE.CurrentWorkspace == null)
-            ManageEvents.RequestQuestInfoWindow(mGun.mQuest);
+            ManageEvents.RequestQuestInfoWindow.Invoke(mGun.mQuest);
         if (mBoss != null && mStatus != StatusOfPart.NotSet)
         {
             // With the cursor pointing, the boss decides whether the scan highlights. Without it,
@@ -494,7 +494,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         else
             focusTarget = mMesh.transform;
         
-        ManageEvents.CameraFocusEvent(focusTarget, zoom, time);
+        ManageEvents.CameraFocusEvent.Invoke(focusTarget, zoom, time);
         Debug.Log(string.Format("Zooming on part: {0} zoom: {1} time: {2}. Allow override: {3} t: {4}.", name, zoom, time, allowOverride, focusTarget));
     }
 
@@ -645,7 +645,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         // elements, and registers the cancel with the player.
         onCancelPartAction = onCancel;
 
-        ManageEvents.InteractionLockEvent(mMinorElements.ToClickArray());
+        ManageEvents.InteractionLockEvent.Invoke(mMinorElements.ToClickArray());
        
         Player.RESERVE_CANCEL(CancelDisassemble);
 
@@ -767,7 +767,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         }
 
         LeanTween.cancel(mMesh.gameObject);
-        ManageEvents.InteractionLockEvent(null);
+        ManageEvents.InteractionLockEvent.Invoke(null);
 
         if(onCancelPartAction != null) onCancelPartAction();
 
@@ -791,7 +791,7 @@ public class Part : MonoBehaviour, IComparable<Part>
     {
         onCancelPartAction = onCancel;
 
-        ManageEvents.InteractionLockEvent(mMinorElements.ToClickArray());
+        ManageEvents.InteractionLockEvent.Invoke(mMinorElements.ToClickArray());
       
         Player.RESERVE_CANCEL(CancelAttach);
 
@@ -860,7 +860,7 @@ public class Part : MonoBehaviour, IComparable<Part>
             minor.Setup(false);
         }
 
-        ManageEvents.InteractionLockEvent(null);
+        ManageEvents.InteractionLockEvent.Invoke(null);
 
         // Cancelling an attach sends the part back to the table over 0.5 s. The stored cancel
         // callback only runs after it arrives.
@@ -1284,9 +1284,9 @@ public class Part : MonoBehaviour, IComparable<Part>
     {
         if (mInfo.ExtraProperties.ContainsKey(e))
         {
-            // Only keys below FlawTreshold are treated as faults. A fixed fault is stored with the
+            // Only keys below NONE are treated as faults. A fixed fault is stored with the
             // value 2 before FixFault runs.
-            if (e < ExtraProperty.FlawTreshold)
+            if (e < ExtraProperty.NONE)
             {
                 mInfo.ExtraProperties[e] = 2;
 
@@ -1339,7 +1339,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         material.EnableKeyword("_EMISSION");
 
         IsOiled = true;
-        ManageEvents.PartOiledEvent(this);
+        ManageEvents.PartOiledEvent.Invoke(this);
         ManageEvents.PartActionFinished?.Invoke(this);
 
         mInfo.SetFaultFixed(ExtraProperty.Dry);
@@ -1728,8 +1728,8 @@ public class Part : MonoBehaviour, IComparable<Part>
         get
         {
             if (mInfo == null) return false;
-            // SpecificSubstance.None means there is no requirement.
-            if (RequiredSubstance == SpecificSubstance.None) return true;
+            // SpecificSubstance.undefined means there is no requirement.
+            if (RequiredSubstance == SpecificSubstance.undefined) return true;
             return mInfo.mSpecificSubstance == RequiredSubstance;
         }
     }
@@ -1854,7 +1854,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         // top.
         mInfo.RestoreFault(saveData.faultsKeys, saveData.faultsValues);
 
-        if(saveData.damage != EDamage.None)
+        if(saveData.damage != ExtraProperty.NONE)
         {
             // A saved damage is rebuilt as a fresh Damage object on the mesh, at its origin.
             Damage newDamage = new GameObject("Damage", typeof(Damage)).GetComponent<Damage>();
@@ -1887,8 +1887,8 @@ public class Part : MonoBehaviour, IComparable<Part>
         RestorePartPosition(saveData);
         
         // Removed parts are switched back on and handed to the table as removed, except when the
-        // saved phase is NotSet.
-        if(mStatus == StatusOfPart.Removed && currentPhase != Phase.NotSet)
+        // saved phase is NONE.
+        if(mStatus == StatusOfPart.Removed && currentPhase != Phase.NONE)
         {
             gameObject.SetActive(true);
             mMesh.gameObject.SetActive(true);

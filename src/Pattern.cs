@@ -1,9 +1,7 @@
 using UnityEngine;
-using Assets.Scripts.Achievements;
 using FMODUnity;
 using Image = UnityEngine.UI.Image;
 using Text = UnityEngine.UI.Text;
-using RayFire;
 
 [CreateAssetMenu(menuName = "Gunsmith/Pattern")]
 public class Pattern : ScriptableObject {

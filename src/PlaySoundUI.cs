@@ -44,8 +44,8 @@ public class PlaySoundUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHan
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        // Right and middle clicks are ignored; UISounds.none mutes that event.
-        if (eventData.button == PointerEventData.InputButton.Left && onClickSound != UISounds.none && selectable.interactable)
+        // Right and middle clicks are ignored; UISounds.NONE mutes that event.
+        if (eventData.button == PointerEventData.InputButton.Left && onClickSound != UISounds.NONE && selectable.interactable)
         {
             RuntimeManager.PlayOneShot(AudioController.UISoundsDictionary[onClickSound]);
         }
@@ -53,7 +53,7 @@ public class PlaySoundUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHan
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        if (onEnterSound != UISounds.none && selectable.interactable)
+        if (onEnterSound != UISounds.NONE && selectable.interactable)
         {
             RuntimeManager.PlayOneShot(AudioController.UISoundsDictionary[onEnterSound]);
         }

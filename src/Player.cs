@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Controllers;
 using Loggly;
-using Quest;
+using static Quest;
 using Quests;
 using Save;
 using Steamworks;
@@ -18,7 +18,6 @@ using UserInterface;
 using Workspaces;
 using BlendTools;
 using CyriLin;
-using Console;
 
 [RequireComponent(typeof(CtrlFPP))]
 public class Player : MonoBehaviour
@@ -134,7 +133,7 @@ public class Player : MonoBehaviour
 
     List<MonoBehaviour> transitionsBlock = new List<MonoBehaviour>(), fppBlock = new List<MonoBehaviour>();
     bool blockedTransitions { get { return transitionsBlock.Count > 0; } }
-    Press keyboardPress = Press.None;
+    Press keyboardPress = null;
     float taskProgress = 0;
     /// <summary>
     /// Lists the blocker names with a trailing comma, or "false" when there is no block.
@@ -374,7 +373,7 @@ public class Player : MonoBehaviour
                 foreach (Part p in gunwork.CurrentlyWorkedOnGun.Configuration)
                 {
                     if (p.IsPartActive())
-                        p.Flash();
+                        p.Flash(0);
                 }
         }
         else if (InputAxis.GET(RedefinableID.Help).Down && !MainMenu.INSTANCE.InMenu)
@@ -1427,8 +1426,8 @@ public class Player : MonoBehaviour
     {
         QuestsCompleted++;
         // A quest with a QuestID counts as a progression quest: it raises the level and resets the
-        // sub-level; a NONE quest is a random contract and raises the sub-level only.
-        if(q.mQuestID != QuestID.NONE)
+        // sub-level; a Normal quest is a random contract and raises the sub-level only.
+        if(q.mQuestID != QuestID.Normal)
         {
             ProgressionLevel++;
             ProgressionSubLevel = 0;
@@ -1470,7 +1469,7 @@ public class Player : MonoBehaviour
     {
         if (CurrentLevel == null) return;
         if(CurrentLevel.ProgressionQuestPrefab == null) return;
-        if(CurrentLevel.ProgressionQuestPrefab.mQuestID != QuestID.NONE && !Quest.IsProgressionQuestActive(CurrentLevel.ProgressionQuestPrefab.mQuestID))
+        if(CurrentLevel.ProgressionQuestPrefab.mQuestID != QuestID.Normal && !Quest.IsProgressionQuestActive(CurrentLevel.ProgressionQuestPrefab.mQuestID))
         {
             SetNotification(PcNotificationType.mail);
             for(int i=0; i<letters.Count; i++)

@@ -220,7 +220,7 @@ public class Port : MonoBehaviour
                 }
                 LeanTween.moveLocal(attachedToMe.gameObject, arrivalPosition, transitionTime).setEase(transitionEase).setOnComplete(() =>
                 {
-                    StopSound(FMOD.Studio.STOP_MODE.ALLOW_FADEOUT);
+                    StopSound(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
                     // Object manipulation is disabled for the second leg plus 0.15 s, so the gun
                     // cannot be turned while the part is in flight.
                     customizationTable.manipulateObj.enabled = false;
@@ -301,7 +301,7 @@ public class Port : MonoBehaviour
                 }
                 LeanTween.moveLocal(attachedToMe.gameObject, arrivalPosition, transitionTime).setEase(transitionEase).setOnComplete(() =>
                 {
-                    StopSound(FMOD.Studio.STOP_MODE.ALLOW_FADEOUT);
+                    StopSound(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
                     LeanTween.move(attachedToMe.gameObject, onTableAttachmentForMe.position, attachTime).setEase(transitionEase)
                     .setOnComplete(() =>
                     {
@@ -388,7 +388,7 @@ public class Port : MonoBehaviour
                     // mount event receives the freshly spawned instance.
                     AttachmentActionComplete(attachment);
                     ManageEvents.OnAttachmentMounted.Invoke(attachedToMe);
-                    StopSound(FMOD.Studio.STOP_MODE.ALLOW_FADEOUT);
+                    StopSound(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
                 })
                 .setOnUpdate((float f) =>
                 {
@@ -431,7 +431,7 @@ public class Port : MonoBehaviour
                 }
                 LeanTween.moveLocal(attachedToMe.gameObject, Vector3.zero, attachTime).setEase(transitionEase).setOnComplete(() =>
                 {
-                    StopSound(FMOD.Studio.STOP_MODE.ALLOW_FADEOUT);
+                    StopSound(FMOD.Studio.STOP_MODE.ALLOWFADEOUT);
                     AttachmentActionComplete(attachment);
                     ManageEvents.OnAttachmentMounted.Invoke(attachedToMe);
                 })

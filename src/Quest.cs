@@ -366,7 +366,8 @@ public class Quest : MonoBehaviour {
 		Milling,
 		Configuration,
 		Oxidation,
-		WoodFinishing
+		WoodFinishing,
+		none = -1
 	}
 
 	public bool RequireWorkshopTesting = true;
@@ -875,7 +876,7 @@ public class Quest : MonoBehaviour {
 			case Phase.Disassembly:
 				return mGun.DisassemblyProgress();
 			case Phase.Inspection:
-				return mGun.InspectionProgress();
+				return mGun.InspectionProgress(0);
 			case Phase.DumpToConfig:
 				return mGun.ConfigurationDumpingProgress();
 			case Phase.Procurement:

@@ -72,7 +72,7 @@ public class SaveLoadManager : MonoBehaviour
         if (PersistingSceneSwitcher.IS_WORKSHOP_LOADED)
         {
             // F5/F9 are taken only with no menu open, so they don't clash with menu input.
-            if (MainMenu.INSTANCE.CurrentType == MainMenu.ViewType.NoMenu)
+            if (MainMenu.INSTANCE.CurrentType == MenuType.none)
             {
                 if (Input.GetKeyDown(KeyCode.F5))
                 {
@@ -290,7 +290,7 @@ public class SaveLoadManager : MonoBehaviour
         {
             string errorMessage = $"Autosave failed! Exception: {e}!";
             Debug.LogError(errorMessage);
-            ManageEvents.ShowInformationWindowEvent.Invoke(new LocalizeConfig(errorMessage));
+            ManageEvents.ShowInformationWindowEvent.Invoke(new LocalizeConfig(errorMessage), null);
         }
     }
 
@@ -306,7 +306,7 @@ public class SaveLoadManager : MonoBehaviour
         {
             string errorMessage = $"Autosave failed! Exception: {e}!";
             Debug.LogError(errorMessage);
-            ManageEvents.ShowInformationWindowEvent.Invoke(new LocalizeConfig(errorMessage));
+            ManageEvents.ShowInformationWindowEvent.Invoke(new LocalizeConfig(errorMessage), null);
         }
     }
 
@@ -394,7 +394,7 @@ public class SaveLoadManager : MonoBehaviour
         }
 
         List<SavePart> inventoryParts = new List<SavePart>();
-        foreach (InfoOnPart part in Inventory.GET_AVAILABLE_PARTS().PartsInInventory)
+        foreach (InfoOnPart part in Inventory.GET_AVAILABLE_PARTS(false, null).PartsInInventory)
         {
             inventoryParts.Add(new SavePart(part));
             Debug.Log($"Saving... inventory part: {part}");
@@ -478,7 +478,7 @@ public class SaveLoadManager : MonoBehaviour
 
         StringBuilder text = new StringBuilder(string.Format("Updating shooting range points. For save on level: {0}, {1} Found quests:", saveData.playerInfo.progressionLevel, saveData.playerInfo.progressionSubLevel));
 
-        foreach (TestTargetGun tg in Shooting.ShootingRange.INSTANCE.AvailableGuns)
+        foreach (Gun tg in Shooting.ShootingRange.INSTANCE.AvailableGuns)
         {
             Quest q = tg.mQuest;
             if (q && q.PointsFromShooting > 0)
@@ -623,7 +623,7 @@ public class SaveLoadManager : MonoBehaviour
                     Workspaces.CaseShipping.INSTANCE.LocatorsForGunCases[i]).GetComponent<ItemGunCase>();
             Quest.SET_QUEST(quest, gunCase, true);
 
-            if (quests[i].wasActiveAtSave && quest.CurrentPhase != Phase.None)
+            if (quests[i].wasActiveAtSave && quest.CurrentPhase != Phase.NONE)
             {
                 Quest.CURRENT_QUEST = quest;
             }
@@ -637,7 +637,7 @@ public class SaveLoadManager : MonoBehaviour
 
             yield return null;
 
-            if (quest.CurrentPhase != Phase.None)
+            if (quest.CurrentPhase != Phase.NONE)
             {
                 yield return StartCoroutine(gunCase.RestoreFromSave(quests[i]));
             }
@@ -657,7 +657,7 @@ public class SaveLoadManager : MonoBehaviour
                 quest.CurrentPhase == Phase.Maintenance)
             {
                 Workspaces.AssemblyTable.INSTANCE.SetupGun(gunCase.mGun);
-                if (Player.INSTANCE.woodworkingState != WoodworkingState.None)
+                if (Player.INSTANCE.woodworkingState != WoodworkingState.NONE)
                 {
                     Workspaces.WoodworkingOps.INSTANCE.RestoreBlockState(quest.mGun);
                 }

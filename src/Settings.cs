@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ManageEvents;
+using static ManageEvents;
 using UnityEngine.Events;
 
 /// <summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 public class SkeetPosition : MonoBehaviour
 {
     [SerializeField] private int phaseIndex;
-    [SerializeField] private Waypoint positionWaypoint;
+    [SerializeField] private UserInterface.Waypoint positionWaypoint;
 
     public void SetWaypoint(System.Action waypointReachedAction = null)
     {

@@ -292,11 +292,11 @@ public class TestBlockingPart
     public TestingConditionType testingCondition;
     public string blockingPartNameLocKey;
     /// <summary>
-    /// Only the InSafetyMode condition is evaluated; any other condition never blocks.
+    /// Only the FireSelector condition is evaluated; any other condition never blocks.
     /// </summary>
     public bool IsPartBlocking(Controllers.GunAnimator gunAnimator)
     {
-        if (testingCondition == TestingConditionType.InSafetyMode && gunAnimator.mFireMode == FireMode.Safe)
+        if (testingCondition == TestingConditionType.FireSelector && gunAnimator.mFireMode == FireMode.Safe)
             return true;
         else
             return false;

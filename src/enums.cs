@@ -151,6 +151,7 @@ public enum Surface
     Matt = 204,
     PolishedPainted = 240,
     Polished = 255,
+    Undefined = -1,
 }
 /// <summary>
 /// Stored in the blue channel. For example, Painted 30 reads as about 0.118.
@@ -218,15 +219,6 @@ public enum MachineToCreatePart
     none = 0,
     cnc = 1,
     Lathe = 2
-}
-
-public enum StatusOfPart
-{
-    InTransit = 0,
-    OnTable = 1,
-    Assembled = 2,
-    InInteraction = 3,
-    Removed = 4
 }
 
 public enum TagOfGun

@@ -6,7 +6,6 @@ namespace BlendTools
 	using System.Linq;
 	using UnityEngine;
 	using Workspaces;
-	using TriangleNet;
 	using UnityEngine.Events;
 	using UnityEngine.AI;
 
@@ -103,7 +102,7 @@ namespace BlendTools
 
 				var perc = modificator.Modify(CurrentTarget.mMeshFilter.mesh, CurrentTarget.mMeshFilter.transform, CheckDistAndNormal);
 				if (DEBUG) Debug.Log($"Blasting progress: { perc }");
-				ManageEvents.ShowProgressIcon(perc, "blasting");
+				ManageEvents.ShowProgressIcon.Invoke(perc, "blasting");
 
 				// Finishing needs exactly 1, so the modifier has to report full coverage as an
 				// exact 1.

@@ -134,7 +134,7 @@ namespace BlendTools
 
 			var perc = modificator.Modify(CurrentTarget.mMeshFilter.mesh, CurrentTarget.mMeshFilter.transform, mode);
 			if (DEBUG) Debug.Log($"Cleaning progress: { perc }");
-			ManageEvents.ShowProgressIcon(perc, "cleaning");
+			ManageEvents.ShowProgressIcon.Invoke(perc, "cleaning");
 
 			if (perc == 1)
 			{

@@ -350,9 +350,9 @@ namespace BlendTools
             if (i.mTemplate.BareMaterial)
                 return i.mTemplate.BareMaterial;
 
-            // Bare material counts as oxidized when the main paint is at or past the large clean
-            // sandblasted value in enum order.
-            return GET_BARE_MATERIAL(i.mBasicSubstance, i.mSurface, i.mMainPaint >= Paint.sandBlasted_large_clean);
+            // Bare material counts as oxidized when the main paint is treated (oxidation bath) or
+            // past it in enum order.
+            return GET_BARE_MATERIAL(i.mBasicSubstance, i.mSurface, i.mMainPaint >= MainPaint.Treated);
         }
 
         public static void ADD_STICKER(Renderer r, Texture2D stickerTex, Texture2D stickerSmMet)

@@ -58,7 +58,7 @@ namespace BlendTools
 
         private void Start()
         {
-            BlockTool();
+            BlockTool(true);
         }
 
         protected override void Update()

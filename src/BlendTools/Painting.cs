@@ -1,4 +1,3 @@
-using HighlightPlus;
 using System;
 using UnityEngine;
 using UnityEngine.EventSystems;

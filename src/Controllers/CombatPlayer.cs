@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using FMODUnity;
-using QFSW.QC.Utilities;
 using Shooting;
 using UnityEngine;
 using UnityEngine.Events;

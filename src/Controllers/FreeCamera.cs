@@ -1,8 +1,6 @@
 using Cinemachine;
 using UnityEngine;
-using Settings = SELRENEX.Unity.Game.Settings;
 using AssemblyTable = Workspaces.AssemblyTable;
-using RedefinableID = SELRENEX.Unity.Game.InputManager.RedefinableID;
 using System.Collections;
 
 namespace Controllers

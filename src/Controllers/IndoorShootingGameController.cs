@@ -1,8 +1,5 @@
-using Data.Respawn;
-using Data.Shooting;
 using Helpers;
 using I2.Loc;
-using Scriptables.Shooting;
 using Shooting;
 using System;
 using System.Collections;

@@ -20,8 +20,8 @@ namespace Controllers
 
         [SerializeField, Tooltip("actual shown targets / showTargetTime")] private float showTargetTime = 2.5f;
 
-        [SerializeField] private Shooting.Waypoint WaypointTargetShootingPosition;
-        [SerializeField] private Shooting.Waypoint WaypointTargetsPanelPosition;
+        [SerializeField] private UserInterface.Waypoint WaypointTargetShootingPosition;
+        [SerializeField] private UserInterface.Waypoint WaypointTargetsPanelPosition;
         [SerializeField] private List<GameObject> conflictAreas;
 
         [SerializeField] private int HelpPageOneMag;
@@ -240,10 +240,10 @@ namespace Controllers
 
                 // The player is locked while targets fold away and then freed before the summary
                 // window appears.
-                BlockCombatPlayer(true, ignoreNoGun: true);
+                BlockCombatPlayer(true, cycleGunLowered: true);
                 HideTargets();
                 yield return new WaitForSeconds(1.25f);
-                BlockCombatPlayer(false, ignoreNoGun: true);
+                BlockCombatPlayer(false, cycleGunLowered: true);
                 OneMinuteSummaryWindow();
 
                 #endregion
@@ -723,7 +723,7 @@ namespace Controllers
 
             isTargetGamePlaying = false;
 
-            BlockCombatPlayer(false, ignoreNoGun: true);
+            BlockCombatPlayer(false, cycleGunLowered: true);
 
             ManageEvents.DisableNotification.Invoke(startWarmUpNotification);
             ManageEvents.DisableNotification.Invoke(startGameNotification);            

@@ -86,7 +86,7 @@ namespace CyriLin
             Debug.Log(String.Format("Ordered engraving for {0}", ipc));
             // The part is marked engraved before the animation plays, so a second click during the
             // animation already fails CanBeUsed.
-            ipc.mInfo.SetExtraProp(ExtraProperty.ElectroEngraved, (int)eeType.Def);
+            ipc.mInfo.SetExtraProp(ExtraProperty.ElectroEngraved, 1);
 
             mAnimCtrl.SetTrigger(AnimParamName, OnEngraveFinished, null);
 

@@ -56,7 +56,7 @@ public class FileForWoodShaping : HandTool
         target = shapableMesh;
         // OnFinished is chained after the caller's action so the sound stops and the target clears
         // once shaping ends.
-        shapableMesh.StartShaping(finishAction + OnFinished, (int)WoodworkingToolType.File);
+        shapableMesh.StartShaping(finishAction + OnFinished, 1);
     }
 
     #region CONTRACT METHODS
@@ -127,7 +127,7 @@ public class FileForWoodShaping : HandTool
             KeyDisplayData.WORK
         };
 
-        return new NavigationRequest(() => IN_HAND_TOOL == this, keys, NavigationPriorities.TOOLS);
+        return new NavigationRequest(() => IN_HAND_TOOL == this, keys, 3000);
     }
     #endregion
 }

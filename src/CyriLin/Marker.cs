@@ -213,7 +213,7 @@ public class Marker : HandTool
             KeyDisplayData.WORK
         };
 
-        return new NavigationRequest(() => IN_HAND_TOOL == this, keys, NavigationPriorities.TOOLS);
+        return new NavigationRequest(() => IN_HAND_TOOL == this, keys, 3000);
     }
 
 }

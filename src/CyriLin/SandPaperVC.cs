@@ -52,7 +52,7 @@ public class SandPaperVC : HandTool
         target = shapableMesh;
         // OnFinished is chained after the caller's action, so the sound stops and the target
         // clears when sanding ends.
-        shapableMesh.StartShaping(finishAction + OnFinished, (int)WoodworkingToolType.Sandpaper);
+        shapableMesh.StartShaping(finishAction + OnFinished, 2);
     }
 
     #region CONTRACT METHODS
@@ -121,7 +121,7 @@ public class SandPaperVC : HandTool
             KeyDisplayData.WORK
         };
 
-        return new NavigationRequest(() => IN_HAND_TOOL == this, keys, NavigationPriorities.TOOLS);
+        return new NavigationRequest(() => IN_HAND_TOOL == this, keys, 3000);
     }
     #endregion
 }

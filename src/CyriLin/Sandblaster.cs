@@ -1,5 +1,4 @@
 using I2.Loc;
-using PartLib.Modules;
 using UnityEngine;
 using Workspaces;
 

@@ -6,8 +6,6 @@ using UnityEngine;
 using Controllers;
 using Debug = UnityEngine.Debug;
 using I2.Loc;
-using PartLib.Modules;
-using PartLib;
 
 namespace CyriLin{
 
@@ -198,7 +196,7 @@ namespace CyriLin{
 				Debug.LogError(e);
 			}
 			float progress = (float) done / (float) count;
-			ManageEvents.ShowProgressIcon(progress, "shape");
+			ManageEvents.ShowProgressIcon.Invoke(progress, "shape");
 			// Returns false when no vertex finished this frame, even if some moved; those partial
 			// moves are not pushed to the mesh.
 			if (done == lastDone){
@@ -277,7 +275,7 @@ namespace CyriLin{
 				Debug.LogError(e);
 			}
 			float progress = (float) done / (float) count;
-			ManageEvents.ShowProgressIcon(progress, "sand");
+			ManageEvents.ShowProgressIcon.Invoke(progress, "sand");
 			// Colours are pushed before the no-effect check so partial sanding still shows.
 			mFilter.mesh.SetColors(colors);
 			if (done == lastDone){
@@ -313,7 +311,7 @@ namespace CyriLin{
 
 		public bool OnScan(bool cursorPointing = true){
 			if (cursorPointing)
-				ManageEvents.SetCursorActive();
+				ManageEvents.SetCursorActive.Invoke();
 			return false;
 		}
 

@@ -2,7 +2,6 @@ using Misc;
 using System;
 using UnityEngine;
 using CyriLin;
-using PartLib.Modules;
 
 namespace CyriLin{
 	/// <summary>
@@ -76,7 +75,7 @@ namespace CyriLin{
 
 					if (Max == 1)
 						OnFinished(i, m);
-					ManageEvents.ShowProgressBar(Max, InfoForProgressBar(), () => Tool.IN_HAND_TOOL == this);
+					ManageEvents.ShowProgressBar.Invoke(Max, InfoForProgressBar(), () => Tool.IN_HAND_TOOL == this);
 				}
 				if (DEBUG)
 				{

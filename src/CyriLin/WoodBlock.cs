@@ -613,7 +613,7 @@ namespace CyriLin
 
         public IEnumerator ResetBlock(WoodworkingState state, WoodworkingOps woodworking, bool onLeave)
         {
-            if (state == WoodworkingState.none)
+            if (state == WoodworkingState.NONE)
             {
                 yield break;
             }

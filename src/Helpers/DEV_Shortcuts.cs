@@ -1,5 +1,4 @@
 using EPOOutline;
-using Managers;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -316,7 +315,7 @@ namespace Helpers
             {
                 foreach (var part in g.Configuration)
                 {
-                    if (part.mStatus != StatusOfPart.Assembled && part.mStatus != StatusOfPart.Assembling && !part.IsRootPart && part.CanBeDisassembled && part.IsInsertFirstAllInserted)
+                    if (part.mStatus != StatusOfPart.Assembled && part.mStatus != StatusOfPart.InTransit && !part.IsRootPart && part.CanBeDisassembled && part.IsInsertFirstAllInserted)
                     {
                         part.mMesh.transform.SetParent(part.transform.parent.GetComponent<Part>().mMesh.transform);
                         part.mMesh.transform.LeanMoveLocal(part.transform.localPosition, moveSpeed).setOnComplete(() => {

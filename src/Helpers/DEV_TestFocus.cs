@@ -1,5 +1,4 @@
 using Helpers;
-using Managers;
 using UnityEngine;
 
 namespace Helpers

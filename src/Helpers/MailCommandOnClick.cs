@@ -1,4 +1,3 @@
-using Managers;
 using Quests;
 using UnityEngine;
 

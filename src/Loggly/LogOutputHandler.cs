@@ -16,7 +16,7 @@ namespace Loggly {
         public static LogOutputHandler INSTANCE;
         [SerializeField] private bool logToFile = false;
         private List<string> logsToWrite = new List<string>();
-        private Phase lastPhaseProgress = Phase.ATTENTION_1;
+        private Phase lastPhaseProgress = Phase.NONE;
         private float phaseTime = 0f;
         /// <summary>
         /// Playtime marks in seconds (5 min up to 3 h) at which one activity snapshot is sent; kept
@@ -288,7 +288,7 @@ namespace Loggly {
 
         // The feedback also goes to AWSManager, which sends whether or not data sending is
         // enabled.
-        AWSManager.INSTANCE.SendSaveFile(PlayerName(), PlayerTime().ToString("F0"), feedback, Application.version, questTitle, Quest.CURRENT_PHASE.ToString());
+        AWSManager.INSTANCE.SendSaveFile(new[] {PlayerName(), PlayerTime().ToString("F0"), feedback, Application.version, questTitle, Quest.CURRENT_PHASE.ToString()});
     }
 
     public void SendProgressLevel(string progLevel) {

@@ -1,12 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using Fracture;
-using Fortec;
 using System.Linq;
-using DevionGames.InventorySystem;
 using System.Text;
-using PlayerIOClient;
 
 namespace Quests
 {

@@ -186,7 +186,7 @@ namespace Quests
         private void OnQuestFinished(Quest q)
         {
             // Shakedown jobs count as payment, not toward advancing the storyline.
-            if(q.mQuestID == QuestID.GenericQuest)
+            if(q.mQuestID == QuestID.Normal)
             {
                 QuestsFinishedSinceLastStep++;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Shooting;
-using Tools;
 using UnityEngine;
 using UnityEngine.Events;
 using Workspaces;
@@ -196,7 +195,7 @@ namespace Quests
             // Setting points to the required value lets the restored gun pass the shooting test.
             PointsFromShooting = RequirePoints; //do it so the gun will pass the test
 
-            TAKE_QUEST(this, mCase, resumed: true);
+            TAKE_QUEST(this, mCase, isActive: true);
 
             mCase.Restore(Workspaces.ShippingTable.INSTANCE.LocatorCase, true);
 

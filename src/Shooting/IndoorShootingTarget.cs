@@ -73,7 +73,7 @@ namespace Shooting
         {
             if (isTargetShotted)
                 return;
-            if (moveType == IndoorTargetsMoveType.MovingFront)
+            if (moveType == IndoorTargetsMoveType.HorizontalEaseInOutQuad)
             {
                 // Bobs the hang by 0.0035 around its lowered position, back and forth without end
                 // until cancelled.

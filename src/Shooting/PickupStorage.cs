@@ -6,7 +6,7 @@ using Workspaces;
 using FMODUnity;
 using UnityEngine.SceneManagement;
 using Controllers;
-using Extensions;
+using static Extensions;
 using System.Linq;
 namespace Shooting {
 /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UserInterface;
 using FMODUnity;
 using System;
-using Extensions;
+using static Extensions;
 
 
 namespace Shooting {

@@ -3,7 +3,6 @@ using System.Linq;
 using Controllers;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 

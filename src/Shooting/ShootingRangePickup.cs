@@ -96,7 +96,7 @@ namespace Shooting
         /// </summary>
         void OnSelectLocation(LocationScene location)
         {
-            if(location == LocationScene.mainPerimeter)
+            if(location == LocationScene.workshop)
             {
                 GetGunsAndGoToWorkshop();
                 return;

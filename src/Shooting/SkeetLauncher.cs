@@ -1,7 +1,6 @@
 using FMODUnity;
 using System;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 namespace Shooting
 {

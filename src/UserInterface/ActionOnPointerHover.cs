@@ -14,7 +14,7 @@ namespace UserInterface
         private Action ActionPointerStay;
         private bool pointerStaying;
 
-        public void SetActions(Action enter, Action exit, Action stay)
+        public void SetActions(Action enter, Action exit, Action stay = null)
         {
             ActionPointerEnter = enter;
             ActionPointerExit = exit;

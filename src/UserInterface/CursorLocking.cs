@@ -1,5 +1,4 @@
 using UnityEngine;
-using ManageEvents = GameManager.ManageEvents;
 
 namespace UserInterface
 {

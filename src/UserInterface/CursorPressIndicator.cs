@@ -1,7 +1,5 @@
-using GameManager;
 using UnityEngine;
 using UnityEngine.UI;
-using ManageEvents = GameManager.ManageEvents;
 
 namespace UserInterface
 {

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameManager;
-using GameState;
 using UnityEngine;
 using UnityEngine.UI;
-using ManageEvents = GameManager.ManageEvents;
 
 namespace UserInterface
 {
@@ -38,7 +35,7 @@ namespace UserInterface
         private void Start()
         {
             this.SetCursorSize(Settings.CURSOR_SIZE);
-            Settings.CURSOR_SIZE_.Subscribe(this.SetCursorSize, fireEventWhenSubscribe : false);
+            Settings.CURSOR_SIZE_.Subscribe(this.SetCursorSize, callImmediately : false);
         }
 
         private void OnDestroy()

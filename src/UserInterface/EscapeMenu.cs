@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GameManager;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;

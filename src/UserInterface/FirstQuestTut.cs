@@ -503,7 +503,7 @@ namespace UserInterface {
             Workspaces.Cleaning.INSTANCE.AllowAbort = false;
 
             mPrompts.SetPrompt("Clean dirty part");
-            Workspaces.Cleaning.INSTANCE.ShowTutorialPartsWindow(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_CLEAN_PARTS")));
+            Workspaces.Cleaning.INSTANCE.ShowTutorialPartsWindow(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_CLEAN_PARTS")), null);
 
             StartCoroutine(WaitForCleaningFinished());
         }
@@ -583,7 +583,7 @@ namespace UserInterface {
 
             Lock(null);
 
-            Workspaces.AssemblyTable.INSTANCE.ShowTutorialPutNewParts(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_PUT_NEW_PARTS")));
+            Workspaces.AssemblyTable.INSTANCE.ShowTutorialPutNewParts(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_PUT_NEW_PARTS")), null);
 
             bool missing = true;
             // Each missing or broken part is handled in turn. The coroutine waits until that part
@@ -623,7 +623,7 @@ namespace UserInterface {
                 yield return null;
             }
 
-            AssemblyTable.INSTANCE.ShowTutorialOiledParts(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_APPLY_OIL")));
+            AssemblyTable.INSTANCE.ShowTutorialOiledParts(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_APPLY_OIL")), null);
             AssemblyTable.INSTANCE.Focus(-1000, 0.1f);
             List<IClickable> subjects = new List<IClickable>();
             // Only unoiled parts and the rag stay interactable. The rag is added as well so it can
@@ -662,7 +662,7 @@ namespace UserInterface {
 
             Player.INSTANCE.ProgressionSubLevel = 6;
             Player.BLOCK_TO_WORKSPACE(AssemblyTable.INSTANCE);
-            AssemblyTable.INSTANCE.ShowTutorialAssemblyParts(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_ASSEMBLE_GUN")));
+            AssemblyTable.INSTANCE.ShowTutorialAssemblyParts(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_ASSEMBLE_GUN")), null);
             StartCoroutine(AssemblingProcedure());
         }
 

@@ -86,7 +86,7 @@ namespace UserInterface
         {
             displays.Clear();
             // A working owned gun lists a fixed set of six phases; any other gun lists only the
-            // phases whose status is Available, in the order GetProgress returns them.
+            // phases whose status is Required, in the order GetProgress returns them.
             if (quest.IsOwnedGun && quest.mGun.IsFunctional)
             {
                 SetDisplay(quest.PhaseButtonName(Phase.Configuration, true));
@@ -100,7 +100,7 @@ namespace UserInterface
             {
                 foreach (KeyValuePair<Phase, PhaseStatus> progression in quest.GetProgress())
                 {
-                    if (progression.Value == PhaseStatus.Available)
+                    if (progression.Value == PhaseStatus.Required)
                     {
                         SetDisplay(quest.PhaseButtonName(progression.Key, quest.IsOwnedGun));
                     }

@@ -218,7 +218,7 @@ namespace UserInterface
             if (statDisplay == null && display != null)
             {
                 RectTransform displaysContainer = null;
-                if (display.statisticRepresentation == GunStatisticRepresentation.Curve)
+                if (display.statisticRepresentation == GunStatisticRepresentation.Graphic)
                 {
                     displaysContainer = graphicStatsContainer;
                 }

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using UI.Settings;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;

@@ -10,7 +10,7 @@ namespace UserInterface
     /// </summary>
     public class PaintingColorSlider : MonoBehaviour
     {
-        [SerializeField] private ColorSliderType sliderType = ColorSliderType.all;
+        [SerializeField] private ColorSliderType sliderType = ColorSliderType.hue;
         [SerializeField] private Slider slider = null;
         [SerializeField] private Image image = null;
 
@@ -40,7 +40,7 @@ namespace UserInterface
 
             switch (sliderType)
             {
-                case ColorSliderType.all:
+                case ColorSliderType.hue:
                     for (int i = 0; i < textureSize; i++)
                     {
                         // Pixel i holds hue i/360, so 180 is hue 0.5 and a slider value lines up
@@ -76,7 +76,7 @@ namespace UserInterface
             {
                 switch (sliderType)
                 {
-                    case ColorSliderType.all:
+                    case ColorSliderType.hue:
                         return 360;
                     case ColorSliderType.alpha:
                         // The alpha count has to stay at or below 256, or the byte loop counter
@@ -96,7 +96,7 @@ namespace UserInterface
         {
             switch (sliderType)
             {
-                case ColorSliderType.all:
+                case ColorSliderType.hue:
                     Color.RGBToHSV(color, out float h, out float s, out float v);
                     slider.SetValueWithoutNotify(h);
                     break;

@@ -41,9 +41,9 @@ namespace UserInterface
             // limited to quests with no QuestID and hide in Ending, so progression quests can
             // never be paused or cancelled here.
             btnSend.gameObject.SetActive(quest.CurrentPhase == Phase.Ending);
-            btnPause.gameObject.SetActive(quest.mQuestID == QuestID.none && !quest.IsPaused && quest.CurrentPhase != Phase.Ending);
-            btnRestore.gameObject.SetActive(quest.mQuestID == QuestID.none && quest.IsPaused && quest.CurrentPhase != Phase.Ending);
-            btnCancel.gameObject.SetActive(quest.mQuestID == QuestID.none && (!quest.IsOwnedGun) && quest.CurrentPhase != Phase.Ending);
+            btnPause.gameObject.SetActive(quest.mQuestID == Quests.QuestID.Normal && !quest.IsPaused && quest.CurrentPhase != Phase.Ending);
+            btnRestore.gameObject.SetActive(quest.mQuestID == Quests.QuestID.Normal && quest.IsPaused && quest.CurrentPhase != Phase.Ending);
+            btnCancel.gameObject.SetActive(quest.mQuestID == Quests.QuestID.Normal && (!quest.IsOwnedGun) && quest.CurrentPhase != Phase.Ending);
         }
     }
 }

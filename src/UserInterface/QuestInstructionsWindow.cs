@@ -126,7 +126,7 @@ namespace UserInterface
                         allPinsToShow.Add(PCTable.INSTANCE);
                     }
 
-                    ManageEvents.UpdatePins(allPinsToShow);
+                    ManageEvents.UpdatePins.Invoke(allPinsToShow);
                     ShowQuestTasks(allTasks);
                     return;
                 }
@@ -262,7 +262,7 @@ namespace UserInterface
             // An empty task list leaves pins and task rows as they were and only logs an error.
             if (allTasks.Count > 0)
             {
-                ManageEvents.UpdatePins(allPinsToShow);
+                ManageEvents.UpdatePins.Invoke(allPinsToShow);
                 ShowQuestTasks(allTasks);
             }
             else
@@ -449,7 +449,7 @@ namespace UserInterface
             UpdateQuestTask(parentTaskList);
         }
 
-        public void ShowQuestTaskInPostWindow(ShootingRangePost post, QuestTaskDisplayData taskData, System.Action onComplete)
+        public void ShowQuestTaskInPostWindow(ShootingRangePost post, QuestTaskDisplayData taskData, System.Action onComplete = null)
         {
             OpenWindow(false);
 

@@ -61,7 +61,7 @@ namespace UserInterface
             BtAccept.onClick.AddListener(onClick);
 
             // Quests with a QuestID get their own highlight colour.
-            isProgressionQuest = (quest.mQuestID != QuestID.none);
+            isProgressionQuest = (quest.mQuestID != Quests.QuestID.Normal);
         }
 
         private void Update()

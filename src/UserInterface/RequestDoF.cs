@@ -9,7 +9,7 @@ namespace UserInterface
         /// </summary>
         private void Update()
         {
-            ManageEvents.DoFRequestEvent();
+            ManageEvents.DoFRequestEvent.Invoke();
         }
     }
 }

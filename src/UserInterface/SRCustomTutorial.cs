@@ -102,7 +102,7 @@ namespace UserInterface
 			yield break;
 		}
 
-		public global::Shooting.Waypoint WaypointRange;
+		public Waypoint WaypointRange;
 
 		public Collider SRArea;
 

@@ -126,7 +126,7 @@ namespace UserInterface
 			this.currentTask = 0;
 			this.maxPoints = 100;
 			this.points = 0f;
-			Action resetShootingTarget = ManageEvents.ResetShootingTarget;
+			Action resetShootingTarget = ManageEvents.ResetShootingTarget.Invoke;
 			if (resetShootingTarget != null)
 			{
 				resetShootingTarget();
@@ -210,7 +210,7 @@ namespace UserInterface
 			}
 			// Targets are reset only after the player is back at the shooting position, so the
 			// 50-point count starts from fresh targets.
-			Action resetShootingTarget2 = ManageEvents.ResetShootingTarget;
+			Action resetShootingTarget2 = ManageEvents.ResetShootingTarget.Invoke;
 			if (resetShootingTarget2 != null)
 			{
 				resetShootingTarget2();
@@ -226,7 +226,7 @@ namespace UserInterface
 			Player.UNBLOCK_FPP(this);
 			this.SetRangeButtonsInteractive(true);
 			ManageEvents.FinishQuestTask.Invoke(this.currentTask);
-			resetShootingTarget2 = ManageEvents.ResetShootingTarget;
+			resetShootingTarget2 = ManageEvents.ResetShootingTarget.Invoke;
 			if (resetShootingTarget2 != null)
 			{
 				resetShootingTarget2();
@@ -253,11 +253,11 @@ namespace UserInterface
 			}
 		}
 
-		public global::Shooting.Waypoint WaypointRange;
+		public Waypoint WaypointRange;
 
-		public global::Shooting.Waypoint WaypointTargetsBooth;
+		public Waypoint WaypointTargetsBooth;
 
-		public global::Shooting.Waypoint WaypointRangeShootPosition;
+		public Waypoint WaypointRangeShootPosition;
 
 		public RangeButton RB20m;
 

@@ -28,7 +28,7 @@ namespace UserInterface
 				{
 					workspace = tutInteractive.name;
 				}
-				this.tasks.Add(tutInteractive, new TaskDisplayData(workspace, null));
+				this.tasks.Add(tutInteractive, new TaskDisplayData(workspace));
 			}
 			// Stays disabled until Init, so Update does not count down before the tour begins.
 			base.enabled = false;

@@ -85,7 +85,7 @@ namespace UserInterface
             {
                 // Only a label with no setting type becomes a plain heading. A label that has a
                 // setting type is built as a selection.
-                if (settingsToGenerate[i].selectionType == SettingsSelection.SelectionType.Label && settingsToGenerate[i].settingType == SettingType.none)
+                if (settingsToGenerate[i].selectionType == SettingsSelection.SelectionType.none && settingsToGenerate[i].settingType == SettingType.none)
                 {
                     labelsPool.GetObj(settingsContent).SetLabel(LocalizationManager.GetTranslation(settingsToGenerate[i].nameLocKey));
                     continue;

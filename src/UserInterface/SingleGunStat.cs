@@ -39,7 +39,7 @@ namespace UserInterface
             statValue.text = value.ToString();
             valueChangesIndicator.enabled = false;
             valueChangesIndicatorSymbol.enabled = false;
-            if (display.statisticRepresentation == GunStatRepresentation.Line)
+            if (display.statisticRepresentation == GunStatisticRepresentation.Graphic)
             {
                 statVisualization.gameObject.SetActive(true);
                 statVisualization.minValue = statCurve.keys[0].value;
@@ -70,7 +70,7 @@ namespace UserInterface
             valueChangesIndicatorSymbol.enabled = false;
             // A zero scale hides the change indicator, and the text goes back to white.
             SetValueChangesIndicators(Color.white, Vector3.zero);
-            if (statsDisplay.statisticRepresentation == GunStatRepresentation.Line)
+            if (statsDisplay.statisticRepresentation == GunStatisticRepresentation.Graphic)
             {
                 statVisualization.gameObject.SetActive(true);
                 statVisualization.value = statCurve.Evaluate(value);

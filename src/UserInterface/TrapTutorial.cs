@@ -101,7 +101,7 @@ namespace UserInterface
 
 		public SkeetGameController SkeetTrapCtrl;
 
-		public global::Shooting.Waypoint SkeetWaypoint;
+		public Waypoint SkeetWaypoint;
 
 		private bool gameNotFinished = true;
 

@@ -1,4 +1,3 @@
-using CustomExtensions;
 using Loggly;
 using Shooting;
 using Steamworks;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 namespace UserInterface
@@ -8,7 +7,7 @@ namespace UserInterface
     /// Walk-to marker. A request locks interaction until the player reaches it, and the player is
     /// pulled onto it at close range.
     /// </summary>
-    class Waypoint : MonoBehaviour, IClickable, IGoalSprite
+    public class Waypoint : MonoBehaviour, IClickable, IGoalSprite
     {
         public Sprite GoalSprite;
         public float SnapDistance = 0.5f;

@@ -647,14 +647,14 @@ namespace Workspaces {
 					PanTarget.position = minorsFocusedForPart.mMesh.transform.position;
 
 					if (Quest.CURRENT_PHASE == Phase.Disassembly) {
-						if (minorsFocusedForPart.mStatus == StatusOfPart.InTransition) {
+						if (minorsFocusedForPart.mStatus == StatusOfPart.InTransit) {
 							minorsFocusedForPart = null;
 							isFocusOnPart = false;
                         } else {
 							mPanableCamera.SetFlagFocus();
 						}
 					} else if (Quest.CURRENT_PHASE == Phase.Assembly) {
-						if (minorsFocusedForPart.mStatus == StatusOfPart.InTransition) {
+						if (minorsFocusedForPart.mStatus == StatusOfPart.InTransit) {
 							mPanableCamera.SetFlagFocus();
 						} else {
 							minorsFocusedForPart = null;
@@ -665,7 +665,7 @@ namespace Workspaces {
 					PanTarget.position = manualFocusOnPart.mMesh.transform.position;
 					
 					// Manual focus ends as soon as the focused part starts moving.
-					if (manualFocusOnPart.mStatus == StatusOfPart.InTransition) {
+					if (manualFocusOnPart.mStatus == StatusOfPart.InTransit) {
 						manualFocusOnPart = null;
 					} else {
 						mPanableCamera.SetFlagFocus();
@@ -685,7 +685,7 @@ namespace Workspaces {
 			if ( InputAxis.GET(RedefinableID.Undo).Down ) {
 				if ( CurrentlyWorkedOnGun && undoParts.Count > 0 ) {
 					foreach (Part p in CurrentlyWorkedOnGun.Configuration) {
-						if (p.mStatus == StatusOfPart.InTransition) {
+						if (p.mStatus == StatusOfPart.InTransit) {
 							return;
 						}
 					}
@@ -1117,7 +1117,7 @@ namespace Workspaces {
             // No click is taken while any part of the gun is moving, so a new part cannot be
             // picked in the middle of a transition.
             foreach (var part in CurrentlyWorkedOnGun.Configuration) {
-				if (part.mStatus == StatusOfPart.InTransition) {
+				if (part.mStatus == StatusOfPart.InTransit) {
 					Debug.Log($"Other part in transition discarding click on: {p}.");
 					return true;
 				}
@@ -1161,7 +1161,7 @@ namespace Workspaces {
 			if (CurrentlyWorkedOnGun == null) return false;
 
             foreach (var part in CurrentlyWorkedOnGun.Configuration) {
-				if (part.mStatus == StatusOfPart.InTransition) {
+				if (part.mStatus == StatusOfPart.InTransit) {
 					Debug.LogWarning($"Reject press on: {p} as: {part} is in transit.");
 					return false;
 				}
@@ -1630,7 +1630,7 @@ namespace Workspaces {
 					// Loose parts that are not in a sequence have their tweens cancelled and are
 					// sent back to their table spots, so the layout can switch modes. In exploded
 					// mode the held part is also put down.
-					if ( !p.IsInSequence && ( p.mStatus == StatusOfPart.OnTable || p.mStatus == StatusOfPart.InTransition ) ) {
+					if ( !p.IsInSequence && ( p.mStatus == StatusOfPart.OnTable || p.mStatus == StatusOfPart.InTransit ) ) {
 						if ( p == minorsFocusedForPart ) minorsFocusedForPart = null;
 						LeanTween.cancel(p.mMesh.gameObject);
 						Player.UNBLOCK_TRANSITIONS(p);

@@ -1,7 +1,6 @@
 using UnityEngine;
 using I2.Loc;
 using System.Collections.Generic;
-using EmmersiveWeapons;
 
 namespace Workspaces
 {
@@ -303,7 +302,7 @@ namespace Workspaces
             }
             bool noParts = currentGun.ArePartsNotAvailableToCreateOnMachine(MachineToCreatePart.cnc, supportedSubstances);
 
-            ManageEvents.ShowMachineWindow(this, ops, noParts);
+            ManageEvents.ShowMachineWindow.Invoke(this, ops, noParts);
         }
 
         List<CNCPartModification> AvailableModificationsForGun(Gun gun)
@@ -590,13 +589,13 @@ namespace Workspaces
             // waits.
             if (!isNearMachine && Player.INSTANCE.CurrentWorkspace == null)
             {
-                ManageEvents.OnUserLeftTable(Quest.CURRENT_QUEST);
+                ManageEvents.OnUserLeftTable.Invoke(Quest.CURRENT_QUEST);
             }
         }
 
         void FinishProcedure()
         {
-            Player.INSTANCE.FocusRelax(rSec: 0f);
+            Player.INSTANCE.FocusRelax(time: 0f);
             // The stored finish callback is called once and then cleared so it cannot fire twice.
             procedureFinished?.Invoke();
             procedureFinished = null;
@@ -607,12 +606,12 @@ namespace Workspaces
             currentInteractableElement = null;
             currentPartClone = null;
             reactionArea.SetActive(false);
-            ManageEvents.CrossOutTask(instructionTask, () =>
+            ManageEvents.CrossOutTask.Invoke(instructionTask, () =>
             {
-                ManageEvents.OnUserLeftTable(Quest.CURRENT_QUEST);
+                ManageEvents.OnUserLeftTable.Invoke(Quest.CURRENT_QUEST);
             });
             // Runs last, after all state is reset.
-            jobFinished();
+            jobFinished.Invoke();
         }
         #endregion //INTERACT_AREA
 

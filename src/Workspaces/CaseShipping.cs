@@ -166,7 +166,7 @@ namespace Workspaces
 
         /// <summary>
         /// The list is reused: it is cleared, then filled with active, unpaused cases whose quest
-        /// is in Launching.
+        /// is in NONE.
         /// </summary>
         public bool IsCaseReadyWithQuest(ref List<IClickable> pins)
         {
@@ -174,7 +174,7 @@ namespace Workspaces
             int active = 0;
             for (int i = 0; i < GunCases.Length; i++)
             {
-                if (GunCases[i] != null && GunCases[i].gameObject.activeSelf && !GunCases[i].mQuest.IsPaused && GunCases[i].mQuest.CurrentPhase == Phase.Launching)
+                if (GunCases[i] != null && GunCases[i].gameObject.activeSelf && !GunCases[i].mQuest.IsPaused && GunCases[i].mQuest.CurrentPhase == Phase.NONE)
                 {
                     pins.Add(GunCases[i]);
                     active++;

@@ -313,7 +313,7 @@ namespace Workspaces
 				var data = new SelectionData(
 					I2.Loc.LocalizationManager.GetTranslation("GAME_UI/L_DIRTY_PARTS_SELECTION_HEADER"),
 					I2.Loc.LocalizationManager.GetTranslation(
-						"GAME_UI/L_DIRTY_PARTS_SELECTION_DESCRIPTION"), parts, PartsSelected);
+						"GAME_UI/L_DIRTY_PARTS_SELECTION_DESCRIPTION"), parts, PartsSelected, null);
 				ManageEvents.ShowPartsSelection.Invoke(data);
 			}
 		}
@@ -462,7 +462,7 @@ namespace Workspaces
 
 				return new List<KeyDisplayData>()
 				{
-					new KeyDisplayData(new LocalizeConfig("Workspace/L_CLEANING_PROMPT_NO_PARTS"), true)
+					new KeyDisplayData(new LocalizeConfig("Workspace/L_CLEANING_PROMPT_NO_PARTS"), true, false)
 				};
 			}
 		}

@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Controllers;
 using EPOOutline;
-using Ballistics;
 using UnityEngine.UI;
-using Ballistics.Screws;
 using Shooting;
 
 namespace Workspaces
@@ -32,7 +30,7 @@ namespace Workspaces
         [SerializeField] [LocalizedString] string shootingRangePostNameLocalizationKey = null;
 
         [SerializeField] Outlinable outline = null;
-        [SerializeField] Waypoint customizationWaypoint = null;
+        [SerializeField] UserInterface.Waypoint customizationWaypoint = null;
         [SerializeField] Collider[] blockShootingColliders = null;
         [SerializeField] Transform pinLocator = null;
 

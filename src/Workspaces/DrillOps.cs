@@ -1,4 +1,3 @@
-using EmmersiveWeapons;
 using System.Collections;
 using UnityEngine;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Ballistics;
 using Controllers;
 using UnityEngine.Events;
-using Ballistics.Screws;
 namespace Workspaces
 {
     /// <summary>
@@ -182,7 +180,7 @@ namespace Workspaces
                 }
                 else
                 {
-                    prompt.Add(new UserInterface.KeyDisplayData(new LocalizeConfig("GAME_UI/L_CURSOR_HINT_NO_GUN"), addToDisplay : true, addToHints: false));
+                    prompt.Add(new UserInterface.KeyDisplayData(new LocalizeConfig("GAME_UI/L_CURSOR_HINT_NO_GUN"), true, false));
                 }
                 return prompt;
             }

@@ -224,7 +224,7 @@ namespace Workspaces
                         skillMissingUI.localizationParams.AddRange(localizationParams);
                         return new List<UserInterface.KeyDisplayData>()
                         {
-                            new UserInterface.KeyDisplayData(skillMissingUI, skillError: true)
+                            new UserInterface.KeyDisplayData(skillMissingUI, false, true)
                         };
                     }
                 }
@@ -243,7 +243,7 @@ namespace Workspaces
                 nothingToDoInUI.localizationParams.AddRange(localizationParams);
                 return new List<UserInterface.KeyDisplayData>()
                 {
-                    new UserInterface.KeyDisplayData(nothingToDoInUI, error: true)
+                    new UserInterface.KeyDisplayData(nothingToDoInUI, true, false)
                 };
             }
         }

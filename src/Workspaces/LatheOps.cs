@@ -805,13 +805,13 @@ namespace Workspaces
 
             // After the task is crossed out, the UI reports that the user has left the table for
             // the current quest.
-            ManageEvents.CrossOutTask(instructionTask, () => {
+            ManageEvents.CrossOutTask.Invoke(instructionTask, () => {
 
-                ManageEvents.OnUserLeftTable(Quest.CURRENT_QUEST);
+                ManageEvents.OnUserLeftTable.Invoke(Quest.CURRENT_QUEST);
             });
 
             machineInteractiveCollider.enabled = false;
-            jobFinished();
+            jobFinished.Invoke();
         }
          
         public override void ResetOnLeave()

@@ -1,4 +1,3 @@
-using ch.sycoforge.Decal;
 using EPOOutline;
 using I2.Loc;
 using System;

@@ -1,7 +1,5 @@
 using UnityEngine;
-using SycoTween;
 using System;
-using static Workspaces.WorkspaceEvents;
 using UnityEngine.Events;
 
 namespace Workspaces

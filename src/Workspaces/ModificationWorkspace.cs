@@ -1,4 +1,3 @@
-using Items;
 using Misc;
 using UnityEngine;
 

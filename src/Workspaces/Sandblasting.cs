@@ -118,7 +118,7 @@ namespace Workspaces
             btnLight.SetInteractable(true);
             btnDustCollector.SetInteractable(true);
             isPowerOn = true;
-            ManageEvents.CrossOutTask.Invoke(taskPower);
+            ManageEvents.CrossOutTask.Invoke(taskPower, null);
         }
 
         public void TurnOnLights()
@@ -127,7 +127,7 @@ namespace Workspaces
             sandblastLightRight.enabled = true;
             sandblastLightLeft.enabled = true;
             isLightOn = true;
-            ManageEvents.CrossOutTask.Invoke(taskLight);
+            ManageEvents.CrossOutTask.Invoke(taskLight, null);
         }
 
         public void TurnOnDustCollerctor()
@@ -139,7 +139,7 @@ namespace Workspaces
             dustCollectorSound.AttachInstanceToGameObject(DustCollector);
             dustCollectorSound.start();
             isDustCollectorOn = true;
-            ManageEvents.CrossOutTask.Invoke(taskDustCollector);
+            ManageEvents.CrossOutTask.Invoke(taskDustCollector, null);
         }
 
         public override bool InteractiveWithNothing() => CanSandblastingBePerformed();
@@ -158,14 +158,14 @@ namespace Workspaces
         bool CanSandblastingBePerformed()
         {
             // Only true outside any workspace, during procurement, when some rusty, unbroken part
-            // of the current gun has basic substance none or aluminium.
+            // of the current gun has basic substance steel or aluminium.
             if (Player.INSTANCE.CurrentWorkspace == null && Quest.CURRENT_QUEST && Quest.CURRENT_PHASE == Phase.Procurement)
             {
                 foreach (Part part in Quest.CURRENT_GUN.Configuration)
                 {
                     if (part.IsRusty && !part.IsBroken)
                     {
-                        if (part.mInfo.mBasicSubstance == Substance.none || part.mInfo.mBasicSubstance == Substance.aluminium)
+                        if (part.mInfo.mBasicSubstance == Substance.steel || part.mInfo.mBasicSubstance == Substance.aluminium)
                         {
                             return true;
                         }
@@ -207,7 +207,7 @@ namespace Workspaces
 
         IEnumerator OnEnterSandblaster()
         {
-            ManageEvents.SetWorkspaceButtons.Invoke(false, TryLeaveSandblaster);
+            ManageEvents.SetWorkspaceButtons.Invoke(false, TryLeaveSandblaster, null);
             // Blasting needs power, lights and the dust collector all on; only the switches still
             // off are listed as tasks and uncrossed.
             if (!CanBlast)
@@ -229,7 +229,7 @@ namespace Workspaces
                 yield return waitOnOpen;
                 // Camera focus and the power button wait 1.25 s so the task window is open first;
                 // the lights and dust collector buttons only become usable in TurnOnSandblaster.
-                ManageEvents.CameraFocusEvent.Invoke(btnLight.transform, -1f);
+                ManageEvents.CameraFocusEvent.Invoke(btnLight.transform, -1f, -1f);
                 btnPower.SetInteractable(true);
             }
             else
@@ -253,11 +253,11 @@ namespace Workspaces
             {
                 mAnimator.SetBool("Open", true);
                 System.Action onNotificationCompleted = () => ManageEvents.OverrideQuestTask.Invoke(new QuestTaskDisplayData(new LocalizeConfig("GAME_UI/L_LEAVE_TABLE"), null));
-                ManageEvents.ShowTableQuests.Invoke(this, Quest.CURRENT_QUEST.SandblastingTaskData, SelectedParts(), () => ManageEvents.ShowQuestNotification.Invoke(onNotificationCompleted, "PhaseData/PHASE_COMPLETED_SANDBLASTING"));
+                ManageEvents.ShowTableQuests.Invoke(this, Quest.CURRENT_QUEST.SandblastingTaskData, SelectedParts(), () => ManageEvents.ShowQuestNotification.Invoke(onNotificationCompleted, "PhaseData/PHASE_COMPLETED_SANDBLASTING", true));
                 PartLocator.position = PartAppearPos.position;
                 ShowRenderers(false);
                 mIPC.Focus(0f);
-                Tool.TAKE_TOOL(blaster);
+                BlendTools.Tool.TAKE_TOOL(blaster);
                 StartSandblastingPart();
                 SetFocusOnPart();
             }
@@ -294,7 +294,7 @@ namespace Workspaces
                 currentSandblastedPartIndex = 0;
                 procedureFinished = true;
                 finished = true;
-                Tool.TAKE_TOOL(null);
+                BlendTools.Tool.TAKE_TOOL(null);
                 SetFocusOnWholeTable();
             }
         }
@@ -392,7 +392,7 @@ namespace Workspaces
                     sandblastingCoroutine = null;
                     AbortSandblasting();
                 }
-                Tool.TAKE_TOOL(null);
+                BlendTools.Tool.TAKE_TOOL(null);
                 Leave();
             }
         }

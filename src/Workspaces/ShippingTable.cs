@@ -219,7 +219,7 @@ namespace Workspaces
                     {
                         CurrentCase = cases[i];
                         CurrentCase.gameObject.SetActive(true);
-                        StartCoroutine(CurrentCase.SetCaseOpen(LocatorCase));
+                        StartCoroutine(CurrentCase.SetCaseOpen(LocatorCase, null));
                         break;
                     }
                 }

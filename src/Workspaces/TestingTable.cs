@@ -137,7 +137,7 @@ namespace Workspaces
                 // the table.
                 for (var i = 0; i < CurrentlyWorkedOnGun.Configuration.Count; i++)
                 {
-                    CurrentlyWorkedOnGun.Configuration[i].mMesh.OverrideOutlineLayer(ManageLayers.Layer.Default);
+                    CurrentlyWorkedOnGun.Configuration[i].mMesh.OverrideOutlineLayer();
                 }
                 // Owned guns go back to the player only when fully tested; quest guns move on only
                 // once the test phase is completed.

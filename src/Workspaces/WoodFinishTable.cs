@@ -1,10 +1,7 @@
 using BlendTools;
 using Cinemachine;
-using EnumExtensionWithAttribute;
-using Events;
-using Extensions;
+using static Extensions;
 using CyriLin;
-using CyriLin.Contexts;
 using I2.Loc;
 using System;
 using System.Collections;

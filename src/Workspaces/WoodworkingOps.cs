@@ -389,7 +389,7 @@ namespace Workspaces
 
             if (clickPickedTool != null)
             {
-                clickPickedTool.PutDownTool();
+                clickPickedTool.PutDownTool(null);
             }
 
             ResetTools();
@@ -439,7 +439,7 @@ namespace Workspaces
 
             LocalizeConfig title = null;
             LocalizeConfig description = null;
-            HandTool tool = null;
+            CyriLin.HandTool tool = null;
             Action setupTool = null;
             MachineControl machine = null;
 
@@ -557,7 +557,7 @@ namespace Workspaces
             ShowPrepareTask(title, description, tool, setupTool, machine);
         }
 
-        private void ShowPrepareTask(LocalizeConfig prepareConfig, LocalizeConfig prepareDescription, HandTool tool = null, Action setupTool = null, MachineControl machine = null)
+        private void ShowPrepareTask(LocalizeConfig prepareConfig, LocalizeConfig prepareDescription, CyriLin.HandTool tool = null, Action setupTool = null, MachineControl machine = null)
         {
             ShowPrepareTask(new QuestTaskDisplayData(prepareConfig, prepareDescription));
             Transform cameraFocusTarget = null;
@@ -952,7 +952,7 @@ namespace Workspaces
         /// Removes the pending cancel callback so it fires only once, and locks the tool when its
         /// work is done.
         /// </summary>
-        private void PutDownTool(HandTool tool, Func<bool> isToolNotNeeded)
+        private void PutDownTool(CyriLin.HandTool tool, Func<bool> isToolNotNeeded)
         {
             if (currentCancelFinish != null)
             {

@@ -1,8 +1,6 @@
 using UnityEngine;
-using MeshExtensions;
-using Extensions;
+using static Extensions;
 using UserInterface;
-using EnumExtensionWithAttribute;
 using I2.Loc;
 using CyriLin;
 

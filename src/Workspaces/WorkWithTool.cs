@@ -1,8 +1,7 @@
-using Extensions;
+using static Extensions;
 using CyriLin;
 using UnityEngine;
 using UserInterface;
-using EnumExtensionWithAttribute;
 using I2.Loc;
 using UnityEngine.Events;
 

@@ -1,0 +1,202 @@
+// Stand-in for UnityEngine.Bounds (Unity engine math; Unity can't run here).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    // Axis-aligned box kept as center and extents (half the size).
+    public struct Bounds : IEquatable<Bounds>
+    {
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get { return m_Center; }
+            set { m_Center = value; }
+        }
+
+        public Vector3 size
+        {
+            get { return m_Extents * 2f; }
+            set { m_Extents = value * 0.5f; }
+        }
+
+        public Vector3 extents
+        {
+            get { return m_Extents; }
+            set { m_Extents = value; }
+        }
+
+        public Vector3 min
+        {
+            get { return m_Center - m_Extents; }
+            set { SetMinMax(value, max); }
+        }
+
+        public Vector3 max
+        {
+            get { return m_Center + m_Extents; }
+            set { SetMinMax(min, value); }
+        }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            m_Extents = (max - min) * 0.5f;
+            m_Center = min + m_Extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public void Expand(float amount)
+        {
+            amount *= 0.5f;
+            m_Extents += new Vector3(amount, amount, amount);
+        }
+
+        public void Expand(Vector3 amount)
+        {
+            m_Extents += amount * 0.5f;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            Vector3 aMin = min;
+            Vector3 aMax = max;
+            Vector3 bMin = bounds.min;
+            Vector3 bMax = bounds.max;
+            return aMin.x <= bMax.x && aMax.x >= bMin.x
+                && aMin.y <= bMax.y && aMax.y >= bMin.y
+                && aMin.z <= bMax.z && aMax.z >= bMin.z;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            return point.x >= lo.x && point.x <= hi.x
+                && point.y >= lo.y && point.y <= hi.y
+                && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        // The point itself when inside, else the nearest point on the box.
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            Vector3 lo = min;
+            Vector3 hi = max;
+            return new Vector3(
+                Mathf.Clamp(point.x, lo.x, hi.x),
+                Mathf.Clamp(point.y, lo.y, hi.y),
+                Mathf.Clamp(point.z, lo.z, hi.z));
+        }
+
+        public float SqrDistance(Vector3 point)
+        {
+            return (ClosestPoint(point) - point).sqrMagnitude;
+        }
+
+        public bool IntersectRay(Ray ray)
+        {
+            float distance;
+            return IntersectRay(ray, out distance);
+        }
+
+        // Slab test. The distance is where the ray enters the box; it is negative when the
+        // ray starts inside.
+        public bool IntersectRay(Ray ray, out float distance)
+        {
+            Vector3 origin = ray.origin;
+            Vector3 dir = ray.direction;
+            Vector3 lo = min;
+            Vector3 hi = max;
+            float tMin = float.NegativeInfinity;
+            float tMax = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (MathF.Abs(dir[i]) < 1E-12f)
+                {
+                    if (origin[i] < lo[i] || origin[i] > hi[i])
+                    {
+                        distance = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float inv = 1f / dir[i];
+                float t0 = (lo[i] - origin[i]) * inv;
+                float t1 = (hi[i] - origin[i]) * inv;
+                if (t0 > t1)
+                {
+                    float tmp = t0;
+                    t0 = t1;
+                    t1 = tmp;
+                }
+                if (t0 > tMin)
+                {
+                    tMin = t0;
+                }
+                if (t1 < tMax)
+                {
+                    tMax = t1;
+                }
+                if (tMin > tMax)
+                {
+                    distance = 0f;
+                    return false;
+                }
+            }
+            if (tMax < 0f)
+            {
+                distance = 0f;
+                return false;
+            }
+            distance = tMin;
+            return true;
+        }
+
+        public static bool operator ==(Bounds lhs, Bounds rhs)
+        {
+            return lhs.center == rhs.center && lhs.extents == rhs.extents;
+        }
+
+        public static bool operator !=(Bounds lhs, Bounds rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public bool Equals(Bounds other)
+        {
+            return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Bounds b && Equals(b);
+        }
+
+        public override int GetHashCode()
+        {
+            return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
+        }
+    }
+}
