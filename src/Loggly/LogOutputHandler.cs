@@ -67,8 +67,9 @@ namespace Loggly {
         }
 
         private void SetEndpoint(bool isDeveloper) {
-            // The developer flag is ignored here; every build posts with the same token.
-            endpoint = "https://logs-01.loggly.com/inputs/" + token1 + "/tag/Unity3D";
+            // The developer flag is ignored here; every build posts to the address in GAME_LOG_URL.
+            // With none set, each post fails at once and, as any failed send, is dropped unread.
+            endpoint = Environment.GetEnvironmentVariable("GAME_LOG_URL");
         }
 
         private IEnumerator WaitAMinutSendSysInfo() {
