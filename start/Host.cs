@@ -49,7 +49,7 @@ namespace Start
                     return Click(line.Trim().Substring(6).Trim());
                 case "type":
                     GameObject field = FindUI(arg);
-                    if (field == null || !UIInput.Type(field, parts.Length > 2 ? parts[2] : ""))
+                    if (field == null || !Type(field, parts.Length > 2 ? parts[2] : ""))
                         return "no input field: " + arg;
                     Frames(2);
                     return "";
@@ -84,8 +84,30 @@ namespace Start
                 .FirstOrDefault();
         }
 
+        /// <summary>Types into an input field; on a slider the typed number is where the handle is dragged to, on a
+        /// dropdown the typed option (its text or its index) is the one picked from the list.</summary>
+        private static bool Type(GameObject field, string text)
+        {
+            if (field.GetComponent<Slider>() is Slider slider)
+            {
+                if (!slider.IsInteractable() || !float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value))
+                    return false;
+                slider.value = value;
+                return true;
+            }
+            var options = field.GetComponent<TMPro.TMP_Dropdown>()?.options.Select(o => o.text).ToList()
+                ?? field.GetComponent<Dropdown>()?.options.Select(o => o.text).ToList();
+            if (options != null)
+            {
+                int index = options.IndexOf(text);
+                return UIInput.Choose(field, index >= 0 || !int.TryParse(text, out int i) ? index : i);
+            }
+            return UIInput.Type(field, text);
+        }
+
         /// <summary>Clicks a UI element, else a world object through the game's own raycast: the mouse is put on the
-        /// object's collider as the main camera sees it, then the left button goes down and up.</summary>
+        /// object's collider as the main camera sees it (with a gun drawn, the view turns onto it: Aim), then the left
+        /// button goes down and up.</summary>
         private static string Click(string name)
         {
             GameObject ui = FindUI(name);
@@ -101,15 +123,48 @@ namespace Start
             if (collider == null || camera == null)
                 return "nothing to click: " + name;
             Vector3 point = camera.WorldToScreenPoint(collider.bounds.center);
-            if (point.z <= 0f)
+            if (Controllers.CombatPlayer.INSTANCE && Controllers.CombatPlayer.INSTANCE.CurrentGun && !Player.CURRENT_WORKSPACE && !Player.CURRENT_POST)
+                Aim(camera, collider.bounds.center);
+            else if (point.z <= 0f)
                 return "not in view: " + name;
-            Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
+            else
+                Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
             UIInput.Exit();
             Frames(1);
             Input.PressKey(KeyCode.Mouse0);
             Frames(3);
             return "";
         }
+
+        /// <summary>With a gun drawn in first person the game shoots along the view, not at the cursor: as a player moves the
+        /// mouse, the view turns onto the point through the Mouse X/Y axes (the turn per unit of axis learnt from the first
+        /// move) and holds it for half a second while the sights settle; the cursor stays in the middle.</summary>
+        private static void Aim(Camera camera, Vector3 point)
+        {
+            Input.SetMousePosition(new Vector3(camera.pixelWidth / 2f, camera.pixelHeight / 2f, 0f));
+            Vector2 Error()
+            {
+                Vector3 d = camera.transform.InverseTransformDirection(point - camera.transform.position);
+                return new Vector2(Mathf.Atan2(d.x, d.z), Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude)) * Mathf.Rad2Deg;
+            }
+            Vector2 turn = Vector2.zero, error = Error();
+            for (int frame = 0; frame < 300 && !Quit && (frame < 15 || error.magnitude > 0.2f); frame++)
+            {
+                Vector2 axis = new Vector2(Axis(error.x, turn.x), Axis(error.y, turn.y));
+                Input.SetAxis("Mouse X", axis.x);
+                Input.SetAxis("Mouse Y", axis.y);
+                Frames(1);
+                Vector2 before = error;
+                error = Error();
+                if (axis.x != 0f && Mathf.Abs(before.x - error.x) > 0.05f && turn.x == 0f)
+                    turn.x = (before.x - error.x) / axis.x;
+                if (axis.y != 0f && Mathf.Abs(before.y - error.y) > 0.05f && turn.y == 0f)
+                    turn.y = (before.y - error.y) / axis.y;
+            }
+        }
+
+        /// <summary>The axis that turns the view by the error, or a small move toward it while the turn per unit is unknown.</summary>
+        private static float Axis(float error, float turn) => Mathf.Abs(error) < 0.02f ? 0f : turn != 0f ? error / turn : Mathf.Sign(error) * 0.01f;
 
         /// <summary>The loaded scenes, then each open canvas with its visible texts and the buttons that can be used.</summary>
         public static string Screen()

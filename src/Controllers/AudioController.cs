@@ -71,11 +71,11 @@ namespace Controllers
             // Cached so a scene load can stop every event under the master bus before new music
             // starts.
             masterBus = RuntimeManager.GetBus("Bus:/");
-            Settings.MUSIC_VOLUME_.Subscribe(SetMusicVolume);
-            Settings.SOUNDS_VOLUME_.Subscribe(SetSoundEffectsVolume);
-            Settings.MASTER_VOLUME_.Subscribe(SetMasterVolume);
-            Settings.FOOTSTEPS_VOLUME_.Subscribe(SetFootstepsVolume);
-            Settings.ENVIRONMENT_VOLUME_.Subscribe(SetEnvironmentVolume);
+            Settings.MUSIC_VOLUME_.Subscribe(SetMusicVolume, true);
+            Settings.SOUNDS_VOLUME_.Subscribe(SetSoundEffectsVolume, true);
+            Settings.MASTER_VOLUME_.Subscribe(SetMasterVolume, true);
+            Settings.FOOTSTEPS_VOLUME_.Subscribe(SetFootstepsVolume, true);
+            Settings.ENVIRONMENT_VOLUME_.Subscribe(SetEnvironmentVolume, true);
 
             // Every later scene load swaps the music through OnSceneLoaded.
             SceneManager.sceneLoaded += OnSceneLoaded;

@@ -21,12 +21,14 @@ namespace Start
         static partial void BuildPlayerLoadingScreen();
         static partial void BuildPlayerHud();
         static partial void BuildPlayerFeedback(LogOutputHandler logs);
+        static partial void BuildPlayerKeys();
         static partial void BuildMainMenuLoadGame(GameObject window);
         static partial void BuildMainMenuProfiles(GameObject window, ProfileSelectCreateWindow selectCreate);
         static partial void BuildMainMenuSettings(GameObject window);
         static partial void BuildMainMenuCredits(GameObject window);
         static partial void BuildMainMenuExit(ExitWindow window);
         static partial void BuildMainMenuConfirm(ConfirmWindow window);
+        static partial void BuildPlayerFirstPerson(Player player, Transform pivot, Camera camera);
 
         private static void BuildPlayer()
         {
@@ -38,6 +40,7 @@ namespace Start
             Make.Go<AudioController>("AudioController");
             Make.Go("EventSystem", null, typeof(EventSystem));
             Make.Go<UIPanelsWithInteractiveElements>("UIPanels");
+            BuildPlayerKeys();
 
             Internetz internetz = Make.Go<Internetz>("Internetz");
             internetz.QuestPrefab = Make.Prefab("Quest", typeof(Quest));
@@ -52,13 +55,15 @@ namespace Start
             BuildPlayerFeedback(logs);
         }
 
-        /// <summary>The presets of quality 0-4 and, for each shadow quality 0-4, the shadow cascades of every game area.</summary>
+        /// <summary>The presets of the six quality levels and, for each shadow quality 0-4, the shadow cascades of every game area.</summary>
         private static void BuildQualitySettings()
         {
             QualitySettingsManager quality = Make.Go<QualitySettingsManager>("QualitySettingsManager");
+            for (int i = 0; i < 6; i++)
+                quality.customQualityPresets.Add(new QualitySettingsManager.CustomQualitySettingsData { presetName = QualitySettings.names[i], masterTextureLimit = Math.Max(0, 3 - i),
+                    shadows = i == 0 ? ShadowQuality.Disable : ShadowQuality.All, shadowResolution = (ShadowResolution)Math.Max(0, i - 2), lodBias = Settings.biasValues[i] });
             for (int i = 0; i < 5; i++)
             {
-                quality.customQualityPresets.Add(new QualitySettingsManager.CustomQualitySettingsData { presetName = "Quality " + i, masterTextureLimit = 4 - i, shadows = i == 0 ? ShadowQuality.Disable : ShadowQuality.All, lodBias = 0.5f + i * 0.25f });
                 var shadows = new QualitySettingsManager.CustomShadowSettingsData { shadowQualityName = "Shadows " + i, perLevelShadowSettingsDatas = new List<ShadowData>() };
                 foreach (ShadowData.Level level in Enum.GetValues(typeof(ShadowData.Level)))
                     shadows.perLevelShadowSettingsDatas.Add(new ShadowData { level = level, shadowIs4Cascades = i > 2, shadowCacades = new Vector3(0.1f, 0.25f, 0.5f), shadowDistance = 20 * (i + 1) });
@@ -78,7 +83,10 @@ namespace Start
             player.mCarryHand = Make.Go("CarryHand", pivot).transform;
             player.PostProcessingLayer = camera.GetComponent<PostProcessLayer>();
             player.mControllerFPP = go.GetComponent<CtrlFPP>();
-            Make.Set(player, "mainCamera", camera, "faceShieldAnimParam", Make.Go<Helpers.SetAnimatorParam>("FaceShield", pivot));
+            Make.Set(player, "mainCamera", camera, "faceShieldAnimParam", Make.Go<Helpers.SetAnimatorParam>("FaceShield", pivot), "initialMoneyAmount", 1500);
+            player.pcNotifications = new List<PcNotificationType>();
+            player.letters = new List<PlayerLetter>();
+            BuildPlayerFirstPerson(player, pivot, camera);
         }
 
         /// <summary>The menu's canvas: the main window with its buttons, and the windows that it opens.</summary>

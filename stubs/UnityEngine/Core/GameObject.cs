@@ -71,6 +71,8 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform))
+                return transform as RectTransform ?? ReplaceTransform();
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type needed in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                     if (needed != null && !typeof(Transform).IsAssignableFrom(needed) && GetComponent(needed) == null && !needed.IsAbstract)
@@ -80,6 +82,31 @@ namespace UnityEngine
             components.Add(c);
             Engine.ComponentAdded(c);
             return c;
+        }
+
+        /// <summary>Adding a RectTransform replaces the plain Transform, keeping its place in the hierarchy, as Unity does.</summary>
+        private RectTransform ReplaceTransform()
+        {
+            Transform old = transform;
+            RectTransform rt = new RectTransform { go = this };
+            rt.localPosition = old.localPosition;
+            rt.localRotation = old.localRotation;
+            rt.localScale = old.localScale;
+            components[0] = rt;
+            Transform parent = old.parent;
+            if (parent != null)
+            {
+                int index = old.GetSiblingIndex();
+                parent.children[index] = rt;
+                rt.SetParentRaw(parent);
+            }
+            foreach (Transform child in old.Children())
+            {
+                rt.children.Add(child);
+                child.SetParentRaw(rt);
+            }
+            old.isDestroyed = true;
+            return rt;
         }
 
         internal void MoveToScene(SceneData data)

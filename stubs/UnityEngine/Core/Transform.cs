@@ -152,6 +152,8 @@ namespace UnityEngine
                 Engine.ActivationChanged(go, !wasActive);
         }
 
+        internal void SetParentRaw(Transform p) => parentTransform = p;
+
         private static float Div(float a, float b) => b == 0f ? a : a / b;
 
         public void SetPositionAndRotation(Vector3 position, Quaternion rotation)

@@ -49,7 +49,8 @@ namespace UnityEngine.Events
                 listeners.RemoveAll(d => d == null);
         }
 
-        /// <summary>Calls the listeners present when the call started, skipping those removed meanwhile.</summary>
+        /// <summary>Calls the listeners present when the call started, skipping those removed meanwhile and, as Unity
+        /// does, those whose target object is destroyed.</summary>
         protected void Run<TDelegate>(Action<TDelegate> call) where TDelegate : Delegate
         {
             int count = Listeners.Count;
@@ -57,7 +58,7 @@ namespace UnityEngine.Events
             try
             {
                 for (int i = 0; i < count; i++)
-                    if (listeners[i] is TDelegate d)
+                    if (listeners[i] is TDelegate d && !(d.Target is UnityEngine.Object o && o == null))
                         call(d);
             }
             finally

@@ -1,0 +1,236 @@
+// The game's guns in their plainest working form: a pistol and a pump shotgun, each a TemplGun whose prefab is the
+// gun case holding the Gun, its Parts (a hierarchy that gives the order of stripping: a part comes off after its
+// children and after the parts in its RemoveFirst) and their meshes (a placeholder box with vertices and vertex
+// colours; a part's mesh sits under its parent part's mesh while assembled), the GunAnimator on the root part's mesh,
+// minor elements (screws) and an attachment port; the part templates with prices, and one attachment.
+using System.Collections.Generic;
+using Controllers;
+using EPOOutline;
+using UnityEngine;
+
+namespace Start
+{
+    public static partial class GameData
+    {
+        public static TemplGun Pistol, Shotgun;
+        public static readonly List<TemplGun> Guns = new List<TemplGun>();
+        /// <summary>Part templates that no gun prefab holds (DeliveryService.TemplatesNotInGunPrefabs).</summary>
+        public static readonly List<Template> ExtraTemplates = new List<Template>();
+        public static readonly List<GameObject> AttachmentPrefabs = new List<GameObject>();
+        public static Sprite BlankSprite;
+        public static Shader StandardShader, PaintedShader;
+
+        /// <summary>A part of a gun: its parent (null for the root), what it is made of, its price, where it sits
+        /// on its parent, the parts to take off before it, and whether a screw holds it.</summary>
+        private sealed class PartSpec
+        {
+            public string ID, Parent;
+            public Substance Substance;
+            public PtGroup Group;
+            public int Price;
+            public Vector3 Offset;
+            public string[] RemoveFirst;
+            public bool Screw;
+        }
+
+        private static PartSpec P(string id, string parent, Substance substance, PtGroup group, int price, float x, float y, bool screw = false, params string[] removeFirst)
+            => new PartSpec { ID = id, Parent = parent, Substance = substance, Group = group, Price = price, Offset = new Vector3(x, y, 0f), Screw = screw, RemoveFirst = removeFirst };
+
+        private static void BuildGuns()
+        {
+            Texture2D blank = new Texture2D(4, 4);
+            BlankSprite = Sprite.Create(blank, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            StandardShader = Shader.Find("Standard");
+            PaintedShader = Shader.Find("Gunsmith/PaintedGun");
+
+            Pistol = Gun("pistol", "PISTOL", new[] { TagOfGun.Pistol, TagOfGun.Short }, new List<FireMode> { FireMode.Safe, FireMode.SemiAuto }, 7,
+                P("frame", null, Substance.steel, PtGroup.Receiver, 180, 0f, 0f),
+                P("slide", "frame", Substance.steel, PtGroup.Slide, 120, 0f, 0.03f, false, "magazine"),
+                P("barrel", "slide", Substance.steel, PtGroup.Barrel, 90, 0.02f, 0f, false, "recoil_spring"),
+                P("recoil_spring", "slide", Substance.steel, PtGroup.Other, 15, 0.04f, -0.01f),
+                P("magazine", "frame", Substance.steel, PtGroup.Magazine, 35, -0.05f, -0.06f),
+                P("grips", "frame", Substance.wood, PtGroup.Grip, 40, -0.06f, -0.04f, true));
+            Shotgun = Gun("shotgun", "SHOTGUN", new[] { TagOfGun.Shotgun, TagOfGun.Long }, new List<FireMode> { FireMode.Safe, FireMode.SemiAuto }, 5,
+                P("receiver", null, Substance.steel, PtGroup.Receiver, 250, 0f, 0f),
+                P("magazine_cap", "receiver", Substance.steel, PtGroup.Magazine, 20, 0.6f, -0.03f),
+                P("barrel", "receiver", Substance.steel, PtGroup.Barrel, 160, 0.4f, 0.02f, false, "magazine_cap"),
+                P("forend", "receiver", Substance.wood, PtGroup.Other, 60, 0.3f, -0.03f, false, "barrel"),
+                P("trigger_group", "receiver", Substance.steel, PtGroup.Trigger, 110, 0f, -0.04f),
+                P("stock", "receiver", Substance.wood, PtGroup.Stock, 90, -0.35f, -0.02f, true));
+
+            // A laser for the pistol's rail (the rail is the port on its frame).
+            GameObject laser = Make.Prefab("Laser Sight", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Outlinable), typeof(Attachment));
+            Attachment att = laser.GetComponent<Attachment>();
+            att.PortTemplate = AtTemplate.LaserSight1;
+            att.mGroup = AttGroup.Laser;
+            att.mPrefabReference = att;
+            att.attachmentNameLocKey = "Attachments/LASER_SIGHT";
+            att.attachmentDescriptionLocKey = "Attachments/LASER_SIGHT_DESC";
+            att.statisticsModificators = new[] { new GunStatistics { statisticType = GunStatisticsType.Accuracy, value = 0.1f } };
+            att.parameters = new AttachmentParameter[0];
+            att.mUISprite = BlankSprite;
+            att.IsAvailableInShop = true;
+            att.Price = 45;
+            laser.GetComponent<MeshFilter>().sharedMesh = Box(0.03f, new Color32(250, 240, 25, 255));
+            laser.GetComponent<MeshRenderer>().sharedMaterial = new Material(StandardShader);
+            AttachmentPrefabs.Add(laser);
+            Pistol.CompatibleAttachments.Add(att);
+        }
+
+        /// <summary>A gun template with its case prefab; the parts come root first, each after its parent.</summary>
+        private static TemplGun Gun(string id, string key, TagOfGun[] tags, List<FireMode> fireModes, int clipSize, params PartSpec[] specs)
+        {
+            TemplGun t = ScriptableObject.CreateInstance<TemplGun>();
+            t.name = t.GunID = id;
+            t.LocKeyGunName = "Guns/" + key;
+            t.LocKeyGunDesc = "Guns/" + key + "_DESC";
+            t.LocKeyDetailInfo = "Guns/" + key + "_INFO";
+            t.Tags.AddRange(tags);
+            t.UISprite = t.gunIcon = t.gunRender = BlankSprite;
+            t.GunAnimationData = new AnimGunData
+            {
+                FireModes = fireModes, testReload = new TestingData(), testFire = new TestingData(), testSelector = new TestingData(),
+                testCock = new TestingData(), testSafety = new TestingData(),
+            };
+            t.GunStats = new Stats
+            {
+                visibleStats = new[]
+                {
+                    new GunStatistics { statisticType = GunStatisticsType.ClipSize, value = clipSize },
+                    new GunStatistics { statisticType = GunStatisticsType.Accuracy, value = 0.6f },
+                    new GunStatistics { statisticType = GunStatisticsType.Handling, value = 0.5f },
+                    new GunStatistics { statisticType = GunStatisticsType.RateOfFire, value = 2f },
+                },
+            };
+            t.GunStats.IronSightsProperties.Add(new Stats.IronSights());
+            t.Configurations.Add(new TemplGun.ConfigForGun { ID = 0, configNameLocKey = "Guns/CONFIG_STANDARD", configDescriptionLocKey = "Guns/CONFIG_STANDARD_DESC", gunConfigBaseValue = 300, UISprite = BlankSprite, statisticsModificators = new GunStatistics[0] });
+            t.Testing = new List<OperationsForTests> { OperationsForTests.Reload, OperationsForTests.Cock, OperationsForTests.FireSemi };
+
+            MaterialSet mats = ScriptableObject.CreateInstance<MaterialSet>();
+            mats.name = id + " materials";
+            mats.GunTemplate = t;
+            mats.MatBase = Mat(id + " base");
+            mats.MatDirty = Mat(id + " dirty");
+            mats.MatRusted = Mat(id + " rusted");
+            mats.MatDamaged = Mat(id + " damaged");
+
+            GameObject prefab = Make.Prefab("Case " + id, typeof(BoxCollider), typeof(Animator), typeof(Outlinable), typeof(ItemGunCase));
+            prefab.layer = 9;
+            ItemGunCase gunCase = prefab.GetComponent<ItemGunCase>();
+            gunCase.CaseAnimator = prefab.GetComponent<Animator>();
+            gunCase.mOutline = prefab.GetComponent<Outlinable>();
+            gunCase.caseIcon = BlankSprite;
+            Gun gun = Make.Go<Gun>("Gun " + id, prefab.transform);
+            gun.mTemplate = t;
+            gunCase.mGun = gun;
+            Transform locators = Make.Go("Locators", gun.transform).transform;
+
+            Dictionary<string, Part> parts = new Dictionary<string, Part>();
+            foreach (PartSpec s in specs)
+            {
+                Part parent = s.Parent == null ? null : parts[s.Parent];
+                Part part = Make.Go<Part>(s.ID, parent ? parent.transform : gun.transform);
+                part.transform.localPosition = s.Offset;
+                part.mGun = gun;
+                part.IsRootPart = parent == null;
+                part.mInfo = new InfoOnPart(PartTemplate(t, key, s, mats, prefab));
+
+                Color32 state = new Color32((byte)Coating.CleanStock, (byte)Surface.PolishedPainted, (byte)MainPaint.Treated, 255);
+                GameObject meshGo = Make.Go(s.ID + " mesh", parent ? parent.mMesh.transform : gun.transform,
+                    typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(Outlinable), typeof(MeshOfPart));
+                meshGo.layer = 8;
+                meshGo.transform.localPosition = s.Offset;
+                Mesh mesh = part.mInfo.mTemplate.mMesh;
+                meshGo.GetComponent<MeshFilter>().sharedMesh = mesh;
+                meshGo.GetComponent<MeshCollider>().sharedMesh = mesh;
+                meshGo.GetComponent<MeshRenderer>().sharedMaterial = mats.MatBase;
+                part.mMesh = meshGo.GetComponent<MeshOfPart>();
+                part.mMesh.mPart = part;
+                part.renderersToPaint = new List<Renderer>();
+
+                part.locatorOnTable = Locator("table " + s.ID, locators, new Vector3(parts.Count * 0.12f, 0f, -0.25f));
+                part.locatorExploaded = Locator("exploded " + s.ID, locators, s.Offset * 2f + new Vector3(0f, 0.1f, 0f));
+                part.locatorExtraction = Locator("extraction", part.transform, new Vector3(0f, 0.05f, 0f));
+                if (s.Screw)
+                {
+                    GameObject screw = Make.Go(s.ID + " screw", meshGo.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Outlinable), typeof(MinorScrew));
+                    screw.GetComponent<MeshFilter>().sharedMesh = Box(0.005f, state);
+                    screw.GetComponent<MeshRenderer>().sharedMaterial = mats.MatBase;
+                    MinorScrew minor = screw.GetComponent<MinorScrew>();
+                    minor.RemoveTo = Locator("screw out", meshGo.transform, new Vector3(0f, 0f, 0.03f));
+                    part.mMinorElements.Add(minor);
+                }
+                parts.Add(s.ID, part);
+                gun.Configuration.Add(part);
+            }
+            foreach (PartSpec s in specs)
+                foreach (string first in s.RemoveFirst)
+                    parts[s.ID].RemoveFirst.Add(parts[first]);
+
+            gun.mRootPart = parts[specs[0].ID];
+            gun.mRootPart.mMesh.gameObject.AddComponent<Animator>();
+            gun.mRootPart.mMesh.gameObject.AddComponent<GunAnimator>();
+            Transform barrel = parts["barrel"].mMesh.transform;
+            Locator(t.GunAnimationData.MuzzleLocatorName, barrel, new Vector3(0.1f, 0f, 0f));
+            if (t.Tags.Contains(TagOfGun.Pistol))
+            {
+                Port rail = Make.Go<Port>("Rail", gun.mRootPart.mMesh.transform);
+                rail.PortName = "Rail";
+                rail.CompatibleAttachments = new[] { AtTemplate.LaserSight1 };
+                rail.attachmentsOnCustomizationTable = new List<AttachmentOnCustomizationTable>();
+                gun.mRootPart.PortsForAttachments.Add(rail);
+                gun.Ports.Add(rail);
+            }
+            t.Prefab = prefab;
+            Guns.Add(t);
+            return t;
+        }
+
+        private static Template PartTemplate(TemplGun gun, string key, PartSpec s, MaterialSet mats, GameObject prefab)
+        {
+            Template t = ScriptableObject.CreateInstance<Template>();
+            t.name = gun.GunID + " " + s.ID;
+            t.GunTemplate = gun;
+            t.GunPrefab = prefab;
+            t.PartID = s.ID;
+            t.LocKeyPartName = "Parts/" + key + "_" + s.ID.ToUpperInvariant();
+            t.LocKeyDescr = "Parts/PART_DESC";
+            t.Price = s.Price;
+            t.UISprite = BlankSprite;
+            t.mMesh = Box(0.02f, new Color32((byte)Coating.CleanStock, (byte)Surface.PolishedPainted, (byte)MainPaint.Treated, 255));
+            t.mMesh.name = t.name;
+            t.mMatSet = mats;
+            t.mSubstance = s.Substance;
+            t.mGroup = s.Group;
+            t.CanBePainted = s.Substance != Substance.wood;
+            return t;
+        }
+
+        private static Material Mat(string name) => new Material(PaintedShader) { name = name };
+
+        private static Transform Locator(string name, Transform parent, Vector3 position)
+        {
+            Transform t = Make.Go(name, parent).transform;
+            t.localPosition = position;
+            return t;
+        }
+
+        /// <summary>A placeholder mesh: a box of that half size, every vertex in the colour that carries the part's
+        /// coating (red), surface (green) and paint (blue).</summary>
+        private static Mesh Box(float h, Color32 colour)
+        {
+            Mesh m = new Mesh();
+            Vector3[] v = new Vector3[8];
+            for (int i = 0; i < 8; i++)
+                v[i] = new Vector3((i & 1) == 0 ? -h : h, (i & 2) == 0 ? -h : h, (i & 4) == 0 ? -h : h);
+            m.vertices = v;
+            m.triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 };
+            Color32[] c = new Color32[8];
+            for (int i = 0; i < 8; i++)
+                c[i] = colour;
+            m.colors32 = c;
+            m.RecalculateBounds();
+            return m;
+        }
+    }
+}
