@@ -404,9 +404,9 @@ public class Inventory
             Attachment att = DeliveryService.GET_ATTACHMENT_PREFAB(a);
             if (att)
             {
-                // Half the attachment price truncated toward zero, for example a price of 15 gives
-                // 7. A missing prefab still removes the attachment but pays nothing.
-                Player.INSTANCE.Money += (int)(att.Price*0.5f);
+                // Half the attachment price rounded up, as for parts and as the sell window offers, for
+                // example a price of 15 gives 8. A missing prefab still removes the attachment but pays nothing.
+                Player.INSTANCE.Money += Mathf.CeilToInt(att.Price / 2f);
             }
         }
     }

@@ -413,14 +413,15 @@ public class SaveLoadManager : MonoBehaviour
             Debug.Log($"Saving... inventory attachment: {atmWithCount.Key}");
         }
 
+        // Outside the workshop (the feedback's save from the main menu) its shipping table is gone: no box of bought parts.
         List<SavePart> boughtParts = new List<SavePart>();
-        foreach (InfoOnPart part in Workspaces.ShippingTable.INSTANCE.PartsInBox)
+        foreach (InfoOnPart part in Workspaces.ShippingTable.INSTANCE?.PartsInBox ?? new List<InfoOnPart>())
         {
             boughtParts.Add(new SavePart(part));
         }
 
         List<AtTemplate> boughtAttachments = new List<AtTemplate>();
-        foreach (AtTemplate atm in Workspaces.ShippingTable.INSTANCE.AttachmentsInBox)
+        foreach (AtTemplate atm in Workspaces.ShippingTable.INSTANCE?.AttachmentsInBox ?? new List<AtTemplate>())
         {
             boughtAttachments.Add(atm);
         }
@@ -478,7 +479,8 @@ public class SaveLoadManager : MonoBehaviour
 
         StringBuilder text = new StringBuilder(string.Format("Updating shooting range points. For save on level: {0}, {1} Found quests:", saveData.playerInfo.progressionLevel, saveData.playerInfo.progressionSubLevel));
 
-        foreach (Gun tg in Shooting.ShootingRange.INSTANCE.AvailableGuns)
+        // Outside the range (the feedback's save from the main menu) there are no range guns to count.
+        foreach (Gun tg in Shooting.ShootingRange.INSTANCE?.AvailableGuns ?? new List<Gun>())
         {
             Quest q = tg.mQuest;
             if (q && q.PointsFromShooting > 0)

@@ -125,10 +125,18 @@ namespace Start
             Vector3 point = camera.WorldToScreenPoint(collider.bounds.center);
             if (Controllers.CombatPlayer.INSTANCE && Controllers.CombatPlayer.INSTANCE.CurrentGun && !Player.CURRENT_WORKSPACE && !Player.CURRENT_POST)
                 Aim(camera, collider.bounds.center);
-            else if (point.z <= 0f)
-                return "not in view: " + name;
             else
+            {
+                // Walking, the player turns the view onto an object out of sight before clicking it.
+                if ((point.z <= 0f || point.x < 0f || point.y < 0f || point.x > camera.pixelWidth || point.y > camera.pixelHeight) && Player.FPP_CONTROL_ENABLED)
+                {
+                    Aim(camera, collider.bounds.center);
+                    point = camera.WorldToScreenPoint(collider.bounds.center);
+                }
+                if (point.z <= 0f)
+                    return "not in view: " + name;
                 Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
+            }
             UIInput.Exit();
             Frames(1);
             Input.PressKey(KeyCode.Mouse0);

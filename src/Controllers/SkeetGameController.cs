@@ -164,11 +164,12 @@ namespace Controllers
             }
 
             ManageEvents.OverrideQuestTasksWindow.Invoke(new QuestTaskDisplayData(new LocalizeConfig("GAME_UI/L_QUEST_TASK_BEGIN_SKEET_GAME"), null), null);
-            // Closing the intro window leaves the current post, sends the player to the station
-            // for actualPhaseIndex and starts the ESC watcher.
+            // Closing the intro window leaves the current post (none on a retry, which opens it
+            // from the result window), sends the player to the station for actualPhaseIndex and
+            // starts the ESC watcher.
             ManageEvents.ShowInfoWindow.Invoke(windowName,windowDescription, () =>
             {
-                Player.CURRENT_POST.Leave(true);
+                Player.CURRENT_POST?.Leave(true);
                 GoToPosition(this.actualPhaseIndex);
                 StartCoroutine(EscapePauseTimer());
             });
@@ -418,6 +419,8 @@ namespace Controllers
             Player.UNBLOCK_FPP(this);
 
             this.actualPhaseIndex = 0;
+            // Each station's volleys start again from the first in the next game.
+            this.competitiveSkeetPhases.ForEach(phase => phase.currentPhase = 0);
             this.isSkeetPlaying = false;
             this.canThrowDiscs = false;
             this.isGunChangeBlocked = false;
@@ -431,10 +434,11 @@ namespace Controllers
 
         public void RetryCompetitiveSkeet()
         {
-            // ResetGame clears skeetMode, so competitive mode is set again after the reset; the
-            // phase index is already back at 0.
+            // ResetGame clears skeetMode and the playing and gun-change flags, so they are set
+            // again after the reset, as a start sets them; the phase index is already back at 0.
             ResetGame();
             this.skeetMode = SkeetMode.CompetitiveSkeet;
+            this.isSkeetPlaying = this.isGunChangeBlocked = true;
             this.scores.Clear();
             ShowInfoWindow(this.skeetMode, this.currentPost);
         }

@@ -32,6 +32,8 @@ namespace Loggly
             {
                 INSTANCE = this;
                 this.S3Client = new GameObject("S3 Client").AddComponent<S3API>();
+                // Made in the active scene (the splash screen, while the Player scene wakes), which unloads next.
+                DontDestroyOnLoad(this.S3Client.gameObject);
                 this.S3Client.Setup(credentials.accessKey, credentials.secretKey,
                     credentials.region);
             }

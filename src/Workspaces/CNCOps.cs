@@ -225,7 +225,7 @@ namespace Workspaces
 
         public override bool CanWorkIn()
         {
-            return GunManager.INSTANCE.ArePartsToCreateOrModifyInCNC(Quest.CURRENT_GUN);
+            return Quest.CURRENT_GUN && GunManager.INSTANCE.ArePartsToCreateOrModifyInCNC(Quest.CURRENT_GUN);
         }
         #endregion //MACHINE_EVENTS
 

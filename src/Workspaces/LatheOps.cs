@@ -156,7 +156,7 @@ namespace Workspaces
 
         public override bool CanWorkIn()
         {
-            return GunManager.INSTANCE.ArePartsToFixOrModifyInLathe(Quest.CURRENT_GUN);
+            return Quest.CURRENT_GUN && GunManager.INSTANCE.ArePartsToFixOrModifyInLathe(Quest.CURRENT_GUN);
         }
         #endregion
         private void ShowLatheUI()

@@ -16,7 +16,7 @@ namespace Workspaces
 
         public override bool OnGunPresented(Gun g)
         {
-            Player.INSTANCE.ClearItem();
+            Player.INSTANCE.DropGun();
             Init(g);
             return true;
         }

@@ -1,7 +1,8 @@
 // The data that contracts, auctions, mail and paints rest on, in their plainest working form: the clients, the
 // contracts (Quest prefabs: the two that every new game starts with and the level's pool of random ones, each with
-// the parts it comes with dirty, rusty, damaged or missing), the player levels with their progression mail, the
-// auctions pool, the letters, the paint patterns and the loading screen's tips.
+// the parts it comes with dirty, rusty, damaged or missing, and the skill it needs), the player levels with their
+// progression mail, the auctions pool, the letters, the Mafia's steps and letters, the paint patterns and the loading
+// screen's tips.
 using System.Collections.Generic;
 using Quests;
 using UnityEngine;
@@ -17,6 +18,11 @@ namespace Start
         public static GameObject QuestForAuction;
         public static PoolOfAuctions Auctions;
         public static Mail WelcomeMail, ProgressionMail;
+        /// <summary>The skills that the contracts need and a new gunsmith has.</summary>
+        public static readonly Quest.Skill[] Skills = { Quest.Skill.Maintenance, Quest.Skill.Repair };
+        public static NPC Mafioso;
+        public static readonly List<Step> MafiaSteps = new List<Step>();
+        public static Mail ShakedownRequest, ShakedownOverdue, SpecialOffer;
         public static readonly List<Pattern> Patterns = new List<Pattern>();
         public static readonly List<LoadingTipData> LoadingTips = new List<LoadingTipData>();
 
@@ -40,19 +46,36 @@ namespace Start
             Boss.SurnameLocKey = "Mail/BOSS_SURNAME";
             Boss.Email = "boss@workshop.example";
 
-            StartingContracts.Add(Contract("PISTOL_CLEANUP", Pistol, 250, 60, dirty: 2, rusty: 1));
-            StartingContracts.Add(Contract("SHOTGUN_REPAIR", Shotgun, 400, 150, dirty: 1, damaged: 1, missing: 1));
-            Level first = NewLevel("Level1", 2, Contract("PISTOL_REPAIR", Pistol, 300, 120, damaged: 1, missing: 1),
-                Contract("SHOTGUN_CLEANUP", Shotgun, 280, 60, dirty: 2), Contract("PISTOL_RUST", Pistol, 320, 80, rusty: 2),
-                Contract("SHOTGUN_RUST", Shotgun, 360, 100, rusty: 2, dirty: 1));
-            Quest progression = Contract("PROGRESSION_RUST", Shotgun, 600, 200, rusty: 3).GetComponent<Quest>();
+            const Quest.Skill maintenance = Quest.Skill.Maintenance, repair = Quest.Skill.Repair;
+            StartingContracts.Add(Contract("PISTOL_CLEANUP", Pistol, 250, 60, maintenance, dirty: 2, rusty: 1));
+            StartingContracts.Add(Contract("SHOTGUN_REPAIR", Shotgun, 400, 150, repair, dirty: 1, damaged: 1, missing: 1));
+            Level first = NewLevel("Level1", 2, Contract("PISTOL_REPAIR", Pistol, 300, 120, repair, damaged: 1, missing: 1),
+                Contract("SHOTGUN_CLEANUP", Shotgun, 280, 60, maintenance, dirty: 2), Contract("PISTOL_RUST", Pistol, 320, 80, maintenance, rusty: 2),
+                Contract("SHOTGUN_RUST", Shotgun, 360, 100, maintenance, rusty: 2, dirty: 1));
+            // A new game offers more contracts than the shipping area has places for gun cases (four).
+            StartingContracts.AddRange(first.ContractsPool.GetRange(0, 3).ConvertAll(c => c.QuestPrefab.gameObject));
+            Quest progression = Contract("PROGRESSION_RUST", Shotgun, 600, 200, maintenance, rusty: 3).GetComponent<Quest>();
             progression.mQuestID = QuestID.RustRemoval;
             first.ProgressionQuestPrefab = progression;
             NewLevel("Level2", 3, first.ContractsPool.ConvertAll(c => c.QuestPrefab.gameObject).ToArray());
 
-            WelcomeMail = NewMail("WELCOME", 1, new Mail.MailButton { ButtonTextLocKey = "Mail/B_OPEN_JOBS", Command = "JumpToTab", Argument = 0 });
-            ProgressionMail = NewMail("PROGRESSION", 2, new Mail.MailButton { ButtonTextLocKey = "Mail/B_TAKE_JOB", Command = "ProgressQuest", Argument = 0 });
+            WelcomeMail = NewMail("WELCOME", 1, Boss, MailButton("B_OPEN_JOBS", "JumpToTab", 0));
+            ProgressionMail = NewMail("PROGRESSION", 2, Boss, MailButton("B_TAKE_JOB", "ProgressQuest", 0));
             first.ProgressionMail.Add(ProgressionMail);
+
+            // The Mafia: after two contracts it asks for protection money; once the player pays, it asks again every
+            // few contracts, and after five more it offers a deal.
+            Mafioso = ScriptableObject.CreateInstance<NPC>();
+            Mafioso.NameLocKey = "Mail/MAFIA_NAME";
+            Mafioso.SurnameLocKey = "Mail/MAFIA_SURNAME";
+            Mafioso.Email = "friend@family.example";
+            MafiaStep("Quiet", 2, null);
+            MafiaStep("Protection", -1, NewMail("MAFIA_PROTECTION", 3, Mafioso, MailButton("B_PAY_PROTECTION", "StartShakedowns", 0)));
+            MafiaStep("Shakedowns", 5, null);
+            MafiaStep("Deal", -1, NewMail("MAFIA_DEAL", 4, Mafioso, MailButton("B_ACCEPT_DEAL", "EndShakedowns", 1), MailButton("B_REFUSE_DEAL", "EndShakedowns", 0)));
+            ShakedownRequest = NewMail("MAFIA_SHAKEDOWN", 5, Mafioso, MailButton("B_PAY_SHAKEDOWN", "PayShakedown", 0));
+            ShakedownOverdue = NewMail("MAFIA_OVERDUE", 6, Mafioso, MailButton("B_PAY_SHAKEDOWN", "PayShakedown", 0));
+            SpecialOffer = NewMail("MAFIA_OFFER", 7, Mafioso, MailButton("B_TAKE_OFFER", "TakeSpecialOffer", 0));
 
             QuestForAuction = Make.Prefab("Owned gun", typeof(Quest));
             QuestForAuction.GetComponent<Quest>().RequiredSkills = new List<Quest.Skill>();
@@ -76,9 +99,9 @@ namespace Start
             LoadingTips.Add(new LoadingTipData("Tips/TIP_SAVE", 4f));
         }
 
-        /// <summary>A contract on the gun, with so many of its parts (root excluded where the game excludes it)
-        /// coming dirty, rusty, damaged or missing.</summary>
-        private static GameObject Contract(string key, TemplGun gun, int reward, int budget, int dirty = 0, int rusty = 0, int damaged = 0, int missing = 0)
+        /// <summary>A contract on the gun that needs the skill (none: no skill), with so many of its parts (root excluded
+        /// where the game excludes it) coming dirty, rusty, damaged or missing.</summary>
+        private static GameObject Contract(string key, TemplGun gun, int reward, int budget, Quest.Skill skill = Quest.Skill.none, int dirty = 0, int rusty = 0, int damaged = 0, int missing = 0)
         {
             GameObject prefab = Make.Prefab("Contract " + key, typeof(Quest));
             Quest q = prefab.GetComponent<Quest>();
@@ -90,7 +113,7 @@ namespace Start
             q.DesiredSubConfigIndex = 0;
             q.Reward = reward;
             q.PartsBudget = budget;
-            q.RequiredSkills = new List<Quest.Skill>();
+            q.RequiredSkills = skill == Quest.Skill.none ? new List<Quest.Skill>() : new List<Quest.Skill> { skill };
             q.RequiredPainting = new PaintingFeature();
             q.PartsInitialQuality = Quality(gun, dirty, rusty, damaged, missing);
             return prefab;
@@ -125,16 +148,26 @@ namespace Start
             return level;
         }
 
-        private static Mail NewMail(string key, int id, params Mail.MailButton[] buttons)
+        private static Mail NewMail(string key, int id, NPC sender, params Mail.MailButton[] buttons)
         {
             Mail mail = ScriptableObject.CreateInstance<Mail>();
             mail.name = key;
             mail.TitleLocKey = "Mail/" + key;
             mail.ContentLocKey = "Mail/" + key + "_TEXT";
-            Make.Set(mail, "Sender", Boss);
+            Make.Set(mail, "Sender", sender);
             mail.Buttons.AddRange(buttons);
             mail.mailID = id;
             return mail;
+        }
+
+        private static Mail.MailButton MailButton(string key, string command, int argument) => new Mail.MailButton { ButtonTextLocKey = "Mail/" + key, Command = command, Argument = argument };
+
+        private static void MafiaStep(string id, int waitForContracts, Mail mail)
+        {
+            Step step = ScriptableObject.CreateInstance<Step>();
+            step.name = step.ID = id;
+            step.WaitForANumberOfQuests = waitForContracts;
+            MafiaSteps.Add(Make.Set(step, "ReceiveMailOnThisStep", mail));
         }
 
         private static AuctionItem Auction(string key, TemplGun gun, int price, AuctionItem.Condition condition, int dirty = 0, int rusty = 0, int damaged = 0)

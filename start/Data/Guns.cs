@@ -2,7 +2,10 @@
 // gun case holding the Gun, its Parts (a hierarchy that gives the order of stripping: a part comes off after its
 // children and after the parts in its RemoveFirst) and their meshes (a placeholder box with vertices and vertex
 // colours; a part's mesh sits under its parent part's mesh while assembled), the GunAnimator on the root part's mesh,
-// minor elements (screws) and an attachment port; the part templates with prices, and one attachment.
+// minor elements (the grips' screw and pin held while they come off, a bushing and a spring that fall out with their
+// part), a
+// second configuration of the pistol without grips, and an attachment port; the part templates with prices, and one
+// attachment.
 using System.Collections.Generic;
 using Controllers;
 using EPOOutline;
@@ -21,7 +24,8 @@ namespace Start
         public static Shader StandardShader, PaintedShader;
 
         /// <summary>A part of a gun: its parent (null for the root), what it is made of, its price, where it sits
-        /// on its parent, the parts to take off before it, and whether a screw holds it.</summary>
+        /// on its parent, the parts to take off before it, and its minor elements: screws or pins (MinorScrew,
+        /// MinorPunch) to work out before it comes off, or pieces that fall out with it (MinorRemove, MinorSpring).</summary>
         private sealed class PartSpec
         {
             public string ID, Parent;
@@ -30,11 +34,11 @@ namespace Start
             public int Price;
             public Vector3 Offset;
             public string[] RemoveFirst;
-            public bool Screw;
+            public System.Type[] Minors;
         }
 
-        private static PartSpec P(string id, string parent, Substance substance, PtGroup group, int price, float x, float y, bool screw = false, params string[] removeFirst)
-            => new PartSpec { ID = id, Parent = parent, Substance = substance, Group = group, Price = price, Offset = new Vector3(x, y, 0f), Screw = screw, RemoveFirst = removeFirst };
+        private static PartSpec P(string id, string parent, Substance substance, PtGroup group, int price, float x, float y, System.Type[] minors = null, params string[] removeFirst)
+            => new PartSpec { ID = id, Parent = parent, Substance = substance, Group = group, Price = price, Offset = new Vector3(x, y, 0f), Minors = minors ?? new System.Type[0], RemoveFirst = removeFirst };
 
         private static void BuildGuns()
         {
@@ -45,18 +49,21 @@ namespace Start
 
             Pistol = Gun("pistol", "PISTOL", new[] { TagOfGun.Pistol, TagOfGun.Short }, new List<FireMode> { FireMode.Safe, FireMode.SemiAuto }, 7,
                 P("frame", null, Substance.steel, PtGroup.Receiver, 180, 0f, 0f),
-                P("slide", "frame", Substance.steel, PtGroup.Slide, 120, 0f, 0.03f, false, "magazine"),
-                P("barrel", "slide", Substance.steel, PtGroup.Barrel, 90, 0.02f, 0f, false, "recoil_spring"),
+                P("slide", "frame", Substance.steel, PtGroup.Slide, 120, 0f, 0.03f, null, "magazine"),
+                P("barrel", "slide", Substance.steel, PtGroup.Barrel, 90, 0.02f, 0f, new[] { typeof(MinorRemove) }, "recoil_spring"),
                 P("recoil_spring", "slide", Substance.steel, PtGroup.Other, 15, 0.04f, -0.01f),
-                P("magazine", "frame", Substance.steel, PtGroup.Magazine, 35, -0.05f, -0.06f),
-                P("grips", "frame", Substance.wood, PtGroup.Grip, 40, -0.06f, -0.04f, true));
+                P("magazine", "frame", Substance.steel, PtGroup.Magazine, 35, -0.05f, -0.06f, new[] { typeof(MinorSpring) }),
+                P("grips", "frame", Substance.wood, PtGroup.Grip, 40, -0.06f, -0.04f, new[] { typeof(MinorScrew), typeof(MinorPunch) }));
+            // The pistol's slim configuration: without grips.
+            Pistol.Configurations.Add(new TemplGun.ConfigForGun { ID = 1, configNameLocKey = "Guns/CONFIG_SLIM", configDescriptionLocKey = "Guns/CONFIG_SLIM_DESC", gunConfigBaseValue = 280,
+                UISprite = BlankSprite, statisticsModificators = new GunStatistics[0], RemoveParts = { PartTemplate(Pistol, "grips") } });
             Shotgun = Gun("shotgun", "SHOTGUN", new[] { TagOfGun.Shotgun, TagOfGun.Long }, new List<FireMode> { FireMode.Safe, FireMode.SemiAuto }, 5,
                 P("receiver", null, Substance.steel, PtGroup.Receiver, 250, 0f, 0f),
                 P("magazine_cap", "receiver", Substance.steel, PtGroup.Magazine, 20, 0.6f, -0.03f),
-                P("barrel", "receiver", Substance.steel, PtGroup.Barrel, 160, 0.4f, 0.02f, false, "magazine_cap"),
-                P("forend", "receiver", Substance.wood, PtGroup.Other, 60, 0.3f, -0.03f, false, "barrel"),
+                P("barrel", "receiver", Substance.steel, PtGroup.Barrel, 160, 0.4f, 0.02f, null, "magazine_cap"),
+                P("forend", "receiver", Substance.wood, PtGroup.Other, 60, 0.3f, -0.03f, null, "barrel"),
                 P("trigger_group", "receiver", Substance.steel, PtGroup.Trigger, 110, 0f, -0.04f),
-                P("stock", "receiver", Substance.wood, PtGroup.Stock, 90, -0.35f, -0.02f, true));
+                P("stock", "receiver", Substance.wood, PtGroup.Stock, 90, -0.35f, -0.02f, new[] { typeof(MinorScrew) }));
 
             // A laser for the pistol's rail (the rail is the port on its frame).
             GameObject laser = Make.Prefab("Laser Sight", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Outlinable), typeof(Attachment));
@@ -116,6 +123,8 @@ namespace Start
 
             GameObject prefab = Make.Prefab("Case " + id, typeof(BoxCollider), typeof(Animator), typeof(Outlinable), typeof(ItemGunCase));
             prefab.layer = 9;
+            // A case's box, smaller than the 0.6 m between the places for cases, so a click reaches the case pointed at.
+            prefab.GetComponent<BoxCollider>().size = new Vector3(0.5f, 0.15f, 0.3f);
             ItemGunCase gunCase = prefab.GetComponent<ItemGunCase>();
             gunCase.CaseAnimator = prefab.GetComponent<Animator>();
             gunCase.mOutline = prefab.GetComponent<Outlinable>();
@@ -148,17 +157,38 @@ namespace Start
                 part.mMesh.mPart = part;
                 part.renderersToPaint = new List<Renderer>();
 
-                part.locatorOnTable = Locator("table " + s.ID, locators, new Vector3(parts.Count * 0.12f, 0f, -0.25f));
+                part.locatorOnTable = Locator("table " + s.ID, locators, new Vector3(parts.Count * 0.1f - 0.25f, 0f, -0.15f));
                 part.locatorExploaded = Locator("exploded " + s.ID, locators, s.Offset * 2f + new Vector3(0f, 0.1f, 0f));
                 part.locatorExtraction = Locator("extraction", part.transform, new Vector3(0f, 0.05f, 0f));
-                if (s.Screw)
+                foreach (System.Type kind in s.Minors)
                 {
-                    GameObject screw = Make.Go(s.ID + " screw", meshGo.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Outlinable), typeof(MinorScrew));
-                    screw.GetComponent<MeshFilter>().sharedMesh = Box(0.005f, state);
-                    screw.GetComponent<MeshRenderer>().sharedMaterial = mats.MatBase;
-                    MinorScrew minor = screw.GetComponent<MinorScrew>();
-                    minor.RemoveTo = Locator("screw out", meshGo.transform, new Vector3(0f, 0f, 0.03f));
-                    part.mMinorElements.Add(minor);
+                    // A screw or a pin is clicked (a collider and an outline), a falling piece only moves.
+                    bool held = kind.IsSubclassOf(typeof(MinorElement));
+                    GameObject minor = Make.Go(s.ID + " " + kind.Name, meshGo.transform, typeof(MeshFilter), typeof(MeshRenderer));
+                    minor.transform.localPosition = new Vector3(0f, 0.03f * part.mMinorElements.Count, 0f);
+                    if (held)
+                    {
+                        minor.AddComponent<BoxCollider>().size = Vector3.one * 0.01f;
+                        minor.AddComponent<Outlinable>();
+                    }
+                    minor.AddComponent(kind);
+                    minor.GetComponent<MeshFilter>().sharedMesh = Box(0.005f, state);
+                    minor.GetComponent<MeshRenderer>().sharedMaterial = mats.MatBase;
+                    Transform to = Locator(minor.name + " out", meshGo.transform, minor.transform.localPosition + new Vector3(0f, 0f, 0.03f));
+                    if (held)
+                    {
+                        MinorElement element = minor.GetComponent<MinorElement>();
+                        element.RemoveTo = to;
+                        part.mMinorElements.Add(element);
+                        if (element is MinorPunch punch)
+                            punch.ProgressCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+                    }
+                    else
+                    {
+                        MinorRemove piece = minor.GetComponent<MinorRemove>();
+                        piece.RemoveTo = to;
+                        part.mMinorRemoves.Add(piece);
+                    }
                 }
                 parts.Add(s.ID, part);
                 gun.Configuration.Add(part);
@@ -185,6 +215,9 @@ namespace Start
             Guns.Add(t);
             return t;
         }
+
+        /// <summary>The template of the gun's part of that ID.</summary>
+        public static Template PartTemplate(TemplGun gun, string id) => gun.Prefab.GetComponentInChildren<Gun>().Configuration.Find(p => p.mTemplate.PartID == id).mTemplate;
 
         private static Template PartTemplate(TemplGun gun, string key, PartSpec s, MaterialSet mats, GameObject prefab)
         {

@@ -18,6 +18,7 @@ namespace Start
         static partial void BuildPlayerContracts(Internetz internetz)
         {
             GameData.Build();
+            GameData.BuildRangeGames();
             internetz.PlayerLevels.Clear();
             internetz.PlayerLevels.AddRange(GameData.Levels);
             internetz.PrefabsForGeneratingStartQuests = GameData.StartingContracts.ToArray();

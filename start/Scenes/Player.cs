@@ -29,6 +29,7 @@ namespace Start
         static partial void BuildMainMenuExit(ExitWindow window);
         static partial void BuildMainMenuConfirm(ConfirmWindow window);
         static partial void BuildPlayerFirstPerson(Player player, Transform pivot, Camera camera);
+        static partial void BuildPlayerProgress(Player player);
 
         private static void BuildPlayer()
         {
@@ -75,6 +76,7 @@ namespace Start
         private static void BuildPlayerRig()
         {
             GameObject go = Make.Go("Player", null, typeof(CharacterController), typeof(CtrlFPP), typeof(Player));
+            go.layer = LayerMask.NameToLayer("Player");
             Player player = go.GetComponent<Player>();
             Transform pivot = Make.Go("CamPivot", go.transform).transform;
             Camera camera = Make.Go("Main Camera", pivot, typeof(Camera), typeof(PostProcessLayer)).GetComponent<Camera>();
@@ -83,10 +85,12 @@ namespace Start
             player.mCarryHand = Make.Go("CarryHand", pivot).transform;
             player.PostProcessingLayer = camera.GetComponent<PostProcessLayer>();
             player.mControllerFPP = go.GetComponent<CtrlFPP>();
+            player.EnableDroppingItems = true;
             Make.Set(player, "mainCamera", camera, "faceShieldAnimParam", Make.Go<Helpers.SetAnimatorParam>("FaceShield", pivot), "initialMoneyAmount", 1500);
             player.pcNotifications = new List<PcNotificationType>();
             player.letters = new List<PlayerLetter>();
             BuildPlayerFirstPerson(player, pivot, camera);
+            BuildPlayerProgress(player);
         }
 
         /// <summary>The menu's canvas: the main window with its buttons, and the windows that it opens.</summary>

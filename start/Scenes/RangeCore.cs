@@ -208,8 +208,9 @@ namespace Start
             Make.Set(task.GetComponent<QuestTaskDisplay>(), "nameRect", task.transform,
                 "taskName", LocalizedText<QuestTaskLocalizedTextDisplay>("Name", task.transform, "displayLabel", "displayParams"),
                 "taskDescription", LocalizedText<QuestTaskLocalizedTextDisplay>("Description", task.transform, "displayLabel", "displayParams"));
-            GameObject item = UIPrefab("QuestTaskItem", typeof(QuestTaskListItem));
-            Make.Set(item.GetComponent<QuestTaskListItem>(), "itemName", Make.Text("Name", item.transform), "itemValue", Make.Text("Value", item.transform), "nameRect", item.transform);
+            GameObject item = UIPrefab("QuestTaskItem", typeof(QuestTaskListItem), typeof(ActionOnPointerHover));
+            Make.Set(item.GetComponent<QuestTaskListItem>(), "itemName", Make.Text("Name", item.transform), "itemValue", Make.Text("Value", item.transform), "nameRect", item.transform,
+                "hoover", item.GetComponent<ActionOnPointerHover>());
             return Make.Set(window, "windowHeader", header, "windowName", Make.Text("Name", header.transform), "windowIcon", Make.UI<Image>("Icon", header.transform),
                 "questTaskDisplay", task, "questTaskDisplaysContainer", Make.UI("Tasks", content).transform, "questTaskListItemDisplay", item,
                 "questTaskListContainer", Make.UI("Items", content).transform, "partsCounter", Make.Text("Count", counter.transform), "partsCounterContainer", counter);

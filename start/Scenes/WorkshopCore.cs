@@ -187,8 +187,9 @@ namespace Start
         public static ConfirmWindow ConfirmWindow(ConfirmWindow window)
         {
             GameObject confirm = Make.UI("ConfirmButtons", window.transform), info = Make.UI("InformationButtons", window.transform);
-            Make.Set(window, "messageLabel", Make.Text("Message", window.transform).gameObject.AddComponent<Localize>(),
-                "messageParams", window.gameObject.AddComponent<LocalizationParamsManager>(), "confirmButtons", confirm, "informationButtons", info,
+            GameObject message = Make.Text("Message", window.transform).gameObject;
+            Make.Set(window, "messageLabel", message.AddComponent<Localize>(),
+                "messageParams", message.AddComponent<LocalizationParamsManager>(), "confirmButtons", confirm, "informationButtons", info,
                 "btnYes", Make.Button("Yes", confirm.transform, "GAME_UI/B_YES"), "btnNo", Make.Button("No", confirm.transform, "GAME_UI/B_NO"),
                 "btnOk", Make.Button("Ok", info.transform, "GAME_UI/B_OK"));
             return window;

@@ -83,8 +83,7 @@ namespace UnityEngine
         public static GameObject CreatePrefab(string name)
         {
             GameObject go = new GameObject(name);
-            go.isAsset = true;
-            go.MoveToScene(null);
+            go.MoveToScene(null, true);
             return go;
         }
 

@@ -109,11 +109,12 @@ namespace UnityEngine
             return rt;
         }
 
-        internal void MoveToScene(SceneData data)
+        internal void MoveToScene(SceneData data, bool asset)
         {
             sceneData = data;
+            isAsset = asset;
             foreach (Transform child in transform)
-                child.gameObject.MoveToScene(data);
+                child.gameObject.MoveToScene(data, asset);
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));

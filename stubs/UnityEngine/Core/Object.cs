@@ -66,7 +66,7 @@ namespace UnityEngine
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null)
-                go.transform.root.gameObject.MoveToScene(SceneManagement.SceneManager.DontDestroyScene);
+                go.transform.root.gameObject.MoveToScene(SceneManagement.SceneManager.DontDestroyScene, false);
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null, false);

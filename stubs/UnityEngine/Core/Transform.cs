@@ -138,8 +138,7 @@ namespace UnityEngine
             if (p != null)
             {
                 p.children.Add(this);
-                go.isAsset = p.go.isAsset;
-                go.MoveToScene(p.go.sceneData);
+                go.MoveToScene(p.go.sceneData, p.go.isAsset);
             }
             if (worldPositionStays)
             {

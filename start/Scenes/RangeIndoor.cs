@@ -1,0 +1,69 @@
+// The ShootingRange scene's indoor lanes, far east of the start: the board that opens the game's selection window
+// (IndoorShootingBoardActivator), the firing position, three rows of hanging targets at 20, 30 and 40 m that slide and
+// bob (IndoorShootingTarget, grouped by IndoorShootingMovingTargets; the rows stand apart so that none hides another),
+// the zones whose leaving warns and then ends the game (IndoorShootingArea), the game (IndoorShootingGameController),
+// and the range UI's selection window of the lanes (a button per mode, which starts it).
+using System.Collections.Generic;
+using Controllers;
+using Shooting;
+using UnityEngine;
+using UnityEngine.UI;
+using UserInterface;
+
+namespace Start
+{
+    public static partial class Scenes
+    {
+        static partial void BuildRangeIndoor()
+        {
+            IndoorShootingMovingTargets Row(int distance, params float[] xs)
+            {
+                IndoorShootingMovingTargets row = Make.Go<IndoorShootingMovingTargets>("IndoorTargets" + distance + "m");
+                row.distance = distance;
+                List<IndoorShootingTarget> targets = new List<IndoorShootingTarget>();
+                foreach (float x in xs)
+                    targets.Add(HangingTarget($"Indoor{distance}m{targets.Count + 1}", row.transform, new Vector3(x, 1.3f, distance), targets.Count % 2 == 0));
+                return Make.Set(row, "targets", targets);
+            }
+            IndoorShootingGameController game = Make.Go<IndoorShootingGameController>("IndoorShootingGame");
+            game.indoorShootingWindowNameLocKey = "CQB/INDOOR_SHOOTING";
+            game.indoorShootingWindowDescriptionLocKey = "CQB/INDOOR_SHOOTING_DESC";
+            Make.Set(game, "maxTargetsInOneMoment", 3, "targets20m", Row(20, 62f, 64.5f, 67f), "targets30m", Row(30, 70f, 72.5f, 75f), "targets40m", Row(40, 79f, 81.5f, 84f),
+                "shootingPositionWaypoint", Waypoint("IndoorFiringPosition", new Vector3(70f, 1f, 0f)));
+            Board<IndoorShootingBoardActivator>("IndoorBoard", new Vector3(70f, 1f, 1.5f), "CQB/INDOOR_LANES");
+            Area<IndoorShootingArea>("IndoorZone", new Vector3(70f, 1f, 0f), new Vector3(8f, 4f, 10f), IndoorShootingPhase.LeavingArea);
+            Area<IndoorShootingArea>("IndoorBounds", new Vector3(70f, 1f, 0f), new Vector3(14f, 4f, 16f), IndoorShootingPhase.LeaveArea);
+
+            IndoorShootingTypeSelectionWindow window = Make.Get<IndoorShootingTypeSelectionWindow>(Object.FindObjectOfType<ShootingRangeUI>(), "indoorShootingTypeSelectionWindow");
+            Make.Text("Title", window.transform, "GAME_UI/L_SELECT_GAME_MODE");
+            IndoorTypeSelectionButton[] buttons = new IndoorTypeSelectionButton[2];
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                Button button = Make.Button(i == 0 ? "IndoorOneMinute" : "IndoorShootAllTargets", window.transform, i == 0 ? "CQB/B_ONE_MINUTE" : "CQB/B_SHOOT_ALL_TARGETS");
+                buttons[i] = Make.Set(button.gameObject.AddComponent<IndoorTypeSelectionButton>(), "mode", i == 0 ? IndoorShootingMode.OneMinute : IndoorShootingMode.ShootAllTargets,
+                    "button", button, "buttonOutline", Make.UI<Image>("Outline", button.transform));
+                button.onClick.AddListener(buttons[i].SelectMode);
+            }
+            Make.Set(window, "selectionButtons", buttons);
+            Make.Button("LeaveIndoor", window.transform, "GAME_UI/L_LEAVE_TABLE", window.LeaveIndoorShooting);
+        }
+
+        /// <summary>A hanging paper target as the lanes' model has it, in units of a hundredth (its model is scaled by 100):
+        /// the slider runs across the lane on the model's Y, the hanger under it on its own Y up and down (lowered in
+        /// view, raised out of it) and the sheet (0.8 m, the scoring rings' bullseye in its middle) hangs from it.</summary>
+        private static IndoorShootingTarget HangingTarget(string name, Transform parent, Vector3 position, bool front)
+        {
+            IndoorShootingTarget target = Make.Go<IndoorShootingTarget>(name, parent);
+            target.transform.position = position;
+            Transform model = Make.Go("Model", target.transform).transform;
+            model.localScale = new Vector3(100f, 100f, 100f);
+            model.localRotation = Quaternion.Euler(0f, 0f, -90f);
+            Transform slider = Make.Go("Slider", model).transform;
+            slider.localRotation = Quaternion.Euler(0f, 0f, 90f);
+            Transform hang = Make.Go("Hanger", slider).transform;
+            Make.Go("Face", hang, typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(0.008f, 0.008f, 0.0002f);
+            hang.GetChild(0).tag = "Target";
+            return Make.Set(target, "isTargetFront", front, "targetHang", hang, "targetSlider", slider, "Bullseye", Make.Go("Bullseye", hang).transform);
+        }
+    }
+}

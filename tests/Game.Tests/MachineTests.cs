@@ -1,0 +1,138 @@
+// The machines, each driven to the end of one job: the lathe recrowns a pistol's dinged barrel step by step; the CNC mill
+// refuses until its control panel is replaced (as the UnlockCNC letter's command has it delivered), then mills a new
+// trigger group for its cost; the woodworking machine makes a new forend (marker, template off, band saw, file,
+// sandpaper), its state surviving a save; the bench drill, with no job for a gun, shows its help and its switch works.
+using System.Globalization;
+using System.Linq;
+using Start;
+using TMPro;
+using UnityEngine;
+using UserInterface;
+using Workspaces;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MachineTests
+    {
+        private static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+                Assert.Equal("", Host.Execute(line));
+        }
+
+        /// <summary>Walks (forward or back, then sideways, as the player faces) to stand at x, z.</summary>
+        private static void Walk(float x, float z)
+        {
+            Transform p = Player.INSTANCE.transform;
+            Vector3 d = Quaternion.Inverse(p.rotation) * (new Vector3(x, p.position.y, z) - p.position);
+            foreach ((float distance, string key) in new[] { (d.z, d.z > 0 ? "W" : "S"), (d.x, d.x > 0 ? "D" : "A") })
+                if (Mathf.Abs(distance) > 0.1f)
+                    Run("hold " + key, "wait " + (Mathf.Abs(distance) - 0.07f).ToString(CultureInfo.InvariantCulture), "release " + key, "wait 1");
+        }
+
+        /// <summary>A new game; with a contract: taken on the job board, its case unpacked, the job started and the gun
+        /// stripped at the assembly table of the parts named (each held), the table left for now.</summary>
+        private static Quest NewGame(string contract = null, params string[] strip)
+        {
+            Host.Boot();
+            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
+            if (contract == null)
+                return null;
+            Run("click PC", "click JobsLink");
+            Quest q = Internetz.INSTANCE.AvailableQuests.First(x => x.localizationKeyTitle == "Quests/" + contract);
+            QuestListing listing = Object.FindObjectsOfType<QuestListing>().First(l => l.GetComponentsInChildren<TMP_Text>().Any(t => t.text == q.Title));
+            Assert.True(UnityEngine.EventSystems.UIInput.Click(listing.BtAccept.gameObject));
+            Run("click Yes", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click " + q.mCase.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            foreach (string part in strip)
+                Run("click " + part + " mesh", "hold Mouse0", "wait 3", "release Mouse0", "wait 2");
+            Assert.Equal(Phase.Procurement, q.CurrentPhase);
+            Run("click LeaveForNow", "wait 2");
+            return q;
+        }
+
+        /// <summary>Clicks each (a world object or a button), holds on those ending in '|', waits for "wait n".</summary>
+        private static void Steps(params string[] steps)
+        {
+            foreach (string step in steps)
+                if (step.StartsWith("wait"))
+                    Run(step);
+                else if (step.EndsWith("|"))
+                    Run("click " + step.TrimEnd('|'), "hold Mouse0", "wait 4", "release Mouse0", "wait 1");
+                else
+                    Run("click " + step, "wait 1.5");
+        }
+
+        [Fact]
+        public void LatheFixesTheDingedCrownStepByStep() => Isolated.Run(() =>
+        {
+            Quest q = NewGame("PISTOL_CROWN", "recoil_spring", "barrel");
+            Part barrel = q.mGun.GetPartByName("barrel");
+            Assert.NotNull(barrel.mDamage);
+            Walk(-2.5f, -3f);
+            Steps("Lathe", "SelectOperation");
+            Assert.Contains("Move the carriage away", Host.Screen());
+            Steps("ApronWheel", "LathePiece", "ChuckKey", "SpindleLever", "CrossFeed|", "wait 2", "SpindleLever", "LatheFile", "LathePiece|");
+            Assert.Contains("Release the chuck", Host.Screen());
+            Steps("ChuckKey", "LathePiece");
+            Assert.Null(barrel.mDamage);
+            Assert.Empty(q.mGun.DamagedParts);
+            Assert.False(barrel.CanFixDamage);
+            Assert.Equal(StatusOfPart.OnTable, barrel.mStatus);
+        });
+
+        [Fact]
+        public void CNCRefusesUntilItsPanelIsReplacedThenMillsAPart() => Isolated.Run(() =>
+        {
+            Quest q = NewGame("SHOTGUN_TRIGGER", "trigger_group");
+            Walk(0f, -3f);
+            Steps("CNC");
+            Assert.Contains("replace the broken one", Host.Screen());
+            Assert.DoesNotContain("SelectOperation", Host.Screen());
+            Steps("CNC");
+            Quests.Mail.MAIL_COMMANDS["UnlockCNC"].Invoke(0);
+            Steps("wait 1", "NewCNCPanel", "BrokenCNCPanel");
+            Assert.True(Player.INSTANCE.IsCNCUnlocked);
+            int money = Player.INSTANCE.Money;
+            Steps("CNC", "SelectOperation", "CNCDoorButton", "CNCVise", "MillStock", "CNCVise", "CNCDoorButton", "CNCPanel", "wait 5",
+                "CNCDoorButton", "CNCVise", "HalfBlockLift", "wait 3", "CNCVise", "CNCDoorButton", "CNCPanel", "wait 5", "CNCDoorButton", "CNCTray");
+            Assert.Equal(money - 60, Player.INSTANCE.Money);
+            InfoOnPart made = Inventory.GET_AVAILABLE_PARTS(false, null).PartsInInventory.Single();
+            Part trigger = q.mGun.GetPartByName("trigger_group");
+            Assert.Same(made, trigger.mInfo);
+            Assert.False(trigger.IsBroken);
+            Assert.Equal(Surface.Rough, made.mSurface);
+        });
+
+        [Fact]
+        public void WoodworkingMakesAForendAndItsStateSurvivesASave() => Isolated.Run(() =>
+        {
+            NewGame("SHOTGUN_FOREND", "magazine_cap", "barrel", "forend");
+            Walk(2.5f, -3f);
+            Steps("WoodworkingTable", "SelectOperation", "WoodMarker", "wait 2", "WoodBlock|", "wait 2");
+            Assert.Equal(WoodworkingState.templateRemoved, Player.INSTANCE.woodworkingState);
+            Steps("SawLever", "WoodBlock");
+            Run("hold Space", "wait 3", "release Space", "wait 2", "click LeaveWorkspace", "wait 2", "key F5", "wait 1", "key F9", "wait 15");
+            Assert.Equal(WoodworkingState.partsShapeing, Player.INSTANCE.woodworkingState);
+            Walk(2.5f, -3f);
+            Steps("WoodworkingTable", "WoodFile", "wait 3", "ForendBlank|", "wait 2", "WoodSandPaper", "wait 3", "ForendBlank|", "wait 2", "ForendBlank", "wait 2");
+            Assert.Equal(WoodworkingState.NONE, Player.INSTANCE.woodworkingState);
+            InfoOnPart forend = Quest.CURRENT_GUN.GetPartByName("forend").mInfo;
+            Assert.Equal(SpecificSubstance.woodRemade, forend.mSpecificSubstance);
+            Assert.False(forend.IsBroken);
+        });
+
+        [Fact]
+        public void BenchDrillWithNoJobShowsItsHelp() => Isolated.Run(() =>
+        {
+            NewGame();
+            Walk(5f, -3f);
+            Steps("BenchDrill");
+            Assert.Contains("nothing to do", Host.Screen());
+            Steps("BenchDrill", "DrillPower", "wait 1");
+            Assert.Equal(1f, GameObject.Find("DrillSwitch").GetComponent<FreeRotate>().Factor);
+        });
+    }
+}

@@ -1,0 +1,93 @@
+// The shops on the PC: bought parts and an attachment take the money (even more than there is) and arrive as boxes
+// on the shipping table that a click unpacks into the inventory; parts for the current job are paid from its budget
+// first; the selling counter pays half the price of a part or an attachment.
+using System.Linq;
+using Start;
+using Workspaces;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShopTests
+    {
+        private static void NewGame()
+        {
+            Host.Boot();
+            foreach (string line in new[] { "wait 15", "click NewGame", "type ProfileName Tester", "wait 15" })
+                Host.Execute(line);
+        }
+
+        private static void Run(params string[] lines)
+        {
+            foreach (string line in lines)
+                Assert.Equal("", Host.Execute(line));
+        }
+
+        private static int Price(string gun, string part) => Template.GET_BY_ID(gun, part).Price;
+
+        private static int LaserPrice => DeliveryService.GET_ATTACHMENT_PREFAB(AtTemplate.LaserSight1).Price;
+
+        [Fact]
+        public void BoughtGoodsArriveInBoxesThatUnpackIntoTheInventory() => Isolated.Run(() =>
+        {
+            NewGame();
+            Run("click PC", "click PartsShopLink", "type PartsSearch pistol barrel", "click AddToCart", "type PartsSearch stock", "click AddToCart", "click Order");
+            Assert.Contains("Order confirmed", Host.Screen());
+            Run("click BrowserBack", "click BrowserBack", "click AttachmentShopLink", "click GunGroup(Clone)", "click AttListing(Clone)", "click BuyAttachment", "click ConfirmBuy");
+            int money = 1500 - Price("pistol", "barrel") - Price("shotgun", "stock") - LaserPrice;
+            Assert.Equal(money, Player.INSTANCE.Money);
+            Assert.Equal(2, ShippingTable.INSTANCE.PartsInBox.Count);
+            // With too little money the order still goes through: the shops have no balance check, money goes below zero.
+            Run("click BrowserBack", "click BrowserBack", "click BrowserBack", "click PartsShopLink", "type PartsSearch receiver", "click AddToCart", "type Amount 6", "click Order");
+            Assert.True(money < 6 * Price("shotgun", "receiver"));
+            Assert.Equal(money - 6 * Price("shotgun", "receiver"), Player.INSTANCE.Money);
+
+            // From the PC to the shipping table, then a click on each box.
+            Run("click LeavePC", "wait 1", "hold S", "wait 2", "release S", "hold D", "wait 4.5", "release D", "click BoxWithParts", "click BoxWithAttachments", "wait 2");
+            Assert.Empty(ShippingTable.INSTANCE.PartsInBox);
+            Assert.Empty(ShippingTable.INSTANCE.AttachmentsInBox);
+            Assert.Equal(new[] { "barrel", "receiver", "stock" }, Inventory.GET_PARTS(p => true).Select(p => p.mTemplate.PartID).Distinct().OrderBy(id => id));
+            Assert.Equal(8, Inventory.COUNT_STORED_PARTS());
+            Assert.Equal(1, Inventory.COUNT_STORED_ATTACHMENTS());
+            Assert.Contains("New part", Host.Screen());
+        });
+
+        /// <summary>A part put on the job's budget is paid from it up to what is left; the rest and the other parts from money.</summary>
+        [Fact]
+        public void PartsForTheCurrentJobArePaidFromItsBudgetFirst() => Isolated.Run(() =>
+        {
+            NewGame();
+            Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.First(q => q.GunName == GameData.Pistol.GunName));
+            Quest job = Quest.ACTIVE_QUESTS[0];
+            Assert.True(Quest.ACTIVATE_QUEST(job));
+            int budget = job.PartsBudget, barrel = Price("pistol", "barrel"), grips = Price("pistol", "grips");
+            Assert.InRange(budget, 1, barrel - 1);
+            Run("click PC", "click PartsShopLink", "type PartsSearch pistol barrel", "click AddToCart", "type PartsSearch grips", "click AddToCart", "click Order");
+            Assert.Contains($"0/{budget}", Host.Screen());
+            Run("click OnBudget", "click ConfirmBudget");
+            Assert.Equal(budget, job.PartsBudgetUsed);
+            Assert.Equal(1500 - (barrel - budget) - grips, Player.INSTANCE.Money);
+            Assert.Equal(2, ShippingTable.INSTANCE.PartsInBox.Count);
+        });
+
+        /// <summary>The sell window offers half the price rounded up, for a part and for an attachment, and pays that.</summary>
+        [Fact]
+        public void SellingPaysHalfThePrice() => Isolated.Run(() =>
+        {
+            NewGame();
+            Inventory.STORE(new InfoOnPart(Template.GET_BY_ID("pistol", "recoil_spring")));
+            Inventory.STORE(AtTemplate.LaserSight1);
+            int spring = (Price("pistol", "recoil_spring") + 1) / 2, laser = (LaserPrice + 1) / 2;
+            Run("hold D", "wait 4", "release D", "click SellParts", "wait 1", "click SummaryPart(Clone)");
+            Assert.Contains($"Sell for ${spring}", Host.Screen());
+            Run("click SummaryButton", "click Yes");
+            Assert.Equal(1500 + spring, Player.INSTANCE.Money);
+            Assert.Equal(0, Inventory.COUNT_STORED_PARTS());
+            Run("click SummaryPart(Clone)");
+            Assert.Contains($"Sell for ${laser}", Host.Screen());
+            Run("click SummaryButton", "click Yes");
+            Assert.Equal(1500 + spring + laser, Player.INSTANCE.Money);
+            Assert.Equal(0, Inventory.COUNT_STORED_ATTACHMENTS());
+        });
+    }
+}
