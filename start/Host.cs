@@ -46,7 +46,7 @@ namespace Start
                     Frames(2);
                     return "";
                 case "click":
-                    return Click(line.Trim().Substring(6).Trim());
+                    return Click(line.Trim().Substring(5).Trim());
                 case "type":
                     GameObject field = FindUI(arg);
                     if (field == null || !Type(field, parts.Length > 2 ? parts[2] : ""))
@@ -74,7 +74,7 @@ namespace Start
                 Engine.Frame();
         }
 
-        /// <summary>The active UI element of that name that a click can reach (the last drawn first).</summary>
+        /// <summary>The active UI element of that name that a click can reach (a usable one first).</summary>
         private static GameObject FindUI(string name)
         {
             return UnityEngine.Object.FindObjectsOfType<RectTransform>()
@@ -82,6 +82,13 @@ namespace Start
                 .Where(g => g.name == name && g.GetComponentInParent<Canvas>() != null)
                 .OrderByDescending(g => g.GetComponent<Selectable>() is Selectable s && s.IsInteractable())
                 .FirstOrDefault();
+        }
+
+        /// <summary>The usable UI element whose label reads so.</summary>
+        private static GameObject FindLabel(string label)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Selectable>()
+                .FirstOrDefault(s => s.IsInteractable() && s.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text == label))?.gameObject;
         }
 
         /// <summary>Types into an input field; on a slider the typed number is where the handle is dragged to, on a
@@ -120,6 +127,12 @@ namespace Start
             }
             Collider collider = GameObject.Find(name)?.GetComponentsInChildren<Collider>().FirstOrDefault(c => c.enabled);
             Camera camera = Camera.main;
+            if ((collider == null || camera == null) && FindLabel(name) is GameObject labelled)
+            {
+                UIInput.Click(labelled);
+                Frames(2);
+                return "";
+            }
             if (collider == null || camera == null)
                 return "nothing to click: " + name;
             Vector3 point = camera.WorldToScreenPoint(collider.bounds.center);
@@ -150,10 +163,12 @@ namespace Start
         private static void Aim(Camera camera, Vector3 point)
         {
             Input.SetMousePosition(new Vector3(camera.pixelWidth / 2f, camera.pixelHeight / 2f, 0f));
+            // The error is the yaw and pitch that the view still has to turn, in the world's frame, as a player's mouse turns them.
+            Vector2 YawPitch(Vector3 d) => new Vector2(Mathf.Atan2(d.x, d.z), Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude)) * Mathf.Rad2Deg;
             Vector2 Error()
             {
-                Vector3 d = camera.transform.InverseTransformDirection(point - camera.transform.position);
-                return new Vector2(Mathf.Atan2(d.x, d.z), Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude)) * Mathf.Rad2Deg;
+                Vector2 want = YawPitch(point - camera.transform.position), have = YawPitch(camera.transform.forward);
+                return new Vector2(((want.x - have.x) % 360f + 540f) % 360f - 180f, want.y - have.y);
             }
             Vector2 turn = Vector2.zero, error = Error();
             for (int frame = 0; frame < 300 && !Quit && (frame < 15 || error.magnitude > 0.2f); frame++)

@@ -15,7 +15,7 @@ namespace Start
         public static NPC Boss;
         public static readonly List<GameObject> StartingContracts = new List<GameObject>();
         public static readonly List<Level> Levels = new List<Level>();
-        public static GameObject QuestForAuction;
+        public static GameObject QuestForAuction, PistolSlim;
         public static PoolOfAuctions Auctions;
         public static Mail WelcomeMail, ProgressionMail;
         /// <summary>The skills that the contracts need and a new gunsmith has.</summary>
@@ -97,6 +97,11 @@ namespace Start
             }
             LoadingTips.Add(new LoadingTipData("Tips/TIP_CLEAN", 4f));
             LoadingTips.Add(new LoadingTipData("Tips/TIP_SAVE", 4f));
+
+            // A sound pistol that its client wants slim (without grips): work for the assembly and testing tables only.
+            PistolSlim = Contract("PISTOL_SLIM", Pistol, 300, 40, repair);
+            PistolSlim.GetComponent<Quest>().DesiredSubConfigIndex = 1;
+            StartingContracts.Add(PistolSlim);
         }
 
         /// <summary>A contract on the gun that needs the skill (none: no skill), with so many of its parts (root excluded
@@ -128,12 +133,14 @@ namespace Start
                 if (!p.IsRootPart)
                     loose.Add(p.mTemplate);
             }
+            // Only a fault that some parts have names the parts that may have it.
+            PartsQualContainer Parts(List<Template> parts, int count) => new PartsQualContainer(count > 0 ? parts : new List<Template>(), count);
             return new PartsQuality
             {
-                DirtyParts = new PartsQualContainer(all, dirty),
-                RustedParts = new PartsQualContainer(all, rusty),
-                DamagedParts = new PartsQualContainer(loose, damaged),
-                MissingParts = new PartsQualContainer(loose, missing),
+                DirtyParts = Parts(all, dirty),
+                RustedParts = Parts(all, rusty),
+                DamagedParts = Parts(loose, damaged),
+                MissingParts = Parts(loose, missing),
             };
         }
 

@@ -106,7 +106,7 @@ namespace Start
                     new GunStatistics { statisticType = GunStatisticsType.ClipSize, value = clipSize },
                     new GunStatistics { statisticType = GunStatisticsType.Accuracy, value = 0.6f },
                     new GunStatistics { statisticType = GunStatisticsType.Handling, value = 0.5f },
-                    new GunStatistics { statisticType = GunStatisticsType.RateOfFire, value = 2f },
+                    new GunStatistics { statisticType = GunStatisticsType.RateOfFire, value = 400f },
                 },
             };
             t.GunStats.IronSightsProperties.Add(new Stats.IronSights());

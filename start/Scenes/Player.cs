@@ -148,6 +148,9 @@ namespace Start
             ProfileSelectCreateWindow selectCreate = Make.Hidden("ProfileSelectCreateWindow", root, typeof(ProfileSelectCreateWindow)).GetComponent<ProfileSelectCreateWindow>();
             ConfirmWindow confirm = Make.Hidden("ConfirmWindow", root, typeof(ConfirmWindow)).GetComponent<ConfirmWindow>();
             GameObject prologueFinished = Make.Hidden("PrologueFinishedWindow", root);
+            Make.Text("PrologueFinishedText", prologueFinished.transform, "MAIN_MENU_UI/L_PROLOGUE_FINISHED");
+            Make.Button("PrologueToMenu", prologueFinished.transform, "MAIN_MENU_UI/B_PROLOGUE_TO_MENU", menu.OpenExitWindowAfterPrologueMM);
+            Make.Button("PrologueToDesktop", prologueFinished.transform, "MAIN_MENU_UI/B_PROLOGUE_TO_DESKTOP", menu.OpenExitWindowAfterPrologueDesktop);
 
             Make.Set(menu, "background", background, "mainWindow", main, "loadGameWindow", loadGame, "profilesWindow", profiles,
                 "settingsWindow", settings, "creditsWindow", credits, "exitWindow", exit, "selectCreateProfileWindow", selectCreate,

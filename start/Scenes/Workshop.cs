@@ -16,6 +16,7 @@ namespace Start
         static partial void BuildWorkshopCustomization();
         static partial void BuildWorkshopSafe();
         static partial void BuildWorkshopTruck();
+        static partial void BuildWorkshopContract();
         static partial void BuildWorkshopTutorials();
         static partial void BuildWorkshopDev();
 
@@ -34,6 +35,7 @@ namespace Start
             BuildWorkshopCustomization();
             BuildWorkshopSafe();
             BuildWorkshopTruck();
+            BuildWorkshopContract();
             BuildWorkshopTutorials();
             BuildWorkshopDev();
         }

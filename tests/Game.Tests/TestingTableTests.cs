@@ -42,7 +42,7 @@ namespace Game.Tests
             Assert.Contains("Fire selector\n  Safe\n  Chamber\n  Empty\n  Hammer\n  Down", Host.Screen());
             Do("click magazine mesh", "wait 2", "click slide mesh", "wait 1", "click frame mesh", "wait 1", "click grips mesh", "wait 1");
             Assert.Contains("Fire selector\n  Semi-auto\n  Chamber\n  Loaded\n  Hammer\n  Cocked", Host.Screen());
-            Do("click frame mesh", "wait 31", "click grips mesh", "wait 3");
+            Do("click frame mesh", "wait 1", "click grips mesh", "wait 3");
             Assert.Equal(1f, gun.TestingProgress());
             Do("click FinishWork", "wait 3");
             Assert.Same(gun, Player.INSTANCE.CarriedGun);

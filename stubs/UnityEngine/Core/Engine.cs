@@ -35,12 +35,12 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>Runs one frame: scene loads, Start, Update, Invoke, coroutines, LateUpdate, end of frame, Destroy.</summary>
+        /// <summary>Runs one frame: scene loads, Start, FixedUpdate, physics, Update, Invoke, coroutines, LateUpdate, end of
+        /// frame, Destroy.</summary>
         public static void Frame()
         {
             Time.Advance(FrameStep);
             SceneManager.ProcessPending();
-            Physics.Step();
             foreach (MonoBehaviour mb in behaviours.ToArray())
                 if (mb.awoken && !mb.started && mb.isActiveAndEnabled && !mb.go.isAsset)
                 {
@@ -49,6 +49,7 @@ namespace UnityEngine
                         StartCoroutine(mb, routine, null);
                 }
             RunMessage("FixedUpdate");
+            Physics.Step();
             RunMessage("Update");
             RunInvokes();
             RunCoroutines(false);

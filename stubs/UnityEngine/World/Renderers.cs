@@ -129,12 +129,15 @@ namespace UnityEngine
             set => m_Mesh = value;
         }
 
-        /// <summary>This filter's own copy of its mesh, made on first use (named "... Instance", as in Unity).</summary>
+        /// <summary>This filter's own copy of its mesh, made on first use (named "... Instance", as in Unity); a new
+        /// empty mesh when none is set.</summary>
         public Mesh mesh
         {
             get
             {
-                if (m_Mesh != null && m_Mesh != instance)
+                if (m_Mesh == null)
+                    m_Mesh = instance = new Mesh();
+                else if (m_Mesh != instance)
                 {
                     instance = Object.Instantiate(m_Mesh);
                     instance.name = m_Mesh.name + " Instance";
