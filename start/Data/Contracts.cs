@@ -15,7 +15,7 @@ namespace Start
         public static NPC Boss;
         public static readonly List<GameObject> StartingContracts = new List<GameObject>();
         public static readonly List<Level> Levels = new List<Level>();
-        public static GameObject QuestForAuction, PistolSlim;
+        public static GameObject QuestForAuction, PistolBarrel;
         public static PoolOfAuctions Auctions;
         public static Mail WelcomeMail, ProgressionMail;
         /// <summary>The skills that the contracts need and a new gunsmith has.</summary>
@@ -98,10 +98,10 @@ namespace Start
             LoadingTips.Add(new LoadingTipData("Tips/TIP_CLEAN", 4f));
             LoadingTips.Add(new LoadingTipData("Tips/TIP_SAVE", 4f));
 
-            // A sound pistol that its client wants slim (without grips): work for the assembly and testing tables only.
-            PistolSlim = Contract("PISTOL_SLIM", Pistol, 300, 40, repair);
-            PistolSlim.GetComponent<Quest>().DesiredSubConfigIndex = 1;
-            StartingContracts.Add(PistolSlim);
+            // A pistol whose barrel alone comes damaged: work for the assembly and testing tables only.
+            PistolBarrel = Contract("PISTOL_BARREL", Pistol, 300, 100, repair);
+            PistolBarrel.GetComponent<Quest>().PartsInitialQuality.DamagedParts = new PartsQualContainer(new List<Template> { PartTemplate(Pistol, "barrel") }, 1);
+            StartingContracts.Add(PistolBarrel);
         }
 
         /// <summary>A contract on the gun that needs the skill (none: no skill), with so many of its parts (root excluded

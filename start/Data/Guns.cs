@@ -4,8 +4,8 @@
 // colours; a part's mesh sits under its parent part's mesh while assembled), the GunAnimator on the root part's mesh,
 // minor elements (the grips' screw and pin held while they come off, a bushing and a spring that fall out with their
 // part), a
-// second configuration of the pistol without grips, and an attachment port; the part templates with prices, and one
-// attachment.
+// second configuration of the pistol without grips, and an attachment port; the part templates with prices, and two
+// attachments.
 using System.Collections.Generic;
 using Controllers;
 using EPOOutline;
@@ -65,20 +65,26 @@ namespace Start
                 P("trigger_group", "receiver", Substance.steel, PtGroup.Trigger, 110, 0f, -0.04f),
                 P("stock", "receiver", Substance.wood, PtGroup.Stock, 90, -0.35f, -0.02f, new[] { typeof(MinorScrew) }));
 
-            // A laser for the pistol's rail (the rail is the port on its frame).
-            GameObject laser = Make.Prefab("Laser Sight", typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Outlinable), typeof(Attachment));
+            // Two lasers for the pistol's rail (the rail is the port on its frame).
+            Attachment(AtTemplate.LaserSight1, "Laser Sight", "LASER_SIGHT", 45, new Color32(250, 240, 25, 255));
+            Attachment(AtTemplate.PintyGreenLaser, "Green Laser", "GREEN_LASER", 60, new Color32(40, 220, 60, 255));
+        }
+
+        private static void Attachment(AtTemplate template, string name, string key, int price, Color32 colour)
+        {
+            GameObject laser = Make.Prefab(name, typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider), typeof(Outlinable), typeof(Attachment));
             Attachment att = laser.GetComponent<Attachment>();
-            att.PortTemplate = AtTemplate.LaserSight1;
+            att.PortTemplate = template;
             att.mGroup = AttGroup.Laser;
             att.mPrefabReference = att;
-            att.attachmentNameLocKey = "Attachments/LASER_SIGHT";
-            att.attachmentDescriptionLocKey = "Attachments/LASER_SIGHT_DESC";
+            att.attachmentNameLocKey = "Attachments/" + key;
+            att.attachmentDescriptionLocKey = "Attachments/" + key + "_DESC";
             att.statisticsModificators = new[] { new GunStatistics { statisticType = GunStatisticsType.Accuracy, value = 0.1f } };
             att.parameters = new AttachmentParameter[0];
             att.mUISprite = BlankSprite;
             att.IsAvailableInShop = true;
-            att.Price = 45;
-            laser.GetComponent<MeshFilter>().sharedMesh = Box(0.03f, new Color32(250, 240, 25, 255));
+            att.Price = price;
+            laser.GetComponent<MeshFilter>().sharedMesh = Box(0.03f, colour);
             laser.GetComponent<MeshRenderer>().sharedMaterial = new Material(StandardShader);
             AttachmentPrefabs.Add(laser);
             Pistol.CompatibleAttachments.Add(att);
@@ -206,7 +212,7 @@ namespace Start
             {
                 Port rail = Make.Go<Port>("Rail", gun.mRootPart.mMesh.transform);
                 rail.PortName = "Rail";
-                rail.CompatibleAttachments = new[] { AtTemplate.LaserSight1 };
+                rail.CompatibleAttachments = new[] { AtTemplate.LaserSight1, AtTemplate.PintyGreenLaser };
                 rail.attachmentsOnCustomizationTable = new List<AttachmentOnCustomizationTable>();
                 gun.mRootPart.PortsForAttachments.Add(rail);
                 gun.Ports.Add(rail);
@@ -263,6 +269,7 @@ namespace Start
                 c[i] = colour;
             m.colors32 = c;
             m.RecalculateBounds();
+            m.RecalculateNormals();
             return m;
         }
     }

@@ -23,10 +23,7 @@ namespace Start
             stationsBuilt = true;
             foreach (TemplGun gun in Guns)
                 foreach (Part p in gun.Prefab.GetComponentInChildren<Gun>().Configuration)
-                {
-                    p.mTemplate.mMesh.RecalculateNormals();
                     p.mTemplate.CanReceiveSticker = p.mTemplate.CanBePainted;
-                }
 
             GameObject refinish = Contract("PISTOL_REFINISH", Pistol, 450, 100);
             refinish.GetComponent<Quest>().PartsInitialQuality = new PartsQuality

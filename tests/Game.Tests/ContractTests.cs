@@ -32,17 +32,45 @@ namespace Game.Tests
             File.WriteAllText("/tmp/contract/explore.txt", "");
             Host.Boot();
             Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-            Quest quest = Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_SLIM");
+            Quest quest = Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_BARREL");
             Internetz.INSTANCE.PlayerTookQuest(quest);
+            ShippingTable.INSTANCE.PartsBought(new System.Collections.Generic.List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
             Log("taken");
             Do("hold D", "wait 2", "release D", "click CaseSlot0");
             Log("case clicked");
             Do("click Yes", "wait 5");
             Log("case open " + quest.CurrentPhase);
-            Do("click StartJob", "wait 3");
+            Do("click BoxWithParts", "click StartJob", "wait 3");
             Log("start job " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
             Do("click AssemblyTable", "wait 3");
             Log("at table " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            foreach (string part in new[] { "magazine", "slide", "recoil_spring", "barrel" })
+                Hold(part + " mesh");
+            Log("stripped " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Do("wait 4");
+            Log("stripped+4 " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Hold("barrel mesh", 0.5f);
+            Do("click ConfirmReplacement", "wait 2");
+            Log("replaced " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Do("wait 4", "click SummaryButton", "wait 1");
+            Log("replaced+4 " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Do("click LeaveForNow", "wait 1", "click AssemblyTable", "wait 2", "click OilRag", "wait 3");
+            Log("rag " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Do("click barrel mesh", "wait 5");
+            Log("oiled " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            foreach (string part in new[] { "barrel", "recoil_spring", "slide", "magazine" })
+                Hold(part + " mesh");
+            Do("wait 4");
+            Log("assembled " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Do("click FinishWork", "wait 3");
+            Log("finished " + quest.CurrentPhase + " " + quest.PhaseToDisplay + " functional " + quest.mGun.IsFunctional + " " + Player.CURRENT_WORKSPACE);
+            Do("hold D", "wait 4", "release D", "click TestingTable", "wait 3");
+            Log("testing " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Do("click magazine mesh", "wait 2", "click slide mesh", "wait 1", "click frame mesh", "wait 1", "click grips mesh", "wait 1");
+            Do("click frame mesh", "wait 31", "click grips mesh", "wait 3");
+            Log("tested " + quest.CurrentPhase + " " + quest.PhaseToDisplay + " " + quest.mGun.TestingProgress());
+            Do("click FinishWork", "wait 3");
+            Log("test finished " + quest.CurrentPhase + " " + quest.PhaseToDisplay + " " + Player.CURRENT_WORKSPACE + " " + Player.INSTANCE.CarriedGun);
         });
     }
 }

@@ -15,10 +15,6 @@ namespace Game.Tests
         [Fact]
         public void ThreeGunsDriveToTheRangeWhereAHitScoresIntoTheQuest() => Isolated.Run(() =>
         {
-            // The prologue asks three guns of the truck; the data starts two contracts, so a third is taken from them.
-            GameData.Build();
-            if (GameData.StartingContracts.Count < 3)
-                GameData.StartingContracts.Add(GameData.StartingContracts[0]);
             Host.Boot();
             Host.Execute("wait 15");
             Host.Execute("click NewGame");
