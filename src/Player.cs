@@ -157,7 +157,9 @@ public class Player : MonoBehaviour
     Workspace requestedInfoWindowFor = null;
     GameObject requestedInfoWindow;
     float timeElapsed;
-    int generateRandomQuestTreshold;
+    // Nothing sets it (nor could a scene: it isn't serialized), and at 0 the board, which every finished contract
+    // empties (Quest.Lifetime), was never refilled: random contracts of the level come when none is left.
+    int generateRandomQuestTreshold = 1;
     #endregion
 
     #region Built-in

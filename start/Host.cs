@@ -74,13 +74,14 @@ namespace Start
                 Engine.Frame();
         }
 
-        /// <summary>The active UI element of that name that a click can reach (a usable one first).</summary>
+        /// <summary>The active UI element of that name that a click can reach (a usable one first, then the one on top).</summary>
         private static GameObject FindUI(string name)
         {
             return UnityEngine.Object.FindObjectsOfType<RectTransform>()
                 .Select(t => t.gameObject)
                 .Where(g => g.name == name && g.GetComponentInParent<Canvas>() != null)
                 .OrderByDescending(g => g.GetComponent<Selectable>() is Selectable s && s.IsInteractable())
+                .ThenByDescending(g => g.GetComponentsInParent<Canvas>().Last().sortingOrder)
                 .FirstOrDefault();
         }
 

@@ -46,8 +46,8 @@ namespace MeshTools
         /// Dir and FullFileName must build the same folder path, or save and load would look in
         /// different places.
         /// </summary>
-        private string Dir { get { return Application.dataPath + "\\MeshTools\\SavedMeshMods\\"; } }
-        private string FullFileName { get { return Application.dataPath + "\\MeshTools\\SavedMeshMods\\" + FileName + ".xml"; } }
+        private string Dir { get { return Path.Combine(Application.dataPath, "MeshTools", "SavedMeshMods"); } }
+        private string FullFileName { get { return Path.Combine(Dir, FileName + ".xml"); } }
 
         private const int MAX_UNDO = 50;
         private void Awake() {

@@ -811,10 +811,11 @@ namespace UserInterface {
 
         void ReadyForShootingRange() {
             // Quest.ACTIVE_QUESTS holds the two contracts and, if it was spawned earlier, the
-            // player's own gun at index 2. A count of exactly 2 means the own gun still has to be
-            // spawned; any other count takes the store path, which reads index 2 directly.
-            Debug.Log(String.Format("<b>Ready for shooting range!</b> Spawn: {0}", Quest.ACTIVE_QUESTS.Count == 2)); // because one was already spawned at this point
-            if (Quest.ACTIVE_QUESTS.Count == 2) {
+            // player's own gun at index 2. Fewer than three entries (also none, when a ready game
+            // starts here) means the own gun still has to be spawned; otherwise the store path
+            // reads index 2 directly.
+            Debug.Log(String.Format("<b>Ready for shooting range!</b> Spawn: {0}", Quest.ACTIVE_QUESTS.Count < 3)); // because one was already spawned at this point
+            if (Quest.ACTIVE_QUESTS.Count < 3) {
                 SpawnAndStoreWinchester();
             } else {
                 StoreAlreadySpawnedWinchester();

@@ -15,7 +15,7 @@ namespace Start
         public static NPC Boss;
         public static readonly List<GameObject> StartingContracts = new List<GameObject>();
         public static readonly List<Level> Levels = new List<Level>();
-        public static GameObject QuestForAuction, PistolBarrel;
+        public static GameObject QuestForAuction;
         public static PoolOfAuctions Auctions;
         public static Mail WelcomeMail, ProgressionMail;
         /// <summary>The skills that the contracts need and a new gunsmith has.</summary>
@@ -98,10 +98,13 @@ namespace Start
             LoadingTips.Add(new LoadingTipData("Tips/TIP_CLEAN", 4f));
             LoadingTips.Add(new LoadingTipData("Tips/TIP_SAVE", 4f));
 
-            // A pistol whose barrel alone comes damaged: work for the assembly and testing tables only.
-            PistolBarrel = Contract("PISTOL_BARREL", Pistol, 300, 100, repair);
-            PistolBarrel.GetComponent<Quest>().PartsInitialQuality.DamagedParts = new PartsQualContainer(new List<Template> { PartTemplate(Pistol, "barrel") }, 1);
-            StartingContracts.Add(PistolBarrel);
+            // Two pistols, one whose barrel and one whose magazine alone comes damaged: work for the assembly and testing tables only.
+            foreach (string part in new[] { "barrel", "magazine" })
+            {
+                GameObject contract = Contract("PISTOL_" + part.ToUpperInvariant(), Pistol, 300, 200, repair);
+                contract.GetComponent<Quest>().PartsInitialQuality.DamagedParts = new PartsQualContainer(new List<Template> { PartTemplate(Pistol, part) }, 1);
+                StartingContracts.Add(contract);
+            }
         }
 
         /// <summary>A contract on the gun that needs the skill (none: no skill), with so many of its parts (root excluded

@@ -68,6 +68,7 @@ namespace Start
             pc.workspaceIcon = GameData.BlankSprite;
 
             Canvas canvas = Make.Canvas("PCScreen", typeof(Browser));
+            canvas.sortingOrder = 10;
             canvas.gameObject.SetActive(false);
             pc.PlayerEnteredEvent.AddListener(() => canvas.gameObject.SetActive(true));
             pc.PlayerLeftEvent.AddListener(() => canvas.gameObject.SetActive(false));

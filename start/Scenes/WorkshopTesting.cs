@@ -41,7 +41,7 @@ namespace Start
             table.gameObject.layer = 10;
             table.NameKey = table.workspaceNameLocalizationKey = nameKey;
             table.workspaceIcon = GameData.BlankSprite;
-            table.mCameraPosRot = Place(name + "View", new Vector3(x, 1.3f, 0f), table.transform);
+            table.mCameraPosRot = Place(name + "View", new Vector3(x, 1.3f, -0.6f), table.transform);
             return table;
         }
     }

@@ -1,6 +1,14 @@
-using System.IO;
+// A contract from its gun case to payment: taken on the PC, its case opened onto the shipping table, its gun sent by its
+// phases to the assembly table (stripped, the damaged barrel replaced, oiled, put together) and to the testing table (an
+// untested gun is refused at the shipping table), packed back into its case, the end window, then sent from the PC: the
+// client pays, the player's progression, the Mafia and the Steam stats count it, and the level's random contracts
+// replace those that expired.
+using System.Collections.Generic;
 using System.Linq;
+using I2.Loc;
 using Start;
+using Steamworks;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UserInterface;
@@ -17,60 +25,85 @@ namespace Game.Tests
                 Assert.Equal("", Host.Execute(line));
         }
 
-        private static void Log(string what) => File.AppendAllText("/tmp/contract/explore.txt", "==== " + what + "\n" + Host.Screen() + "\n");
-
-        private static void Hold(string name, float wait = 2f)
+        /// <summary>Holds the left button on a part of the gun until its work is done.</summary>
+        private static void Hold(string part, float wait = 2f)
         {
-            Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(name).GetComponent<Collider>().bounds.center);
+            Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(part + " mesh").GetComponent<Collider>().bounds.center);
             Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
             Do("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
         }
 
         [Fact]
-        public void Explore() => Isolated.Run(() =>
+        public void AContractIsWorkedFromItsCaseToPayment() => Isolated.Run(() =>
         {
-            File.WriteAllText("/tmp/contract/explore.txt", "");
+            System.Environment.SetEnvironmentVariable("GAME_STEAM", "1");
             Host.Boot();
-            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-            Quest quest = Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_BARREL");
-            Internetz.INSTANCE.PlayerTookQuest(quest);
-            ShippingTable.INSTANCE.PartsBought(new System.Collections.Generic.List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
-            Log("taken");
-            Do("hold D", "wait 2", "release D", "click CaseSlot0");
-            Log("case clicked");
+            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15", "click PC", "click JobsLink");
+            string title = LocalizationManager.GetTranslation("Quests/PISTOL_BARREL");
+            UIInput.Click(Object.FindObjectsOfType<QuestListing>().First(l => l.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == title)).BtAccept.gameObject);
+            Do("wait 1", "click Yes");
+            Quest quest = Assert.Single(Quest.ACTIVE_QUESTS);
+            ItemGunCase gunCase = quest.mCase;
+            Assert.Equal(1500, Player.INSTANCE.Money);
+            // The new barrel, bought in the parts shop (what its order does).
+            ShippingTable.INSTANCE.PartsBought(new List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
+
+            Do("click LeavePC", "wait 1", "hold D", "wait 4.5", "release D", "hold S", "wait 1.5", "release S", "click " + gunCase.name, "wait 1");
+            Assert.Contains("Start work on Pistol barrel?", Host.Screen());
             Do("click Yes", "wait 5");
-            Log("case open " + quest.CurrentPhase);
+            Assert.Same(quest, Quest.CURRENT_QUEST);
+            Assert.Same(gunCase, ShippingTable.INSTANCE.CurrentCase);
+            Assert.Contains("Service Pistol\n  A steel-framed semi-automatic pistol.\n  Magazine size\n  7", Host.Screen());
+            Assert.Contains("Repair\n  Testing\n  Start the job\n  Pistol barrel\n  The barrel of my pistol is damaged.", Host.Screen());
+
             Do("click BoxWithParts", "click StartJob", "wait 3");
-            Log("start job " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Assert.Equal(Phase.Disassembly, quest.PhaseToDisplay);
             Do("click AssemblyTable", "wait 3");
-            Log("at table " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            foreach (string part in new[] { "magazine", "slide", "recoil_spring", "barrel" })
-                Hold(part + " mesh");
-            Log("stripped " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Do("wait 4");
-            Log("stripped+4 " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Hold("barrel mesh", 0.5f);
-            Do("click ConfirmReplacement", "wait 2");
-            Log("replaced " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Do("wait 4", "click SummaryButton", "wait 1");
-            Log("replaced+4 " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Do("click LeaveForNow", "wait 1", "click AssemblyTable", "wait 2", "click OilRag", "wait 3");
-            Log("rag " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Do("click barrel mesh", "wait 5");
-            Log("oiled " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
+            Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Barrel\n  Recoil Spring\n", Host.Screen());
+            foreach (string part in new[] { "magazine", "slide", "recoil_spring" })
+                Hold(part);
+            Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Barrel\n  Help", Host.Screen());
+            Hold("barrel");
+            // The damaged barrel, held on again, is replaced by the bought one; the parts summary closes the stripping.
+            Hold("barrel", 0.5f);
+            Do("click ConfirmReplacement", "wait 6", "click SummaryButton", "wait 1", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
             foreach (string part in new[] { "barrel", "recoil_spring", "slide", "magazine" })
-                Hold(part + " mesh");
-            Do("wait 4");
-            Log("assembled " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Do("click FinishWork", "wait 3");
-            Log("finished " + quest.CurrentPhase + " " + quest.PhaseToDisplay + " functional " + quest.mGun.IsFunctional + " " + Player.CURRENT_WORKSPACE);
-            Do("hold D", "wait 4", "release D", "click TestingTable", "wait 3");
-            Log("testing " + quest.CurrentPhase + " " + quest.PhaseToDisplay);
-            Do("click magazine mesh", "wait 2", "click slide mesh", "wait 1", "click frame mesh", "wait 1", "click grips mesh", "wait 1");
-            Do("click frame mesh", "wait 31", "click grips mesh", "wait 3");
-            Log("tested " + quest.CurrentPhase + " " + quest.PhaseToDisplay + " " + quest.mGun.TestingProgress());
-            Do("click FinishWork", "wait 3");
-            Log("test finished " + quest.CurrentPhase + " " + quest.PhaseToDisplay + " " + Player.CURRENT_WORKSPACE + " " + Player.INSTANCE.CarriedGun);
+                Hold(part);
+            Do("wait 4", "click FinishWork", "wait 3");
+            Assert.Equal(Phase.TestOperation, quest.PhaseToDisplay);
+
+            // Carried away untested, the gun is refused at the shipping table (the testing table alone takes it): not packed.
+            Do("hold D", "wait 2", "release D", "click ShippingTable", "wait 3");
+            Assert.Same(quest.mGun, Player.INSTANCE.CarriedGun);
+            Assert.Null(Player.CURRENT_WORKSPACE);
+            Assert.Equal(Phase.TestOperation, quest.PhaseToDisplay);
+            Do("hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh", "wait 2", "click slide mesh", "wait 1",
+                "click frame mesh", "wait 1", "click grips mesh", "wait 1", "click frame mesh", "wait 31", "click grips mesh", "wait 3", "click FinishWork", "wait 3");
+            Assert.Equal(Phase.Ending, quest.PhaseToDisplay);
+            Assert.Same(quest.mGun, Player.INSTANCE.CarriedGun);
+
+            // Packed at the shipping table, the case goes back to its place in the shipping area and the end window shows.
+            Do("click ShippingTable", "wait 7");
+            Assert.Equal(Phase.Ending, quest.CurrentPhase);
+            Assert.Null(Quest.CURRENT_QUEST);
+            Assert.Equal(GameObject.Find("CaseSlot0").transform.position, gunCase.transform.position);
+            Assert.Contains("Pistol barrel\n  Reward\n  300\n  Parts costs\n  0/200\n  Work done\n  Disassembly\n  Testing\n  Parts\n  Assembly\n  Oiling\n  Skills learnt", Host.Screen());
+            Do("key Mouse1", "wait 1");
+            Assert.Null(Player.CURRENT_WORKSPACE);
+
+            Do("click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
+            Assert.Equal(1800, Player.INSTANCE.Money);
+            Assert.Empty(Quest.ACTIVE_QUESTS);
+            Assert.Same(quest, Assert.Single(Quest.FINISHED_QUESTS));
+            Assert.False(gunCase);
+            Assert.Equal(1, Player.INSTANCE.ProgressionSubLevel);
+            // The contracts on offer expired with the finished one: a batch of the level's random contracts replaces them.
+            string[] pool = Player.INSTANCE.CurrentLevel.ContractsPool.Select(c => c.QuestPrefab.localizationKeyTitle).ToArray();
+            Assert.Equal(new[] { true, true, true }, Internetz.INSTANCE.AvailableQuests.Select(q => pool.Contains(q.localizationKeyTitle)));
+            Assert.Equal(1, Make.Get<int>(Quests.Mafia.INSTANCE, "QuestsFinishedSinceLastStep"));
+            SteamUserStats.GetStat("Earnings", out int earnings);
+            SteamUserStats.GetStat("QuestsFinished", out int finished);
+            Assert.Equal((300, 1), (earnings, finished));
         });
     }
 }

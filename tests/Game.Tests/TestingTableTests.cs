@@ -1,6 +1,7 @@
 // The testing table passes a sound gun through its tests (load, cock, trigger on Safe, fire, back to Safe) and fails
 // the test of a part in bad state; the customization table mounts an attachment from the inventory and takes it off;
 // the safe shelves owned guns after the confirm and gives one back; the presentation table shows a gun.
+using System.Linq;
 using Start;
 using UnityEngine;
 using Workspaces;
@@ -87,18 +88,19 @@ namespace Game.Tests
             Assert.Null(Player.INSTANCE.CarriedGun);
             Gun second = OwnedGun();
             Do("hold D", "wait 7", "release D", "click SafeDoor", "click Yes", "wait 1");
-            Assert.Equal(new[] { first, second }, Storage.INSTANCE.Guns);
+            // The prologue's tutorial puts the player's own shotgun in the safe too once two jobs are shelved.
+            Assert.Equal(new[] { first, second }, Storage.INSTANCE.Guns.Where(g => g.mTemplate == GameData.Pistol));
             Assert.Null(Quest.CURRENT_QUEST);
 
             // The owned guns come back to the safe when the game is loaded.
             Do("key F5", "key F9", "wait 15");
-            Assert.Equal(2, Storage.INSTANCE.Guns.Count);
-            first = Storage.INSTANCE.Guns[0];
+            Assert.Equal(2, Storage.INSTANCE.Guns.Count(g => g.mTemplate == GameData.Pistol));
+            first = Storage.INSTANCE.Guns.First(g => g.mTemplate == GameData.Pistol);
 
             Do("hold D", "wait 7", "release D", "click SafeDoor", "click SafeGunDetails", "wait 1");
             Assert.Contains("Service Pistol\n  A steel-framed semi-automatic pistol.", Host.Screen());
             Do("click CloseGunInfo", "click SelectSafeGun", "click TakeGunFromSafe", "wait 2");
-            Assert.NotSame(first, Assert.Single(Storage.INSTANCE.Guns));
+            Assert.NotSame(first, Assert.Single(Storage.INSTANCE.Guns, g => g.mTemplate == GameData.Pistol));
             Assert.Same(first, Player.INSTANCE.CarriedGun);
             Assert.Same(first.mQuest, Quest.CURRENT_QUEST);
         });

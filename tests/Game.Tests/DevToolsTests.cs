@@ -1,0 +1,76 @@
+// The developer tools: LeftCtrl+F11 then a typed word turns developer mode on only for iamdev; then F11 opens the
+// developer panel (AddMoney) and key 1 strips the gun on the assembly table; the mesh editor pushes a placed point of
+// its block in, undoes it, and saves and loads the mesh in its file under the data folder.
+using System.IO;
+using Start;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class DevToolsTests
+    {
+        private static void Do(params string[] lines)
+        {
+            foreach (string line in lines)
+                Assert.Equal("", Host.Execute(line));
+        }
+
+        private static void NewGame()
+        {
+            Host.Boot();
+            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
+        }
+
+        /// <summary>LeftCtrl+F11, then the word typed key by key.</summary>
+        private static void TypeDeveloperWord(string word)
+        {
+            Do("hold LeftControl", "key F11", "release LeftControl");
+            foreach (char c in word)
+                Do("key " + char.ToUpperInvariant(c));
+            Do("wait 1");
+        }
+
+        [Fact]
+        public void IamdevTurnsDeveloperModeOnThenKeyOneStripsTheGun() => Isolated.Run(() =>
+        {
+            NewGame();
+            TypeDeveloperWord("iamdex");
+            Do("key F11");
+            Assert.False(Settings.IS_DEVELOPER);
+            Assert.DoesNotContain("AddMoney", Host.Screen());
+            TypeDeveloperWord("iamdev");
+            Assert.True(Settings.IS_DEVELOPER);
+            Do("key F11", "click AddMoney");
+            Assert.Equal(2500, Player.INSTANCE.Money);
+            Do("key F11");
+
+            Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_CLEANUP"));
+            Do("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Assert.Equal(Phase.Disassembly, Quest.CURRENT_PHASE);
+            Do("key Alpha1", "wait 5");
+            // Stripped as far as the job needs (the grips stay on).
+            Assert.Equal(1f, Quest.CURRENT_GUN.DisassemblyProgress());
+            Assert.Contains(Quest.CURRENT_GUN.Configuration, p => !p.IsRootPart && p.mStatus == StatusOfPart.OnTable);
+            Assert.Equal(Phase.Procurement, Quest.CURRENT_PHASE);
+        });
+
+        [Fact]
+        public void TheMeshEditorPushesUndoesSavesAndLoads() => Isolated.Run(() =>
+        {
+            NewGame();
+            TypeDeveloperWord("iamdev");
+            Do("key F11", "click EditableBlock", "wait 1");
+            Mesh mesh = GameObject.Find("EditableBlock").GetComponent<MeshFilter>().mesh;
+            Vector3[] before = mesh.vertices;
+            Do("hold X", "wait 0.5", "release X", "key O", "wait 1");
+            Vector3[] pushed = mesh.vertices;
+            Assert.NotEqual(before, pushed);
+            Assert.True(File.Exists(Path.Combine(Application.dataPath, "MeshTools", "SavedMeshMods", "test_stock_01.xml")));
+            Do("hold Q", "wait 2", "release Q");
+            Assert.Equal(before, mesh.vertices);
+            Do("key P", "wait 1");
+            Assert.Equal(pushed, mesh.vertices);
+        });
+    }
+}
