@@ -2,7 +2,7 @@
 // broken one, with the new panel that the mail's delivery brings), the vise, the mill head whose animation mills the
 // block (the animator's Mill states end in the workspace's OnAnimationComplete), the block of steel or aluminium, its
 // half that is turned over on its lift, the milled part's clone and the tray that collects it; it makes a steel or an
-// aluminium part for its cost.
+// aluminium part for its cost, and modifies the shotgun's trigger group (the part's copy put in the vise and taken out).
 using System.Collections.Generic;
 using EPOOutline;
 using Helpers;
@@ -73,9 +73,20 @@ namespace Start
                 animator.AddEvent(state, 1f, "OnAnimationComplete");
             }
 
+            // The modification: the shotgun's trigger group, put in the vise (its clone's click event), milled lighter and taken out.
+            CNCPartModification lighten = Make.Go<CNCPartModification>("TriggerModification", t);
+            GameObject piece = Make.Go("TriggerInVise", lighten.transform, typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(Outlinable), typeof(EventOnClick), typeof(CNCOriginPart));
+            piece.transform.position = o + new Vector3(0f, 1.05f, 0.2f);
+            piece.layer = PartCloneLayer;
+            lighten.mIPC = lighten.originPart = Make.Set(piece.GetComponent<CNCOriginPart>(), "InteractMCollider", piece.GetComponent<MeshCollider>(), "InteractMOutline", piece.GetComponent<Outlinable>(),
+                "InteractMRenderer", piece.GetComponent<MeshRenderer>(), "InteractMFilter", piece.GetComponent<MeshFilter>(), "onClickEvent", piece.GetComponent<EventOnClick>());
+            Make.Set(lighten, "minLocator", back.MinLocator, "maxLocator", back.MaxLocator, "frontViseMin", front.MinLocator, "frontViseMax", front.MaxLocator,
+                "modifyPart", Make.Set(new ModifyPart { OriginalTemplate = GameData.PartTemplate(GameData.Shotgun, "trigger_group"), SwapForTemplate = GameData.ShotgunLightTrigger, WorkPiece = piece },
+                    "LocKeyName", "Workspace/L_CNC_MODIFY_TRIGGER", "LocKeyDescription", "Workspace/L_CNC_MODIFY_TRIGGER_DESC"));
+
             CNCPartsCollector tray = Element<CNCPartsCollector>(Fixture("CNCTray", t, o + new Vector3(-0.45f, 0.95f, -0.15f), 0.08f, HandleLayer, typeof(Outlinable)));
             MakePart Milling(Substance s, int cost) => Make.Set(new MakePart { mSubstance = s, ProductionCost = cost }, "LocKeyName", "Workspace/L_MACHINE_OPERATION_CREATE_PART");
-            Make.Set(cnc, "makePartData", new List<MakePart> { Milling(Substance.steel, 60), Milling(Substance.aluminium, 40) }, "partModifications", new List<CNCPartModification>(),
+            Make.Set(cnc, "makePartData", new List<MakePart> { Milling(Substance.steel, 60), Milling(Substance.aluminium, 40) }, "partModifications", new List<CNCPartModification> { lighten },
                 "mAnimatorCtrl", head.GetComponent<AnimateWorkspace>(), "MillingParticles", Sparks("MillingParticles", head.transform), "DustParticles", Sparks("MillingDust", head.transform),
                 "DoorsCtrl", panel.doorsButton, "ViseCtrl", vise, "mIPCCollider", mill.mIPC.InteractMCollider, "viseMovingBack", back, "viseMovingFront", front,
                 "PartsViseLocators", Make.Set(Make.Go<MachineLocators>("PartsViseLocators", t), "minLocator", back.MinLocator, "maxLocator", front.MinLocator),

@@ -1,7 +1,8 @@
 // The lathe (LatheOps): its bed, the headstock with the spindle, the chuck and the part's clone, the carriage with the
 // cross slide, the compound and the tool post holding the cutters, the tailstock, the handles that move them (click or
 // hold), the file, sandpaper and lapping tool on its tray; and its one fix: the pistol's dinged barrel crown, set in the
-// chuck, the cross slide fed, the crown cut, then filed by hand, step by step.
+// chuck, the cross slide fed, the crown cut, then filed by hand, step by step; and its one modification: the shotgun's
+// barrel threaded for chokes in the same steps, without the file.
 using System.Collections.Generic;
 using EPOOutline;
 using UnityEngine;
@@ -95,6 +96,12 @@ namespace Start
                 },
             };
             lathe.fixingOperations.Add(Make.Set(crown, "fixName", "Crown", "LocKeyName", "Workspace/L_LATHE_FIX_CROWN", "LocKeyDescription", "Workspace/L_LATHE_FIX_CROWN_DESC"));
+
+            // The modification: the shotgun's barrel threaded for chokes with the threading tool, in the fix's steps up to the cut's end.
+            ModifyPart choke = Make.Set(new ModifyPart { OriginalTemplate = GameData.PartTemplate(GameData.Shotgun, "barrel"), SwapForTemplate = GameData.ShotgunChokeBarrel },
+                "LocKeyName", "Workspace/L_LATHE_MODIFY_CHOKE", "LocKeyDescription", "Workspace/L_LATHE_MODIFY_CHOKE_DESC");
+            lathe.modificationOperations.Add(new LathePartModification { modifyPart = choke, opDetails = new OpDetails { PartTemplate = choke.OriginalTemplate },
+                knife = LatheKnifeType.barrelThreading, procedureSteps = crown.fixProcedureLoop.GetRange(0, 6) });
         }
     }
 }

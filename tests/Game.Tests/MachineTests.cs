@@ -1,7 +1,9 @@
 // The machines, each driven to the end of one job: the lathe recrowns a pistol's dinged barrel step by step; the CNC mill
 // refuses until its control panel is replaced (as the UnlockCNC letter's command has it delivered), then mills a new
-// trigger group for its cost; the woodworking machine makes a new forend (marker, template off, band saw, file,
-// sandpaper), its state surviving a save; the bench drill, with no job for a gun, shows its help and its switch works.
+// trigger group for its cost; both modify a shotgun for the sporting configuration that its client wants (the lathe
+// threads its barrel, the CNC mill lightens its trigger group); the woodworking machine makes a new forend (marker,
+// template off, band saw, file, sandpaper), its state surviving a save; the bench drill, with no job for a gun, shows its
+// help and its switch works.
 using System.Globalization;
 using System.Linq;
 using Start;
@@ -31,8 +33,9 @@ namespace Game.Tests
                     Run("hold " + key, "wait " + (Mathf.Abs(distance) - 0.07f).ToString(CultureInfo.InvariantCulture), "release " + key, "wait 1");
         }
 
-        /// <summary>A new game; with a contract: taken on the job board, its case unpacked, the job started and the gun
-        /// stripped at the assembly table of the parts named (each held), the table left for now.</summary>
+        /// <summary>A new game; with a contract: taken on the job board, its case unpacked, the job started, the configuration
+        /// that the client wants mounted, the gun stripped at the assembly table of the parts named (each held), the table
+        /// left for now.</summary>
         private static Quest NewGame(string contract = null, params string[] strip)
         {
             Host.Boot();
@@ -46,9 +49,16 @@ namespace Game.Tests
             Run("click Yes", "click LeavePC", "wait 1");
             Walk(2f, 0f);
             Run("click " + q.mCase.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            if (q.DesiredSubConfigIndex > 0)
+            {
+                string config = q.mGun.mTemplate.Configurations[q.DesiredSubConfigIndex].Name;
+                GunConfigurationSelectionButton wanted = Object.FindObjectsOfType<GunConfigurationSelectionButton>().Single(b => b.transform.Find("Name").GetComponent<TMP_Text>().text == config);
+                Assert.True(UnityEngine.EventSystems.UIInput.Click(wanted.transform.Find("SelectConfiguration").gameObject));
+                Run("click MountConfiguration", "wait 1");
+            }
             foreach (string part in strip)
                 Run("click " + part + " mesh", "hold Mouse0", "wait 3", "release Mouse0", "wait 2");
-            Assert.Equal(Phase.Procurement, q.CurrentPhase);
+            Assert.Equal(q.DesiredSubConfigIndex > 0 ? Phase.RemoveModify : Phase.Procurement, q.CurrentPhase);
             Run("click LeaveForNow", "wait 2");
             return q;
         }
@@ -104,6 +114,30 @@ namespace Game.Tests
             Assert.Same(made, trigger.mInfo);
             Assert.False(trigger.IsBroken);
             Assert.Equal(Surface.Rough, made.mSurface);
+        });
+
+        [Fact]
+        public void LatheAndCNCModifyTheShotgunForItsSportingConfiguration() => Isolated.Run(() =>
+        {
+            Quest q = NewGame("SHOTGUN_SPORTING", "magazine_cap", "barrel", "trigger_group");
+            Part barrel = q.mGun.GetPartByName("barrel"), trigger = q.mGun.GetPartByName("trigger_group");
+            int money = Player.INSTANCE.Money;
+            Walk(-2.5f, -3f);
+            Steps("Lathe", "SelectOperation", "ApronWheel", "LathePiece", "ChuckKey", "SpindleLever", "CrossFeed|", "wait 2", "SpindleLever", "ChuckKey", "LathePiece");
+            Assert.Same(GameData.ShotgunChokeBarrel, barrel.mTemplate);
+            Assert.False(barrel.NeedsModification);
+            Assert.Equal(Phase.RemoveModify, q.CurrentPhase);
+
+            Walk(0f, -3f);
+            Quests.Mail.MAIL_COMMANDS["UnlockCNC"].Invoke(0);
+            Steps("wait 1", "NewCNCPanel", "BrokenCNCPanel", "CNC", "SelectOperation", "CNCDoorButton", "CNCVise", "TriggerInVise", "CNCVise", "CNCDoorButton",
+                "CNCPanel", "wait 5", "CNCDoorButton", "CNCVise", "TriggerInVise");
+            Assert.Same(GameData.ShotgunLightTrigger, trigger.mTemplate);
+            Assert.True(trigger.mMesh.mRenderer.enabled);
+            // The gun is in its new configuration (no money taken for the modifications), the job on to its maintenance.
+            Assert.Equal(1, q.mGun.CurrentConfig);
+            Assert.Equal(Phase.Maintenance, q.CurrentPhase);
+            Assert.Equal(money, Player.INSTANCE.Money);
         });
 
         [Fact]
