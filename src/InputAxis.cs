@@ -111,6 +111,14 @@ public class InputAxis : ScriptableObject {
         slots.Add(RedefinableSlot.Negative1, Negative1);
         slots.Add(RedefinableSlot.Negative2, Negative2);
 
+        // Each slot's key is kept in PlayerPrefs, so a rebinding survives a restart.
+        foreach (KeyValuePair<RedefinableSlot, InputMethod> slot in slots) {
+            InputMethod method = slot.Value;
+            Settings.KeyWrapper kept = new Settings.KeyWrapper($"Input_{ID}_{SlotString(slot.Key)}", method.Key);
+            if (kept.GetValue() != method.Key) method.SetKey(kept.GetValue());
+            method.Subscribe(m => { if (m.IsKey) kept.SetValue(m.Key); });
+        }
+
         UpdateParams();
     }
 

@@ -1,5 +1,6 @@
 // The main menu's jobs: profiles created (a short name refused), kept and removed; settings applied, kept across a
-// restart and restored; the create window's name rules; key rebinding with a key in use; the credits' link and the exit.
+// restart and restored; the create window's name rules; key rebinding with a key in use, kept across a restart; the
+// credits' link and the exit.
 using System;
 using System.IO;
 using Start;
@@ -136,9 +137,9 @@ namespace Game.Tests
         });
 
         /// <summary>A key already in use is flagged with the binding that holds it and still taken; a free one closes
-        /// the window.</summary>
+        /// the window; the binding is kept across a restart.</summary>
         [Fact]
-        public void KeyRebindingFlagsAKeyInUse() => Isolated.Run(() =>
+        public void KeyRebindingFlagsAKeyInUse() => Restarts(() =>
         {
             Host.Boot();
             Run("wait 15", "click Settings", "click Controls", "wait 0.1", "click Reload 1", "key Space");
@@ -148,6 +149,11 @@ namespace Game.Tests
             Assert.Contains("  Reload\n  K\n  Aim\n", Screen());
             Assert.DoesNotContain("already in use", Screen());
             Assert.Equal(KeyCode.K, InputAxis.GET(RedefinableID.Reload).Positive1.Key);
+        }, () =>
+        {
+            Host.Boot();
+            Run("wait 15", "click Settings", "click Controls", "wait 0.1");
+            Assert.Contains("  Reload\n  K\n  Aim\n", Screen());
         });
 
         [Fact]
