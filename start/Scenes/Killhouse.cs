@@ -7,7 +7,6 @@ using Controllers;
 using Helpers;
 using Shooting;
 using UnityEngine;
-using UnityEngine.UI;
 using UserInterface;
 
 namespace Start
@@ -63,15 +62,8 @@ namespace Start
 
             KillhouseTypeSelectionWindow window = Make.Get<KillhouseTypeSelectionWindow>(Object.FindObjectOfType<ShootingRangeUI>(), "killhouseTypeSelectionWindow");
             Make.Text("Title", window.transform, "GAME_UI/L_SELECT_GAME_MODE");
-            KillhouseTypeSelectionButton[] buttons = new KillhouseTypeSelectionButton[2];
-            for (int i = 0; i < buttons.Length; i++)
-            {
-                Button button = Make.Button(i == 0 ? "KillhouseRandom" : "KillhouseStatic", window.transform, i == 0 ? "CQB/B_RANDOM_TARGETS" : "CQB/B_STATIC_TARGETS");
-                buttons[i] = Make.Set(button.gameObject.AddComponent<KillhouseTypeSelectionButton>(), "mode", i == 0 ? KillhouseMode.RandomCivilsAndTargets : KillhouseMode.StaticCivilsAndTargets,
-                    "button", button, "buttonOutline", Make.UI<Image>("Outline", button.transform));
-                button.onClick.AddListener(buttons[i].SelectMode);
-            }
-            Make.Set(window, "selectionButtons", buttons);
+            Make.Set(window, "selectionButtons", ModeButtons<KillhouseTypeSelectionButton>(window.transform, b => b.SelectMode,
+                ("KillhouseRandom", "CQB/B_RANDOM_TARGETS", KillhouseMode.RandomCivilsAndTargets), ("KillhouseStatic", "CQB/B_STATIC_TARGETS", KillhouseMode.StaticCivilsAndTargets)));
             Make.Button("LeaveKillhouse", window.transform, "GAME_UI/L_LEAVE_TABLE", window.LeaveKillhouse);
         }
     }

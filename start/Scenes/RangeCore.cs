@@ -44,30 +44,8 @@ namespace Start
             Make.Set(button.AddComponent(typeof(Player).Assembly.GetType("Shooting.RangeButton")), "Targets", new List<FoldableTarget> { target },
                 "mOutline", button.GetComponent<Outlinable>());
 
-            HitDecals decals = Make.Go<HitDecals>("HitDecals");
-            decals.DecalsParent = decals.transform;
-            decals.BaseDecalScale = decals.pelletDecalScale = new Vector3(0.02f, 0.02f, 0.02f);
-            GameObject splash = Make.Prefab("Splash", typeof(ParticleSystem)), mark = Make.Prefab("Bullet hole", typeof(MeshRenderer));
-            foreach (FieldInfo f in typeof(HitDecals).GetFields())
-                if (f.FieldType == typeof(GameObject) || f.FieldType == typeof(GameObject[]))
-                    f.SetValue(decals, f.FieldType == typeof(GameObject) ? splash : new[] { mark });
-
-            // The pickup that drives back: a post with the trunk, and the drawer that a click sends to the workshop.
-            GameObject truck = Make.Go("Pickup", null, typeof(Outlinable), typeof(ShootingRangePickup));
-            truck.transform.position = new Vector3(-2f, 0.8f, 1f);
-            ShootingRangePickup pickup = truck.GetComponent<ShootingRangePickup>();
-            pickup.cameraPosition = pickup.cameraFocus = pickup.goalSpritePosition = truck.transform;
-            pickup.shootingRangePostIcon = pickup.shootingRangePostImage = GameData.BlankSprite;
-            Make.Set(pickup, "outline", truck.GetComponent<Outlinable>(), "instantTrunkOpener", TrunkOpener(truck.transform),
-                "locationsLoadingData", Locations(LocationScene.shootingRange), "onCursorOverInfoKey", "GAME_UI/L_CURSOR_HINT_TRUCK_AVAILABLE",
-                "shootingRangePostNameLocalizationKey", "ShootingRange/PICKUP", "shootingRangePostDescriptionLocalizationKey", "ShootingRange/PICKUP_DESC");
-            Block("Body", truck.transform, "Metal", new Vector3(-2f, 0.8f, 1f), new Vector3(1.8f, 1.6f, 1.6f)).layer = 15;
-            GameObject drawer = Block("PickupDrawer", truck.transform, "Metal", new Vector3(-1.2f, 1f, 1f), new Vector3(0.4f, 0.2f, 0.4f));
-            drawer.layer = 10;
-            drawer.AddComponent<Outlinable>();
-            PickupGunDrower drower = drawer.AddComponent<PickupGunDrower>();
-            drower.NameKey = "ShootingRange/PICKUP";
-            Make.Set(drower, "onCursorOverInfoPickUpKey", "ShootingRange/L_CURSOR_HINT_GO_TO_WORKSHOP");
+            BulletMarks();
+            RangePickup(new Vector3(-2f, 0.8f, 1f), LocationScene.shootingRange);
 
             GameObject table = Block("CustomizationTable", null, "Wood", new Vector3(3f, 0.5f, 0f), new Vector3(1.5f, 1f, 0.8f));
             table.layer = 10;
@@ -154,6 +132,38 @@ namespace Start
             if (tag != null)
                 go.tag = tag;
             return go;
+        }
+
+        /// <summary>The bullet marks: a blank splash and hole for every kind of surface.</summary>
+        private static void BulletMarks()
+        {
+            HitDecals decals = Make.Go<HitDecals>("HitDecals");
+            decals.DecalsParent = decals.transform;
+            decals.BaseDecalScale = decals.pelletDecalScale = new Vector3(0.02f, 0.02f, 0.02f);
+            GameObject splash = Make.Prefab("Splash", typeof(ParticleSystem)), mark = Make.Prefab("Bullet hole", typeof(MeshRenderer));
+            foreach (FieldInfo f in typeof(HitDecals).GetFields())
+                if (f.FieldType == typeof(GameObject) || f.FieldType == typeof(GameObject[]))
+                    f.SetValue(decals, f.FieldType == typeof(GameObject) ? splash : new[] { mark });
+        }
+
+        /// <summary>The pickup that drives back from a range: a post with the trunk, and the drawer beside it that a click
+        /// sends to the workshop.</summary>
+        private static void RangePickup(Vector3 at, LocationScene here)
+        {
+            GameObject truck = Make.Go("Pickup", null, typeof(Outlinable), typeof(ShootingRangePickup));
+            truck.transform.position = at;
+            ShootingRangePickup pickup = truck.GetComponent<ShootingRangePickup>();
+            pickup.cameraPosition = pickup.cameraFocus = pickup.goalSpritePosition = truck.transform;
+            pickup.shootingRangePostIcon = pickup.shootingRangePostImage = GameData.BlankSprite;
+            Make.Set(pickup, "outline", truck.GetComponent<Outlinable>(), "instantTrunkOpener", TrunkOpener(truck.transform),
+                "locationsLoadingData", Locations(here), "onCursorOverInfoKey", "GAME_UI/L_CURSOR_HINT_TRUCK_AVAILABLE",
+                "shootingRangePostNameLocalizationKey", "ShootingRange/PICKUP", "shootingRangePostDescriptionLocalizationKey", "ShootingRange/PICKUP_DESC");
+            Block("Body", truck.transform, "Metal", at, new Vector3(1.8f, 1.6f, 1.6f)).layer = 15;
+            GameObject drawer = Block("PickupDrawer", truck.transform, "Metal", at + new Vector3(0.8f, 0.2f, 0f), new Vector3(0.4f, 0.2f, 0.4f));
+            drawer.layer = 10;
+            drawer.AddComponent<Outlinable>();
+            drawer.AddComponent<PickupGunDrower>().NameKey = "ShootingRange/PICKUP";
+            Make.Set(drawer.GetComponent<PickupGunDrower>(), "onCursorOverInfoPickUpKey", "ShootingRange/L_CURSOR_HINT_GO_TO_WORKSHOP");
         }
 
         /// <summary>The truck's trunk: its animator's Open parameter follows the trunk.</summary>

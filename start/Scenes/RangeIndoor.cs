@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using Controllers;
 using Shooting;
 using UnityEngine;
-using UnityEngine.UI;
 using UserInterface;
 
 namespace Start
@@ -36,15 +35,8 @@ namespace Start
 
             IndoorShootingTypeSelectionWindow window = Make.Get<IndoorShootingTypeSelectionWindow>(Object.FindObjectOfType<ShootingRangeUI>(), "indoorShootingTypeSelectionWindow");
             Make.Text("Title", window.transform, "GAME_UI/L_SELECT_GAME_MODE");
-            IndoorTypeSelectionButton[] buttons = new IndoorTypeSelectionButton[2];
-            for (int i = 0; i < buttons.Length; i++)
-            {
-                Button button = Make.Button(i == 0 ? "IndoorOneMinute" : "IndoorShootAllTargets", window.transform, i == 0 ? "CQB/B_ONE_MINUTE" : "CQB/B_SHOOT_ALL_TARGETS");
-                buttons[i] = Make.Set(button.gameObject.AddComponent<IndoorTypeSelectionButton>(), "mode", i == 0 ? IndoorShootingMode.OneMinute : IndoorShootingMode.ShootAllTargets,
-                    "button", button, "buttonOutline", Make.UI<Image>("Outline", button.transform));
-                button.onClick.AddListener(buttons[i].SelectMode);
-            }
-            Make.Set(window, "selectionButtons", buttons);
+            Make.Set(window, "selectionButtons", ModeButtons<IndoorTypeSelectionButton>(window.transform, b => b.SelectMode,
+                ("IndoorOneMinute", "CQB/B_ONE_MINUTE", IndoorShootingMode.OneMinute), ("IndoorShootAllTargets", "CQB/B_SHOOT_ALL_TARGETS", IndoorShootingMode.ShootAllTargets)));
             Make.Button("LeaveIndoor", window.transform, "GAME_UI/L_LEAVE_TABLE", window.LeaveIndoorShooting);
         }
 

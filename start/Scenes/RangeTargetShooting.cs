@@ -4,10 +4,12 @@
 // sharpshooter's), the zones whose leaving warns and then ends the game (TargetShootingArea), the game
 // (TargetShootingGameController), and the range UI's windows that the games share (the info window that opens and
 // ends each game, the timer) and this game's selection window.
+using System;
 using System.Collections.Generic;
 using Controllers;
 using EPOOutline;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using UserInterface;
 
@@ -85,6 +87,19 @@ namespace Start
                 toggles.Add(toggle);
             }
             return group;
+        }
+
+        /// <summary>A game's mode buttons (name, label term, mode), each with its outline, its click selecting its mode.</summary>
+        private static T[] ModeButtons<T>(Transform window, Func<T, UnityAction> select, params (string name, string label, object mode)[] modes) where T : Component
+        {
+            T[] buttons = new T[modes.Length];
+            for (int i = 0; i < modes.Length; i++)
+            {
+                Button button = Make.Button(modes[i].name, window, modes[i].label);
+                buttons[i] = Make.Set(button.gameObject.AddComponent<T>(), "mode", modes[i].mode, "button", button, "buttonOutline", Make.UI<Image>("Outline", button.transform));
+                button.onClick.AddListener(select(buttons[i]));
+            }
+            return buttons;
         }
 
         /// <summary>The guns at hand, a toggle each (Gun1, Gun2... in the order of the range's guns), one on at a time.</summary>

@@ -9,23 +9,18 @@ using UnityEngine.EventSystems;
 using UserInterface;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class AssemblyTests
     {
-        private static void Do(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
-        }
-
         /// <summary>Holds the left button on a world object as a player does (the cursor on its collider), then waits.</summary>
         private static void Hold(string name, float wait = 2f)
         {
             Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(name).GetComponent<Collider>().bounds.center);
             Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
-            Do("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
+            Run("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
         }
 
         private static Part Part(Gun gun, string id) => gun.GetPartByTemplate(Template.GET_BY_ID("pistol", id));
@@ -34,22 +29,22 @@ namespace Game.Tests
         public void AGunIsStrippedRepairedOiledAndReassembled() => Isolated.Run(() =>
         {
             Host.Boot();
-            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
+            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
             // Taken on the PC (what its confirm does) with a new barrel bought in the parts shop (what its checkout does).
             Quest quest = Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_OVERHAUL");
             Internetz.INSTANCE.PlayerTookQuest(quest);
             ShippingTable.INSTANCE.PartsBought(new List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
             Gun gun = quest.mGun;
-            Do("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click BoxWithParts", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Run("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click BoxWithParts", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             GunConfigurationSelectionButton slim = Object.FindObjectsOfType<GunConfigurationSelectionButton>().Single(b => b.transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text == "Slim");
             Assert.True(UIInput.Click(slim.transform.Find("SelectConfiguration").gameObject));
-            Do("click MountConfiguration", "wait 1");
+            Run("click MountConfiguration", "wait 1");
 
             // The slide can't come off before the magazine: the press is refused and the magazine is shown as the part to take first.
             Hold("slide mesh", 0f);
             Assert.Equal(StatusOfPart.Assembled, Part(gun, "slide").mStatus);
             Assert.Equal(EPOOutline.Outlinable.OutlineType.outlinePartActive, Part(gun, "magazine").mMesh.mOutlinable.CurrentOutlineType);
-            Do("wait 1");
+            Run("wait 1");
             Hold("magazine mesh");
             Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Slide\n  Barrel\n  Recoil Spring\n  Grips", Host.Screen());
             Hold("slide mesh");
@@ -64,19 +59,19 @@ namespace Game.Tests
             // The damaged barrel is replaced by the bought one, which is oiled with the rag (after the table is left and re-entered).
             Hold("barrel mesh", 0.5f);
             Assert.Contains("Barrel\n  A part of the gun.\n  Broken\n  Replace it with a new part.", Host.Screen());
-            Do("click ConfirmReplacement", "wait 2", "click LeaveForNow", "wait 1", "click AssemblyTable", "wait 2", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
+            Run("click ConfirmReplacement", "wait 2", "click LeaveForNow", "wait 1", "click AssemblyTable", "wait 2", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
             Assert.Equal(Phase.Assembly, quest.CurrentPhase);
             Assert.True(Part(gun, "barrel").IsGood && Part(gun, "barrel").IsOiled);
 
             Hold("slide mesh");
             Hold("barrel mesh");
-            Do("key Z", "wait 1");
+            Run("key Z", "wait 1");
             Assert.Equal(StatusOfPart.OnTable, Part(gun, "barrel").mStatus);
             foreach (string part in new[] { "barrel", "recoil_spring", "magazine" })
                 Hold(part + " mesh");
-            Do("wait 4");
+            Run("wait 4");
             Assert.Contains("Press Finish and take the gun.", Host.Screen());
-            Do("click FinishWork", "wait 3");
+            Run("click FinishWork", "wait 3");
 
             Assert.True(gun.IsFunctional);
             Assert.Equal(1, gun.CurrentConfig);

@@ -14,23 +14,18 @@ using UnityEngine.EventSystems;
 using UserInterface;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class ContractTests
     {
-        private static void Do(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
-        }
-
         /// <summary>Holds the left button on a part of the gun until its work is done.</summary>
         private static void Hold(string part, float wait = 2f)
         {
             Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(part + " mesh").GetComponent<Collider>().bounds.center);
             Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
-            Do("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
+            Run("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
         }
 
         [Fact]
@@ -38,27 +33,27 @@ namespace Game.Tests
         {
             System.Environment.SetEnvironmentVariable("GAME_STEAM", "1");
             Host.Boot();
-            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15", "click PC", "click JobsLink");
+            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15", "click PC", "click JobsLink");
             string title = LocalizationManager.GetTranslation("Quests/PISTOL_BARREL");
             UIInput.Click(Object.FindObjectsOfType<QuestListing>().First(l => l.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == title)).BtAccept.gameObject);
-            Do("wait 1", "click Yes");
+            Run("wait 1", "click Yes");
             Quest quest = Assert.Single(Quest.ACTIVE_QUESTS);
             ItemGunCase gunCase = quest.mCase;
             Assert.Equal(1500, Player.INSTANCE.Money);
             // The new barrel, bought in the parts shop (what its order does).
             ShippingTable.INSTANCE.PartsBought(new List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
 
-            Do("click LeavePC", "wait 1", "hold D", "wait 4.5", "release D", "hold S", "wait 1.5", "release S", "click " + gunCase.name, "wait 1");
+            Run("click LeavePC", "wait 1", "hold D", "wait 4.5", "release D", "hold S", "wait 1.5", "release S", "click " + gunCase.name, "wait 1");
             Assert.Contains("Start work on Pistol barrel?", Host.Screen());
-            Do("click Yes", "wait 5");
+            Run("click Yes", "wait 5");
             Assert.Same(quest, Quest.CURRENT_QUEST);
             Assert.Same(gunCase, ShippingTable.INSTANCE.CurrentCase);
             Assert.Contains("Service Pistol\n  A steel-framed semi-automatic pistol.\n  Magazine size\n  7", Host.Screen());
             Assert.Contains("Repair\n  Testing\n  Start the job\n  Pistol barrel\n  The barrel of my pistol is damaged.", Host.Screen());
 
-            Do("click BoxWithParts", "click StartJob", "wait 3");
+            Run("click BoxWithParts", "click StartJob", "wait 3");
             Assert.Equal(Phase.Disassembly, quest.PhaseToDisplay);
-            Do("click AssemblyTable", "wait 3");
+            Run("click AssemblyTable", "wait 3");
             Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Barrel\n  Recoil Spring\n", Host.Screen());
             foreach (string part in new[] { "magazine", "slide", "recoil_spring" })
                 Hold(part);
@@ -66,32 +61,32 @@ namespace Game.Tests
             Hold("barrel");
             // The damaged barrel, held on again, is replaced by the bought one; the parts summary closes the stripping.
             Hold("barrel", 0.5f);
-            Do("click ConfirmReplacement", "wait 6", "click SummaryButton", "wait 1", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
+            Run("click ConfirmReplacement", "wait 6", "click SummaryButton", "wait 1", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
             foreach (string part in new[] { "barrel", "recoil_spring", "slide", "magazine" })
                 Hold(part);
-            Do("wait 4", "click FinishWork", "wait 3");
+            Run("wait 4", "click FinishWork", "wait 3");
             Assert.Equal(Phase.TestOperation, quest.PhaseToDisplay);
 
             // Carried away untested, the gun is refused at the shipping table (the testing table alone takes it): not packed.
-            Do("hold D", "wait 2", "release D", "click ShippingTable", "wait 3");
+            Run("hold D", "wait 2", "release D", "click ShippingTable", "wait 3");
             Assert.Same(quest.mGun, Player.INSTANCE.CarriedGun);
             Assert.Null(Player.CURRENT_WORKSPACE);
             Assert.Equal(Phase.TestOperation, quest.PhaseToDisplay);
-            Do("hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh", "wait 2", "click slide mesh", "wait 1",
+            Run("hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh", "wait 2", "click slide mesh", "wait 1",
                 "click frame mesh", "wait 1", "click grips mesh", "wait 1", "click frame mesh", "wait 31", "click grips mesh", "wait 3", "click FinishWork", "wait 3");
             Assert.Equal(Phase.Ending, quest.PhaseToDisplay);
             Assert.Same(quest.mGun, Player.INSTANCE.CarriedGun);
 
             // Packed at the shipping table, the case goes back to its place in the shipping area and the end window shows.
-            Do("click ShippingTable", "wait 7");
+            Run("click ShippingTable", "wait 7");
             Assert.Equal(Phase.Ending, quest.CurrentPhase);
             Assert.Null(Quest.CURRENT_QUEST);
             Assert.Equal(GameObject.Find("CaseSlot0").transform.position, gunCase.transform.position);
             Assert.Contains("Pistol barrel\n  Reward\n  300\n  Parts costs\n  0/200\n  Work done\n  Disassembly\n  Testing\n  Parts\n  Assembly\n  Oiling\n  Skills learnt", Host.Screen());
-            Do("key Mouse1", "wait 1");
+            Run("key Mouse1", "wait 1");
             Assert.Null(Player.CURRENT_WORKSPACE);
 
-            Do("click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
+            Run("click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
             Assert.Equal(1800, Player.INSTANCE.Money);
             Assert.Empty(Quest.ACTIVE_QUESTS);
             Assert.Same(quest, Assert.Single(Quest.FINISHED_QUESTS));

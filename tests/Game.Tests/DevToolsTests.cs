@@ -5,30 +5,25 @@ using System.IO;
 using Start;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class DevToolsTests
     {
-        private static void Do(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
-        }
-
         private static void NewGame()
         {
             Host.Boot();
-            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
+            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
         }
 
         /// <summary>LeftCtrl+F11, then the word typed key by key.</summary>
         private static void TypeDeveloperWord(string word)
         {
-            Do("hold LeftControl", "key F11", "release LeftControl");
+            Run("hold LeftControl", "key F11", "release LeftControl");
             foreach (char c in word)
-                Do("key " + char.ToUpperInvariant(c));
-            Do("wait 1");
+                Run("key " + char.ToUpperInvariant(c));
+            Run("wait 1");
         }
 
         [Fact]
@@ -36,19 +31,19 @@ namespace Game.Tests
         {
             NewGame();
             TypeDeveloperWord("iamdex");
-            Do("key F11");
+            Run("key F11");
             Assert.False(Settings.IS_DEVELOPER);
             Assert.DoesNotContain("AddMoney", Host.Screen());
             TypeDeveloperWord("iamdev");
             Assert.True(Settings.IS_DEVELOPER);
-            Do("key F11", "click AddMoney");
+            Run("key F11", "click AddMoney");
             Assert.Equal(2500, Player.INSTANCE.Money);
-            Do("key F11");
+            Run("key F11");
 
             Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_CLEANUP"));
-            Do("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Run("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             Assert.Equal(Phase.Disassembly, Quest.CURRENT_PHASE);
-            Do("key Alpha1", "wait 5");
+            Run("key Alpha1", "wait 5");
             // Stripped as far as the job needs (the grips stay on).
             Assert.Equal(1f, Quest.CURRENT_GUN.DisassemblyProgress());
             Assert.Contains(Quest.CURRENT_GUN.Configuration, p => !p.IsRootPart && p.mStatus == StatusOfPart.OnTable);
@@ -60,16 +55,16 @@ namespace Game.Tests
         {
             NewGame();
             TypeDeveloperWord("iamdev");
-            Do("key F11", "click EditableBlock", "wait 1");
+            Run("key F11", "click EditableBlock", "wait 1");
             Mesh mesh = GameObject.Find("EditableBlock").GetComponent<MeshFilter>().mesh;
             Vector3[] before = mesh.vertices;
-            Do("hold X", "wait 0.5", "release X", "key O", "wait 1");
+            Run("hold X", "wait 0.5", "release X", "key O", "wait 1");
             Vector3[] pushed = mesh.vertices;
             Assert.NotEqual(before, pushed);
             Assert.True(File.Exists(Path.Combine(Application.dataPath, "MeshTools", "SavedMeshMods", "test_stock_01.xml")));
-            Do("hold Q", "wait 2", "release Q");
+            Run("hold Q", "wait 2", "release Q");
             Assert.Equal(before, mesh.vertices);
-            Do("key P", "wait 1");
+            Run("key P", "wait 1");
             Assert.Equal(pushed, mesh.vertices);
         });
     }

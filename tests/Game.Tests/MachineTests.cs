@@ -12,17 +12,12 @@ using UnityEngine;
 using UserInterface;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class MachineTests
     {
-        private static void Run(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
-        }
-
         /// <summary>Walks (forward or back, then sideways, as the player faces) to stand at x, z.</summary>
         private static void Walk(float x, float z)
         {

@@ -10,19 +10,13 @@ using UnityEngine.EventSystems;
 using UnityEngine.Rendering.PostProcessing;
 using UserInterface;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class MainMenuTests
     {
         private static string Screen() => Host.Screen().Replace("\r", "");
-
-        /// <summary>Carries out the commands, each of which must find what it names.</summary>
-        private static void Run(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
-        }
 
         /// <summary>Runs the bodies one after another over the same data, as restarts of the program.</summary>
         private static void Restarts(params Action[] bodies)

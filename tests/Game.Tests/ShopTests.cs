@@ -5,6 +5,7 @@ using System.Linq;
 using Start;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
@@ -15,12 +16,6 @@ namespace Game.Tests
             Host.Boot();
             foreach (string line in new[] { "wait 15", "click NewGame", "type ProfileName Tester", "wait 15" })
                 Host.Execute(line);
-        }
-
-        private static void Run(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
         }
 
         private static int Price(string gun, string part) => Template.GET_BY_ID(gun, part).Price;

@@ -8,24 +8,19 @@ using UnityEngine;
 using UnityEngine.Video;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class TutorialTests
     {
-        private static void Do(params string[] lines)
-        {
-            foreach (string line in lines)
-                Assert.Equal("", Host.Execute(line));
-        }
-
         /// <summary>A new game: the main menu's New Game, then the profile (a new one named, or one picked), after the lines.</summary>
         private static void NewGame(string profile, params string[] beforeNewGame)
         {
             Host.Boot();
-            Do("wait 15");
-            Do(beforeNewGame);
-            Do("click NewGame", profile, "wait 15");
+            Run("wait 15");
+            Run(beforeNewGame);
+            Run("click NewGame", profile, "wait 15");
         }
 
         [Fact]
@@ -33,16 +28,16 @@ namespace Game.Tests
         {
             NewGame("type ProfileName Tester");
             Assert.Contains("Welcome to your workshop! Take a look around first.", Host.Screen());
-            Do("click Ok", "wait 1");
+            Run("click Ok", "wait 1");
             Assert.Contains("Take a tour of the workshop\n  Click each marked place to see what it is for.", Host.Screen());
             // Only the tour's places answer until the tour is over: the shipping table shows no description.
-            Do("click ShippingTable", "wait 1");
+            Run("click ShippingTable", "wait 1");
             Assert.DoesNotContain("Bring a gun here first", Host.Screen());
-            Do("click TourPC", "click TourAssemblyTable", "click TourCleaning", "click TourPaintingTable", "wait 1");
+            Run("click TourPC", "click TourAssemblyTable", "click TourCleaning", "click TourPaintingTable", "wait 1");
             Assert.Contains("A client has sent you a job. Go to the PC and take it.", Host.Screen());
-            Do("click Ok", "click PC", "wait 1");
+            Run("click Ok", "click PC", "wait 1");
             Assert.Contains("Your first contract: a service pistol that needs cleaning and a new part.", Host.Screen());
-            Do("click TakeTutorialJob", "wait 2");
+            Run("click TakeTutorialJob", "wait 2");
             Quest quest = Assert.Single(Quest.ACTIVE_QUESTS);
             Assert.Equal("Quests/TUTORIAL_FIRST", quest.localizationKeyTitle);
             Assert.Contains("Open the gun case", Host.Screen());
@@ -65,7 +60,7 @@ namespace Game.Tests
         {
             NewGame(profile);
             Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_CLEANUP"));
-            Do("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Run("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             Assert.Equal(Phase.Disassembly, Quest.CURRENT_PHASE);
         }
 
@@ -81,9 +76,9 @@ namespace Game.Tests
                 {
                     ToTheAssemblyTable("type ProfileName Tester");
                     Assert.Contains(AssemblyTutorial + "\n  Next\n  Close", Host.Screen());
-                    Do("click NextStep");
+                    Run("click NextStep");
                     Assert.Contains("The job's goals for this gun.", Host.Screen());
-                    Do("click CloseTutorial");
+                    Run("click CloseTutorial");
                     Assert.DoesNotContain("The job's goals for this gun.", Host.Screen());
                 }, dir);
                 Isolated.Run(() =>
@@ -102,17 +97,17 @@ namespace Game.Tests
         public void TheHelpKeyOpensTheWorkshopsPages() => Isolated.Run(() =>
         {
             NewGame("type ProfileName Tester");
-            Do("key H", "wait 1");
+            Run("key H", "wait 1");
             string screen = Host.Screen();
             Assert.Contains("Your workshop: take contracts on the PC", screen);
             Assert.DoesNotContain("Welcome to your workshop!", screen);
             // The assembly tutorial's page is skipped away from the assembly table.
-            Do("click HelpRight", "wait 1");
+            Run("click HelpRight", "wait 1");
             Assert.Contains("How to strip a gun", Host.Screen());
             VideoPlayer video = Object.FindObjectOfType<VideoPlayer>();
             Assert.Same(Resources.Load<VideoClip>("Help/Videos/Workshop"), video.clip);
             Assert.True(video.isPlaying);
-            Do("key H", "wait 1");
+            Run("key H", "wait 1");
             Assert.DoesNotContain("How to strip a gun", Host.Screen());
             Assert.Contains("Welcome to your workshop!", Host.Screen());
         });
