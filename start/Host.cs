@@ -114,43 +114,55 @@ namespace Start
         }
 
         /// <summary>Clicks a UI element, else a world object through the game's own raycast: the mouse is put on the
-        /// object's collider as the main camera sees it (with a gun drawn, the view turns onto it: Aim), then the left
-        /// button goes down and up.</summary>
-        private static string Click(string name)
+        /// object's collider as the main camera sees it (with a gun drawn, the view turns onto it and follows it: Aim), then
+        /// the left button goes down and up. "name n" clicks the n-th element of that name (the buttons in the order that
+        /// screen lists them, the world objects in the hierarchy's order) when no element bears the whole text as its name.</summary>
+        private static string Click(string text)
         {
-            GameObject ui = FindUI(name);
+            string name = text;
+            int index = 0, space = text.LastIndexOf(' ');
+            if (space > 0 && int.TryParse(text.Substring(space + 1), out int n) && n > 0 && FindUI(text) == null && GameObject.Find(text) == null && FindLabel(text) == null)
+            {
+                name = text.Substring(0, space);
+                index = n;
+            }
+            GameObject ui = index == 0 ? FindUI(name) : UIInput.VisibleTexts().SelectMany(v => v.selectables).Where(s => s.name == name).Select(s => s.gameObject).ElementAtOrDefault(index - 1);
             if (ui != null)
             {
                 if (!UIInput.Click(ui))
-                    return "can't click: " + name;
+                    return "can't click: " + text;
                 Frames(2);
                 return "";
             }
-            Collider collider = GameObject.Find(name)?.GetComponentsInChildren<Collider>().FirstOrDefault(c => c.enabled);
+            GameObject world = index == 0 ? GameObject.Find(name) : UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+                .SelectMany(t => t.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == name).ElementAtOrDefault(index - 1);
+            Collider collider = world?.GetComponentsInChildren<Collider>().FirstOrDefault(c => c.enabled);
             Camera camera = Camera.main;
-            if ((collider == null || camera == null) && FindLabel(name) is GameObject labelled)
+            if ((collider == null || camera == null) && index == 0 && FindLabel(name) is GameObject labelled)
             {
                 UIInput.Click(labelled);
                 Frames(2);
                 return "";
             }
             if (collider == null || camera == null)
-                return "nothing to click: " + name;
+                return "nothing to click: " + text;
             Vector3 point = camera.WorldToScreenPoint(collider.bounds.center);
             if (Controllers.CombatPlayer.INSTANCE && Controllers.CombatPlayer.INSTANCE.CurrentGun && !Player.CURRENT_WORKSPACE && !Player.CURRENT_POST)
-                Aim(camera, collider.bounds.center);
-            else
             {
-                // Walking, the player turns the view onto an object out of sight before clicking it.
-                if ((point.z <= 0f || point.x < 0f || point.y < 0f || point.x > camera.pixelWidth || point.y > camera.pixelHeight) && Player.FPP_CONTROL_ENABLED)
-                {
-                    Aim(camera, collider.bounds.center);
-                    point = camera.WorldToScreenPoint(collider.bounds.center);
-                }
-                if (point.z <= 0f)
-                    return "not in view: " + name;
-                Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
+                UIInput.Exit();
+                Aim(camera, collider, true);
+                Frames(2);
+                return "";
             }
+            // Walking, the player turns the view onto an object out of sight before clicking it.
+            if ((point.z <= 0f || point.x < 0f || point.y < 0f || point.x > camera.pixelWidth || point.y > camera.pixelHeight) && Player.FPP_CONTROL_ENABLED)
+            {
+                Aim(camera, collider);
+                point = camera.WorldToScreenPoint(collider.bounds.center);
+            }
+            if (point.z <= 0f)
+                return "not in view: " + text;
+            Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
             UIInput.Exit();
             Frames(1);
             Input.PressKey(KeyCode.Mouse0);
@@ -159,33 +171,46 @@ namespace Start
         }
 
         /// <summary>With a gun drawn in first person the game shoots along the view, not at the cursor: as a player moves the
-        /// mouse, the view turns onto the point through the Mouse X/Y axes (the turn per unit of axis learnt from the first
-        /// move) and holds it for half a second while the sights settle; the cursor stays in the middle.</summary>
-        private static void Aim(Camera camera, Vector3 point)
+        /// mouse, the view turns onto the object through the Mouse X/Y axes (the turn per unit of axis learnt from the first
+        /// move) and follows it for half a second while the sights settle, leading a moving object by its last frame's move;
+        /// the cursor stays in the middle. With fire, the left button goes down in the frame of the last turn.</summary>
+        private static void Aim(Camera camera, Collider target, bool fire = false)
         {
             Input.SetMousePosition(new Vector3(camera.pixelWidth / 2f, camera.pixelHeight / 2f, 0f));
-            // The error is the yaw and pitch that the view still has to turn, in the world's frame, as a player's mouse turns them.
+            // The yaw and pitch of a direction, in the world's frame, as a player's mouse turns them.
             Vector2 YawPitch(Vector3 d) => new Vector2(Mathf.Atan2(d.x, d.z), Mathf.Atan2(d.y, new Vector2(d.x, d.z).magnitude)) * Mathf.Rad2Deg;
-            Vector2 Error()
+            Vector2 Delta(Vector2 want, Vector2 have) => new Vector2(((want.x - have.x) % 360f + 540f) % 360f - 180f, want.y - have.y);
+            Vector2 turn = Vector2.zero;
+            Vector3 last = target.bounds.center;
+            for (int frame = 0; frame < 300 && !Quit; frame++)
             {
-                Vector2 want = YawPitch(point - camera.transform.position), have = YawPitch(camera.transform.forward);
-                return new Vector2(((want.x - have.x) % 360f + 540f) % 360f - 180f, want.y - have.y);
-            }
-            Vector2 turn = Vector2.zero, error = Error();
-            for (int frame = 0; frame < 300 && !Quit && (frame < 15 || error.magnitude > 0.2f); frame++)
-            {
+                if (!target || !target.gameObject.activeInHierarchy)
+                    return;
+                Vector3 now = target.bounds.center, point = now + (now - last) * AimLead;
+                last = now;
+                // The view is on the object when it looks where the object is now; it turns onto where it will be.
+                Vector2 have = YawPitch(camera.transform.forward), error = Delta(YawPitch(point - camera.transform.position), have);
+                bool settled = frame >= 15 && Delta(YawPitch(now - camera.transform.position), have).magnitude <= 0.2f || frame == 299;
+                if (settled && !fire)
+                    return;
                 Vector2 axis = new Vector2(Axis(error.x, turn.x), Axis(error.y, turn.y));
                 Input.SetAxis("Mouse X", axis.x);
                 Input.SetAxis("Mouse Y", axis.y);
+                if (settled)
+                    Input.PressKey(KeyCode.Mouse0);
                 Frames(1);
-                Vector2 before = error;
-                error = Error();
-                if (axis.x != 0f && Mathf.Abs(before.x - error.x) > 0.05f && turn.x == 0f)
-                    turn.x = (before.x - error.x) / axis.x;
-                if (axis.y != 0f && Mathf.Abs(before.y - error.y) > 0.05f && turn.y == 0f)
-                    turn.y = (before.y - error.y) / axis.y;
+                if (settled)
+                    return;
+                Vector2 turned = Delta(YawPitch(camera.transform.forward), have);
+                if (axis.x != 0f && Mathf.Abs(turned.x) > 0.05f && turn.x == 0f)
+                    turn.x = turned.x / axis.x;
+                if (axis.y != 0f && Mathf.Abs(turned.y) > 0.05f && turn.y == 0f)
+                    turn.y = turned.y / axis.y;
             }
         }
+
+        /// <summary>How many frames of its last move a moving object is led by: where it is when the turned view fires.</summary>
+        private const float AimLead = 1f;
 
         /// <summary>The axis that turns the view by the error, or a small move toward it while the turn per unit is unknown.</summary>
         private static float Axis(float error, float turn) => Mathf.Abs(error) < 0.02f ? 0f : turn != 0f ? error / turn : Mathf.Sign(error) * 0.01f;
@@ -204,7 +229,7 @@ namespace Start
                 foreach (string text in texts)
                     sb.AppendLine().Append("  ").Append(text.Replace("\n", " / "));
                 if (selectables.Count > 0)
-                    sb.AppendLine().Append("  buttons: ").Append(string.Join(", ", selectables));
+                    sb.AppendLine().Append("  buttons: ").Append(string.Join(", ", selectables.Select(s => s.name)));
             }
             return sb.ToString();
         }

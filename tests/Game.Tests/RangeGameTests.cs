@@ -59,19 +59,13 @@ namespace Game.Tests
             Assert.False(TargetShootingGameController.INSTANCE.isTargetGamePlaying);
         });
 
-        /// <summary>Aims (the host's own aim) where the newest disc will be in that many frames and fires then.</summary>
-        private static void Lead(int frames)
+        private static void Aim(Vector3 point)
         {
-            Rigidbody disc = null;
-            foreach (SkeetTarget d in Object.FindObjectsOfType<SkeetTarget>())
-                disc = d.GetComponent<Rigidbody>();
-            float dt = Engine.FrameStep;
-            int shot = Time.frameCount + frames;
-            Aim(disc.position + disc.velocity * (frames * dt) + Physics.gravity * (dt * dt * frames * (frames + 1) / 2f));
-            Do("wait " + ((shot - 1 - Time.frameCount - 0.5f) * dt).ToString(System.Globalization.CultureInfo.InvariantCulture), "key Mouse0");
+            BoxCollider mark = new GameObject("AimMark").AddComponent<BoxCollider>();
+            mark.transform.position = point;
+            typeof(Host).GetMethod("Aim", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Camera.main, mark, false });
+            Object.Destroy(mark.gameObject);
         }
-
-        private static void Aim(Vector3 point) => typeof(Host).GetMethod("Aim", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Camera.main, point });
 
         [Fact]
         public void TrapCountsTheDiscsHitOfTwentyAndRatesThem() => Isolated.Run(() =>
@@ -94,7 +88,7 @@ namespace Game.Tests
             {
                 Do("key E");
                 if (i < 4)
-                    Lead(18);
+                    Do("wait 0.3", "click Disc(Clone)");
                 Do("wait " + (i < 4 ? 30 : 1));
             }
             Do("wait 3");
