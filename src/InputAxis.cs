@@ -117,6 +117,8 @@ public class InputAxis : ScriptableObject {
             Settings.KeyWrapper kept = new Settings.KeyWrapper($"Input_{ID}_{SlotString(slot.Key)}", method.Key);
             if (kept.GetValue() != method.Key) method.SetKey(kept.GetValue());
             method.Subscribe(m => { if (m.IsKey) kept.SetValue(m.Key); });
+            // Settings.RESET_ALL resets the kept key; the slot then takes its default binding.
+            kept.Subscribe(k => { if (k != method.Key) method.ResetKey(); });
         }
 
         UpdateParams();

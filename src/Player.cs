@@ -157,8 +157,10 @@ public class Player : MonoBehaviour
     Workspace requestedInfoWindowFor = null;
     GameObject requestedInfoWindow;
     float timeElapsed;
-    // Nothing sets it (nor could a scene: it isn't serialized), and at 0 the board, which every finished contract
-    // empties (Quest.Lifetime), was never refilled: random contracts of the level come when none is left.
+    /// <summary>
+    /// Random contracts of the current level are activated when fewer contracts than this are on
+    /// the board; at 1, once the board is empty.
+    /// </summary>
     int generateRandomQuestTreshold = 1;
     #endregion
 
@@ -175,6 +177,7 @@ public class Player : MonoBehaviour
             // The true flag is passed to every Settings subscription here; Rename and the other
             // handlers are what then apply the setting.
             Settings.LAST_PLAYER_.Subscribe(Rename, true);
+            SteamManager.INITIALIZE();
         }
         else { enabled = false; Debug.LogError(this + " was just instantiated but there's already Player: " + INSTANCE); return; }
         if (mCarryHand == null || mCamPivotParent == null || PostProcessingLayer == null)

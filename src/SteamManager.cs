@@ -30,6 +30,11 @@ public static class SteamManager
         }
     }
 
+    /// <summary>
+    /// Called once when the game starts (Player.Awake), so Steam is ready before anything calls it.
+    /// </summary>
+    public static void INITIALIZE() { _ = INITIALIZED; }
+
     public static string PLAYER_STEAM_ID => INITIALIZED ? SteamUser.GetSteamID().ToString() : "NoSteamID";
 
     /// <summary>

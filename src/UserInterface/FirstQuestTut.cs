@@ -811,9 +811,9 @@ namespace UserInterface {
 
         void ReadyForShootingRange() {
             // Quest.ACTIVE_QUESTS holds the two contracts and, if it was spawned earlier, the
-            // player's own gun at index 2. Fewer than three entries (also none, when a ready game
-            // starts here) means the own gun still has to be spawned; otherwise the store path
-            // reads index 2 directly.
+            // player's own gun at index 2. Fewer than three entries (also none, when OnGameReady
+            // calls this for a game loaded at this stage) means the own gun still has to be
+            // spawned; otherwise the store path reads index 2 directly.
             Debug.Log(String.Format("<b>Ready for shooting range!</b> Spawn: {0}", Quest.ACTIVE_QUESTS.Count < 3)); // because one was already spawned at this point
             if (Quest.ACTIVE_QUESTS.Count < 3) {
                 SpawnAndStoreWinchester();
@@ -848,7 +848,7 @@ namespace UserInterface {
 
         void StoreAlreadySpawnedWinchester() {
             // This assumes the own-gun quest sits at index 2, so ACTIVE_QUESTS must hold at least
-            // three entries here. ReadyForShootingRange only routes here when the count is not 2.
+            // three entries here. ReadyForShootingRange only routes here when it holds three or more.
             Debug.Log(String.Format("Storing already spawned: {0}", Quest.ACTIVE_QUESTS[2].mGun));
             Workspaces.Storage.INSTANCE.StoreGunInStorage(Quest.ACTIVE_QUESTS[2].mGun);
         }
