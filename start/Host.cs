@@ -126,7 +126,10 @@ namespace Start
                 name = text.Substring(0, space);
                 index = n;
             }
-            GameObject ui = index == 0 ? FindUI(name) : UIInput.VisibleTexts().SelectMany(v => v.selectables).Where(s => s.name == name).Select(s => s.gameObject).ElementAtOrDefault(index - 1);
+            // The n-th usable element of that name, canvas by canvas in the hierarchy's order (the order of screen's buttons).
+            GameObject ui = index == 0 ? FindUI(name) : UnityEngine.Object.FindObjectsOfType<Canvas>().Where(c => c.isRootCanvas).SelectMany(c => c.GetComponentsInChildren<RectTransform>())
+                .Select(t => t.gameObject).Where(g => g.name == name && (g.GetComponent<Selectable>() is Selectable s ? s.IsInteractable() : g.GetComponent<IPointerClickHandler>() != null))
+                .ElementAtOrDefault(index - 1);
             if (ui != null)
             {
                 if (!UIInput.Click(ui))
@@ -229,7 +232,7 @@ namespace Start
                 foreach (string text in texts)
                     sb.AppendLine().Append("  ").Append(text.Replace("\n", " / "));
                 if (selectables.Count > 0)
-                    sb.AppendLine().Append("  buttons: ").Append(string.Join(", ", selectables.Select(s => s.name)));
+                    sb.AppendLine().Append("  buttons: ").Append(string.Join(", ", selectables));
             }
             return sb.ToString();
         }

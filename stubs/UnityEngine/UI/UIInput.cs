@@ -103,16 +103,15 @@ namespace UnityEngine.EventSystems
         }
 
         /// <summary>For each active root canvas (in scene order): its visible texts (active and enabled, not empty, not
-        /// faded out by a CanvasGroup or under a disabled canvas) and its active interactable selectables.</summary>
-        public static List<(Canvas canvas, List<string> texts, List<Selectable> selectables)> VisibleTexts()
+        /// faded out by a CanvasGroup or under a disabled canvas) and the names of its active interactable selectables.</summary>
+        public static List<(Canvas canvas, List<string> texts, List<string> selectables)> VisibleTexts()
         {
-            var result = new List<(Canvas, List<string>, List<Selectable>)>();
+            var result = new List<(Canvas, List<string>, List<string>)>();
             foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>())
             {
                 if (!canvas.isRootCanvas || !canvas.isActiveAndEnabled)
                     continue;
-                List<string> texts = new List<string>();
-                List<Selectable> selectables = new List<Selectable>();
+                List<string> texts = new List<string>(), selectables = new List<string>();
                 foreach (UIBehaviour ui in canvas.GetComponentsInChildren<UIBehaviour>())
                 {
                     if (!ui.isActiveAndEnabled || !Shown(ui, canvas))
@@ -121,7 +120,7 @@ namespace UnityEngine.EventSystems
                     if (!string.IsNullOrEmpty(text))
                         texts.Add(text);
                     if (ui is Selectable s && s.IsInteractable())
-                        selectables.Add(s);
+                        selectables.Add(s.name);
                 }
                 result.Add((canvas, texts, selectables));
             }
