@@ -1259,6 +1259,8 @@ public class Player : MonoBehaviour
         // The carried item is destroyed rather than hidden, and its transition block is lifted.
         ClearItem(true);
         Quest.DESTROY_ALL_QUESTS();
+        // The offers live on Internetz in the Player scene, which outlives a game: a new game's starting offers replace them.
+        Internetz.INSTANCE.ClearAvailableQuests();
         mControllerFPP.mCharC.enabled = true;
         mCamPivotParent.SetParent(transform, true);
         mCamPivotParent.localPosition = camPivotLocalPosBeforeTransition;

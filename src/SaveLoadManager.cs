@@ -565,7 +565,12 @@ public class SaveLoadManager : MonoBehaviour
     {
         // Cleared first so a failed load leaves no stale data behind.
         saveData = null;
-        return SaveLoad.LoadGame(profileName, fileName, out saveData);
+        if (!SaveLoad.LoadGame(profileName, fileName, out saveData))
+            return false;
+        // The workshop, and with it the current quest's gun, is unloaded before the save is restored:
+        // quest tracking waits for the restore, which clears the flag.
+        Player.INSTANCE.IsGameLoading = true;
+        return true;
     }
 
     /// <summary>

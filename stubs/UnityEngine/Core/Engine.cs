@@ -22,6 +22,9 @@ namespace UnityEngine
 
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        /// <summary>Behaviours awaiting Start, in the order they became active and enabled (Unity queues the call then and
+        /// drops it when the behaviour is disabled before it ran).</summary>
+        private static readonly List<MonoBehaviour> toStart = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly HashSet<MonoBehaviour> invokers = new HashSet<MonoBehaviour>();
         private static readonly List<(Object obj, float time)> toDestroy = new List<(Object, float)>();
@@ -41,9 +44,10 @@ namespace UnityEngine
         {
             Time.Advance(FrameStep);
             SceneManager.ProcessPending();
-            foreach (MonoBehaviour mb in behaviours.ToArray())
+            foreach (MonoBehaviour mb in toStart.ToArray())
                 if (mb.awoken && !mb.started && mb.isActiveAndEnabled && !mb.go.isAsset)
                 {
+                    toStart.Remove(mb);
                     mb.started = true;
                     if (CallMessage(mb, "Start") is IEnumerator routine)
                         StartCoroutine(mb, routine, null);
@@ -137,6 +141,8 @@ namespace UnityEngine
             if (mb.onEnableCalled)
                 return;
             mb.onEnableCalled = true;
+            if (!mb.started)
+                toStart.Add(mb);
             CallMessage(mb, "OnEnable");
         }
 
@@ -145,6 +151,7 @@ namespace UnityEngine
             if (!mb.onEnableCalled)
                 return;
             mb.onEnableCalled = false;
+            toStart.Remove(mb);
             CallMessage(mb, "OnDisable");
         }
 
@@ -369,6 +376,7 @@ namespace UnityEngine
                 CallMessage(mb, "OnDestroy");
             mb.isDestroyed = true;
             behaviours.Remove(mb);
+            toStart.Remove(mb);
         }
 
         private static void MarkDestroyed(GameObject go)
@@ -536,6 +544,7 @@ namespace UnityEngine
                 DestroyNow(go);
             objects.Clear();
             behaviours.Clear();
+            toStart.Clear();
             coroutines.Clear();
             invokers.Clear();
             toDestroy.Clear();
