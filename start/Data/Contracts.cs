@@ -1,7 +1,8 @@
 // The data that contracts, auctions, mail and paints rest on, in their plainest working form: the clients, the
 // contracts (Quest prefabs: the two that every new game starts with and the level's pool of random ones, each with
 // the parts it comes with dirty, rusty, damaged or missing, and the skill it needs), the player levels with their
-// progression mail, the auctions pool, the letters, the Mafia's steps and letters, the paint patterns and the loading
+// progression mail and contract (the first level's letter has the CNC mill's new control panel delivered, with a
+// shotgun whose trigger group is to be milled; the second's brings a rusty shotgun), the auctions pool, the letters, the Mafia's steps and letters, the paint patterns and the loading
 // screen's tips.
 using System.Collections.Generic;
 using Quests;
@@ -17,7 +18,7 @@ namespace Start
         public static readonly List<Level> Levels = new List<Level>();
         public static GameObject QuestForAuction;
         public static PoolOfAuctions Auctions;
-        public static Mail WelcomeMail, ProgressionMail;
+        public static Mail WelcomeMail, CNCMail, ProgressionMail;
         /// <summary>The skills that the contracts need and a new gunsmith has.</summary>
         public static readonly Quest.Skill[] Skills = { Quest.Skill.Maintenance, Quest.Skill.Repair };
         public static NPC Mafioso;
@@ -49,19 +50,29 @@ namespace Start
             const Quest.Skill maintenance = Quest.Skill.Maintenance, repair = Quest.Skill.Repair;
             StartingContracts.Add(Contract("PISTOL_CLEANUP", Pistol, 250, 60, maintenance, dirty: 2, rusty: 1));
             StartingContracts.Add(Contract("SHOTGUN_REPAIR", Shotgun, 400, 150, repair, dirty: 1, damaged: 1, missing: 1));
-            Level first = NewLevel("Level1", 2, Contract("PISTOL_REPAIR", Pistol, 300, 120, repair, damaged: 1, missing: 1),
+            // A level's progression letter comes when its count of contracts is reached (Player.TryAllowProgressLevel): the
+            // prologue's tutorial sets the sub-level back to 0 whenever a contract is packed, so one sent contract reaches 1.
+            Level first = NewLevel("Level1", 1, Contract("PISTOL_REPAIR", Pistol, 300, 120, repair, damaged: 1, missing: 1),
                 Contract("SHOTGUN_CLEANUP", Shotgun, 280, 60, maintenance, dirty: 2), Contract("PISTOL_RUST", Pistol, 320, 80, maintenance, rusty: 2),
                 Contract("SHOTGUN_RUST", Shotgun, 360, 100, maintenance, rusty: 2, dirty: 1));
             // A new game offers more contracts than the shipping area has places for gun cases (four).
             StartingContracts.AddRange(first.ContractsPool.GetRange(0, 3).ConvertAll(c => c.QuestPrefab.gameObject));
+            GameObject[] pool = first.ContractsPool.ConvertAll(c => c.QuestPrefab.gameObject).ToArray();
+            Quest cnc = Contract("PROGRESSION_CNC", Shotgun, 500, 150, repair).GetComponent<Quest>();
+            cnc.mQuestID = QuestID.CNC;
+            cnc.PartsInitialQuality.DamagedParts = new PartsQualContainer(new List<Template> { PartTemplate(Shotgun, "trigger_group") }, 1);
+            first.ProgressionQuestPrefab = cnc;
+            Level second = NewLevel("Level2", 1, pool);
             Quest progression = Contract("PROGRESSION_RUST", Shotgun, 600, 200, maintenance, rusty: 3).GetComponent<Quest>();
             progression.mQuestID = QuestID.RustRemoval;
-            first.ProgressionQuestPrefab = progression;
-            NewLevel("Level2", 3, first.ContractsPool.ConvertAll(c => c.QuestPrefab.gameObject).ToArray());
+            second.ProgressionQuestPrefab = progression;
+            NewLevel("Level3", 1, pool);
 
             WelcomeMail = NewMail("WELCOME", 1, Boss, MailButton("B_OPEN_JOBS", "JumpToTab", 0));
             ProgressionMail = NewMail("PROGRESSION", 2, Boss, MailButton("B_TAKE_JOB", "ProgressQuest", 0));
-            first.ProgressionMail.Add(ProgressionMail);
+            second.ProgressionMail.Add(ProgressionMail);
+            CNCMail = NewMail("CNC", 8, Boss, MailButton("B_TAKE_CNC_JOB", "UnlockCNC", 0));
+            first.ProgressionMail.Add(CNCMail);
 
             // The Mafia: after two contracts it asks for protection money; once the player pays, it asks again every
             // few contracts, and after five more it offers a deal.
