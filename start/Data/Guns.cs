@@ -50,8 +50,8 @@ namespace Start
             Pistol = Gun("pistol", "PISTOL", new[] { TagOfGun.Pistol, TagOfGun.Short }, new List<FireMode> { FireMode.Safe, FireMode.SemiAuto }, 7,
                 P("frame", null, Substance.steel, PtGroup.Receiver, 180, 0f, 0f),
                 P("slide", "frame", Substance.steel, PtGroup.Slide, 120, 0f, 0.03f, null, "magazine"),
-                P("barrel", "slide", Substance.steel, PtGroup.Barrel, 90, 0.02f, 0f, new[] { typeof(MinorRemove) }, "recoil_spring"),
-                P("recoil_spring", "slide", Substance.steel, PtGroup.Other, 15, 0.04f, -0.01f),
+                P("barrel", "slide", Substance.steel, PtGroup.Barrel, 90, 0.03f, 0f, new[] { typeof(MinorRemove) }, "recoil_spring"),
+                P("recoil_spring", "slide", Substance.steel, PtGroup.Other, 15, 0.06f, -0.02f),
                 P("magazine", "frame", Substance.steel, PtGroup.Magazine, 35, -0.05f, -0.06f, new[] { typeof(MinorSpring) }),
                 P("grips", "frame", Substance.wood, PtGroup.Grip, 40, -0.06f, -0.04f, new[] { typeof(MinorScrew), typeof(MinorPunch) }));
             // The pistol's slim configuration: without grips.

@@ -1,6 +1,7 @@
 // The data that the range games rest on beyond the pistol and the shotgun: the rifle whose GunID (AK47) is the only
-// one that the sharpshooter game takes (TargetShootingTypeSelectionWindow), and a starting contract on it, so that
-// the rifle can be brought to the range in the truck.
+// one that the sharpshooter game takes (TargetShootingTypeSelectionWindow), with a bolt carrier to cock it and a trigger
+// group to fire it at the testing table, and a starting contract on it, so that the rifle can be brought to the range
+// in the truck.
 using System.Collections.Generic;
 using Controllers;
 using UnityEngine;
@@ -20,6 +21,8 @@ namespace Start
                 P("receiver", null, Substance.steel, PtGroup.Receiver, 260, 0f, 0f),
                 P("barrel", "receiver", Substance.steel, PtGroup.Barrel, 140, 0.4f, 0.03f),
                 P("magazine", "receiver", Substance.steel, PtGroup.Magazine, 30, 0.05f, -0.1f),
+                P("bolt_carrier", "receiver", Substance.steel, PtGroup.Bolt, 70, 0.05f, 0.03f, null, "magazine"),
+                P("trigger_group", "receiver", Substance.steel, PtGroup.Trigger, 90, -0.05f, -0.04f),
                 P("stock", "receiver", Substance.wood, PtGroup.Stock, 80, -0.35f, -0.02f));
             // A rifle for long range: accurate, steady in the hands, 600 rounds a minute (GunAnimator reads rounds per minute).
             foreach (GunStatistics stat in Rifle.GunStats.visibleStats)
