@@ -27,7 +27,11 @@ namespace Start
             // A rifle for long range: accurate, steady in the hands, 600 rounds a minute (GunAnimator reads rounds per minute).
             foreach (GunStatistics stat in Rifle.GunStats.visibleStats)
                 stat.value = stat.statisticType == GunStatisticsType.RateOfFire ? 600f : stat.statisticType == GunStatisticsType.ClipSize ? stat.value : 0.9f;
-            StartingContracts.Add(Contract("RIFLE_SIGHTING", Rifle, 450, 80, Quest.Skill.Maintenance, dirty: 1));
+            // The client wants the rifle cleaned (its magazine comes dirty) and tried at the range: it scores there before it goes back.
+            GameObject sighting = Contract("RIFLE_SIGHTING", Rifle, 450, 80, Quest.Skill.Maintenance);
+            sighting.GetComponent<Quest>().PartsInitialQuality.DirtyParts = new PartsQualContainer(new List<Template> { PartTemplate(Rifle, "magazine") }, 1);
+            sighting.GetComponent<Quest>().RequirePoints = 10f;
+            StartingContracts.Add(sighting);
         }
     }
 }
