@@ -42,8 +42,6 @@ namespace EPOOutline
     [AttributeUsage(AttributeTargets.Class)]
     public class OutlineEffectPassInfoAttribute : Attribute
     {
-        public OutlineEffectPassInfoAttribute(string name) => Name = name;
-
         public string Name { get; }
     }
 

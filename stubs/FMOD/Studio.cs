@@ -22,7 +22,6 @@ namespace FMOD
     public struct ATTRIBUTES_3D
     {
         public VECTOR position;
-        public VECTOR velocity;
         public VECTOR forward;
         public VECTOR up;
     }
@@ -51,7 +50,6 @@ namespace FMOD.Studio
         public string path;
         public PLAYBACK_STATE state = PLAYBACK_STATE.STOPPED;
         public bool paused, released, valid = true;
-        public float volume = 1f;
         public readonly Dictionary<string, float> parameters = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
         public ATTRIBUTES_3D attributes;
         public Transform attachedTo;
@@ -67,19 +65,6 @@ namespace FMOD.Studio
         {
             valid = false;
             EventInstance.live.Remove(this);
-        }
-    }
-
-    public struct EventDescription
-    {
-        internal string path;
-
-        public bool isValid() => path != null;
-
-        public RESULT getPath(out string path)
-        {
-            path = this.path;
-            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
     }
 
@@ -136,41 +121,9 @@ namespace FMOD.Studio
             return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
-        public RESULT setVolume(float volume) => Do(s => s.volume = volume);
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = isValid() ? handle.volume : 0f;
-            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false) => Do(s => s.parameters[name] = value);
 
-        public RESULT getParameterByName(string name, out float value)
-        {
-            value = 0f;
-            return isValid() && handle.parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
-
         public RESULT set3DAttributes(ATTRIBUTES_3D attributes) => Do(s => s.attributes = attributes);
-
-        /// <summary>An instance attached to a transform follows it, as FMODUnity's RuntimeManager makes it.</summary>
-        public RESULT get3DAttributes(out ATTRIBUTES_3D attributes)
-        {
-            attributes = default;
-            if (!isValid())
-                return RESULT.ERR_INVALID_HANDLE;
-            if (handle.attachedTo != null)
-                handle.attributes = FMODUnity.RuntimeUtils.To3DAttributes(handle.attachedTo);
-            attributes = handle.attributes;
-            return RESULT.OK;
-        }
-
-        public RESULT getDescription(out EventDescription description)
-        {
-            description = new EventDescription { path = isValid() ? handle.path : null };
-            return isValid() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
-        }
     }
 
     public struct Bus
@@ -179,8 +132,6 @@ namespace FMOD.Studio
         internal static readonly Dictionary<string, (float volume, bool paused)> states = new Dictionary<string, (float, bool)>(StringComparer.OrdinalIgnoreCase);
 
         private (float volume, bool paused) State => states.TryGetValue(path ?? "", out var s) ? s : (1f, false);
-
-        public bool isValid() => path != null;
 
         public RESULT setVolume(float volume)
         {
@@ -191,18 +142,6 @@ namespace FMOD.Studio
         public RESULT getVolume(out float volume)
         {
             volume = State.volume;
-            return RESULT.OK;
-        }
-
-        public RESULT setPaused(bool paused)
-        {
-            states[path] = (State.volume, paused);
-            return RESULT.OK;
-        }
-
-        public RESULT getPaused(out bool paused)
-        {
-            paused = State.paused;
             return RESULT.OK;
         }
 
@@ -221,17 +160,9 @@ namespace FMOD.Studio
         internal string path;
         internal static readonly Dictionary<string, float> volumes = new Dictionary<string, float>(StringComparer.OrdinalIgnoreCase);
 
-        public bool isValid() => path != null;
-
         public RESULT setVolume(float volume)
         {
             volumes[path] = volume;
-            return RESULT.OK;
-        }
-
-        public RESULT getVolume(out float volume)
-        {
-            volume = volumes.TryGetValue(path, out float v) ? v : 1f;
             return RESULT.OK;
         }
     }
@@ -245,11 +176,6 @@ namespace FMOD.Studio
         {
             parameters[name] = value;
             return RESULT.OK;
-        }
-
-        public RESULT getParameterByName(string name, out float value)
-        {
-            return parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
     }
 }

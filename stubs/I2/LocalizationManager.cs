@@ -48,17 +48,6 @@ namespace I2.Loc
             }
         }
 
-        public static string CurrentLanguageCode
-        {
-            get => LanguageSourceData.CodeOf(CurrentLanguage);
-            set
-            {
-                string language = Source.languages.Find(l => LanguageSourceData.CodeOf(l) == value);
-                if (language != null)
-                    CurrentLanguage = language;
-            }
-        }
-
         public static List<string> GetAllLanguages(bool SkipDisabled = true) => new List<string>(Source.languages);
 
         public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true,
@@ -69,11 +58,6 @@ namespace I2.Loc
             if (applyParameters)
                 ApplyLocalizationParams(ref translation, localParametersRoot, allowLocalizedParameters);
             return translation;
-        }
-
-        public static void ApplyLocalizationParams(ref string translation, bool allowLocalizedParameters = true)
-        {
-            ApplyLocalizationParams(ref translation, (GameObject)null, allowLocalizedParameters);
         }
 
         /// <summary>Parameters from the providers on the object first, then from the global ones.</summary>
@@ -191,20 +175,6 @@ namespace I2.Loc
             int index = languages.IndexOf(language);
             text = index >= 0 && !string.IsNullOrEmpty(texts[index]) ? texts[index] : texts.Length > 0 ? texts[0] : null;
             return !string.IsNullOrEmpty(text);
-        }
-
-        internal static string CodeOf(string language)
-        {
-            try
-            {
-                foreach (CultureInfo culture in CultureInfo.GetCultures(CultureTypes.NeutralCultures))
-                    if (culture.EnglishName == language)
-                        return culture.TwoLetterISOLanguageName;
-            }
-            catch (Exception)
-            {
-            }
-            return string.IsNullOrEmpty(language) ? "" : language.Substring(0, Math.Min(2, language.Length)).ToLowerInvariant();
         }
     }
 }

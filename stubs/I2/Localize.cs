@@ -13,12 +13,6 @@ namespace I2.Loc
         public bool AllowLocalizedParameters = true;
         [NonSerialized] public string LastLocalizedLanguage;
 
-        public string Term
-        {
-            get => mTerm;
-            set => SetTerm(value);
-        }
-
         public void SetTerm(string primary)
         {
             if (!string.IsNullOrEmpty(primary))

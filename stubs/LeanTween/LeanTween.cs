@@ -112,8 +112,6 @@ public static class LeanTween
 
     public static bool isTweening(int uniqueId) => LeanTweenRunner.tweens.Exists(t => t.id == uniqueId);
 
-    public static bool isTweening(GameObject gameObject) => LeanTweenRunner.tweens.Exists(t => t.target == gameObject && gameObject != null);
-
     public static void cancel(GameObject gameObject) => cancel(gameObject, false);
 
     /// <summary>Stops the object's tweens; with callOnComplete their onComplete runs, as in LeanTween.</summary>
@@ -134,8 +132,6 @@ public static class LeanTween
         if (t != null)
             Cancel(t, callOnComplete);
     }
-
-    public static void cancelAll() => cancelAll(false);
 
     public static void cancelAll(bool callComplete)
     {
@@ -197,21 +193,9 @@ public class LTDescr
         return this;
     }
 
-    public LTDescr setIgnoreTimeScale(bool useUnScaledTime)
-    {
-        ignoreTimeScale = useUnScaledTime;
-        return this;
-    }
-
     public LTDescr setOnComplete(Action onComplete)
     {
         this.onComplete = onComplete;
-        return this;
-    }
-
-    public LTDescr setOnStart(Action onStart)
-    {
-        this.onStart = onStart;
         return this;
     }
 
@@ -227,21 +211,6 @@ public class LTDescr
     {
         loopType = LeanTweenType.pingPong;
         loopsLeft = loops <= 0 ? -1 : loops * 2;
-        return this;
-    }
-
-    public LTDescr setLoopClamp(int loops = -1)
-    {
-        loopType = LeanTweenType.clamp;
-        loopsLeft = loops <= 0 ? -1 : loops;
-        return this;
-    }
-
-    public LTDescr setRepeat(int repeatNum)
-    {
-        if (loopType == LeanTweenType.once)
-            loopType = LeanTweenType.clamp;
-        loopsLeft = repeatNum;
         return this;
     }
 

@@ -14,8 +14,6 @@ namespace Steamworks
 
     public struct CSteamID
     {
-        public static readonly CSteamID Nil = new CSteamID();
-
         public ulong m_SteamID;
 
         public CSteamID(ulong id) => m_SteamID = id;
@@ -37,8 +35,6 @@ namespace Steamworks
             }
             return Initialized;
         }
-
-        public static void Shutdown() => Initialized = false;
 
         /// <summary>As Steamworks.NET: an interface called before Init throws.</summary>
         internal static void TestIfAvailable()

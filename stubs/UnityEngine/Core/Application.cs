@@ -35,13 +35,9 @@ namespace UnityEngine
 
         public static string dataPath => persistentDataPath;
         public static string version => "1.0";
-        public static string productName => "Gun Workshop";
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
 
         /// <summary>No browser here: the address is printed.</summary>
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
@@ -86,14 +82,6 @@ namespace UnityEngine
         }
 
         public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
-
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
 
         public static void DeleteAll()
         {

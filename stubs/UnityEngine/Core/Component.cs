@@ -38,11 +38,7 @@ namespace UnityEngine
 
         public Component GetComponent(Type type) => go.GetComponent(type);
 
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
-
         public T[] GetComponents<T>() => go.GetComponents<T>();
-
-        public void GetComponents<T>(List<T> results) => go.GetComponents(results);
 
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
 
@@ -51,8 +47,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => go.GetComponentsInChildren(includeInactive, results);
 
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 
@@ -89,36 +83,12 @@ namespace UnityEngine
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<Engine.PendingInvoke> invokes = new List<Engine.PendingInvoke>();
 
-        public bool useGUILayout { get; set; }
-
-        public static void print(object message) => Debug.Log(message);
-
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            IEnumerator routine = Engine.CallMessage(this, methodName) as IEnumerator;
-            return routine == null ? null : Engine.StartCoroutine(this, routine, methodName);
-        }
 
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null)
                 routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.Root == routine)
-                    c.Stop();
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-                if (c.MethodName == methodName)
-                    c.Stop();
         }
 
         public void StopAllCoroutines()
@@ -128,15 +98,5 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.AddInvoke(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => invokes.Clear();
-
-        public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
-
-        public bool IsInvoking() => invokes.Count > 0;
-
-        public bool IsInvoking(string methodName) => invokes.Exists(i => i.method == methodName);
     }
 }

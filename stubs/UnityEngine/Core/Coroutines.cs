@@ -1,5 +1,5 @@
 // Stand-in for Unity's coroutines and yield instructions (Unity engine; Unity can't run here): Coroutine,
-// WaitForSeconds(Realtime), WaitUntil/WaitWhile, WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation, nesting.
+// WaitForSeconds(Realtime), WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation, nesting.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,30 +47,11 @@ namespace UnityEngine
         public override bool keepWaiting => Time.realtimeSinceStartup < until;
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
-
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-
-        public override bool keepWaiting => predicate();
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed;
 

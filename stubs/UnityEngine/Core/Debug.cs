@@ -11,8 +11,6 @@ namespace UnityEngine
         /// <summary>Exceptions logged since the start (a test can check that a job ran without one).</summary>
         public static int ExceptionCount { get; private set; }
 
-        public static bool isDebugBuild => false;
-
         private static void Write(LogType type, string message, string stackTrace)
         {
             if (verbose || type != LogType.Log)
@@ -22,21 +20,9 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(LogType.Log, message?.ToString() ?? "Null", null);
 
-        public static void Log(object message, Object context) => Log(message);
-
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-
         public static void LogWarning(object message) => Write(LogType.Warning, message?.ToString() ?? "Null", null);
 
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-
         public static void LogError(object message) => Write(LogType.Error, message?.ToString() ?? "Null", null);
-
-        public static void LogError(object message, Object context) => LogError(message);
-
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
 
         public static void LogException(Exception exception)
         {
@@ -44,24 +30,8 @@ namespace UnityEngine
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
         }
 
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
         {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)
-        {
-        }
-
-        public static void Assert(bool condition, object message = null)
-        {
-            if (!condition)
-                Write(LogType.Assert, "Assertion failed" + (message != null ? ": " + message : ""), null);
         }
     }
 }

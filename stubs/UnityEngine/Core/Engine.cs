@@ -528,23 +528,5 @@ namespace UnityEngine
                 f.SetValue(copy, CopyValue(f.GetValue(original), new Dictionary<Object, Object>(), 0));
             return copy;
         }
-
-        /// <summary>Destroys every object and clears the loop's state, as a new start of the program would.</summary>
-        public static void Reset()
-        {
-            foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray())
-                DestroyNow(go);
-            objects.Clear();
-            behaviours.Clear();
-            coroutines.Clear();
-            invokers.Clear();
-            toDestroy.Clear();
-            deferred.Clear();
-            deferDepth = 0;
-            QuitRequested = false;
-            Time.Reset();
-            Input.EndFrame();
-            SceneManager.Reset();
-        }
     }
 }

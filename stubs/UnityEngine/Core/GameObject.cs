@@ -40,8 +40,6 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
 
-        public Scene scene => sceneData != null ? new Scene(sceneData) : default;
-
         public bool activeSelf => active;
 
         public bool activeInHierarchy
@@ -127,43 +125,17 @@ namespace UnityEngine
             return null;
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null && !(component is Object o && o == null);
-        }
-
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
 
         public Component[] GetComponents(Type type) => components.Where(c => !c.isDestroyed && type.IsInstanceOfType(c)).ToArray();
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-
-        public Component GetComponentInChildren(Type type, bool includeInactive) => CollectInChildren(type, includeInactive).FirstOrDefault();
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => CollectInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => CollectInChildren(type, includeInactive).ToArray();
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
 
         private IEnumerable<Component> CollectInChildren(Type type, bool includeInactive)
         {
@@ -180,8 +152,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 
         public T GetComponentInParent<T>(bool includeInactive) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
-
-        public Component GetComponentInParent(Type type) => CollectInParent(type, false).FirstOrDefault();
 
         public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
 
@@ -209,15 +179,6 @@ namespace UnityEngine
                 return null;
             }
             return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-        }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.LiveObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
         }
     }
 }

@@ -79,8 +79,6 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static float GetAxisRaw(string axisName)

@@ -24,8 +24,6 @@ namespace UnityEngine
             set => objectName = value;
         }
 
-        public int GetInstanceID() => instanceId;
-
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && isDestroyed;
@@ -60,8 +58,6 @@ namespace UnityEngine
                 Engine.DestroyNow(obj);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => DestroyImmediate(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -87,10 +83,6 @@ namespace UnityEngine
         {
             return (T)Engine.Clone(original, parent, false, position, rotation);
         }
-
-        public static Object Instantiate(Object original) => Engine.Clone(original, null, false);
-
-        public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>(false).FirstOrDefault();
 

@@ -26,17 +26,8 @@ namespace UnityEngine.SceneManagement
 
         internal SceneData Data => data;
         public string name => data?.name;
-        public int buildIndex => data?.buildIndex ?? -1;
         public bool isLoaded => data != null && data.isLoaded;
         public int handle => data?.handle ?? 0;
-
-        public bool IsValid() => data != null;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            SceneData d = data;
-            return Engine.LiveObjects().Where(g => g.sceneData == d && g.transform.parent == null).ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) => a.data == b.data;
 
@@ -97,13 +88,7 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetSceneAt(int index) => new Scene(loaded[index]);
 
-        public static Scene GetSceneByName(string name) => new Scene(loaded.FirstOrDefault(s => s.name == name));
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, false);
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, false);
 
@@ -181,13 +166,6 @@ namespace UnityEngine.SceneManagement
             if (active == data)
                 active = loaded.FirstOrDefault();
             sceneUnloaded?.Invoke(new Scene(data));
-        }
-
-        internal static void Reset()
-        {
-            loaded.Clear();
-            pending.Clear();
-            active = building = null;
         }
     }
 }

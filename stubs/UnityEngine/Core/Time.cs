@@ -8,7 +8,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => deltaTime;
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
@@ -16,7 +15,6 @@ namespace UnityEngine
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
 
         internal static void Advance(float step)
         {
@@ -29,12 +27,5 @@ namespace UnityEngine
         }
 
         internal static void LevelLoaded() => levelLoadTime = time;
-
-        internal static void Reset()
-        {
-            frameCount = 0;
-            deltaTime = unscaledDeltaTime = time = unscaledTime = realtimeSinceStartup = levelLoadTime = 0f;
-            timeScale = 1f;
-        }
     }
 }

@@ -69,11 +69,6 @@ namespace UnityEngine
             m_Extents += new Vector3(amount, amount, amount);
         }
 
-        public void Expand(Vector3 amount)
-        {
-            m_Extents += amount * 0.5f;
-        }
-
         public bool Intersects(Bounds bounds)
         {
             Vector3 aMin = min;
@@ -103,80 +98,6 @@ namespace UnityEngine
                 Mathf.Clamp(point.x, lo.x, hi.x),
                 Mathf.Clamp(point.y, lo.y, hi.y),
                 Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            return (ClosestPoint(point) - point).sqrMagnitude;
-        }
-
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
-        // Slab test. The distance is where the ray enters the box; it is negative when the
-        // ray starts inside.
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 origin = ray.origin;
-            Vector3 dir = ray.direction;
-            Vector3 lo = min;
-            Vector3 hi = max;
-            float tMin = float.NegativeInfinity;
-            float tMax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (MathF.Abs(dir[i]) < 1E-12f)
-                {
-                    if (origin[i] < lo[i] || origin[i] > hi[i])
-                    {
-                        distance = 0f;
-                        return false;
-                    }
-                    continue;
-                }
-                float inv = 1f / dir[i];
-                float t0 = (lo[i] - origin[i]) * inv;
-                float t1 = (hi[i] - origin[i]) * inv;
-                if (t0 > t1)
-                {
-                    float tmp = t0;
-                    t0 = t1;
-                    t1 = tmp;
-                }
-                if (t0 > tMin)
-                {
-                    tMin = t0;
-                }
-                if (t1 < tMax)
-                {
-                    tMax = t1;
-                }
-                if (tMin > tMax)
-                {
-                    distance = 0f;
-                    return false;
-                }
-            }
-            if (tMax < 0f)
-            {
-                distance = 0f;
-                return false;
-            }
-            distance = tMin;
-            return true;
-        }
-
-        public static bool operator ==(Bounds lhs, Bounds rhs)
-        {
-            return lhs.center == rhs.center && lhs.extents == rhs.extents;
-        }
-
-        public static bool operator !=(Bounds lhs, Bounds rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public bool Equals(Bounds other)

@@ -37,29 +37,10 @@ namespace UnityEngine
         public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
         public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-        // sRGB to linear, alpha unchanged.
-        public Color linear
-        {
-            get { return new Color(GammaToLinear(r), GammaToLinear(g), GammaToLinear(b), a); }
-        }
-
         // Linear to sRGB, alpha unchanged.
         public Color gamma
         {
             get { return new Color(LinearToGamma(r), LinearToGamma(g), LinearToGamma(b), a); }
-        }
-
-        static float GammaToLinear(float value)
-        {
-            if (value <= 0.04045f)
-            {
-                return value / 12.92f;
-            }
-            if (value < 1f)
-            {
-                return MathF.Pow((value + 0.055f) / 1.055f, 2.4f);
-            }
-            return value == 1f ? 1f : MathF.Pow(value, 2.2f);
         }
 
         static float LinearToGamma(float value)
@@ -77,12 +58,6 @@ namespace UnityEngine
                 return 1.055f * MathF.Pow(value, 0.4166667f) - 0.055f;
             }
             return value == 1f ? 1f : MathF.Pow(value, 0.45454545f);
-        }
-
-        public static Color Lerp(Color a, Color b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
         public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
@@ -190,35 +165,9 @@ namespace UnityEngine
             return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a);
         }
 
-        public static Color operator *(Color a, Color b)
-        {
-            return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a);
-        }
-
         public static Color operator *(Color a, float b)
         {
             return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-        }
-
-        public static Color operator *(float b, Color a)
-        {
-            return new Color(a.r * b, a.g * b, a.b * b, a.a * b);
-        }
-
-        public static Color operator /(Color a, float b)
-        {
-            return new Color(a.r / b, a.g / b, a.b / b, a.a / b);
-        }
-
-        // Approximate, as Unity compares colors as Vector4.
-        public static bool operator ==(Color lhs, Color rhs)
-        {
-            return (Vector4)lhs == (Vector4)rhs;
-        }
-
-        public static bool operator !=(Color lhs, Color rhs)
-        {
-            return !(lhs == rhs);
         }
 
         public static implicit operator Vector4(Color c)

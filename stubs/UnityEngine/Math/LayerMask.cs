@@ -32,12 +32,6 @@ namespace UnityEngine
             return table;
         }
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
         public static implicit operator int(LayerMask mask)
         {
             return mask.m_Mask;
@@ -61,16 +55,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        // Empty for an unnamed layer.
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= names.Length)
-            {
-                return "";
-            }
-            return names[layer] ?? "";
         }
 
         public static int GetMask(params string[] layerNames)

@@ -16,11 +16,6 @@ namespace UnityEngine
             return MathF.Sin(f);
         }
 
-        public static float Atan(float f)
-        {
-            return MathF.Atan(f);
-        }
-
         public static float Atan2(float y, float x)
         {
             return MathF.Atan2(y, x);
@@ -64,11 +59,6 @@ namespace UnityEngine
         public static float Sign(float f)
         {
             return f >= 0f ? 1f : -1f;
-        }
-
-        public static float Floor(float f)
-        {
-            return MathF.Floor(f);
         }
 
         // Unity rounds half to even, as System.Math does.

@@ -183,14 +183,6 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        internal static Quaternion FromMatrix(Matrix4x4 m)
-        {
-            return FromBasis(
-                new Vector3(m.m00, m.m10, m.m20).normalized,
-                new Vector3(m.m01, m.m11, m.m21).normalized,
-                new Vector3(m.m02, m.m12, m.m22).normalized);
-        }
-
         public static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;

@@ -75,21 +75,5 @@ namespace UnityEngine
                 return new Vector2(MathF.Cos(angle) * radius, MathF.Sin(angle) * radius);
             }
         }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float angle = Range(0f, 2f * MathF.PI);
-                float r = MathF.Sqrt(MathF.Max(0f, 1f - z * z));
-                return new Vector3(MathF.Cos(angle) * r, MathF.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * MathF.Cbrt(value); }
-        }
     }
 }

@@ -86,11 +86,6 @@ namespace UnityEngine
             get { return new Vector2(xMin, yMin); }
         }
 
-        public Vector2 max
-        {
-            get { return new Vector2(xMax, yMax); }
-        }
-
         // Moving one edge keeps the opposite edge in place.
         public float xMin
         {

@@ -20,10 +20,6 @@ namespace UnityEngine.Networking
         internal Task<HttpTransport.Response> task;
         internal UnityWebRequestAsyncOperation operation;
 
-        public UnityWebRequest(string url, string method) : this(url, method, null, null)
-        {
-        }
-
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
             this.url = url;
@@ -39,9 +35,6 @@ namespace UnityEngine.Networking
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public Result result { get; private set; }
-        public bool isDone => operation != null && operation.isDone;
-
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -72,8 +65,6 @@ namespace UnityEngine.Networking
             downloadHandler?.Receive(response.body);
             operation.Complete();
         }
-
-        public void Abort() => cancel.Cancel();
 
         public void Dispose()
         {
@@ -116,8 +107,6 @@ namespace UnityEngine.Networking
     public abstract class DownloadHandler : IDisposable
     {
         public byte[] data { get; private set; }
-
-        public string text => data == null ? "" : Encoding.UTF8.GetString(data);
 
         internal void Receive(byte[] body) => data = body;
 

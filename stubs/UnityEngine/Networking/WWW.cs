@@ -19,8 +19,6 @@ namespace UnityEngine
 
         public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
 
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(CultureInfo.InvariantCulture));
-
         /// <summary>The fields url-encoded, as Unity sends a form without files.</summary>
         public byte[] data => Encoding.UTF8.GetBytes(string.Join("&", fields.Select(f => WebUtility.UrlEncode(f.Key) + "=" + WebUtility.UrlEncode(f.Value))));
 
@@ -32,10 +30,6 @@ namespace UnityEngine
     {
         private readonly CancellationTokenSource cancel = new CancellationTokenSource();
         private readonly Task<HttpTransport.Response> task;
-
-        public WWW(string url) : this(url, (WWWForm)null)
-        {
-        }
 
         public WWW(string url, WWWForm form)
         {
@@ -54,12 +48,6 @@ namespace UnityEngine
         public bool isDone => task.IsCompleted;
 
         public override bool keepWaiting => !isDone;
-
-        public string error => isDone ? task.Result.error : null;
-
-        public byte[] bytes => isDone ? task.Result.body ?? new byte[0] : new byte[0];
-
-        public string text => Encoding.UTF8.GetString(bytes);
 
         /// <summary>Aborts a request still in flight.</summary>
         public void Dispose()

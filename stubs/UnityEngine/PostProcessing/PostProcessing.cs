@@ -16,12 +16,6 @@ namespace UnityEngine.Rendering.PostProcessing
     {
         public T value;
 
-        public void Override(T x)
-        {
-            overrideState = true;
-            value = x;
-        }
-
         public static implicit operator T(ParameterOverride<T> prop) => prop.value;
     }
 
@@ -36,7 +30,6 @@ namespace UnityEngine.Rendering.PostProcessing
 
     public class PostProcessEffectSettings : ScriptableObject
     {
-        public bool active = true;
         public BoolParameter enabled = new BoolParameter { overrideState = true, value = false };
     }
 

@@ -26,17 +26,11 @@ namespace UnityEngine.Rendering
             this.nameID = nameID;
         }
 
-        public static implicit operator RenderTargetIdentifier(int nameID) => new RenderTargetIdentifier(nameID);
-
         public bool Equals(RenderTargetIdentifier other) => nameID == other.nameID;
 
         public override bool Equals(object obj) => obj is RenderTargetIdentifier other && Equals(other);
 
         public override int GetHashCode() => nameID;
-
-        public static bool operator ==(RenderTargetIdentifier a, RenderTargetIdentifier b) => a.Equals(b);
-
-        public static bool operator !=(RenderTargetIdentifier a, RenderTargetIdentifier b) => !a.Equals(b);
 
         public override string ToString() => "NameID " + nameID;
     }
@@ -44,21 +38,11 @@ namespace UnityEngine.Rendering
     /// <summary>A list of rendering commands; here commands are accepted and nothing is rendered.</summary>
     public class CommandBuffer : IDisposable
     {
-        public string name { get; set; } = "";
-
         public void GetTemporaryRT(int nameID, int width, int height, int depthBuffer)
         {
         }
 
         public void ReleaseTemporaryRT(int nameID)
-        {
-        }
-
-        public void Clear()
-        {
-        }
-
-        public void Release()
         {
         }
 

@@ -54,7 +54,6 @@ namespace UnityEngine.EventSystems
 
     public interface IMoveHandler : IEventSystemHandler
     {
-        void OnMove(AxisEventData eventData);
     }
 
     public interface ISubmitHandler : IEventSystemHandler
@@ -164,12 +163,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current => systems.Count > 0 ? systems[systems.Count - 1] : null;
 
         public GameObject currentSelectedGameObject => selected;
-
-        public GameObject firstSelectedGameObject
-        {
-            get => m_FirstSelected;
-            set => m_FirstSelected = value;
-        }
 
         public bool alreadySelecting { get; private set; }
 

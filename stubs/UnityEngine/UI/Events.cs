@@ -94,8 +94,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
 
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-
         public void Invoke(T0 arg0, T1 arg1) => Run<UnityAction<T0, T1>>(a => a(arg0, arg1));
     }
 
@@ -113,8 +111,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => Run<UnityAction<T0, T1, T2, T3>>(a => a(arg0, arg1, arg2, arg3));
     }

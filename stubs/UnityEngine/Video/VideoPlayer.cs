@@ -62,13 +62,6 @@ namespace UnityEngine.Video
             isPaused = false;
         }
 
-        public void Pause()
-        {
-            if (isPlaying)
-                isPaused = true;
-            isPlaying = false;
-        }
-
         public void Stop()
         {
             isPlaying = isPaused = false;
@@ -81,8 +74,6 @@ namespace UnityEngine.Video
                 System.Array.Resize(ref directAudioVolume, trackIndex + 1);
             directAudioVolume[trackIndex] = volume;
         }
-
-        public float GetDirectAudioVolume(ushort trackIndex) => trackIndex < directAudioVolume.Length ? directAudioVolume[trackIndex] : 1f;
 
         private void Update()
         {

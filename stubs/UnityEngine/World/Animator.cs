@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Animator, AnimatorStateInfo, StateMachineBehaviour and RuntimeAnimatorController
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo and StateMachineBehaviour
 // (Unity engine; Unity can't run here). There is no controller asset: the
-// Animator keeps its parameters and a current state per layer, set by Play/CrossFade; normalizedTime runs
+// Animator keeps its parameters and a current state per layer, set by Play; normalizedTime runs
 // with game time over the state's length (1 s unless set). StateMachineBehaviours hear OnStateEnter/Exit
 // when the state changes. The start program may add a little of what the controller asset held: state
 // lengths with the state that follows, parameters that lead to a state, and animation events.
@@ -11,10 +11,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class RuntimeAnimatorController : Object
-    {
-    }
-
     /// <summary>Base of AnimationState in Unity; only named here.</summary>
     public class TrackedReference
     {
@@ -32,26 +28,12 @@ namespace UnityEngine
             return h == m_Name || h == m_Path;
         }
 
-        public bool IsTag(string tag) => false;
-
         public int shortNameHash => m_Name;
-        public int fullPathHash => m_Path;
-        public int nameHash => m_Path;
-        public int tagHash => 0;
-        public float normalizedTime => m_Length > 0f ? m_Time / m_Length : 0f;
-        public float length => m_Length;
-        public float speed => m_Speed;
-        public float speedMultiplier => 1f;
-        public bool loop => m_Loop;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
 
@@ -127,9 +109,6 @@ namespace UnityEngine
         [NonSerialized] private readonly List<Link> pending = new List<Link>();
         [NonSerialized] private readonly HashSet<int> triggers = new HashSet<int>();
 
-        [field: SerializeField] public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        [field: SerializeField] public bool applyRootMotion { get; set; }
-        [field: SerializeField] public bool keepAnimatorStateOnDisable { get; set; }
         [field: SerializeField] public bool fireEvents { get; set; } = true;
 
         public Animator()
@@ -164,19 +143,8 @@ namespace UnityEngine
             }
         }
 
-        public int layerCount => layers.Count;
-
-        public string GetLayerName(int layerIndex) => layers[layerIndex].name;
-
-        public int GetLayerIndex(string layerName) => layers.FindIndex(l => l.name == layerName);
-
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : layers[layerIndex].weight;
-
-        public void SetLayerWeight(int layerIndex, float weight) => layers[layerIndex].weight = weight;
-
         // ---- What the controller asset held: hooks for the start program ----
 
-        public void AddLayer(string name, float weight = 0f) => layers.Add(new Layer { name = name, weight = weight });
 
         /// <summary>The state that a layer starts in (and returns to on Rebind).</summary>
         public void SetDefaultState(string state, int layer = 0)
@@ -211,20 +179,6 @@ namespace UnityEngine
             events.Add(new AnimEvent { state = state, time = normalizedTime, function = function, argument = argument });
         }
 
-        /// <summary>Attaches a behaviour to one state (or to every state when state is null).</summary>
-        public void AddStateMachineBehaviour(StateMachineBehaviour behaviour, string state = null, int layer = 0)
-        {
-            Slots();
-            slots.Add(new Slot { behaviour = behaviour, state = state, layer = layer });
-        }
-
-        public T AddStateMachineBehaviour<T>(string state = null, int layer = 0) where T : StateMachineBehaviour
-        {
-            T b = ScriptableObject.CreateInstance<T>();
-            AddStateMachineBehaviour(b, state, layer);
-            return b;
-        }
-
         /// <summary>A copy of an Animator gets behaviours of its own, as in Unity.</summary>
         private List<Slot> Slots()
         {
@@ -237,10 +191,6 @@ namespace UnityEngine
             }
             return slots;
         }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => Slots().Select(s => s.behaviour).OfType<T>().FirstOrDefault();
-
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => Slots().Select(s => s.behaviour).OfType<T>().ToArray();
 
         // ---- Parameters ----
 
@@ -267,17 +217,11 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
 
-        public float GetFloat(int id) => values.TryGetValue(id, out object v) ? Convert.ToSingle(v) : 0f;
-
-        public float GetFloat(string name) => GetFloat(StringToHash(name));
-
         public void SetInteger(int id, int value) => SetValue(id, value, false);
 
         public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
 
         public int GetInteger(int id) => values.TryGetValue(id, out object v) ? Convert.ToInt32(v) : 0;
-
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
 
         /// <summary>The trigger stays set until a transition added with AddTransition uses it, or ResetTrigger.</summary>
         public void SetTrigger(int id)
@@ -294,8 +238,6 @@ namespace UnityEngine
             string name = NameOf(id);
             pending.RemoveAll(l => l.parameter == name);
         }
-
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
 
         // ---- States ----
 
@@ -337,10 +279,6 @@ namespace UnityEngine
             AdvanceAll();
             return Info(layerIndex);
         }
-
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-
-        public bool IsInTransition(int layerIndex) => false;
 
         private void Notify(int layer, bool enter)
         {
@@ -386,27 +324,6 @@ namespace UnityEngine
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash, layer, normalizedTime);
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
-
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
-        {
-            if (States()[Mathf.Max(0, layer)].hash != stateHashName)
-                Enter(stateHashName, layer, float.IsNegativeInfinity(normalizedTimeOffset) ? 0f : normalizedTimeOffset);
-        }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity, float normalizedTransitionTime = 0f)
-        {
-            CrossFade(StringToHash(stateName), normalizedTransitionDuration, layer, normalizedTimeOffset, normalizedTransitionTime);
-        }
-
-        public void CrossFadeInFixedTime(int stateHashName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
-        {
-            CrossFade(stateHashName, fixedTransitionDuration, layer, fixedTimeOffset / LengthOf(NameOf(stateHashName)));
-        }
-
-        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f, float normalizedTransitionTime = 0f)
-        {
-            CrossFadeInFixedTime(StringToHash(stateName), fixedTransitionDuration, layer, fixedTimeOffset, normalizedTransitionTime);
-        }
 
         /// <summary>Back to the default states with no parameters set.</summary>
         public void Rebind()

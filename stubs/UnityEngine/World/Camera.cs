@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Camera (Unity engine; Unity can't run here): real projection math from the
 // camera's transform with Unity's conventions (screen origin bottom-left, z = distance along forward).
-// Render() draws nothing.
+// Nothing is drawn.
 using System.Linq;
 
 namespace UnityEngine
@@ -16,20 +16,12 @@ namespace UnityEngine
         [field: SerializeField] public float farClipPlane { get; set; } = 1000f;
         [field: SerializeField] public bool orthographic { get; set; }
         [field: SerializeField] public float orthographicSize { get; set; } = 5f;
-        [field: SerializeField] public float depth { get; set; }
-        [field: SerializeField] public int cullingMask { get; set; } = -1;
-        [field: SerializeField] public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        [field: SerializeField] public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
         [field: SerializeField] public RenderTexture targetTexture { get; set; }
         /// <summary>The viewport rectangle, in parts of the screen.</summary>
         [field: SerializeField] public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         /// <summary>The first enabled camera tagged "MainCamera".</summary>
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera"));
-
-        public static Camera current => null;
-
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray();
 
         public Rect pixelRect
         {
@@ -51,8 +43,6 @@ namespace UnityEngine
             get => m_Aspect > 0f ? m_Aspect : pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f;
             set => m_Aspect = value;
         }
-
-        public void ResetAspect() => m_Aspect = -1f;
 
         /// <summary>Half the view's height and width at one unit along forward (perspective) or in all (orthographic).</summary>
         private Vector2 HalfExtent()
@@ -92,8 +82,6 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         /// <summary>A ray from the near plane through the viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -103,9 +91,5 @@ namespace UnityEngine
         }
 
         public Ray ScreenPointToRay(Vector3 position) => ViewportPointToRay(ScreenToViewportPoint(position));
-
-        public void Render()
-        {
-        }
     }
 }

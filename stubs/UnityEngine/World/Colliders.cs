@@ -52,8 +52,6 @@ namespace UnityEngine
         /// <summary>World-space box of the shape; empty when the collider is disabled or its object inactive, as in Unity.</summary>
         public Bounds bounds => enabled && gameObject.activeInHierarchy ? WorldBounds : default;
 
-        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
-
     }
 
     public class BoxCollider : Collider
@@ -62,43 +60,6 @@ namespace UnityEngine
         [field: SerializeField] public Vector3 size { get; set; } = Vector3.one;
 
         internal override Bounds LocalBounds => new Bounds(center, size);
-    }
-
-    public class SphereCollider : Collider
-    {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
-
-        internal override Bounds LocalBounds => new Bounds(center, Vector3.one * radius * 2f);
-
-        internal override Bounds WorldBounds
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-                return new Bounds(transform.TransformPoint(center), Vector3.one * r * 2f);
-            }
-        }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        [field: SerializeField] public Vector3 center { get; set; }
-        [field: SerializeField] public float radius { get; set; } = 0.5f;
-        [field: SerializeField] public float height { get; set; } = 2f;
-        /// <summary>The axis of the capsule: 0 for X, 1 for Y, 2 for Z.</summary>
-        [field: SerializeField] public int direction { get; set; } = 1;
-
-        internal override Bounds LocalBounds
-        {
-            get
-            {
-                Vector3 size = Vector3.one * radius * 2f;
-                size[direction] = Mathf.Max(height, radius * 2f);
-                return new Bounds(center, size);
-            }
-        }
     }
 
     public class MeshCollider : Collider
@@ -116,10 +77,6 @@ namespace UnityEngine
         [field: SerializeField] public Vector3 center { get; set; }
         [field: SerializeField] public float radius { get; set; } = 0.5f;
         [field: SerializeField] public float height { get; set; } = 2f;
-        [field: SerializeField] public float slopeLimit { get; set; } = 45f;
-        [field: SerializeField] public float stepOffset { get; set; } = 0.3f;
-        [field: SerializeField] public float skinWidth { get; set; } = 0.08f;
-        [field: SerializeField] public bool detectCollisions { get; set; } = true;
 
         [NonSerialized] private bool placed;
         [NonSerialized] private Vector3 lastPosition;
@@ -158,12 +115,6 @@ namespace UnityEngine
             return collisionFlags;
         }
 
-        public bool SimpleMove(Vector3 speed)
-        {
-            Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
-            return isGrounded;
-        }
-
         /// <summary>OnControllerColliderHit for each solid collider that the controller's box touches after a move.</summary>
         private void ReportHits(Vector3 motion)
         {
@@ -188,14 +139,9 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         [field: SerializeField] public float mass { get; set; } = 1f;
-        [field: SerializeField] public float drag { get; set; }
-        [field: SerializeField] public float angularDrag { get; set; } = 0.05f;
         [field: SerializeField] public bool useGravity { get; set; } = true;
         [field: SerializeField] public bool isKinematic { get; set; }
-        [field: SerializeField] public bool detectCollisions { get; set; } = true;
         [field: SerializeField] public RigidbodyConstraints constraints { get; set; }
-        [field: SerializeField] public RigidbodyInterpolation interpolation { get; set; }
-        [field: SerializeField] public CollisionDetectionMode collisionDetectionMode { get; set; }
 
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
@@ -242,8 +188,6 @@ namespace UnityEngine
         public Collider collider { get; set; }
         public Vector3 relativeVelocity { get; set; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public class ControllerColliderHit
@@ -255,8 +199,6 @@ namespace UnityEngine
         public Vector3 moveDirection { get; internal set; }
         public float moveLength { get; internal set; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public sealed class Terrain : Behaviour

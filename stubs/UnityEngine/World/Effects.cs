@@ -12,25 +12,17 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        [field: SerializeField] public LightType type { get; set; } = LightType.Point;
-        [field: SerializeField] public Color color { get; set; } = Color.white;
-        [field: SerializeField] public float intensity { get; set; } = 1f;
-        [field: SerializeField] public float range { get; set; } = 10f;
-        [field: SerializeField] public LightShadows shadows { get; set; }
     }
 
     public class LensFlare : Behaviour
     {
         [field: SerializeField] public float brightness { get; set; } = 1f;
-        [field: SerializeField] public Color color { get; set; } = Color.white;
     }
 
     public struct ParticleCollisionEvent
     {
         public Vector3 intersection { get; set; }
-        public Vector3 normal { get; set; }
         public Vector3 velocity { get; set; }
-        public Component colliderComponent { get; set; }
     }
 
     public static class ParticlePhysicsExtensions
@@ -46,27 +38,10 @@ namespace UnityEngine
     /// <summary>Play state and emitted count; the modules are views that read and write the system's fields.</summary>
     public class ParticleSystem : Component
     {
-        [SerializeField] private bool m_Loop = true;
-        [SerializeField] private float m_Duration = 5f;
-        [SerializeField] private bool m_PlayOnAwake = true;
-        [SerializeField] private float m_SimulationSpeed = 1f;
         [SerializeField] private bool m_EmissionEnabled = true;
-        [SerializeField] private float m_RateOverTime = 10f;
 
         private bool playing, paused;
         private float startTime;
-
-        public struct MainModule
-        {
-            private readonly ParticleSystem ps;
-
-            internal MainModule(ParticleSystem ps) => this.ps = ps;
-
-            public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
-            public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
-            public bool playOnAwake { get => ps.m_PlayOnAwake; set => ps.m_PlayOnAwake = value; }
-            public float simulationSpeed { get => ps.m_SimulationSpeed; set => ps.m_SimulationSpeed = value; }
-        }
 
         public struct EmissionModule
         {
@@ -75,24 +50,11 @@ namespace UnityEngine
             internal EmissionModule(ParticleSystem ps) => this.ps = ps;
 
             public bool enabled { get => ps.m_EmissionEnabled; set => ps.m_EmissionEnabled = value; }
-            public float rateOverTimeMultiplier { get => ps.m_RateOverTime; set => ps.m_RateOverTime = value; }
         }
-
-        public MainModule main => new MainModule(this);
 
         public EmissionModule emission => new EmissionModule(this);
 
-        public bool isPlaying => playing && !paused;
-
-        public bool isPaused => paused;
-
-        public bool isStopped => !playing;
-
-        public bool isEmitting => playing && !paused && m_EmissionEnabled;
-
         public int particleCount { get; private set; }
-
-        public float time => playing ? (Time.time - startTime) * m_SimulationSpeed : 0f;
 
         private IEnumerable<ParticleSystem> Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 
@@ -115,18 +77,6 @@ namespace UnityEngine
                 if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear)
                     ps.particleCount = 0;
             }
-        }
-
-        public void Pause(bool withChildren = true)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-                ps.paused = ps.playing;
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-                ps.particleCount = 0;
         }
 
         public void Emit(int count) => particleCount += Mathf.Max(0, count);

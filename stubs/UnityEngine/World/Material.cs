@@ -53,7 +53,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private static readonly int colorId = Shader.PropertyToID("_Color"), mainTexId = Shader.PropertyToID("_MainTex");
+        private static readonly int colorId = Shader.PropertyToID("_Color");
 
         [SerializeField] private Shader m_Shader;
         [SerializeField] private int m_RenderQueue = -1;
@@ -96,12 +96,6 @@ namespace UnityEngine
             set => SetColor(colorId, value);
         }
 
-        public Texture mainTexture
-        {
-            get => GetTexture(mainTexId);
-            set => SetTexture(mainTexId, value);
-        }
-
         private MaterialProperty Get(int id, byte kind) => properties.FirstOrDefault(p => p.id == id && p.kind == kind);
 
         private MaterialProperty Set(int id, byte kind)
@@ -114,60 +108,32 @@ namespace UnityEngine
 
         public bool HasProperty(int nameID) => properties.Any(p => p.id == nameID);
 
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-
         public void SetFloat(int nameID, float value) => Set(nameID, MaterialProperty.Float).number = value;
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
 
         public float GetFloat(int nameID) => Get(nameID, MaterialProperty.Float)?.number ?? 0f;
 
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-
         public void SetInt(int nameID, int value) => SetFloat(nameID, value);
 
         public void SetInt(string name, int value) => SetFloat(name, value);
 
-        public int GetInt(int nameID) => (int)GetFloat(nameID);
-
-        public int GetInt(string name) => (int)GetFloat(name);
-
         public void SetVector(int nameID, Vector4 value) => Set(nameID, MaterialProperty.Vector).vector = value;
 
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
-
-        public Vector4 GetVector(int nameID) => Get(nameID, MaterialProperty.Vector)?.vector ?? default;
-
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-
         public void SetColor(int nameID, Color value) => SetVector(nameID, value);
-
-        public void SetColor(string name, Color value) => SetVector(name, value);
 
         /// <summary>A colour never set reads as white for _Color (Unity's default) and as clear black otherwise.</summary>
         public Color GetColor(int nameID) => Get(nameID, MaterialProperty.Vector)?.vector ?? (nameID == colorId ? Color.white : new Color(0f, 0f, 0f, 0f));
 
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-
         public void SetTexture(int nameID, Texture value) => Set(nameID, MaterialProperty.Tex).texture = value;
 
-        public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-
         public Texture GetTexture(int nameID) => Get(nameID, MaterialProperty.Tex)?.texture;
-
-        public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
 
         public void SetTextureScale(int nameID, Vector2 value)
         {
             MaterialProperty p = Set(nameID, MaterialProperty.Tex);
             p.scaleOffset = new Vector4(value.x, value.y, p.scaleOffset.z, p.scaleOffset.w);
         }
-
-        public void SetTextureScale(string name, Vector2 value) => SetTextureScale(Shader.PropertyToID(name), value);
-
-        public Vector2 GetTextureScale(int nameID) => Get(nameID, MaterialProperty.Tex) is MaterialProperty p ? new Vector2(p.scaleOffset.x, p.scaleOffset.y) : Vector2.one;
-
-        public Vector2 GetTextureScale(string name) => GetTextureScale(Shader.PropertyToID(name));
 
         public void EnableKeyword(string keyword)
         {
@@ -176,8 +142,6 @@ namespace UnityEngine
         }
 
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
 
         /// <summary>Override tags are kept as "tag=value" entries.</summary>
         public void SetOverrideTag(string tag, string val)

@@ -20,7 +20,6 @@ namespace UnityEngine
         private Vector3[] m_Normals = new Vector3[0];
         private Vector4[] m_Tangents = new Vector4[0];
         private Color32[] m_Colors = new Color32[0];
-        private Vector2[][] m_UV = { new Vector2[0], new Vector2[0] };
         private List<int[]> m_SubMeshes = new List<int[]> { new int[0] };
         private List<BlendShapeFrame> m_Frames = new List<BlendShapeFrame>();
         private Bounds m_Bounds;
@@ -30,8 +29,6 @@ namespace UnityEngine
             name = "";
         }
 
-        public bool isReadable => true;
-
         public int vertexCount => m_Vertices.Length;
 
         public int blendShapeCount => m_Frames.Select(f => f.shape).Distinct().Count();
@@ -40,18 +37,6 @@ namespace UnityEngine
         {
             get => m_Bounds;
             set => m_Bounds = value;
-        }
-
-        public int subMeshCount
-        {
-            get => m_SubMeshes.Count;
-            set
-            {
-                while (m_SubMeshes.Count < value)
-                    m_SubMeshes.Add(new int[0]);
-                if (value >= 0 && m_SubMeshes.Count > value)
-                    m_SubMeshes.RemoveRange(value, m_SubMeshes.Count - value);
-            }
         }
 
         /// <summary>Unity refuses a per-vertex array whose length is not the vertex count.</summary>
@@ -85,16 +70,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4[] tangents
-        {
-            get => Copy(m_Tangents);
-            set
-            {
-                if (Fits(value, "tangents"))
-                    m_Tangents = value == null ? new Vector4[0] : Copy(value);
-            }
-        }
-
         public Color32[] colors32
         {
             get => Copy(m_Colors);
@@ -103,23 +78,6 @@ namespace UnityEngine
                 if (Fits(value, "colors"))
                     m_Colors = value == null ? new Color32[0] : Copy(value);
             }
-        }
-
-        public Color[] colors
-        {
-            get => m_Colors.Select(c => (Color)c).ToArray();
-            set => colors32 = value?.Select(c => (Color32)c).ToArray();
-        }
-
-        public Vector2[] uv { get => GetUV(0); set => SetUV(0, value); }
-        public Vector2[] uv2 { get => GetUV(1); set => SetUV(1, value); }
-
-        private Vector2[] GetUV(int channel) => Copy(m_UV[channel]);
-
-        private void SetUV(int channel, Vector2[] value)
-        {
-            if (Fits(value, "uv"))
-                m_UV[channel] = value == null ? new Vector2[0] : Copy(value);
         }
 
         /// <summary>All the triangles of every sub-mesh.</summary>
@@ -139,8 +97,6 @@ namespace UnityEngine
             vertices.AddRange(m_Vertices);
         }
 
-        public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
-
         public void SetVertices(Vector3[] inVertices) => vertices = inVertices;
 
         public void GetNormals(List<Vector3> normals)
@@ -148,8 +104,6 @@ namespace UnityEngine
             normals.Clear();
             normals.AddRange(m_Normals);
         }
-
-        public void SetNormals(List<Vector3> inNormals) => normals = inNormals.ToArray();
 
         public void SetNormals(Vector3[] inNormals) => normals = inNormals;
 
@@ -159,19 +113,7 @@ namespace UnityEngine
             tangents.AddRange(m_Tangents);
         }
 
-        public void SetColors(List<Color32> inColors) => colors32 = inColors.ToArray();
-
         public void SetColors(Color32[] inColors) => colors32 = inColors;
-
-        public int[] GetTriangles(int submesh) => Copy(m_SubMeshes[submesh]);
-
-        public void SetTriangles(int[] triangles, int submesh, bool calculateBounds = true)
-        {
-            subMeshCount = Mathf.Max(subMeshCount, submesh + 1);
-            m_SubMeshes[submesh] = triangles == null ? new int[0] : Copy(triangles);
-            if (calculateBounds)
-                RecalculateBounds();
-        }
 
         public void RecalculateBounds()
         {
@@ -204,26 +146,6 @@ namespace UnityEngine
             m_Normals = n;
         }
 
-        public void RecalculateTangents()
-        {
-            m_Tangents = Enumerable.Repeat(new Vector4(1f, 0f, 0f, 1f), m_Vertices.Length).ToArray();
-        }
-
-        public void MarkDynamic()
-        {
-        }
-
-        public void Clear(bool keepVertexLayout = true)
-        {
-            m_Vertices = new Vector3[0];
-            m_Normals = new Vector3[0];
-            m_Tangents = new Vector4[0];
-            m_Colors = new Color32[0];
-            m_UV = new[] { new Vector2[0], new Vector2[0] };
-            m_SubMeshes = new List<int[]> { new int[0] };
-            m_Bounds = default;
-        }
-
         // ---- Blend shapes ----
 
         private List<string> ShapeNames() => m_Frames.Select(f => f.shape).Distinct().ToList();
@@ -238,11 +160,7 @@ namespace UnityEngine
 
         public string GetBlendShapeName(int shapeIndex) => ShapeNames()[shapeIndex];
 
-        public int GetBlendShapeIndex(string blendShapeName) => ShapeNames().IndexOf(blendShapeName);
-
         public int GetBlendShapeFrameCount(int shapeIndex) => Frames(shapeIndex).Count;
-
-        public float GetBlendShapeFrameWeight(int shapeIndex, int frameIndex) => Frames(shapeIndex)[frameIndex].weight;
 
         public void GetBlendShapeFrameVertices(int shapeIndex, int frameIndex, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
         {
@@ -265,7 +183,5 @@ namespace UnityEngine
                 deltaTangents = deltaTangents == null ? null : Copy(deltaTangents),
             });
         }
-
-        public void ClearBlendShapes() => m_Frames.Clear();
     }
 }

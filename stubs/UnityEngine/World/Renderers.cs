@@ -16,17 +16,12 @@ namespace UnityEngine
         [NonSerialized] private readonly List<Material> instances = new List<Material>();
 
         [field: SerializeField] public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
-        [field: SerializeField] public bool receiveShadows { get; set; } = true;
-        [field: SerializeField] public int sortingOrder { get; set; }
-        [field: SerializeField] public string sortingLayerName { get; set; } = "Default";
 
         public bool enabled
         {
             get => m_Enabled;
             set => m_Enabled = value;
         }
-
-        public bool isVisible => m_Enabled && gameObject.activeInHierarchy;
 
         public Material sharedMaterial
         {
@@ -37,12 +32,6 @@ namespace UnityEngine
                     m_Materials = new Material[1];
                 m_Materials[0] = value;
             }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get => (Material[])m_Materials.Clone();
-            set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
         }
 
         private Material Instance(int slot)
@@ -63,21 +52,8 @@ namespace UnityEngine
             set => sharedMaterial = value;
         }
 
-        public Material[] materials
-        {
-            get
-            {
-                for (int i = 0; i < m_Materials.Length; i++)
-                    Instance(i);
-                return (Material[])m_Materials.Clone();
-            }
-            set => sharedMaterials = value;
-        }
-
         /// <summary>The drawn shape's box in local space, if it has one.</summary>
         internal virtual Bounds? LocalShape => null;
-
-        public Bounds localBounds => LocalShape ?? default;
 
         public Bounds bounds => LocalShape is Bounds local ? WorldUtil.TransformBounds(local, transform.localToWorldMatrix) : new Bounds(transform.position, Vector3.zero);
     }
@@ -92,12 +68,8 @@ namespace UnityEngine
         [SerializeField] private List<float> blendShapeWeights = new List<float>();
 
         [field: SerializeField] public Mesh sharedMesh { get; set; }
-        [field: SerializeField] public Transform rootBone { get; set; }
-        [field: SerializeField] public bool updateWhenOffscreen { get; set; }
 
         internal override Bounds? LocalShape => sharedMesh != null ? sharedMesh.bounds : (Bounds?)null;
-
-        public float GetBlendShapeWeight(int index) => index < blendShapeWeights.Count ? blendShapeWeights[index] : 0f;
 
         public void SetBlendShapeWeight(int index, float value)
         {
@@ -110,10 +82,7 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         [field: SerializeField] public Sprite sprite { get; set; }
-        [field: SerializeField] public Color color { get; set; } = Color.white;
         [field: SerializeField] public Vector2 size { get; set; } = Vector2.one;
-        [field: SerializeField] public bool flipX { get; set; }
-        [field: SerializeField] public bool flipY { get; set; }
 
         internal override Bounds? LocalShape => sprite != null ? sprite.bounds : (Bounds?)null;
     }

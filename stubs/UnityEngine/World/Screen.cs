@@ -39,13 +39,7 @@ namespace UnityEngine
 
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static float dpi { get; set; } = 96f;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static bool fullScreen
-        {
-            get => fullScreenMode != FullScreenMode.Windowed;
-            set => fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed;
-        }
 
         /// <summary>The display's own mode (the desktop's), which SetResolution does not change.</summary>
         public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
@@ -55,11 +49,6 @@ namespace UnityEngine
             Screen.width = width;
             Screen.height = height;
             fullScreenMode = fullscreenMode;
-        }
-
-        public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate = 0)
-        {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
         }
     }
 
@@ -73,17 +62,7 @@ namespace UnityEngine
     {
         public static Display[] displays { get; set; } = { new Display { active = true } };
 
-        public static Display main => displays[0];
-
         public bool active { get; private set; }
-        public int systemWidth { get; set; } = 1920;
-        public int systemHeight { get; set; } = 1080;
-        public int renderingWidth => Screen.width;
-        public int renderingHeight => Screen.height;
-
-        public void Activate() => active = true;
-
-        public void Activate(int width, int height, int refreshRate) => active = true;
     }
 
     public static class QualitySettings
@@ -102,8 +81,6 @@ namespace UnityEngine
         public static float lodBias { get; set; } = 2f;
         public static bool softParticles { get; set; } = true;
         public static int vSyncCount { get; set; } = 1;
-
-        public static int GetQualityLevel() => level;
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = Mathf.Clamp(index, 0, names.Length - 1);
     }

@@ -38,24 +38,12 @@ namespace UnityEngine
         }
 
         [field: SerializeField] public TextureWrapMode wrapMode { get; set; }
-        [field: SerializeField] public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        [field: SerializeField] public int anisoLevel { get; set; } = 1;
 
         internal void Allocate(int w, int h)
         {
             m_Width = Mathf.Max(0, w);
             m_Height = Mathf.Max(0, h);
             m_Pixels = new Color[m_Width * m_Height];
-        }
-
-        internal int Index(int x, int y)
-        {
-            if (wrapMode == TextureWrapMode.Repeat)
-            {
-                x = ((x % m_Width) + m_Width) % m_Width;
-                y = ((y % m_Height) + m_Height) % m_Height;
-            }
-            return Mathf.Clamp(y, 0, m_Height - 1) * m_Width + Mathf.Clamp(x, 0, m_Width - 1);
         }
     }
 
@@ -79,23 +67,11 @@ namespace UnityEngine
             m_MipCount = mipChain ? 1 + (int)Math.Floor(Math.Log(Math.Max(1, Math.Max(width, height)), 2)) : 1;
         }
 
-        public TextureFormat format => m_Format;
-
-        public int mipmapCount => m_MipCount;
-
-        public bool isReadable => true;
-
-        public Color GetPixel(int x, int y) => m_Width == 0 || m_Height == 0 ? Color.clear : m_Pixels[Index(x, y)];
-
         public void SetPixel(int x, int y, Color color)
         {
             if (x >= 0 && y >= 0 && x < m_Width && y < m_Height)
                 m_Pixels[y * m_Width + x] = color;
         }
-
-        public Color[] GetPixels() => (Color[])m_Pixels.Clone();
-
-        public Color32[] GetPixels32() => Array.ConvertAll(m_Pixels, c => (Color32)c);
 
         public void SetPixels(Color[] colors) => SetPixels(0, 0, m_Width, m_Height, colors);
 
@@ -206,8 +182,6 @@ namespace UnityEngine
         [field: SerializeField] public int depth { get; set; }
         [field: SerializeField] public RenderTextureFormat format { get; set; }
 
-        private bool created;
-
         protected RenderTexture()
         {
         }
@@ -230,27 +204,12 @@ namespace UnityEngine
             get => m_Height;
             set => Allocate(m_Width, value);
         }
-
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0, RenderTextureFormat format = RenderTextureFormat.Default)
-        {
-            return new RenderTexture(width, height, depthBuffer, format) { name = "TempBuffer" };
-        }
-
-        public static void ReleaseTemporary(RenderTexture temp) => temp?.Release();
-
-        public bool Create() => created = true;
-
-        public void Release() => created = false;
-
-        public bool IsCreated() => created;
     }
 
     /// <summary>Its shader does not run: Update and Initialize leave the pixels as they are.</summary>
     public class CustomRenderTexture : RenderTexture
     {
         [field: SerializeField] public Material material { get; set; }
-        [field: SerializeField] public Material initializationMaterial { get; set; }
-        [field: SerializeField] public Color initializationColor { get; set; } = Color.white;
 
         protected CustomRenderTexture()
         {
@@ -263,21 +222,12 @@ namespace UnityEngine
         public void Update(int count = 1)
         {
         }
-
-        public void Initialize()
-        {
-        }
     }
 
     public sealed class Cubemap : Texture
     {
         private Cubemap()
         {
-        }
-
-        public Cubemap(int width, TextureFormat format, bool mipChain)
-        {
-            Allocate(width, width);
         }
     }
 
@@ -299,15 +249,6 @@ namespace UnityEngine
         }
 
         public Texture2D texture => m_Texture;
-
-        public Rect rect => m_Rect;
-
-        public Rect textureRect => m_Rect;
-
-        /// <summary>In pixels from the rectangle's bottom-left corner, as in Unity.</summary>
-        public Vector2 pivot => m_Pivot;
-
-        public float pixelsPerUnit => m_PixelsPerUnit;
 
         public Bounds bounds
         {
