@@ -1,6 +1,6 @@
-// The data of the prologue's tutorial: the first contract that the tutorial hands the player (a pistol whose slide it
-// makes dirty and whose magazine it damages), the second contract, and the player's own gun that the range preparation
-// puts in the safe; and the blank mesh that the developers' mesh editor works on.
+// The data of the prologue's tutorial: the first contract that the tutorial hands the player (a pistol, wanted slim, whose
+// slide it makes dirty and whose magazine it damages), the second contract, and the player's own gun that the range
+// preparation puts in the safe; and the blank mesh that the developers' mesh editor works on.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +25,8 @@ namespace Start
             q.PartsInitialQuality.DirtyParts = new PartsQualContainer(new List<Template> { TutorialDirtyPart }, 1);
             q.PartsInitialQuality.DamagedParts = new PartsQualContainer(new List<Template> { TutorialBrokenPart }, 1);
             q.RequireWorkshopTesting = false;
+            // The client wants the slim configuration: the tutorial has the player mount it at the assembly table.
+            q.DesiredSubConfigIndex = 1;
             SecondTutorialContract = Contract("TUTORIAL_SECOND", Shotgun, 300, 120, Quest.Skill.Maintenance, dirty: 2);
             OwnGun = Contract("OWN_GUN", Shotgun, 0, 0);
         }

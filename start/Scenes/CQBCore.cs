@@ -20,7 +20,7 @@ namespace Start
             RangePickup(new Vector3(7f, 0.8f, 16f), LocationScene.CQB);
 
             BuildRangeUI();
-            MiniGameWindows(Object.FindObjectOfType<ShootingRangeUI>());
+            MiniGameWindows(RangeUI);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace Start
             Area<KillhouseArea>("KillhouseYardWest", new Vector3(4.5f, 1f, 30f), new Vector3(3f, 6f, 30f), KillhousePhase.LeavingArea);
             Area<KillhouseArea>("KillhouseBounds", new Vector3(10f, 1f, 30f), new Vector3(14f, 6f, 36f), KillhousePhase.LeaveArea);
 
-            KillhouseTypeSelectionWindow window = Make.Get<KillhouseTypeSelectionWindow>(Object.FindObjectOfType<ShootingRangeUI>(), "killhouseTypeSelectionWindow");
+            KillhouseTypeSelectionWindow window = Make.Get<KillhouseTypeSelectionWindow>(RangeUI, "killhouseTypeSelectionWindow");
             Make.Text("Title", window.transform, "GAME_UI/L_SELECT_GAME_MODE");
             Make.Set(window, "selectionButtons", ModeButtons<KillhouseTypeSelectionButton>(window.transform, b => b.SelectMode,
                 ("KillhouseRandom", "CQB/B_RANDOM_TARGETS", KillhouseMode.RandomCivilsAndTargets), ("KillhouseStatic", "CQB/B_STATIC_TARGETS", KillhouseMode.StaticCivilsAndTargets)));

@@ -96,6 +96,7 @@ namespace Start
             dropdown.onSelect = new UnityEngine.Events.UnityEvent();
             dropdown.onDeselect = new UnityEngine.Events.UnityEvent();
             dropdown.captionText = Make.Text("Caption", dropdown.transform);
+            dropdown.dropdownArrow = (RectTransform)Make.UI("Arrow", dropdown.transform).transform;
             Make.Set(profiles.GetComponent<GameLoadProfileDropdown>(), "profileIcon", Make.UI<Image>("Icon", profiles.transform),
                 "dropdownArrow", Make.UI<Image>("Arrow", profiles.transform), "sectionBG", Make.UI<Image>("Background", profiles.transform),
                 "sectionBar", Make.UI<Image>("Bar", profiles.transform), "profileName", Make.Text("CurrentProfile", profiles.transform),

@@ -87,12 +87,15 @@ namespace Start
                 "mRaycaster", camera.gameObject.AddComponent<GraphicRaycaster>(), "DEBUG", false);
         }
 
+        /// <summary>The range UI of the scene being built (the scene that the truck left keeps its own until it is unloaded).</summary>
+        private static ShootingRangeUI RangeUI;
+
         /// <summary>The range's UI; each window's listeners are added by ShootingRangeUI itself.</summary>
         private static void BuildRangeUI()
         {
             Canvas canvas = Make.Canvas("ShootingRangeUI", typeof(CanvasGroup), typeof(ShootingRangeUI));
             Transform ui = canvas.transform;
-            ShootingRangeUI rangeUI = canvas.GetComponent<ShootingRangeUI>();
+            ShootingRangeUI rangeUI = RangeUI = canvas.GetComponent<ShootingRangeUI>();
 
             AmmunitionTray ammo = Make.UI<AmmunitionTray>("AmmunitionTray", ui);
             Make.Set(ammo, "ammoAmount", Make.Text("Ammo", ammo.transform), "fireSelectorStateIcon", Make.UI<Image>("FireMode", ammo.transform),

@@ -33,7 +33,7 @@ namespace Start
             Area<IndoorShootingArea>("IndoorZone", new Vector3(70f, 1f, 0f), new Vector3(8f, 4f, 10f), IndoorShootingPhase.LeavingArea);
             Area<IndoorShootingArea>("IndoorBounds", new Vector3(70f, 1f, 0f), new Vector3(14f, 4f, 16f), IndoorShootingPhase.LeaveArea);
 
-            IndoorShootingTypeSelectionWindow window = Make.Get<IndoorShootingTypeSelectionWindow>(Object.FindObjectOfType<ShootingRangeUI>(), "indoorShootingTypeSelectionWindow");
+            IndoorShootingTypeSelectionWindow window = Make.Get<IndoorShootingTypeSelectionWindow>(RangeUI, "indoorShootingTypeSelectionWindow");
             Make.Text("Title", window.transform, "GAME_UI/L_SELECT_GAME_MODE");
             Make.Set(window, "selectionButtons", ModeButtons<IndoorTypeSelectionButton>(window.transform, b => b.SelectMode,
                 ("IndoorOneMinute", "CQB/B_ONE_MINUTE", IndoorShootingMode.OneMinute), ("IndoorShootAllTargets", "CQB/B_SHOOT_ALL_TARGETS", IndoorShootingMode.ShootAllTargets)));

@@ -29,6 +29,8 @@ namespace Start
             // wider than a clay: the shot's eight pellets in their 3° cone would seldom find an 11 cm disc at 15 m or more.
             GameObject disc = Make.Prefab("Disc", typeof(BoxCollider), typeof(Rigidbody), typeof(MeshRenderer), typeof(SkeetTarget), typeof(HitToEvent), typeof(DiscFlight));
             disc.GetComponent<BoxCollider>().size = new Vector3(0.6f, 0.2f, 0.6f);
+            // Clay, as the bullet marks know it: a hit throws up the rock's splash and leaves no mark on a disc that breaks.
+            disc.tag = "Rock";
             disc.GetComponent<HitToEvent>().mEvent = new UnityEngine.Events.UnityEvent();
             GameObject crushed = Make.Prefab("CrushedDisc");
             for (int i = 0; i < 3; i++)
@@ -80,7 +82,7 @@ namespace Start
             Area<SkeetArea>("SkeetZone", new Vector3(-40f, 1f, 6f), new Vector3(44f, 6f, 26f), SkeetMainPhase.LeavingSkeetArea);
             Area<SkeetArea>("SkeetBounds", new Vector3(-40f, 1f, 6f), new Vector3(52f, 6f, 34f), SkeetMainPhase.LeaveSkeetArea);
 
-            ShootingRangeUI ui = Object.FindObjectOfType<ShootingRangeUI>();
+            ShootingRangeUI ui = RangeUI;
             SkeetTypeSelectionWindow window = Make.Get<SkeetTypeSelectionWindow>(ui, "skeetTypeSelectionWindow");
             Make.Text("Title", window.transform, "GAME_UI/L_SKEET_SELECTION_WINDOW_HEADER");
             ToggleGroup modes = ModeToggles(window.transform, out List<Toggle> toggles, "SkeetTrap", "SkeetCompetitive");

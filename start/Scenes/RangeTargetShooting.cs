@@ -44,7 +44,7 @@ namespace Start
             Area<TargetShootingArea>("TargetShootingZone", new Vector3(40f, 1f, 0f), new Vector3(16f, 4f, 8f), TargetShootingPhase.LeavingArea);
             Area<TargetShootingArea>("TargetShootingBounds", new Vector3(40f, 1f, 0f), new Vector3(24f, 4f, 14f), TargetShootingPhase.LeaveArea);
 
-            ShootingRangeUI ui = UnityEngine.Object.FindObjectOfType<ShootingRangeUI>();
+            ShootingRangeUI ui = RangeUI;
             MiniGameWindows(ui);
             TargetShootingTypeSelectionWindow window = Make.Get<TargetShootingTypeSelectionWindow>(ui, "targetShootingTypeSelectionWindow");
             Make.Text("Title", window.transform, "ShootingRange/L_TARGET_SHOOTING_SELECTION");

@@ -12,7 +12,7 @@ namespace Start
     {
         static partial void BuildRangeTutorials()
         {
-            HelpWindowParts(Make.Get<HelpWindow>(Object.FindObjectOfType<ShootingRangeUI>(), "helpWindow"));
+            HelpWindowParts(Make.Get<HelpWindow>(RangeUI, "helpWindow"));
             HelpSet help = Make.Go<HelpSet>("RangeHelp");
             Make.Set(help, "SetAsSceneDefault", true);
             help.mContents.Add(new HelpSet.HelpPage { mSprite = GameData.BlankSprite, LocKeyText = "Help/RANGE" });

@@ -46,6 +46,7 @@ namespace Start
             Transform t = go.transform;
             table.NameKey = table.workspaceNameLocalizationKey = "Workspace/ASSEMBLY_TABLE";
             table.workspaceIcon = GameData.BlankSprite;
+            table.mHelpSet = HelpPages(go, "Help/ASSEMBLY_TABLE");
             table.FPSControllerLocator = entrance;
             table.mCameraPosRot = Place("AssemblyTableView", new Vector3(0f, 1.45f, 0.5f), t);
             table.InteractionLocator = Place("InHands", new Vector3(0f, 1.05f, 1.9f), t);
@@ -68,6 +69,7 @@ namespace Start
 
             GameObject rag = Make.Go("OilRag", t, typeof(BoxCollider), typeof(Outlinable), typeof(CyriLin.OilRag));
             rag.transform.position = new Vector3(-0.4f, 0.9f, 2f);
+            rag.GetComponent<BoxCollider>().size = new Vector3(0.15f, 0.03f, 0.15f);
             rag.layer = 11;
             CyriLin.OilRag oilRag = rag.GetComponent<CyriLin.OilRag>();
             oilRag.mAssemblyTable = table;
@@ -77,6 +79,7 @@ namespace Start
 
             GameObject bucket = Make.Go("BucketOfParts", t, typeof(BoxCollider), typeof(MeshRenderer), typeof(Outlinable), typeof(BucketOfParts));
             bucket.transform.position = new Vector3(0.45f, 0.9f, 2.3f);
+            bucket.GetComponent<BoxCollider>().size = new Vector3(0.15f, 0.15f, 0.15f);
             bucket.layer = 9;
             BucketOfParts bucketOfParts = bucket.GetComponent<BucketOfParts>();
             bucketOfParts.mAssemblyTable = table;

@@ -1,8 +1,9 @@
 // The CNC mill (CNCOps): its enclosure with the doors and their button, the control panel (or, until it is replaced, the
 // broken one, with the new panel that the mail's delivery brings), the vise, the mill head whose animation mills the
 // block (the animator's Mill states end in the workspace's OnAnimationComplete), the block of steel or aluminium, its
-// half that is turned over on its lift, the milled part's clone and the tray that collects it; it makes a steel or an
-// aluminium part for its cost, and modifies the shotgun's trigger group (the part's copy put in the vise and taken out).
+// half that is turned over on its lift, the block that the cutter shapes as it mills (ShapeableMillBlock), the milled
+// part's clone and the tray that collects it; it makes a steel or an aluminium part for its cost, and modifies the
+// shotgun's trigger group (the part's copy put in the vise and taken out).
 using System.Collections.Generic;
 using EPOOutline;
 using Helpers;
@@ -72,6 +73,34 @@ namespace Start
                 animator.SetStateLength(state, 4f, "Idle");
                 animator.AddEvent(state, 1f, "OnAnimationComplete");
             }
+
+            // The block that the cutter shapes while a new part is milled: the head's milling animation turns the shaping on
+            // as it starts and off as it ends (its events, through the head's MethodToAnimationEvent). The shaping takes the
+            // block's vertices as world points: the block stands at the world's origin, its mesh where the stock is, and the
+            // cutter (just below the top, reaching its corners) lowers the top's corners, the only ones that it may shape.
+            GameObject shaped = Visible(Make.Go("ShapedBlock", creator.transform, typeof(MeshFilter), typeof(MeshRenderer)), "Block");
+            shaped.transform.position = Vector3.zero;
+            Vector3 stock = o + new Vector3(0f, 1.05f, 0.2f);
+            Vector3[] corners = new Vector3[8];
+            Color32[] cut = new Color32[8];
+            for (int i = 0; i < 8; i++)
+            {
+                corners[i] = stock + new Vector3((i & 1) == 0 ? -0.04f : 0.04f, (i & 2) == 0 ? -0.04f : 0.04f, (i & 4) == 0 ? -0.04f : 0.04f);
+                cut[i] = new Color32(0, (byte)((i & 2) == 0 ? 0 : 255), 0, 255);
+            }
+            Mesh block = new Mesh { name = "MillBlock", vertices = corners, colors32 = cut,
+                triangles = new[] { 0, 2, 1, 1, 2, 3, 4, 5, 6, 5, 7, 6, 0, 1, 4, 1, 5, 4, 2, 6, 3, 3, 6, 7, 0, 4, 2, 2, 4, 6, 1, 3, 5, 3, 7, 5 } };
+            block.RecalculateNormals();
+            Component shapeable = Make.Set(shaped.AddComponent(GameType("CyriLin.ShapeableMillBlock")), "Reference", block, "DrillRadius", 0.06f,
+                "DrillPoint", Place("Cutter", stock + new Vector3(0f, 0.02f, 0f), head.transform));
+            System.Action<bool> shape = (System.Action<bool>)System.Delegate.CreateDelegate(typeof(System.Action<bool>), shapeable, "SetShapingActive");
+            MethodToAnimationEvent shaping = head.AddComponent<MethodToAnimationEvent>();
+            shaping.Method1Event = new UnityEngine.Events.UnityEvent();
+            shaping.Method1Event.AddListener(() => shape(true));
+            shaping.Method2Event = new UnityEngine.Events.UnityEvent();
+            shaping.Method2Event.AddListener(() => shape(false));
+            animator.AddEvent("MillCreate", 0f, "Method1");
+            animator.AddEvent("MillCreate", 1f, "Method2");
 
             // The modification: the shotgun's trigger group, put in the vise (its clone's click event), milled lighter and taken out.
             CNCPartModification lighten = Make.Go<CNCPartModification>("TriggerModification", t);

@@ -83,7 +83,7 @@ namespace Start
             RadioWindow radio = Make.Get<RadioWindow>(Object.FindObjectOfType<GameUI>(), "radioWindow");
             Image playStop = Make.Button("PlayStop", radio.transform, null, radio.PlayStop).GetComponent<Image>();
             GameObject station = UIPrefab("Station", typeof(Image), typeof(RadioStationSelector));
-            Make.Set(station.GetComponent<RadioStationSelector>(), "selectorBG", station.GetComponent<Image>(), "stationName", Make.Text("Name", station.transform),
+            Make.Set(station.GetComponent<RadioStationSelector>(), "selectorBG", station.GetComponent<Image>(), "stationName", Make.Text("Name", station.transform, null, "Workshop FM"),
                 "btnResetStation", Make.UI("Reset", station.transform));
             Make.Set(radio, "currentStationName", Make.Text("Station", radio.transform), "playStopBtn", playStop, "btnStopIcon", GameData.BlankSprite,
                 "btnPlayIcon", GameData.BlankSprite, "musicVolumeSlider", Make.UI<Slider>("MusicVolume", radio.transform),

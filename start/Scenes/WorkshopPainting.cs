@@ -1,7 +1,8 @@
 // The painting table, where a contract's gun is painted with the player's paints (colours and patterns, Player.Paints),
 // gets stickers, is weathered or has its paint removed; and its window in the workshop's UI (GameUI.paintingWindow):
 // the tools (Paint, Stickers, Weathering, RemovePaint, RemoveStickers), the paints with the colour picker and the
-// sliders, the window that creates a new paint from a colour or a pattern, the stickers, the weathering slider.
+// sliders, the window that creates a new paint from a colour or a pattern, the stickers, the weathering slider with the
+// condition that each of its values names.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -83,8 +84,15 @@ namespace Start
                 "stickerName", Make.Text("Name", sticker.transform));
             Make.Set(stickersWindow, "stickerSelectorPrefab", sticker, "stickerSelectorsContainer", Make.UI("List", stickersWindow.transform).transform);
 
-            Make.Set(weathering, "weatheringSlider", Slider("WeatheringSlider", weathering.transform), "conditionStatus", Make.Text("Condition", weathering.transform),
-                "weatheringPreview", Make.UI<Image>("Preview", weathering.transform));
+            // The condition that the slider's value names: a quarter of its range each, the last one taking in the top.
+            System.Type interval = typeof(WeatheringWindow).GetNestedType("WeatheringInterval", System.Reflection.BindingFlags.NonPublic);
+            string[] conditions = { "Auctions/Condition_New", "Auctions/Condition_Good", "Auctions/Condition_Bad", "Auctions/Condition_VeryBad" };
+            System.Array intervals = System.Array.CreateInstance(interval, conditions.Length);
+            for (int i = 0; i < conditions.Length; i++)
+                intervals.SetValue(Make.Set(System.Activator.CreateInstance(interval), "intervalFrom", i / 4f, "intervalTo", i < 3 ? (i + 1) / 4f : 1.01f,
+                    "intervalNameLocKey", conditions[i], "intervalSprite", GameData.BlankSprite), i);
+            Make.Set(weathering, "weatheringSlider", Slider("WeatheringSlider", weathering.transform), "intervals", intervals,
+                "conditionStatus", Make.Text("Condition", weathering.transform), "weatheringPreview", Make.UI<Image>("Preview", weathering.transform));
         }
 
         /// <summary>A paint's or a pattern's selector (a prefab without a parent): its button, the background that marks it

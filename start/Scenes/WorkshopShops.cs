@@ -26,7 +26,7 @@ namespace Start
             Make.Button("PartsShopLink", home.transform, "UI_PC/B_PC_PARTS_SHOP", () => browser.GoTo(parts.ShopTab));
             ShopForAttachments attachments = AttachmentShop(browser);
             Make.Button("AttachmentShopLink", home.transform, "UI_PC/B_PC_ATTACHMENT_SHOP", () => browser.GoTo(attachments.SelectionTab));
-            BudgetSelection(browser.questbudgetItemsSelection);
+            BudgetSelection(browser.questbudgetItemsSelection, parts);
             ShoppingList(browser.shoppingList);
 
             // The boxes of bought goods: items (clicked before the table under them), side by side on the table.
@@ -94,7 +94,9 @@ namespace Start
             shop.BasketContainer = (RectTransform)Make.UI("BasketWindow", stock).transform;
             shop.BasketLParent = Make.UI("BasketItems", shop.BasketContainer, typeof(VerticalLayoutGroup)).transform;
             shop.TotalPriceTxt = Make.Text("Total", shop.BasketLParent, null, "0");
-            shop.basketBuyButton = Make.Button("Order", shop.BasketLParent, "UI_PC/B_PC_ORDER", shop.ConfirmOrder).gameObject;
+            Button order = Make.Button("Order", shop.BasketLParent, "UI_PC/B_PC_ORDER", shop.ConfirmOrder);
+            order.onClick.AddListener(shop.RefreshBasket);
+            shop.basketBuyButton = order.gameObject;
             shop.basketBuyButton.SetActive(false);
             shop.BasketReparentLast = new List<Transform> { shop.TotalPriceTxt.transform, shop.basketBuyButton.transform };
             GameObject basketRow = UIPrefab("BasketListing", typeof(BasketListing));
@@ -170,7 +172,7 @@ namespace Start
         }
 
         /// <summary>The window where the parts (or the attachment) bought for the current job are put on its budget.</summary>
-        private static void BudgetSelection(QuestBudgetItemsSelection window)
+        private static void BudgetSelection(QuestBudgetItemsSelection window, ShopForBasicParts shop)
         {
             GameObject row = UIPrefab("BudgetItem", typeof(Image), typeof(QuestItemForBudgetDisplay));
             Make.Set(row.GetComponent<QuestItemForBudgetDisplay>(), "displayBG", row.GetComponent<Image>(), "partImage", Make.UI<Image>("Image", row.transform),
@@ -179,7 +181,8 @@ namespace Start
             Make.Set(window, "partDisplayPrefab", row, "partDisplaysContainer", Make.UI("Items", window.transform, typeof(VerticalLayoutGroup)).transform,
                 "budgetValue", Make.Text("BudgetValue", window.transform), "budgetIcon", Make.UI<Image>("BudgetIcon", window.transform),
                 "budgetOK", Color.green, "budgetWarning", Color.red);
-            Make.Button("ConfirmBudget", window.transform, "GAME_UI/B_OK", window.ConfirmParts);
+            // An order of parts on the budget is bought here: the parts shop's basket is refreshed, as its Order does.
+            Make.Button("ConfirmBudget", window.transform, "GAME_UI/B_OK", window.ConfirmParts).onClick.AddListener(shop.RefreshBasket);
         }
 
         /// <summary>The current job's list of parts and attachments to buy, shown over the PC's pages.</summary>

@@ -198,15 +198,16 @@ namespace Start
             return centre + (along - 0.75f) * line + aside * Vector3.Cross(Vector3.up, line).normalized + up * Vector3.up;
         }
 
-        /// <summary>A workspace: its box at the centre, its name, icon and camera target group, its view on the line from the
-        /// eye (where the camera goes unless the workspace has a camera of its own); the player comes back to the entrance
-        /// when he leaves it.</summary>
+        /// <summary>A workspace: its box at the centre, its name, icon, help page and camera target group, its view on the line
+        /// from the eye (where the camera goes unless the workspace has a camera of its own); the player comes back to the
+        /// entrance when he leaves it.</summary>
         private static T Station<T>(string name, Transform area, Vector3 centre, string nameKey, float size = 0.2f) where T : Workspace
         {
             GameObject go = Thing(name, area, centre, WorkspaceLayer, new Vector3(size, 0.1f, size), typeof(T));
             T station = go.GetComponent<T>();
             station.NameKey = station.workspaceNameLocalizationKey = nameKey;
             station.workspaceIcon = GameData.BlankSprite;
+            station.mHelpSet = HelpPages(go, nameKey.Replace("Workspace/", "Help/"));
             station.CTargetGroup = Make.Go<CinemachineTargetGroup>(name + "Targets", go.transform);
             station.mCameraPosRot = Place(name + "View", Along(centre, 0f, 0f, 0f), go.transform);
             station.FPSControllerLocator = GameObject.Find("WorkshopEntrance").transform;

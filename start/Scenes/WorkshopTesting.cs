@@ -30,9 +30,9 @@ namespace Start
                 "conditionDisplay", display, "conditionDisplaysContainer", Make.UI<VerticalLayoutGroup>("Conditions", content).transform);
         }
 
-        /// <summary>A work table (layer Workspace) with its name, icon and the camera's place in front. The testing table,
-        /// the customization table, the safe and the presentation table stand in a row right of the entrance, before the
-        /// shipping area (z = 0.6, x from 4 to 8.5): the player walks there from the entrance.</summary>
+        /// <summary>A work table (layer Workspace) with its name, icon, help page and the camera's place in front. The testing
+        /// table, the customization table, the safe and the presentation table stand in a row right of the entrance, before
+        /// the shipping area (z = 0.6, x from 4 to 8.5): the player walks there from the entrance.</summary>
         private static T WorkTable<T>(string name, float x, string nameKey, Transform parent = null) where T : Workspace
         {
             T table = Make.Go(name, parent, typeof(BoxCollider), typeof(Outlinable), typeof(T)).GetComponent<T>();
@@ -41,6 +41,7 @@ namespace Start
             table.gameObject.layer = 10;
             table.NameKey = table.workspaceNameLocalizationKey = nameKey;
             table.workspaceIcon = GameData.BlankSprite;
+            table.mHelpSet = HelpPages(table.gameObject, nameKey.Replace("Workspace/", "Help/"));
             table.mCameraPosRot = Place(name + "View", new Vector3(x, 1.3f, -0.6f), table.transform);
             return table;
         }

@@ -2,8 +2,9 @@
 // ready game starts on the path its progression level picks (the tour of the workshop (SetOfTutorials, a TutInteractive
 // over each place to see) and then the first contract, taken on the PC's tutorial page; the second contract; or the
 // range preparation), the prompt that leads to the cleaning table (FirstQuestCleaning); the UI tutorial of the assembly
-// table in the workshop UI's tutorial window (shown once per player); and the workshop's help pages (the scene's default
-// HelpSet: a text page, the assembly tutorial's page and a video page whose clip is a blank one under its path).
+// table in the workshop UI's tutorial window (shown once per player), its page in the table's help; and the workshop's
+// help pages (the scene's default HelpSet: a text page, the assembly tutorial's page and a video page whose clip is a
+// blank one under its path).
 using System.Collections.Generic;
 using EPOOutline;
 using UnityEngine;
@@ -57,9 +58,11 @@ namespace Start
             tut.FQCleaning = firstCleaning;
             tut.WorkshopTour = tour;
             tut.mOilRag = Object.FindObjectOfType<CyriLin.OilRag>(true);
-            // The tutorial puts its cleaning rag (a CyriLin tool) down after the cleaning; the cleaning table's rag is a blend
-            // tool, so the assembly table's oil rag (put down only when in hand) stands in.
-            tut.mCleaningRag = tut.mOilRag;
+            // The tutorial puts its cleaning rag (a CyriLin tool, put down only when in hand) down after the cleaning: a
+            // rag beside the cleaning table, left of the table's own (a blend tool).
+            GameObject rag = Thing("TutorialCleaningRag", cleaning.transform.parent, Along(cleaning.transform.position, 0.75f, -0.3f, -0.05f), ItemLayer,
+                Vector3.one * 0.06f, typeof(MeshRenderer), GameType("CyriLin.CleaningRag"));
+            tut.mCleaningRag = Visible(rag, "Rag").GetComponent<CyriLin.Tool>();
             tut.QuestPrefab = GameData.TutorialContract;
             tut.QuestPrefab2 = GameData.SecondTutorialContract;
             tut.QuestOwnGunPrefab = GameData.OwnGun;
@@ -92,6 +95,8 @@ namespace Start
             Make.Set(assemblyTutorial, "goalsWindow", Make.Get<Component>(gameUI, "questInstructionsWindow").transform,
                 "partWindow", Make.Get<Component>(gameUI, "partDetailsStateWindow").transform, "optionsArea", Make.Get<Component>(gameUI, "workspaceSettings").transform,
                 "navigationArea", Make.Get<Component>(gameUI, "gameNavigation").transform, "leaveArea", Make.Get<Component>(gameUI, "workspaceButtons").transform);
+            // At the assembly table its help (the Help key there) has the tutorial's page after its own.
+            assembly.mHelpSet.mContents.Add(new HelpSet.HelpPage { mSprite = GameData.BlankSprite, LocKeyText = "Help/WORKSHOP_ASSEMBLY_TUTORIAL", linkedTutorial = (UITutorial)assemblyTutorial });
 
             HelpSet help = Make.Go<HelpSet>("WorkshopHelp");
             Make.Set(help, "SetAsSceneDefault", true);
