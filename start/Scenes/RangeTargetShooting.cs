@@ -2,8 +2,8 @@
 // (TargetShootingBoardActivator), the firing position and the free shooting panel (the waypoints; the panel's buttons
 // raise a row of targets), the foldable targets at 20 and 50 m (the timed games) and at 100 and 200 m (the
 // sharpshooter's), the zones whose leaving warns and then ends the game (TargetShootingArea), the game
-// (TargetShootingGameController), and the range UI's windows that the games share (the info window that opens and
-// ends each game, the timer) and this game's selection window.
+// (TargetShootingGameController, with a help page per timed game), and the range UI's windows that the games share
+// (the info window that opens and ends each game, the timer) and this game's selection window.
 using System;
 using System.Collections.Generic;
 using Controllers;
@@ -31,7 +31,9 @@ namespace Start
             List<Shooting.FoldableTarget> near = Targets(20, 30f, 32f, 34f, 36f, 38f), far = Targets(50, 42f, 44f, 46f, 48f, 50f);
             Make.Set(game, "WaypointTargetShootingPosition", Waypoint("FiringPosition", new Vector3(40f, 1f, 0f)), "WaypointTargetsPanelPosition", Waypoint("TargetsPanelPosition", new Vector3(43.4f, 1f, 0f)),
                 "targets20m", near, "targets50m", far, "targets100m", Targets(100, 39.5f, 40.5f), "targets200m", Targets(200, 39f, 41f),
-                "roundsPerGameOneMag", 3, "maxAmmoInMagazineOneMag", 5, "maxTargetsInOneMoment", 3, "roundsPerGameSharpshooter", 3, "maxAmmoInMagazineSharpshooter", 1);
+                "roundsPerGameOneMag", 3, "maxAmmoInMagazineOneMag", 5, "maxTargetsInOneMoment", 3, "roundsPerGameSharpshooter", 3, "maxAmmoInMagazineSharpshooter", 1,
+                "helpOneMag", HelpPages(game.gameObject, "Help/TARGET_ONE_MAG"), "helpOneMinute", HelpPages(game.gameObject, "Help/TARGET_ONE_MINUTE"),
+                "helpSharpshooter", HelpPages(game.gameObject, "Help/TARGET_SHARPSHOOTER"));
             // The targets panel of free shooting: a button per row raises (or folds) the row's targets.
             Block("TargetsPanel", null, "Wood", new Vector3(43.4f, 0.6f, 1.2f), new Vector3(1.2f, 0.7f, 0.6f)).layer = 15;
             foreach (List<Shooting.FoldableTarget> row in new[] { near, far })
