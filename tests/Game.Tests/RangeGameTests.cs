@@ -48,7 +48,7 @@ namespace Game.Tests
         public void TargetShootingMinuteCountsTheTargetsHit() => Isolated.Run(() =>
         {
             ToRange("D40");
-            Do("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key E", "wait 5");
+            Do("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key H", "wait 1", "key E", "wait 5");
             float before = Points;
             FoldableTarget up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown && t.ShootingDistance == 20)
                 ?? System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown);
