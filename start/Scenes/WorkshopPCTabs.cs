@@ -85,6 +85,7 @@ namespace Start
             GameObject station = UIPrefab("Station", typeof(Image), typeof(RadioStationSelector));
             Make.Set(station.GetComponent<RadioStationSelector>(), "selectorBG", station.GetComponent<Image>(), "stationName", Make.Text("Name", station.transform, null, "Workshop FM"),
                 "btnResetStation", Make.UI("Reset", station.transform));
+            Call(Make.Button("SelectStation", station.transform, null), station.GetComponent<RadioStationSelector>(), nameof(RadioStationSelector.SelectStation));
             Make.Set(radio, "currentStationName", Make.Text("Station", radio.transform), "playStopBtn", playStop, "btnStopIcon", GameData.BlankSprite,
                 "btnPlayIcon", GameData.BlankSprite, "musicVolumeSlider", Make.UI<Slider>("MusicVolume", radio.transform),
                 "stationSelectorPrefab", station, "stationSelectorsContainer", Make.UI("Stations", radio.transform).transform);
