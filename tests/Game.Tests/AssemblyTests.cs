@@ -1,12 +1,9 @@
 // The assembly table: a contract's pistol brought from its case is set to the slim configuration, stripped in the
 // order the gun allows (a part blocked by another is refused), its damaged barrel replaced by a bought one, oiled and
 // put back together (one step undone on the way); Finish sends the gun on to the testing table.
-using System.Collections.Generic;
 using System.Linq;
 using Start;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UserInterface;
 using Workspaces;
 using Xunit;
 using static Game.Tests.Commands;
@@ -15,30 +12,21 @@ namespace Game.Tests
 {
     public class AssemblyTests
     {
-        /// <summary>Holds the left button on a world object as a player does (the cursor on its collider), then waits.</summary>
-        private static void Hold(string name, float wait = 2f)
-        {
-            Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(name).GetComponent<Collider>().bounds.center);
-            Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
-            Run("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
-        }
-
         private static Part Part(Gun gun, string id) => gun.GetPartByTemplate(Template.GET_BY_ID("pistol", id));
 
         [Fact]
         public void AGunIsStrippedRepairedOiledAndReassembled() => Isolated.Run(() =>
         {
-            Host.Boot();
-            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-            // Taken on the PC (what its confirm does) with a new barrel bought in the parts shop (what its checkout does).
-            Quest quest = Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_OVERHAUL");
-            Internetz.INSTANCE.PlayerTookQuest(quest);
-            ShippingTable.INSTANCE.PartsBought(new List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
+            NewGame();
+            // Taken on the PC's job board (the ninth contract), with a new barrel bought in the parts shop.
+            Run("click PC", "click JobsLink", "click Accept 9", "click Yes", "click BrowserBack", "click BrowserBack", "click PartsShopLink",
+                "type PartsSearch pistol barrel", "click AddToCart", "click Order", "click LeavePC", "wait 1");
+            Quest quest = Quest.ACTIVE_QUESTS.Single();
+            Assert.Equal("Quests/PISTOL_OVERHAUL", quest.localizationKeyTitle);
             Gun gun = quest.mGun;
-            Run("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click BoxWithParts", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
-            GunConfigurationSelectionButton slim = Object.FindObjectsOfType<GunConfigurationSelectionButton>().Single(b => b.transform.Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text == "Slim");
-            Assert.True(UIInput.Click(slim.transform.Find("SelectConfiguration").gameObject));
-            Run("click MountConfiguration", "wait 1");
+            Walk(2f, 0f);
+            // The slim configuration is the second of the gun's configurations.
+            Run("click CaseSlot0", "click Yes", "wait 5", "click BoxWithParts", "click StartJob", "wait 3", "click AssemblyTable", "wait 3", "click SelectConfiguration 2", "click MountConfiguration", "wait 1");
 
             // The slide can't come off before the magazine: the press is refused and the magazine is shown as the part to take first.
             Hold("slide mesh", 0f);

@@ -1,5 +1,8 @@
-// The start's commands as the tests give them: each must find what it names.
+// The start's commands as the tests give them: each must find what it names. A new game, a hold on a world object and a
+// walk, as a player does them with the commands.
+using System.Globalization;
 using Start;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -12,5 +15,31 @@ namespace Game.Tests
             foreach (string line in lines)
                 Assert.Equal("", Host.Execute(line));
         }
+
+        /// <summary>Boots to the main menu and starts a new game (after the lines, e.g. the developer's progress level) for
+        /// the profile that the profile line makes or picks; then the menu camera's move, the loading screen, the workshop.</summary>
+        public static void NewGame(string profile = "type ProfileName Tester", params string[] before)
+        {
+            Host.Boot();
+            Run("wait 15");
+            Run(before);
+            Run("click NewGame", profile, "wait 15");
+        }
+
+        /// <summary>Holds the left button on a world object, then waits: the commands put the cursor on an object only by
+        /// clicking it, so the object is clicked first.</summary>
+        public static void Hold(string name, float wait = 2f) => Run("click " + name, "hold Mouse0", "wait 0.6", "release Mouse0", "wait " + Number(wait));
+
+        /// <summary>Walks (forward or back, then sideways, as the player faces; a second a metre) to stand at x, z.</summary>
+        public static void Walk(float x, float z)
+        {
+            Transform p = Player.INSTANCE.transform;
+            Vector3 d = Quaternion.Inverse(p.rotation) * (new Vector3(x, p.position.y, z) - p.position);
+            foreach ((float distance, string key) in new[] { (d.z, d.z > 0 ? "W" : "S"), (d.x, d.x > 0 ? "D" : "A") })
+                if (Mathf.Abs(distance) > 0.1f)
+                    Run("hold " + key, "wait " + Number(Mathf.Abs(distance) - 0.07f), "release " + key, "wait 1");
+        }
+
+        private static string Number(float f) => f.ToString(CultureInfo.InvariantCulture);
     }
 }

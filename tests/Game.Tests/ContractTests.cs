@@ -3,15 +3,10 @@
 // untested gun is refused at the shipping table), packed back into its case, the end window, then sent from the PC: the
 // client pays, the player's progression, the Mafia and the Steam stats count it, and the level's random contracts
 // replace those that expired.
-using System.Collections.Generic;
 using System.Linq;
-using I2.Loc;
 using Start;
 using Steamworks;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UserInterface;
 using Workspaces;
 using Xunit;
 using static Game.Tests.Commands;
@@ -20,28 +15,19 @@ namespace Game.Tests
 {
     public class ContractTests
     {
-        /// <summary>Holds the left button on a part of the gun until its work is done.</summary>
-        private static void Hold(string part, float wait = 2f)
-        {
-            Vector3 point = Camera.main.WorldToScreenPoint(GameObject.Find(part + " mesh").GetComponent<Collider>().bounds.center);
-            Input.SetMousePosition(new Vector3(point.x, point.y, 0f));
-            Run("hold Mouse0", "wait 0.6", "release Mouse0", "wait " + wait);
-        }
-
         [Fact]
         public void AContractIsWorkedFromItsCaseToPayment() => Isolated.Run(() =>
         {
             System.Environment.SetEnvironmentVariable("GAME_STEAM", "1");
-            Host.Boot();
-            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15", "click PC", "click JobsLink");
-            string title = LocalizationManager.GetTranslation("Quests/PISTOL_BARREL");
-            UIInput.Click(Object.FindObjectsOfType<QuestListing>().First(l => l.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == title)).BtAccept.gameObject);
-            Run("wait 1", "click Yes");
+            NewGame();
+            Run("click PC", "click JobsLink", "click Accept 6", "wait 1", "click Yes");
             Quest quest = Assert.Single(Quest.ACTIVE_QUESTS);
+            Assert.Equal("Quests/PISTOL_BARREL", quest.localizationKeyTitle);
             ItemGunCase gunCase = quest.mCase;
-            Assert.Equal(1500, Player.INSTANCE.Money);
-            // The new barrel, bought in the parts shop (what its order does).
-            ShippingTable.INSTANCE.PartsBought(new List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("pistol", "barrel")) });
+            // The new barrel, bought in the parts shop before the job is started: paid from the money.
+            int money = 1500 - Template.GET_BY_ID("pistol", "barrel").Price;
+            Run("click BrowserBack", "click BrowserBack", "click PartsShopLink", "type PartsSearch pistol barrel", "click AddToCart", "click Order");
+            Assert.Equal(money, Player.INSTANCE.Money);
 
             Run("click LeavePC", "wait 1", "hold D", "wait 4.5", "release D", "hold S", "wait 1.5", "release S", "click " + gunCase.name, "wait 1");
             Assert.Contains("Start work on Pistol barrel?", Host.Screen());
@@ -56,14 +42,14 @@ namespace Game.Tests
             Run("click AssemblyTable", "wait 3");
             Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Barrel\n  Recoil Spring\n", Host.Screen());
             foreach (string part in new[] { "magazine", "slide", "recoil_spring" })
-                Hold(part);
+                Hold(part + " mesh");
             Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Barrel\n  Help", Host.Screen());
-            Hold("barrel");
+            Hold("barrel mesh");
             // The damaged barrel, held on again, is replaced by the bought one; the parts summary closes the stripping.
-            Hold("barrel", 0.5f);
+            Hold("barrel mesh", 0.5f);
             Run("click ConfirmReplacement", "wait 6", "click SummaryButton", "wait 1", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
             foreach (string part in new[] { "barrel", "recoil_spring", "slide", "magazine" })
-                Hold(part);
+                Hold(part + " mesh");
             Run("wait 4", "click FinishWork", "wait 3");
             Assert.Equal(Phase.TestOperation, quest.PhaseToDisplay);
 
@@ -87,7 +73,7 @@ namespace Game.Tests
             Assert.Null(Player.CURRENT_WORKSPACE);
 
             Run("click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
-            Assert.Equal(1800, Player.INSTANCE.Money);
+            Assert.Equal(money + 300, Player.INSTANCE.Money);
             Assert.Empty(Quest.ACTIVE_QUESTS);
             Assert.Same(quest, Assert.Single(Quest.FINISHED_QUESTS));
             Assert.False(gunCase);
