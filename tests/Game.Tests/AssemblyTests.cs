@@ -18,8 +18,8 @@ namespace Game.Tests
         public void AGunIsStrippedRepairedOiledAndReassembled() => Isolated.Run(() =>
         {
             NewGame();
-            // Taken on the PC's job board (the ninth contract), with a new barrel bought in the parts shop.
-            Run("click PC", "click JobsLink", "click Accept 9", "click Yes", "click BrowserBack", "click BrowserBack", "click PartsShopLink",
+            // Taken on the PC's job board, with a new barrel bought in the parts shop.
+            Run("click PC", "click JobsLink", Accept("PISTOL_OVERHAUL"), "click Yes", "click BrowserBack", "click BrowserBack", "click PartsShopLink",
                 "type PartsSearch pistol barrel", "click AddToCart", "click Order", "click LeavePC", "wait 1");
             Quest quest = Quest.ACTIVE_QUESTS.Single();
             Assert.Equal("Quests/PISTOL_OVERHAUL", quest.localizationKeyTitle);

@@ -26,6 +26,9 @@ namespace Game.Tests
             Run("click NewGame", profile, "wait 15");
         }
 
+        /// <summary>The job board's Accept of the contract (its place on the board, as the game lists them).</summary>
+        public static string Accept(string key) => "click Accept " + (Internetz.INSTANCE.AvailableQuests.FindIndex(q => q.localizationKeyTitle == "Quests/" + key) + 1);
+
         /// <summary>Holds the left button on a world object, then waits: the commands put the cursor on an object only by
         /// clicking it, so the object is clicked first.</summary>
         public static void Hold(string name, float wait = 2f) => Run("click " + name, "hold Mouse0", "wait 0.6", "release Mouse0", "wait " + Number(wait));

@@ -20,7 +20,7 @@ namespace Game.Tests
         {
             System.Environment.SetEnvironmentVariable("GAME_STEAM", "1");
             NewGame();
-            Run("click PC", "click JobsLink", "click Accept 6", "wait 1", "click Yes");
+            Run("click PC", "click JobsLink", Accept("PISTOL_BARREL"), "wait 1", "click Yes");
             Quest quest = Assert.Single(Quest.ACTIVE_QUESTS);
             Assert.Equal("Quests/PISTOL_BARREL", quest.localizationKeyTitle);
             ItemGunCase gunCase = quest.mCase;

@@ -5,30 +5,19 @@
 using System.Linq;
 using I2.Loc;
 using Start;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UserInterface;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class StationTests
     {
-        private static void Run(params string[] lines)
-        {
-            foreach (string line in lines)
-                Host.Execute(line);
-        }
-
         /// <summary>A new game whose contract is taken on the PC, its case unpacked and the work on its gun started.</summary>
         private static Quest Contract(string key)
         {
-            Host.Boot();
-            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15", "click PC", "click JobsLink");
-            string title = LocalizationManager.GetTranslation("Quests/" + key);
-            UIInput.Click(Object.FindObjectsOfType<QuestListing>().First(l => l.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == title)).BtAccept.gameObject);
-            Run("wait 1", "click Yes", "click LeavePC", "wait 1", "hold D", "wait 4.5", "release D", "hold S", "wait 1.5", "release S");
+            NewGame();
+            Run("click PC", "click JobsLink", Accept(key), "wait 1", "click Yes", "click LeavePC", "wait 1", "hold D", "wait 4.5", "release D", "hold S", "wait 1.5", "release S");
             Quest q = Quest.ACTIVE_QUESTS.Last();
             Run("click " + q.mCase.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3");
             return q;
@@ -41,7 +30,7 @@ namespace Game.Tests
             Quest q = Contract(key);
             Run("click AssemblyTable", "wait 3");
             foreach (string part in parts)
-                Run("click " + part, "hold Mouse0", "wait 3", "release Mouse0", "wait 2");
+                Hold(part);
             Run("click LeaveForNow", "wait 2");
             Assert.Equal(Phase.Procurement, q.CurrentPhase);
             return q;
@@ -75,10 +64,16 @@ namespace Game.Tests
             Quest q = Pistol();
             Run("click CleaningRag", "wait 2");
             Assert.Null(BlendTools.Tool.IN_HAND_TOOL);
+            // Both dirty parts (the recoil spring, then the magazine) come chosen: the first is unchosen, the second is cleaned alone.
+            Run("click Cleaning", "wait 1", "click SelectablePart(Clone)", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2");
+            Rub("CleaningPart", 8);
+            Assert.True(!Part(q, "magazine").IsDirty && Fixed(Part(q, "magazine"), ExtraProperty.Dirty));
+            Assert.True(Part(q, "recoil_spring").IsDirty);
+            Run("click LeaveWorkspace", "wait 2");
+            Assert.Contains(Term("PhaseData/PHASE_QUEST_CLEAN"), Host.Screen());
             Run("click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2");
             Rub("CleaningPart", 8);
-            foreach (string id in new[] { "magazine", "recoil_spring" })
-                Assert.True(!Part(q, id).IsDirty && Fixed(Part(q, id), ExtraProperty.Dirty), id);
+            Assert.False(Part(q, "recoil_spring").IsDirty);
             Run("click LeaveWorkspace", "wait 2");
             string screen = Host.Screen();
             Assert.DoesNotContain(Term("PhaseData/PHASE_QUEST_CLEAN"), screen);
@@ -151,8 +146,7 @@ namespace Game.Tests
             Assert.True(!Part(q, "barrel").mInfo.Paint.IsColor && Part(q, "barrel").mInfo.GetExtraProp(ExtraProperty.Sticker) > 0);
             Assert.Equal(Phase.CustomPaintingComplete, q.CurrentPhase);
             Run("click RemoveStickersTool", "click barrel mesh", "wait 1", "click StickersTool", "wait 1", "click magazine_cap mesh", "wait 1", "click WeatheringTool", "wait 1");
-            GameObject.Find("WeatheringSlider").GetComponent<UnityEngine.UI.Slider>().value = 0.6f;
-            Run("click RemovePaintTool", "click barrel mesh", "wait 1");
+            Run("type WeatheringSlider 0.6", "click RemovePaintTool", "click barrel mesh", "wait 1");
             Assert.True(Part(q, "barrel").mInfo.Paint == null && Part(q, "barrel").mInfo.GetExtraProp(ExtraProperty.Sticker) <= 0 && Part(q, "barrel").PaintWeathering == 0.6f);
             Run("click FinishWork", "wait 1", "click Yes", "wait 3");
             Assert.Contains(Term("PhaseData/PHASE_QUEST_TEST_GUN"), Host.Screen());
