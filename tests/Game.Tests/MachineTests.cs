@@ -4,12 +4,9 @@
 // threads its barrel, the CNC mill lightens its trigger group); the woodworking machine makes a new forend (marker,
 // template off, band saw, file, sandpaper), its state surviving a save; the bench drill, with no job for a gun, shows its
 // help and its switch works.
-using System.Globalization;
 using System.Linq;
 using Start;
-using TMPro;
 using UnityEngine;
-using UserInterface;
 using Workspaces;
 using Xunit;
 using static Game.Tests.Commands;
@@ -18,41 +15,21 @@ namespace Game.Tests
 {
     public class MachineTests
     {
-        /// <summary>Walks (forward or back, then sideways, as the player faces) to stand at x, z.</summary>
-        private static void Walk(float x, float z)
-        {
-            Transform p = Player.INSTANCE.transform;
-            Vector3 d = Quaternion.Inverse(p.rotation) * (new Vector3(x, p.position.y, z) - p.position);
-            foreach ((float distance, string key) in new[] { (d.z, d.z > 0 ? "W" : "S"), (d.x, d.x > 0 ? "D" : "A") })
-                if (Mathf.Abs(distance) > 0.1f)
-                    Run("hold " + key, "wait " + (Mathf.Abs(distance) - 0.07f).ToString(CultureInfo.InvariantCulture), "release " + key, "wait 1");
-        }
-
-        /// <summary>A new game; with a contract: taken on the job board, its case unpacked, the job started, the configuration
+        /// <summary>A new game whose contract is taken on the job board, its case unpacked, the job started, the configuration
         /// that the client wants mounted, the gun stripped at the assembly table of the parts named (each held), the table
         /// left for now.</summary>
-        private static Quest NewGame(string contract = null, params string[] strip)
+        private static Quest Contract(string contract, params string[] strip)
         {
-            Host.Boot();
-            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-            if (contract == null)
-                return null;
-            Run("click PC", "click JobsLink");
-            Quest q = Internetz.INSTANCE.AvailableQuests.First(x => x.localizationKeyTitle == "Quests/" + contract);
-            QuestListing listing = Object.FindObjectsOfType<QuestListing>().First(l => l.GetComponentsInChildren<TMP_Text>().Any(t => t.text == q.Title));
-            Assert.True(UnityEngine.EventSystems.UIInput.Click(listing.BtAccept.gameObject));
-            Run("click Yes", "click LeavePC", "wait 1");
+            NewGame();
+            Run("click PC", "click JobsLink", Accept(contract), "click Yes", "click LeavePC", "wait 1");
+            Quest q = Quest.ACTIVE_QUESTS.Single();
             Walk(2f, 0f);
             Run("click " + q.mCase.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            // The configuration buttons are listed in the gun's order of configurations.
             if (q.DesiredSubConfigIndex > 0)
-            {
-                string config = q.mGun.mTemplate.Configurations[q.DesiredSubConfigIndex].Name;
-                GunConfigurationSelectionButton wanted = Object.FindObjectsOfType<GunConfigurationSelectionButton>().Single(b => b.transform.Find("Name").GetComponent<TMP_Text>().text == config);
-                Assert.True(UnityEngine.EventSystems.UIInput.Click(wanted.transform.Find("SelectConfiguration").gameObject));
-                Run("click MountConfiguration", "wait 1");
-            }
+                Run("click SelectConfiguration " + (q.DesiredSubConfigIndex + 1), "click MountConfiguration", "wait 1");
             foreach (string part in strip)
-                Run("click " + part + " mesh", "hold Mouse0", "wait 3", "release Mouse0", "wait 2");
+                Hold(part + " mesh");
             Assert.Equal(q.DesiredSubConfigIndex > 0 ? Phase.RemoveModify : Phase.Procurement, q.CurrentPhase);
             Run("click LeaveForNow", "wait 2");
             return q;
@@ -73,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void LatheFixesTheDingedCrownStepByStep() => Isolated.Run(() =>
         {
-            Quest q = NewGame("PISTOL_CROWN", "recoil_spring", "barrel");
+            Quest q = Contract("PISTOL_CROWN", "recoil_spring", "barrel");
             Part barrel = q.mGun.GetPartByName("barrel");
             Assert.NotNull(barrel.mDamage);
             Walk(-2.5f, -3f);
@@ -91,7 +68,7 @@ namespace Game.Tests
         [Fact]
         public void CNCRefusesUntilItsPanelIsReplacedThenMillsAPart() => Isolated.Run(() =>
         {
-            Quest q = NewGame("SHOTGUN_TRIGGER", "trigger_group");
+            Quest q = Contract("SHOTGUN_TRIGGER", "trigger_group");
             Walk(0f, -3f);
             Steps("CNC");
             Assert.Contains("replace the broken one", Host.Screen());
@@ -114,7 +91,7 @@ namespace Game.Tests
         [Fact]
         public void LatheAndCNCModifyTheShotgunForItsSportingConfiguration() => Isolated.Run(() =>
         {
-            Quest q = NewGame("SHOTGUN_SPORTING", "magazine_cap", "barrel", "trigger_group");
+            Quest q = Contract("SHOTGUN_SPORTING", "magazine_cap", "barrel", "trigger_group");
             Part barrel = q.mGun.GetPartByName("barrel"), trigger = q.mGun.GetPartByName("trigger_group");
             int money = Player.INSTANCE.Money;
             Walk(-2.5f, -3f);
@@ -138,7 +115,7 @@ namespace Game.Tests
         [Fact]
         public void WoodworkingMakesAForendAndItsStateSurvivesASave() => Isolated.Run(() =>
         {
-            NewGame("SHOTGUN_FOREND", "magazine_cap", "barrel", "forend");
+            Contract("SHOTGUN_FOREND", "magazine_cap", "barrel", "forend");
             Walk(2.5f, -3f);
             Steps("WoodworkingTable", "SelectOperation", "WoodMarker", "wait 2", "WoodBlock|", "wait 2");
             Assert.Equal(WoodworkingState.templateRemoved, Player.INSTANCE.woodworkingState);
