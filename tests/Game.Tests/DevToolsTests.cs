@@ -11,12 +11,6 @@ namespace Game.Tests
 {
     public class DevToolsTests
     {
-        private static void NewGame()
-        {
-            Host.Boot();
-            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-        }
-
         /// <summary>LeftCtrl+F11, then the word typed key by key.</summary>
         private static void TypeDeveloperWord(string word)
         {
@@ -40,8 +34,9 @@ namespace Game.Tests
             Assert.Equal(2500, Player.INSTANCE.Money);
             Run("key F11");
 
-            Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_CLEANUP"));
-            Run("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Run("click PC", "click JobsLink", Accept("PISTOL_CLEANUP"), "click Yes", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             Assert.Equal(Phase.Disassembly, Quest.CURRENT_PHASE);
             Run("key Alpha1", "wait 5");
             // Stripped as far as the job needs (the grips stay on).

@@ -14,19 +14,10 @@ namespace Game.Tests
 {
     public class TutorialTests
     {
-        /// <summary>A new game: the main menu's New Game, then the profile (a new one named, or one picked), after the lines.</summary>
-        private static void NewGame(string profile, params string[] beforeNewGame)
-        {
-            Host.Boot();
-            Run("wait 15");
-            Run(beforeNewGame);
-            Run("click NewGame", profile, "wait 15");
-        }
-
         [Fact]
         public void ANewGameToursTheWorkshopThenHandsOverTheFirstContract() => Isolated.Run(() =>
         {
-            NewGame("type ProfileName Tester");
+            NewGame();
             Assert.Contains("Welcome to your workshop! Take a look around first.", Host.Screen());
             Run("click Ok", "wait 1");
             Assert.Contains("Take a tour of the workshop\n  Click each marked place to see what it is for.", Host.Screen());
@@ -47,20 +38,21 @@ namespace Game.Tests
         [Fact]
         public void AtLevelTwoANewGamePutsTheOwnGunInTheSafe() => Isolated.Run(() =>
         {
-            NewGame("type ProfileName Tester", "type DevSetProgress 2");
+            NewGame(before: "type DevSetProgress 2");
             Assert.Contains("Your own gun is in the safe. Take it and the finished guns to the truck.", Host.Screen());
             Gun gun = Assert.Single(Storage.INSTANCE.Guns);
             Assert.Equal("shotgun", gun.mTemplate.GunID);
             Assert.Contains(gun.mQuest, Quest.OWNED_QUESTS);
         });
 
-        /// <summary>A new game for the profile (chosen by the line), a contract taken (what the job board's confirm does) and its pistol brought
+        /// <summary>A new game for the profile (chosen by the line), a contract taken on the job board and its pistol brought
         /// to the assembly table, where stripping begins.</summary>
         private static void ToTheAssemblyTable(string profile)
         {
             NewGame(profile);
-            Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.Find(q => q.localizationKeyTitle == "Quests/PISTOL_CLEANUP"));
-            Run("hold D", "wait 2", "release D", "click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Run("click PC", "click JobsLink", Accept("PISTOL_CLEANUP"), "click Yes", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             Assert.Equal(Phase.Disassembly, Quest.CURRENT_PHASE);
         }
 
@@ -96,7 +88,7 @@ namespace Game.Tests
         [Fact]
         public void TheHelpKeyOpensTheWorkshopsPages() => Isolated.Run(() =>
         {
-            NewGame("type ProfileName Tester");
+            NewGame();
             Run("key H", "wait 1");
             string screen = Host.Screen();
             Assert.Contains("Your workshop: take contracts on the PC", screen);
