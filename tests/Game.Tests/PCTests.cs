@@ -4,9 +4,9 @@
 using System;
 using Start;
 using Steamworks;
-using UnityEngine.UI;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
@@ -15,12 +15,8 @@ namespace Game.Tests
         /// <summary>A new game, at the PC's home page.</summary>
         private static void AtThePC()
         {
-            Host.Boot();
-            Host.Execute("wait 15");
-            Host.Execute("click NewGame");
-            Host.Execute("type ProfileName Tester");
-            Host.Execute("wait 15");
-            Host.Execute("click PC");
+            NewGame();
+            Run("click PC");
         }
 
         [Fact]
@@ -28,42 +24,31 @@ namespace Game.Tests
         {
             Environment.SetEnvironmentVariable("GAME_STEAM", "1");
             AtThePC();
-            Host.Execute("click JobsLink");
+            Run("click JobsLink");
             for (int i = 0; i < 4; i++)
-            {
-                Host.Execute("click BrowseJobs");
-                Host.Execute("click Accept");
-                Host.Execute("click Yes");
-            }
+                Run("click BrowseJobs", "click Accept", "click Yes");
             Assert.Equal(4, Quest.ACTIVE_QUESTS.Count);
             for (int i = 0; i < 4; i++)
                 Assert.Equal("CaseSlot" + i, Quest.ACTIVE_QUESTS[i].mCase.transform.parent.name);
-            Host.Execute("click BrowseJobs");
-            Host.Execute("click Accept");
+            Run("click BrowseJobs", "click Accept");
             Assert.Contains("The shipping area is full", Host.Screen());
-            Host.Execute("click Ok");
+            Run("click Ok");
             Assert.Equal(4, Quest.ACTIVE_QUESTS.Count);
 
             // The current jobs are listed newest first.
             Quest last = Quest.ACTIVE_QUESTS[3];
-            Host.Execute("click CurrentJobsLink");
-            Host.Execute("click Pause");
-            Host.Execute("click Ok");
+            Run("click CurrentJobsLink", "click Pause", "click Ok");
             Assert.True(last.IsPaused);
-            Host.Execute("click Restore");
+            Run("click Restore");
             Assert.False(last.IsPaused);
-            Host.Execute("click Cancel");
-            Host.Execute("click Yes");
+            Run("click Cancel", "click Yes");
             Assert.Equal(3, Quest.ACTIVE_QUESTS.Count);
             Assert.DoesNotContain(last, Quest.ACTIVE_QUESTS);
             Assert.True(CaseShipping.INSTANCE.IsPlaceFreeForAnotherQuest);
             SteamUserStats.GetStat("QuestsCancelled", out int cancelled);
             Assert.Equal(1, cancelled);
 
-            Host.Execute("click LeavePC");
-            Host.Execute("wait 1");
-            Host.Execute("click PC");
-            Host.Execute("click RecordsLink");
+            Run("click LeavePC", "wait 1", "click PC", "click RecordsLink");
             string records = Host.Screen();
             foreach (Quest q in Quest.ACTIVE_QUESTS)
                 Assert.Contains(q.Title + " / User: ", records);
@@ -73,14 +58,11 @@ namespace Game.Tests
         public void JobsAreFilteredBySkillAndByGun() => Isolated.Run(() =>
         {
             AtThePC();
-            Host.Execute("click JobsLink");
-            Host.Execute("click FilterRepair");
+            Run("click JobsLink", "click FilterRepair");
             string repair = Host.Screen();
-            Host.Execute("type GunName pump shotgun");
+            Run("type GunName pump shotgun");
             string shotgunRepair = Host.Screen();
-            Host.Execute("click FilterRepair");
-            Host.Execute("type GunName pist");
-            Host.Execute("click GunChoice");
+            Run("click FilterRepair", "type GunName pist", "click GunChoice");
             string pistol = Host.Screen();
 
             Assert.Contains("Shotgun repair", repair);
@@ -97,11 +79,11 @@ namespace Game.Tests
         public void TheWelcomeLettersButtonOpensTheJobBoard() => Isolated.Run(() =>
         {
             AtThePC();
-            Host.Execute("click MailLink");
+            Run("click MailLink");
             string mail = Host.Screen();
             Assert.Contains("Welcome to the workshop", mail);
             Assert.Contains("The workshop is yours now.", mail);
-            Host.Execute("click LetterButton(Clone)");
+            Run("click LetterButton(Clone)");
             string screen = Host.Screen();
             Assert.Contains("jobs.example/browse", screen);
             Assert.Contains("Pistol clean-up", screen);
@@ -114,8 +96,7 @@ namespace Game.Tests
         public void TheRadiosSliderSetsTheMusicVolume() => Isolated.Run(() =>
         {
             AtThePC();
-            Host.Execute("click RadioLink");
-            UnityEngine.GameObject.Find("MusicVolume").GetComponent<Slider>().value = 0.2f;
+            Run("click RadioLink", "type MusicVolume 0.2");
             Assert.Equal(0.2f, Settings.MUSIC_VOLUME_.GetValue());
         });
     }
