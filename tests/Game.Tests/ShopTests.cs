@@ -11,13 +11,6 @@ namespace Game.Tests
 {
     public class ShopTests
     {
-        private static void NewGame()
-        {
-            Host.Boot();
-            foreach (string line in new[] { "wait 15", "click NewGame", "type ProfileName Tester", "wait 15" })
-                Host.Execute(line);
-        }
-
         private static int Price(string gun, string part) => Template.GET_BY_ID(gun, part).Price;
 
         private static int LaserPrice => DeliveryService.GET_ATTACHMENT_PREFAB(AtTemplate.LaserSight1).Price;
@@ -52,9 +45,11 @@ namespace Game.Tests
         public void PartsForTheCurrentJobArePaidFromItsBudgetFirst() => Isolated.Run(() =>
         {
             NewGame();
-            Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests.First(q => q.GunName == GameData.Pistol.GunName));
-            Quest job = Quest.ACTIVE_QUESTS[0];
-            Assert.True(Quest.ACTIVATE_QUEST(job));
+            // A pistol's contract taken on the job board and started (its gun left on the assembly table), then the parts shop.
+            Run("click PC", "click JobsLink", Accept("PISTOL_CLEANUP"), "click Yes", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click CaseSlot0", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3", "click LeaveForNow", "wait 2");
+            Quest job = Quest.CURRENT_QUEST;
             int budget = job.PartsBudget, barrel = Price("pistol", "barrel"), grips = Price("pistol", "grips");
             Assert.InRange(budget, 1, barrel - 1);
             Run("click PC", "click PartsShopLink", "type PartsSearch pistol barrel", "click AddToCart", "type PartsSearch grips", "click AddToCart", "click Order");
@@ -70,18 +65,21 @@ namespace Game.Tests
         public void SellingPaysHalfThePrice() => Isolated.Run(() =>
         {
             NewGame();
-            Inventory.STORE(new InfoOnPart(Template.GET_BY_ID("pistol", "recoil_spring")));
-            Inventory.STORE(AtTemplate.LaserSight1);
-            int spring = (Price("pistol", "recoil_spring") + 1) / 2, laser = (LaserPrice + 1) / 2;
-            Run("hold D", "wait 4", "release D", "click SellParts", "wait 1", "click SummaryPart(Clone)");
+            // A recoil spring and a laser sight bought and unpacked into the inventory.
+            Run("click PC", "click PartsShopLink", "type PartsSearch recoil spring", "click AddToCart", "click Order", "click BrowserBack", "click BrowserBack",
+                "click AttachmentShopLink", "click GunGroup(Clone)", "click AttListing(Clone)", "click BuyAttachment", "click ConfirmBuy", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click BoxWithParts", "click BoxWithAttachments", "wait 2");
+            int money = Player.INSTANCE.Money, spring = (Price("pistol", "recoil_spring") + 1) / 2, laser = (LaserPrice + 1) / 2;
+            Run("click SellParts", "wait 1", "click SummaryPart(Clone)");
             Assert.Contains($"Sell for ${spring}", Host.Screen());
             Run("click SummaryButton", "click Yes");
-            Assert.Equal(1500 + spring, Player.INSTANCE.Money);
+            Assert.Equal(money + spring, Player.INSTANCE.Money);
             Assert.Equal(0, Inventory.COUNT_STORED_PARTS());
             Run("click SummaryPart(Clone)");
             Assert.Contains($"Sell for ${laser}", Host.Screen());
             Run("click SummaryButton", "click Yes");
-            Assert.Equal(1500 + spring + laser, Player.INSTANCE.Money);
+            Assert.Equal(money + spring + laser, Player.INSTANCE.Money);
             Assert.Equal(0, Inventory.COUNT_STORED_ATTACHMENTS());
         });
     }
