@@ -6,22 +6,12 @@ using Start;
 using UnityEngine;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class NewGameTests
     {
-        /// <summary>Boots to the main menu and starts a new game for a new profile, as a player does.</summary>
-        private static void NewGame()
-        {
-            Host.Boot();
-            Host.Execute("wait 15");
-            Host.Execute("click NewGame");
-            Host.Execute("type ProfileName Tester");
-            // The menu camera's move, then the loading screen (10 s), then the workshop's start.
-            Host.Execute("wait 15");
-        }
-
         /// <summary>What a save must bring back: money, the contracts on offer, the jobs taken with their gun cases
         /// and parts, the auctions, the inventory and the box of bought parts.</summary>
         private static string State()
@@ -50,8 +40,7 @@ namespace Game.Tests
         public void NewGameReachesTheWorkshopWithContracts() => Isolated.Run(() =>
         {
             NewGame();
-            Host.Execute("click PC");
-            Host.Execute("click JobsLink");
+            Run("click PC", "click JobsLink");
             string screen = Host.Screen();
             Assert.StartsWith("scenes: Player Workshop", screen);
             Assert.Contains("\n  1500\n", screen);
@@ -78,48 +67,46 @@ namespace Game.Tests
         private static void TakeAContractAndSave()
         {
             NewGame();
-            Host.Execute("click PC");
-            Host.Execute("click JobsLink");
-            Host.Execute("click Accept");
-            Host.Execute("click Yes");
-            Template barrel = Template.GET_BY_ID("pistol", "barrel");
-            Inventory.STORE(new InfoOnPart(barrel));
-            ShippingTable.INSTANCE.PartsBought(new System.Collections.Generic.List<InfoOnPart> { new InfoOnPart(Template.GET_BY_ID("shotgun", "stock")) });
-            Host.Execute("click LeavePC");
-            Host.Execute("wait 1");
-            Host.Execute("key F5");
+            // A contract taken; a barrel bought and unpacked into the inventory, then a stock bought (left in its box).
+            Run("click PC", "click JobsLink", "click Accept", "click Yes", "click BrowserBack", "click BrowserBack", "click PartsShopLink",
+                "type PartsSearch pistol barrel", "click AddToCart", "click Order", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click BoxWithParts", "wait 2");
+            Walk(0f, 0f);
+            Run("click PC", "click PartsShopLink", "type PartsSearch stock", "click AddToCart", "click Order", "click LeavePC", "wait 1", "key F5");
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "SavedGame/Tester/manual_save_0.sgx")));
             string state = State();
             foreach (string line in new[] { "job Pistol clean-up", "offer Shotgun repair", "auction ", "stored Info on: Service Pistol barrel", "bought Info on: Pump Shotgun stock" })
                 Assert.Contains(line, state);
             File.WriteAllText(StateFile, state);
-            // F9 reloads the workshop from the last manual save.
-            Inventory.INSTANCE.Clear();
-            Host.Execute("key F9");
-            Host.Execute("wait 15");
+            // The stock unpacked, then F9 reloads the workshop from the last manual save.
+            Walk(2f, 0f);
+            Run("click BoxWithParts", "wait 2");
+            Assert.NotEqual(state, State());
+            Run("key F9", "wait 15");
             Assert.Equal(state, State());
         }
 
         private static void ContinueTheGame()
         {
             Host.Boot();
-            Host.Execute("wait 15");
-            Host.Execute("click Continue");
-            Host.Execute("wait 15");
+            Run("wait 15", "click Continue", "wait 15");
             Assert.Equal(File.ReadAllText(StateFile), State());
         }
 
+        /// <summary>A job paused or restored on the PC autosaves (as the workshop does every 15 minutes, a fixed time):
+        /// four autosaves, then the fifth takes the oldest one's place.</summary>
         [Fact]
         public void FourAutosavesTakeTurns() => Isolated.Run(() =>
         {
             NewGame();
             string saves = Path.Combine(Application.persistentDataPath, "SavedGame/Tester");
-            Host.Execute("wait 3601");
+            Run("click PC", "click JobsLink", "click Accept", "click Yes", "click Pause", "click Ok", "click Restore", "click Pause", "click Ok", "click Restore");
             Assert.Equal(4, Directory.GetFiles(saves, "autosave_*.sgx").Length);
-            System.DateTime oldest = File.GetLastWriteTimeUtc(Path.Combine(saves, "autosave_0.sgx"));
-            Host.Execute("wait 900");
+            System.DateTime last = File.GetLastWriteTimeUtc(Path.Combine(saves, "autosave_3.sgx"));
+            Run("click Pause", "click Ok");
             Assert.Equal(4, Directory.GetFiles(saves, "autosave_*.sgx").Length);
-            Assert.True(File.GetLastWriteTimeUtc(Path.Combine(saves, "autosave_0.sgx")) > oldest);
+            Assert.True(File.GetLastWriteTimeUtc(Path.Combine(saves, "autosave_0.sgx")) > last);
         });
 
         /// <summary>F5 and the Esc menu's Save write manual saves; Remove in the load window deletes one once confirmed;
@@ -129,23 +116,12 @@ namespace Game.Tests
         {
             NewGame();
             string saves = Path.Combine(Application.persistentDataPath, "SavedGame/Tester");
-            Host.Execute("key F5");
-            Host.Execute("wait 1");
-            Host.Execute("key Escape");
-            Host.Execute("click SaveGame");
+            Run("key F5", "wait 1", "key Escape", "click SaveGame");
             Assert.True(File.Exists(Path.Combine(saves, "manual_save_0.sgx")) && File.Exists(Path.Combine(saves, "manual_save_1.sgx")));
-            Host.Execute("key Escape");
-            Host.Execute("click Exit");
-            Host.Execute("click ConfirmYes");
-            Host.Execute("wait 15");
-            Host.Execute("click LoadGame");
-            Host.Execute("wait 1");
-            Host.Execute("click Remove");
-            Host.Execute("click ConfirmYes");
+            Run("key Escape", "click Exit", "click ConfirmYes", "wait 15", "click LoadGame", "wait 1", "click Remove", "click ConfirmYes");
             Assert.Single(Directory.GetFiles(saves));
             File.Delete(Directory.GetFiles(saves)[0]);
-            Host.Execute("click SavedGameSlot(Clone)");
-            Host.Execute("wait 1");
+            Run("click SavedGameSlot(Clone)", "wait 1");
             string screen = Host.Screen();
             Assert.StartsWith("scenes: Player MainMenu", screen);
             Assert.Contains("Failed to load the save.", screen);
