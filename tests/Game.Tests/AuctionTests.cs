@@ -6,31 +6,20 @@ using Start;
 using UnityEngine;
 using Workspaces;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class AuctionTests
     {
-        private static void Execute(params string[] lines)
-        {
-            foreach (string line in lines)
-                Host.Execute(line);
-        }
-
-        private static void NewGame()
-        {
-            Host.Boot();
-            Execute("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-        }
-
         /// <summary>Runs the auction on screen to its end, raising by 5 whenever a bidder outbids the player (when raise).</summary>
         private static void Auction(bool raise)
         {
             while (Host.Screen().Contains("auctions.example/auction"))
             {
                 if (raise)
-                    Host.Execute("click Bid5");
-                Host.Execute("wait 1");
+                    Run("click Bid5");
+                Run("wait 1");
             }
         }
 
@@ -40,13 +29,13 @@ namespace Game.Tests
             // The bidders are random: a fixed seed makes the run repeatable.
             Random.InitState(7);
             NewGame();
-            Execute("click PC", "click AuctionsLink", "click OpenAuction", "click JoinAuction", "wait 1", "click Bid5");
+            Run("click PC", "click AuctionsLink", "click OpenAuction", "click JoinAuction", "wait 1", "click Bid5");
             Auction(false);
             Assert.Equal(1500, Player.INSTANCE.Money);
             Assert.Empty(Quest.ACTIVE_QUESTS);
             AuctionItem item = Internetz.INSTANCE.AvailableItemsForPurchase.Single();
 
-            Execute("click OpenAuction", "click JoinAuction");
+            Run("click OpenAuction", "click JoinAuction");
             Auction(true);
             Assert.Empty(Internetz.INSTANCE.AvailableItemsForPurchase);
             Quest gun = Quest.ACTIVE_QUESTS.Single();
@@ -61,20 +50,26 @@ namespace Game.Tests
         [Fact]
         public void AGunInTheSafeSoldAtAuctionGoesToTheLastBidder() => Isolated.Run(() =>
         {
+            Random.InitState(2);
             NewGame();
-            // A good pistol won (the call that an auction's end makes), taken out of its case and shelved in the safe.
-            GameData.Auctions.GetByName("Auctions/PISTOL_GOOD", out AuctionItem good);
-            Internetz.INSTANCE.GenerateAuctionFromPrefab(good, GameData.Auctions).AuctionWon(100);
+            // The good pistol (on offer with this seed) won at auction, raising whenever outbid, taken out of its case and put
+            // in the safe.
+            int good = Internetz.INSTANCE.AvailableItemsForPurchase.FindIndex(a => a.NameKey == "Auctions/PISTOL_GOOD") + 1;
+            Run("click PC", "click AuctionsLink", "click OpenAuction " + good, "click JoinAuction");
+            Auction(true);
             Quest gun = Quest.ACTIVE_QUESTS.Single();
-            gun.mGun.UnFreeze();
-            Assert.True(Player.INSTANCE.PickGun(gun.mGun, Vector3.zero));
-            Host.Execute("wait 1");
-            Storage.INSTANCE.Shelve(gun);
+            Run("click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click " + gun.mCase.name, "click Yes", "wait 5", "click TakeGun", "wait 3");
+            Walk(7f, 0f);
+            Run("click SafeDoor", "click Yes", "wait 1");
+            Walk(0f, 0f);
+            int money = Player.INSTANCE.Money;
 
-            Execute("click PC", "click AuctionsLink", "click SellLink", "click ShowGuns", "click SellGun", "type MinPrice 100", "click StartSale", "wait 60");
+            Run("click PC", "click AuctionsLink", "click SellLink", "click ShowGuns", "click SellGun", "type MinPrice 100", "click StartSale", "wait 60");
             string screen = Host.Screen();
             Assert.Contains("Your gun is sold!", screen);
-            Host.Execute("click Ok");
+            Run("click Ok");
             Assert.True(gun.IsGunSold);
             // The price climbs from the minimum to the cap: the gun's value (300) give or take 15%.
             Assert.InRange(gun.Reward, 101, 345);
@@ -82,12 +77,12 @@ namespace Game.Tests
             Assert.Contains($"to ${gun.Reward}.", screen);
 
             // Taken out of the safe and brought to the shipping table, the gun is packed and sent: the buyer pays.
-            Execute("click LeavePC", "wait 1");
-            Storage.INSTANCE.TakeGun(gun.mGun);
-            Host.Execute("wait 3");
-            Assert.True(ShippingTable.INSTANCE.OnGunPresented(gun.mGun));
-            Host.Execute("wait 15");
-            Assert.Equal(1400 + gun.Reward, Player.INSTANCE.Money);
+            Run("click LeavePC", "wait 1");
+            Walk(7f, 0f);
+            Run("click SafeDoor", "click SelectSafeGun", "click TakeGunFromSafe", "wait 2");
+            Walk(2f, 0f);
+            Run("click ShippingTable", "wait 15");
+            Assert.Equal(money + gun.Reward, Player.INSTANCE.Money);
         });
     }
 }
