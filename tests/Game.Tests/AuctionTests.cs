@@ -12,17 +12,6 @@ namespace Game.Tests
 {
     public class AuctionTests
     {
-        /// <summary>Runs the auction on screen to its end, raising by 5 whenever a bidder outbids the player (when raise).</summary>
-        private static void Auction(bool raise)
-        {
-            while (Host.Screen().Contains("auctions.example/auction"))
-            {
-                if (raise)
-                    Run("click Bid5");
-                Run("wait 1");
-            }
-        }
-
         [Fact]
         public void OutbidInOneAuctionTheWinnerOfTheOtherGetsTheGunShipped() => Isolated.Run(() =>
         {

@@ -43,6 +43,17 @@ namespace Game.Tests
                     Run("hold " + key, "wait " + Number(Mathf.Abs(distance) - 0.07f), "release " + key, "wait 1");
         }
 
+        /// <summary>Runs the auction on the PC's screen to its end, raising by 5 whenever a bidder outbids the player (when raise).</summary>
+        public static void Auction(bool raise)
+        {
+            while (Host.Screen().Contains("auctions.example/auction"))
+            {
+                if (raise)
+                    Run("click Bid5");
+                Run("wait 1");
+            }
+        }
+
         private static string Number(float f) => f.ToString(CultureInfo.InvariantCulture);
     }
 }

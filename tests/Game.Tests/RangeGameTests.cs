@@ -1,43 +1,46 @@
 // The range games, each started at its board and played to the window that ends it: target shooting's minute counts
-// the targets hit and their points; trap (after the warning for a gun that is no shotgun) counts the discs hit of
-// twenty and rates them; the indoor lanes' minute adds up the hanging targets' points; the killhouse, in the CQB scene,
-// takes the run's time less the points of the targets hit; and leaving the killhouse mid-run warns, then ends the run.
-using System.Reflection;
+// the targets hit and their points; trap (with the second gun, the shotgun, after the warning for the first, no shotgun)
+// counts the discs hit of twenty and rates them, then competitive skeet's first station scores hits; the indoor lanes'
+// minute adds up the hanging targets' points; the killhouse, in the CQB scene, takes the run's time less the points of
+// the targets hit; and leaving the killhouse mid-run warns, then ends the run.
 using Controllers;
 using Shooting;
 using Start;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UserInterface;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
     public class RangeGameTests
     {
-        private static void Do(params string[] lines)
-        {
-            foreach (string line in lines)
-                Host.Execute(line);
-        }
-
-        /// <summary>A new game whose first three contracts' guns ride to the range; there the first is reloaded and the
-        /// player strafes along the firing line to a post's x (a second a metre). Random is seeded: the shots' spread.</summary>
-        private static void ToRange(string strafe)
+        /// <summary>A new game whose three contracts, taken on the job board (the third, then the second, then the first on
+        /// offer: a pistol, the shotgun, a pistol), ride to the range: each gun is put in the player's hands (no command does
+        /// it: a contract's gun can be carried only to its next table until its job is done) and into the truck, which
+        /// refuses to leave with two. There the first is reloaded and the player strafes along the firing line to a post's x
+        /// (a second a metre), if asked. Random is seeded: the shots' spread.</summary>
+        internal static void ToRange(string strafe = null)
         {
             Random.InitState(19);
-            Host.Boot();
-            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-            for (int i = 0; i < 3; i++)
-                Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests[0]);
-            Do("wait 1", "hold A", "wait 6", "release A", "hold W", "wait 3", "release W", "wait 1");
+            NewGame();
+            Run("click PC", "click JobsLink", "click Accept 3", "click Yes", "click BrowseJobs", "click Accept 2", "click Yes", "click BrowseJobs", "click Accept",
+                "click Yes", "click LeavePC", "wait 1");
+            Walk(-6f, 3f);
             for (int i = 0; i < 3; i++)
             {
                 Quest.ACTIVE_QUESTS[i].mGun.UnFreeze();
-                Player.INSTANCE.PickGun(Quest.ACTIVE_QUESTS[i].mGun, Vector3.zero);
-                Do("wait 1", "click PickupDrawer", "wait 1", "click LeaveWorkspace", "wait 1");
+                Assert.True(Player.INSTANCE.PickGun(Quest.ACTIVE_QUESTS[i].mGun, Vector3.zero));
+                Run("wait 1", "click PickupDrawer", "wait 1", "click LeaveWorkspace", "wait 1");
+                if (i == 1)
+                {
+                    Run("click SteeringWheel");
+                    Assert.Contains("Put three guns in the truck before you drive to the range.", Host.Screen());
+                    Run("click Ok");
+                }
             }
-            Do("click SteeringWheel", "click Location", "wait 13", "key R", "wait 3", "hold " + strafe[0], "wait " + strafe.Substring(1), "release " + strafe[0], "wait 2");
+            Run("click SteeringWheel", "click Location", "wait 13", "key R", "wait 3");
+            if (strafe != null)
+                Run("hold " + strafe[0], "wait " + strafe.Substring(1), "release " + strafe[0], "wait 2");
         }
 
         private static float Points => CombatPlayer.INSTANCE.CurrentGun.mQuest.PointsFromShooting;
@@ -48,53 +51,46 @@ namespace Game.Tests
         public void TargetShootingMinuteCountsTheTargetsHit() => Isolated.Run(() =>
         {
             ToRange("D40");
-            Do("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key E", "wait 5");
+            Run("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key E", "wait 5");
             float before = Points;
             FoldableTarget up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown && t.ShootingDistance == 20)
                 ?? System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown);
-            Do("click " + up.name, "wait 30", "click Backstop", "wait 32");
+            Run("click " + up.name, "wait 30", "click Backstop", "wait 32");
             Assert.True(Points > before);
             Assert.Contains($"Shooting result\n  Targets hit: 1. Points: {Points - before}.", Screen);
-            Do("click CloseInfo");
+            Run("click CloseInfo");
             Assert.False(TargetShootingGameController.INSTANCE.isTargetGamePlaying);
         });
 
-        private static void Aim(Vector3 point)
-        {
-            BoxCollider mark = new GameObject("AimMark").AddComponent<BoxCollider>();
-            mark.transform.position = point;
-            typeof(Host).GetMethod("Aim", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { Camera.main, mark, false });
-            Object.Destroy(mark.gameObject);
-        }
-
         [Fact]
-        public void TrapCountsTheDiscsHitOfTwentyAndRatesThem() => Isolated.Run(() =>
+        public void TrapCountsTheDiscsHitOfTwentyThenACompetitiveStationScoresHits() => Isolated.Run(() =>
         {
             ToRange("A40");
-            int shotgun = ShootingRange.INSTANCE.AvailableGuns.FindIndex(g => g.mTemplate.Tags.Contains(TagOfGun.Shotgun));
-            Do("key Alpha" + (shotgun + 1), "wait 1", "key R", "wait 3", "click SkeetBoard", "wait 2", "click SkeetTrap");
-            // The gun toggles are copies of one prefab: each is clicked as itself.
-            ShowAvailableGunsInteractive guns = Object.FindObjectOfType<ShowAvailableGunsInteractive>();
-            UIInput.Click(guns.displays[shotgun == 0 ? 1 : 0].gameObject);
-            Do("click StartSkeet");
+            // The shotgun is the second gun: drawn, then chosen at the board after the warning for the first, a pistol.
+            Run("key Alpha2", "wait 1", "key R", "wait 3", "click SkeetBoard", "wait 2", "click SkeetTrap", "click Gun(Clone)", "click StartSkeet");
             Assert.Contains("Skeet is shot with a shotgun. Play with this gun anyway?", Screen);
-            Do("click No");
-            UIInput.Click(guns.displays[shotgun].gameObject);
-            Do("click StartSkeet", "click CloseInfo", "wait 2", "click CloseInfo");
+            Run("click No", "click Gun(Clone) 2", "click StartSkeet", "click CloseInfo", "wait 2", "click CloseInfo");
             Assert.Contains("Discs\n  0/20", Screen);
             float before = Points;
-            Aim(GameObject.Find("TrapHouse").transform.position + new Vector3(0f, 3f, 3f));
             for (int i = 0; i < 20; i++)
             {
-                Do("key E");
+                Run("key E");
                 if (i < 4)
-                    Do("wait 0.3", "click Disc(Clone)");
-                Do("wait " + (i < 4 ? 30 : 1));
+                    Run("wait 0.3", "click Disc(Clone)");
+                Run("wait " + (i < 4 ? 30 : 1));
             }
-            Do("wait 3");
+            Run("wait 3");
             int hits = (int)(Points - before) / 10;
             Assert.InRange(hits, 1, 9);
             Assert.Contains($"Discs hit: {hits} of 20. / Keep practising.", Screen);
+
+            // Competitive skeet: at the first station's waypoint E calls the high house's disc, thrown after a countdown.
+            Run("click CloseInfo", "click SkeetBoard", "wait 2", "click SkeetCompetitive", "click Gun(Clone) 2", "click StartSkeet", "click CloseInfo", "wait 2");
+            Walk(-58f, 13f);
+            before = Points;
+            Run("click CloseInfo", "wait 1", "key E", "wait 3.3", "click Disc(Clone)", "wait 5");
+            Assert.Contains("Station\n  1\n  Hits\n  1", Screen);
+            Assert.True(Points > before);
         });
 
         [Fact]
@@ -103,14 +99,14 @@ namespace Game.Tests
             ToRange("D70");
             // The game's first target comes down as the countdown ends (the targets' reset and the countdown take 7.5 s):
             // it is shot as it comes to rest, another one 30 s later while it slides.
-            Do("click IndoorBoard", "wait 2", "click IndoorOneMinute", "click CloseInfo", "wait 2", "key E", "wait 2", "key E", "wait 8.8");
+            Run("click IndoorBoard", "wait 2", "click IndoorOneMinute", "click CloseInfo", "wait 2", "key E", "wait 2", "key E", "wait 8.8");
             float before = Points;
             for (int i = 0; i < 2; i++)
             {
                 IndoorShootingTarget up = System.Array.Find(Object.FindObjectsOfType<IndoorShootingTarget>(), t => t.isTargetShown && !t.isTargetShotted);
-                Do("click " + up.name, "wait 30");
+                Run("click " + up.name, "wait 30");
             }
-            Do("wait 5");
+            Run("wait 5");
             int hits = (int)(Points - before) / 10, points = 0;
             foreach (IndoorShootingTarget target in Object.FindObjectsOfType<IndoorShootingTarget>())
                 points += target.Points;
@@ -118,20 +114,19 @@ namespace Game.Tests
             Assert.Contains($"Score\n  Targets hit: {hits}. Points: {points}.", Screen);
         });
 
-        /// <summary>A new game whose first contract's gun the player takes out of its case and carries into the CQB scene,
-        /// loaded as the truck has the scene switcher load it (the prologue shuts the CQB trip itself); there he starts
-        /// the killhouse's fixed targets game at its board, steps to the start, starts the run and enters the first room.</summary>
+        /// <summary>A new game whose first contract, taken on the job board, has its gun put in the player's hands (as for the
+        /// range) and carried into the CQB scene, loaded as the truck has the scene switcher load it (no command does: the
+        /// truck's places shut the killhouse in the prologue, which never ends); there he starts the killhouse's fixed
+        /// targets game at its board, steps to the start, starts the run and enters the first room.</summary>
         private static void ToKillhouse()
         {
-            Host.Boot();
-            Do("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-            Internetz.INSTANCE.PlayerTookQuest(Internetz.INSTANCE.AvailableQuests[0]);
-            Do("wait 1");
+            NewGame();
+            Run("click PC", "click JobsLink", "click Accept", "click Yes", "click LeavePC", "wait 1");
             Gun gun = Quest.ACTIVE_QUESTS[0].mGun;
             gun.UnFreeze();
-            gun.transform.SetParent(Player.INSTANCE.transform);
+            Assert.True(Player.INSTANCE.PickGun(gun, Vector3.zero));
             Assert.True(PersistingSceneSwitcher.INSTANCE.LoadCQBRange());
-            Do("wait 13", "key R", "wait 3", "click KillhouseBoard", "wait 2", "click KillhouseStatic", "click CloseInfo", "wait 2",
+            Run("wait 13", "key R", "wait 3", "click KillhouseBoard", "wait 2", "click KillhouseStatic", "click CloseInfo", "wait 2",
                 "hold W", "wait 3", "release W", "wait 1", "key E", "wait 3.5", "hold W", "wait 5", "release W", "wait 1");
         }
 
@@ -139,9 +134,10 @@ namespace Game.Tests
         public void KillhouseTakesTheRunsTimeLessTheTargetsPoints() => Isolated.Run(() =>
         {
             ToKillhouse();
-            Do("click Enemy1", "wait 30", "click Hostage1", "wait 30");
-            Aim(new Vector3(10f, 1.6f, 55f));
-            Do("hold W", "wait 22", "release W", "wait 1");
+            Run("click Enemy1", "wait 30", "click Hostage1", "wait 30");
+            // On to the exit in short legs: the view, turned onto the hostage, keeps the walk near the middle of the rooms.
+            foreach (float z in new[] { 28f, 33f, 38f, 43f, 45f })
+                Walk(10f, z);
             float time = KillhouseGameController.INSTANCE.killhouseTime;
             Assert.True(time > 60f);
             Assert.Contains($"Result: {time - 2f + 5f:F2} (time {time:F2} s less the points). Enemies hit: 1 of 3, 2 points. Hostages hit: 1 of 1, -5 points.", Screen);
@@ -151,9 +147,9 @@ namespace Game.Tests
         public void LeavingTheKillhouseMidRunWarnsThenEndsIt() => Isolated.Run(() =>
         {
             ToKillhouse();
-            Do("hold D", "wait 4.5");
+            Run("hold D", "wait 4.5");
             Assert.Contains("You are leaving the game's area: go back, or the game ends.", Screen);
-            Do("wait 3.5");
+            Run("wait 3.5");
             Assert.Contains("The game ended: you left its area.", Screen);
             Assert.False(KillhouseGameController.INSTANCE.isKillhouseGamePlaying);
         });
