@@ -2,6 +2,7 @@
 using Start;
 using UserInterface;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
@@ -11,7 +12,7 @@ namespace Game.Tests
         public void BootsToTheMainMenu() => Isolated.Run(() =>
         {
             Host.Boot();
-            Host.Execute("wait 15");
+            Run("wait 15");
             string screen = Host.Screen();
             Assert.StartsWith("scenes: Player MainMenu\n[Menu]\n  New Game\n  Settings\n  Credits\n  Exit\n", screen.Replace("\r", ""));
             Assert.Contains("buttons: NewGame, Settings, Credits, Exit, WishlistMenu, Mail, Twitter, Instagram, Facebook, Discord, DevSetProgress", screen);
@@ -22,11 +23,11 @@ namespace Game.Tests
         public void KeySkipsTheSplash() => Isolated.Run(() =>
         {
             Host.Boot();
-            Host.Execute("wait 1");
+            Run("wait 1");
             Assert.Equal("scenes: SplashScreen", Host.Screen());
-            Host.Execute("key Space");
+            Run("key Space");
             // Without the skip the menu shows 10 s after the start: the splash lasts 8 s, the menu camera's move 2 s.
-            Host.Execute("wait 3");
+            Run("wait 3");
             Assert.Contains("New Game", Host.Screen());
         });
     }

@@ -6,7 +6,6 @@ using System.IO;
 using Start;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.Rendering.PostProcessing;
 using UserInterface;
 using Xunit;
@@ -103,16 +102,13 @@ namespace Game.Tests
 
         private static bool VignetteOn() => MenuCamera.INSTANCE.postProcessVolume.profile.TryGetSettings(out Vignette vignette) && vignette.enabled.value;
 
-        private static SettingsSelection Row(string name) => GameObject.Find(name).GetComponent<SettingsSelection>();
-
         [Fact]
         public void SettingsAreAppliedKeptAndRestored() => Restarts(() =>
         {
             BootWithGerman();
-            Run("click Settings", "click Graphics", "wait 0.1", "click Vignette 1", "click Back", "click Audio", "wait 0.1");
-            Row("Master volume").sliderNavigation.value = 0.3f;
-            Run("click Back", "click Game", "wait 0.1");
-            Assert.True(UIInput.Choose(Row("Language").dropdownNavigation.gameObject, 1));
+            // The master volume's slider and the language's list are the first of their tabs.
+            Run("click Settings", "click Graphics", "wait 0.1", "click Vignette 1", "click Back", "click Audio", "wait 0.1", "type Value 0.3", "click Back",
+                "click Game", "wait 0.1", "type Options 1");
             Assert.False(VignetteOn());
             Assert.Equal(0.3f, MasterVolume());
         }, () =>

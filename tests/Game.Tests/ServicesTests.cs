@@ -9,6 +9,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Start;
 using Xunit;
+using static Game.Tests.Commands;
 
 namespace Game.Tests
 {
@@ -26,35 +27,20 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_LOG_URL", url);
             Environment.SetEnvironmentVariable("GAME_UPLOAD_URL", url);
             Host.Boot();
-            Host.Execute("wait 15");
+            Run("wait 15");
             // With usage data off, the exit window's answer is not logged.
             Settings.SEND_DATA = 0;
-            Host.Execute("click Exit");
-            Host.Execute("click Feedback");
-            Host.Execute("click NotEnjoying");
-            Host.Execute("key Escape");
+            Run("click Exit", "click Feedback", "click NotEnjoying", "key Escape");
             Settings.SEND_DATA = 1;
-            Host.Execute("click NewGame");
-            Host.Execute("type ProfileName Tester");
-            Host.Execute("wait 15");
-            Host.Execute("key Escape");
-            Host.Execute("click SaveGame");
-            Host.Execute("key Escape");
-            Host.Execute("click Exit");
-            Host.Execute("click ConfirmYes");
-            Host.Execute("wait 15");
-            Host.Execute("click Exit");
-            Host.Execute("click Feedback");
-            Host.Execute("click NotEnjoying");
-            Host.Execute("click SendingFeedback");
-            Host.Execute("type FeedbackText Where is the lathe?");
-            Host.Execute("click SendFeedback");
+            Run("click NewGame", "type ProfileName Tester", "wait 15", "key Escape", "click SaveGame", "key Escape", "click Exit");
+            Run("click ConfirmYes", "wait 15", "click Exit", "click Feedback", "click NotEnjoying", "click SendingFeedback");
+            Run("type FeedbackText Where is the lathe?", "click SendFeedback");
             // The replies take wall time while frames run faster.
             string logs = Path.Combine(folder, "logs.jsonl"), sent = Path.Combine(folder, "feedback", "Tester");
             for (int i = 0; i < 200 && !(File.Exists(logs) && File.ReadAllText(logs).Contains("\"Feedback\"") && Directory.Exists(sent)
                 && Directory.GetFiles(Directory.GetDirectories(sent).Single()).Length == 3); i++)
             {
-                Host.Execute("wait 0.1");
+                Run("wait 0.1");
                 Thread.Sleep(50);
             }
             string[] lines = File.ReadAllLines(logs);

@@ -12,12 +12,6 @@ namespace Game.Tests
 {
     public class TestingTableTests
     {
-        private static void NewGame()
-        {
-            Host.Boot();
-            Run("wait 15", "click NewGame", "type ProfileName Tester", "wait 15");
-        }
-
         /// <summary>The good pistol won at auction (the call that an auction's end makes): its case opened at the shipping
         /// table and the gun taken in hand (the player then stands at the entrance).</summary>
         private static Gun OwnedGun()
