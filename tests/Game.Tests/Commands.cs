@@ -1,5 +1,5 @@
-// The start's commands as the tests give them: each must find what it names. A new game, a hold on a world object and a
-// walk, as a player does them with the commands.
+// The start's commands as the tests give them: each must find what it names. A new game, a contract's Accept on the job
+// board, a hold on a world object, a walk and an auction run to its end, as a player does them with the commands.
 using System.Globalization;
 using Start;
 using UnityEngine;
