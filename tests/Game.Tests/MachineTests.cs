@@ -1,10 +1,12 @@
-// The machines, each driven to the end of one job: the lathe recrowns a pistol's dinged barrel step by step; the CNC mill
-// refuses until its control panel is replaced (as the UnlockCNC letter's command has it delivered), then mills a new
-// trigger group for its cost; both modify a shotgun for the sporting configuration that its client wants (the lathe
-// threads its barrel, the CNC mill lightens its trigger group); the woodworking machine makes a new forend (marker,
-// template off, band saw, file, sandpaper), its state surviving a save; the bench drill, with no job for a gun, shows its
-// help and its switch works.
+// The machines, each driven to the end of one job: the lathe recrowns a pistol's dinged barrel step by step; a painting
+// contract sent brings the first level's progression letter, whose button has the CNC mill's new control panel delivered
+// with a contract: the panel must replace the broken one before anything else answers, then the mill makes the
+// contract's new trigger group for its cost and teaches milling; both machines modify a shotgun for the sporting
+// configuration that its client wants (the lathe threads its barrel, the CNC mill lightens its trigger group); the
+// woodworking machine makes a new forend (marker, template off, band saw, file, sandpaper), its state surviving a save;
+// the bench drill, with no job for a gun, shows its help and its switch works.
 using System.Linq;
+using Quests;
 using Start;
 using UnityEngine;
 using Workspaces;
@@ -15,16 +17,20 @@ namespace Game.Tests
 {
     public class MachineTests
     {
-        /// <summary>A new game whose contract is taken on the job board, its case unpacked, the job started, the configuration
-        /// that the client wants mounted, the gun stripped at the assembly table of the parts named (each held), the table
-        /// left for now.</summary>
+        /// <summary>A new game whose contract is taken on the job board, then started (Start).</summary>
         private static Quest Contract(string contract, params string[] strip)
         {
             NewGame();
             Run("click PC", "click JobsLink", Accept(contract), "click Yes", "click LeavePC", "wait 1");
-            Quest q = Quest.ACTIVE_QUESTS.Single();
+            return Start(Quest.ACTIVE_QUESTS.Single(), strip);
+        }
+
+        /// <summary>The contract's case unpacked, the job started, the configuration that the client wants mounted, the gun
+        /// stripped at the assembly table of the parts named (each held), the table left for now.</summary>
+        private static Quest Start(Quest q, params string[] strip)
+        {
             Walk(2f, 0f);
-            Run("click " + q.mCase.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
+            Run("click " + q.mCase.transform.parent.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             // The configuration buttons are listed in the gun's order of configurations.
             if (q.DesiredSubConfigIndex > 0)
                 Run("click SelectConfiguration " + (q.DesiredSubConfigIndex + 1), "click MountConfiguration", "wait 1");
@@ -33,6 +39,36 @@ namespace Game.Tests
             Assert.Equal(q.DesiredSubConfigIndex > 0 ? Phase.RemoveModify : Phase.Procurement, q.CurrentPhase);
             Run("click LeaveForNow", "wait 2");
             return q;
+        }
+
+        /// <summary>A new game whose painting contract (the other contracts named taken too) is painted, tested, packed and
+        /// sent: the first level's progression letter comes; its button, pressed on the PC, has the CNC mill's new control
+        /// panel delivered with the level's progression contract, taken at once, which is returned.</summary>
+        private static Quest CNCLetter(params string[] others)
+        {
+            NewGame();
+            Run("click PC", "click JobsLink", Accept("SHOTGUN_PAINT"), "click Yes");
+            Quest paint = Quest.ACTIVE_QUESTS.Single();
+            foreach (string other in others)
+                Run("click BrowseJobs", Accept(other), "click Yes");
+            Run("click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click " + paint.mCase.transform.parent.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click PaintingTable", "wait 3",
+                "click NewPaint", "wait 1", "click PickPlainColor", "click CreatePaint", "wait 2", "click receiver mesh", "wait 1", "click StickersTool", "wait 1",
+                "click barrel mesh", "wait 1", "click FinishWork", "wait 1", "click Yes", "wait 3");
+            Walk(3.9f, -1.2f);
+            Run("click TestingTable", "wait 3", "click magazine_cap mesh", "wait 2", "click forend mesh", "wait 1", "click trigger_group mesh", "wait 1",
+                "click receiver mesh", "wait 1", "click trigger_group mesh", "wait 31", "click receiver mesh", "wait 3", "click FinishWork", "wait 3",
+                "click ShippingTable", "wait 7", "key Mouse1", "wait 1", "click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
+            Assert.Contains(paint, Quest.FINISHED_QUESTS);
+            Assert.Equal(1, Player.INSTANCE.ProgressionSubLevel);
+            Assert.False(Player.INSTANCE.IsCNCUnlocked);
+            Run("click BrowserBack", "click MailLink");
+            Assert.Contains("I ordered a new control panel for your CNC mill. Replace the broken one and mill a trigger group for this client.\n  Take the job and the panel", Host.Screen());
+            Run("click LetterButton(Clone)", "wait 2", "click LeavePC", "wait 1");
+            Quest cnc = Quest.ACTIVE_QUESTS.Single(q => q.mQuestID == QuestID.CNC);
+            Assert.Equal("Quests/PROGRESSION_CNC", cnc.localizationKeyTitle);
+            return cnc;
         }
 
         /// <summary>Clicks each (a world object or a button), holds on those ending in '|', waits for "wait n".</summary>
@@ -66,20 +102,24 @@ namespace Game.Tests
         });
 
         [Fact]
-        public void CNCRefusesUntilItsPanelIsReplacedThenMillsAPart() => Isolated.Run(() =>
+        public void TheCNCLettersPanelReplacesTheBrokenOneFirstThenTheMillMakesAPart() => Isolated.Run(() =>
         {
-            Quest q = Contract("SHOTGUN_TRIGGER", "trigger_group");
+            Quest q = CNCLetter();
+            // Until the new panel is in place, nothing else answers: the contract's case doesn't open.
+            Walk(2f, 0f);
+            Run("click " + q.mCase.transform.parent.name, "wait 1");
+            Assert.Equal("nothing to click: Yes", Host.Execute("click Yes"));
             Walk(0f, -3f);
-            Steps("CNC");
-            Assert.Contains("replace the broken one", Host.Screen());
-            Assert.DoesNotContain("SelectOperation", Host.Screen());
-            Steps("CNC");
-            Quests.Mail.MAIL_COMMANDS["UnlockCNC"].Invoke(0);
-            Steps("wait 1", "NewCNCPanel", "BrokenCNCPanel");
+            Steps("NewCNCPanel", "BrokenCNCPanel");
             Assert.True(Player.INSTANCE.IsCNCUnlocked);
+            Start(q, "trigger_group");
+            Walk(0f, -3f);
             int money = Player.INSTANCE.Money;
             Steps("CNC", "SelectOperation", "CNCDoorButton", "CNCVise", "MillStock", "CNCVise", "CNCDoorButton", "CNCPanel", "wait 5",
-                "CNCDoorButton", "CNCVise", "HalfBlockLift", "wait 3", "CNCVise", "CNCDoorButton", "CNCPanel", "wait 5", "CNCDoorButton", "CNCTray");
+                "CNCDoorButton", "CNCVise", "HalfBlockLift", "wait 3", "CNCVise", "CNCDoorButton", "CNCPanel", "wait 5", "CNCDoorButton");
+            // The progression contract's first milling teaches the skill.
+            Run("click CNCTray");
+            Assert.Contains("New skill\n  Milling", Host.Screen());
             Assert.Equal(money - 60, Player.INSTANCE.Money);
             InfoOnPart made = Inventory.GET_AVAILABLE_PARTS(false, null).PartsInInventory.Single();
             Part trigger = q.mGun.GetPartByName("trigger_group");
@@ -91,7 +131,10 @@ namespace Game.Tests
         [Fact]
         public void LatheAndCNCModifyTheShotgunForItsSportingConfiguration() => Isolated.Run(() =>
         {
-            Quest q = Contract("SHOTGUN_SPORTING", "magazine_cap", "barrel", "trigger_group");
+            CNCLetter("SHOTGUN_SPORTING");
+            Walk(0f, -3f);
+            Steps("NewCNCPanel", "BrokenCNCPanel");
+            Quest q = Start(Quest.ACTIVE_QUESTS.Single(c => c.localizationKeyTitle == "Quests/SHOTGUN_SPORTING"), "magazine_cap", "barrel", "trigger_group");
             Part barrel = q.mGun.GetPartByName("barrel"), trigger = q.mGun.GetPartByName("trigger_group");
             int money = Player.INSTANCE.Money;
             Walk(-2.5f, -3f);
@@ -101,8 +144,7 @@ namespace Game.Tests
             Assert.Equal(Phase.RemoveModify, q.CurrentPhase);
 
             Walk(0f, -3f);
-            Quests.Mail.MAIL_COMMANDS["UnlockCNC"].Invoke(0);
-            Steps("wait 1", "NewCNCPanel", "BrokenCNCPanel", "CNC", "SelectOperation", "CNCDoorButton", "CNCVise", "TriggerInVise", "CNCVise", "CNCDoorButton",
+            Steps("CNC", "SelectOperation", "CNCDoorButton", "CNCVise", "TriggerInVise", "CNCVise", "CNCDoorButton",
                 "CNCPanel", "wait 5", "CNCDoorButton", "CNCVise", "TriggerInVise");
             Assert.Same(GameData.ShotgunLightTrigger, trigger.mTemplate);
             Assert.True(trigger.mMesh.mRenderer.enabled);
