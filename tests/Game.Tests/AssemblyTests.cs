@@ -1,6 +1,6 @@
 // The assembly table: a contract's pistol brought from its case is set to the slim configuration, stripped in the
 // order the gun allows (a part blocked by another is refused), its damaged barrel replaced by a bought one, oiled and
-// put back together (one step undone on the way); Finish sends the gun on to the testing table.
+// put back together (one step undone on the way); Finish sends the gun on to the testing table, where it passes its tests.
 using System.Linq;
 using Start;
 using UnityEngine;
@@ -71,6 +71,12 @@ namespace Game.Tests
             Assert.Same(gun, Player.INSTANCE.CarriedGun);
             Assert.Equal(Phase.TestOperation, quest.PhaseToDisplay);
             Assert.Contains("Test the gun", Host.Screen());
+
+            // Without grips, the slim pistol's selector is tested on its barrel.
+            Walk(3.9f, -1.2f);
+            Run("click TestingTable", "wait 3", "click magazine mesh", "wait 2", "click slide mesh", "wait 1", "click frame mesh", "wait 1", "click barrel mesh", "wait 1",
+                "click frame mesh", "wait 31", "click barrel mesh", "wait 3", "click FinishWork", "wait 3");
+            Assert.Equal(Phase.Ending, quest.PhaseToDisplay);
         });
     }
 }
