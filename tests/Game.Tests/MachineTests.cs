@@ -157,6 +157,8 @@ namespace Game.Tests
         [Fact]
         public void WoodworkingMakesAForendAndItsStateSurvivesASave() => Isolated.Run(() =>
         {
+            string errors = "";
+            Application.logMessageReceived += (message, stackTrace, type) => errors += type == LogType.Error ? message + "\n" : "";
             Contract("SHOTGUN_FOREND", "magazine_cap", "barrel", "forend");
             Walk(2.5f, -3f);
             Steps("WoodworkingTable", "SelectOperation", "WoodMarker", "wait 2", "WoodBlock|", "wait 2");
@@ -164,6 +166,10 @@ namespace Game.Tests
             Steps("SawLever", "WoodBlock");
             Run("hold Space", "wait 3", "release Space", "wait 2", "click LeaveWorkspace", "wait 2", "key F5", "wait 1", "key F9", "wait 15");
             Assert.Equal(WoodworkingState.partsShapeing, Player.INSTANCE.woodworkingState);
+            // The job is current again, its phase not tracked while the workshop reloaded without its gun.
+            Assert.Equal("Quests/SHOTGUN_FOREND", Quest.CURRENT_QUEST.localizationKeyTitle);
+            Assert.Equal(Phase.Procurement, Quest.CURRENT_PHASE);
+            Assert.DoesNotContain("without a gun", errors);
             Walk(2.5f, -3f);
             Steps("WoodworkingTable", "WoodFile", "wait 3", "ForendBlank|", "wait 2", "WoodSandPaper", "wait 3", "ForendBlank|", "wait 2", "ForendBlank", "wait 2");
             Assert.Equal(WoodworkingState.NONE, Player.INSTANCE.woodworkingState);

@@ -1,5 +1,6 @@
 // New game, save and load: a new game reaches the workshop with its contracts on the PC; a save brings the same state
-// back after a restart; the autosaves take turns; a save removed from the load window, or missing, doesn't load.
+// back after a restart; the autosaves take turns; a save removed from the load window, or missing, doesn't load; a
+// second new game in one run offers only its own contracts.
 using System.IO;
 using System.Text;
 using Start;
@@ -125,6 +126,11 @@ namespace Game.Tests
             string screen = Host.Screen();
             Assert.StartsWith("scenes: Player MainMenu", screen);
             Assert.Contains("Failed to load the save.", screen);
+
+            // A second new game in the same run offers its own starting contracts alone, none left from the first.
+            Run("click ConfirmOk", "click Back", "click NewGame", "click SelectProfile1", "wait 15");
+            Assert.StartsWith("scenes: Player Workshop", Host.Screen());
+            Assert.Equal(GameData.StartingContracts.Count, Internetz.INSTANCE.AvailableQuests.Count);
         });
     }
 }
