@@ -1,4 +1,4 @@
-// The main menu's jobs: profiles created (a short name refused), kept and removed; settings applied, kept across a
+// The main menu's jobs: profiles created (a short name refused), kept, switched in the load window and removed; settings applied, kept across a
 // restart and restored; the create window's name rules; key rebinding with a key in use, kept across a restart; the
 // credits' link and the exit.
 using System;
@@ -38,14 +38,19 @@ namespace Game.Tests
             Host.Boot();
             Run("wait 15", "click NewGame", "type ProfileName Abcd");
             Assert.Contains("The name must have at least 5 characters.", Screen());
-            Run("click ConfirmOk", "type ProfileName Alpha");
+            Run("click ConfirmOk", "type ProfileName Alpha", "wait 15", "key F5");
             Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "SavedGame", "profiles.sgx")));
         }, () =>
         {
             Host.Boot();
             Run("wait 15", "click Profiles", "click Profile2", "type ProfileName Bravo");
             Assert.Contains("  Profiles\n  Alpha\n  Remove\n  Bravo\n", Screen());
-            Run("click RemoveProfile1");
+            // The load window lists the profile picked in its list: Alpha's save, then the new profile's (none).
+            Run("click Back", "click LoadGame", "wait 1", "type ProfilesDropdown Alpha", "wait 1");
+            Assert.Contains("buttons: SavedGameSlot(Clone), Remove, Profile", Screen());
+            Run("type ProfilesDropdown Bravo", "wait 1");
+            Assert.DoesNotContain("SavedGameSlot(Clone)", Screen());
+            Run("click Back", "click Profiles", "click RemoveProfile1");
             Assert.Contains("Remove the profile Alpha and its saves?", Screen());
             Run("click ConfirmYes");
         }, () =>

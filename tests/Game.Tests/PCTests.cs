@@ -1,9 +1,12 @@
 // The workshop PC: the job board takes contracts (their gun cases arrive at the shipping area) until the shipping area
 // is full, pauses, restores and cancels them (a cancel counts in the Steam stats), and the records list the jobs
-// taken; the filters by skill and by gun; the welcome letter's button runs its mail command; the radio's slider.
+// taken; the filters by skill and by gun; the welcome letter's button runs its mail command; the radio's slider and
+// station selectors.
 using System;
+using System.Linq;
 using Start;
 using Steamworks;
+using UnityEngine;
 using Workspaces;
 using Xunit;
 using static Game.Tests.Commands;
@@ -98,6 +101,10 @@ namespace Game.Tests
             AtThePC();
             Run("click RadioLink", "type MusicVolume 0.2");
             Assert.Equal(0.2f, Settings.MUSIC_VOLUME_.GetValue());
+            // The second station chosen: it alone shows as selected (its reset button).
+            Run("click SelectStation 2");
+            Transform stations = GameObject.Find("Stations").transform;
+            Assert.Equal(new[] { false, true }, new[] { 0, 1 }.Select(i => stations.GetChild(i).Find("Reset").gameObject.activeSelf));
         });
     }
 }

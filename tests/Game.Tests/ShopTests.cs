@@ -21,7 +21,10 @@ namespace Game.Tests
             NewGame();
             Run("click PC", "click PartsShopLink", "type PartsSearch pistol barrel", "click AddToCart", "type PartsSearch stock", "click AddToCart", "click Order");
             Assert.Contains("Order confirmed", Host.Screen());
-            Run("click BrowserBack", "click BrowserBack", "click AttachmentShopLink", "click GunGroup(Clone)", "click AttListing(Clone)", "click BuyAttachment", "click ConfirmBuy");
+            // The order empties the basket: back in the shop, nothing is left to order.
+            Run("click BrowserBack");
+            Assert.Equal("nothing to click: Order", Host.Execute("click Order"));
+            Run("click BrowserBack", "click AttachmentShopLink", "click GunGroup(Clone)", "click AttListing(Clone)", "click BuyAttachment", "click ConfirmBuy");
             int money = 1500 - Price("pistol", "barrel") - Price("shotgun", "stock") - LaserPrice;
             Assert.Equal(money, Player.INSTANCE.Money);
             Assert.Equal(2, ShippingTable.INSTANCE.PartsInBox.Count);

@@ -146,7 +146,10 @@ namespace Game.Tests
             Assert.True(!Part(q, "barrel").mInfo.Paint.IsColor && Part(q, "barrel").mInfo.GetExtraProp(ExtraProperty.Sticker) > 0);
             Assert.Equal(Phase.CustomPaintingComplete, q.CurrentPhase);
             Run("click RemoveStickersTool", "click barrel mesh", "wait 1", "click StickersTool", "wait 1", "click magazine_cap mesh", "wait 1", "click WeatheringTool", "wait 1");
-            Run("type WeatheringSlider 0.6", "click RemovePaintTool", "click barrel mesh", "wait 1");
+            // The weathering window names the condition of the slider's value.
+            Run("type WeatheringSlider 0.6");
+            Assert.Contains("\n  Bad\n", Host.Screen());
+            Run("click RemovePaintTool", "click barrel mesh", "wait 1");
             Assert.True(Part(q, "barrel").mInfo.Paint == null && Part(q, "barrel").mInfo.GetExtraProp(ExtraProperty.Sticker) <= 0 && Part(q, "barrel").PaintWeathering == 0.6f);
             Run("click FinishWork", "wait 1", "click Yes", "wait 3");
             Assert.Contains(Term("PhaseData/PHASE_QUEST_TEST_GUN"), Host.Screen());

@@ -1,7 +1,8 @@
 // The prologue's tutorial, the UI tutorials and the help: a new game tours the workshop, then hands over the first
 // contract on the PC's tutorial page; at progression level 2 a new game prepares the range trip (the own gun in the
-// safe); the assembly table's tutorial shows once per player, not again after a restart; the Help key opens the
-// workshop's pages (a tutorial page is skipped away from its table; the video page plays its clip).
+// safe); the assembly table's tutorial shows once per player, not again after a restart, and its page comes after the
+// table's own in the Help; the Help key opens the workshop's pages (a tutorial page is skipped away from its table; the
+// video page plays its clip).
 using System.IO;
 using Start;
 using UnityEngine;
@@ -72,6 +73,11 @@ namespace Game.Tests
                     Assert.Contains("The job's goals for this gun.", Host.Screen());
                     Run("click CloseTutorial");
                     Assert.DoesNotContain("The job's goals for this gun.", Host.Screen());
+                    // At the table, the Help key shows its page, then the page that shows the tutorial again.
+                    Run("key H", "wait 1");
+                    Assert.Contains("Hold on a part to take it off or put it back, in the order the gun allows.", Host.Screen());
+                    Run("click HelpRight", "wait 1");
+                    Assert.Contains("Show the assembly table tutorial", Host.Screen());
                 }, dir);
                 Isolated.Run(() =>
                 {
