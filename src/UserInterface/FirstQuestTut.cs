@@ -429,11 +429,13 @@ namespace UserInterface {
             // Parts that can be removed next are guided one at a time. Faults are applied as each
             // part is reached, and the coroutine waits until that part leaves the Assembled state.
             // The outer loop then rescans, because removing one part can free others.
+            Part last = null;
             while (g.DisassemblyProgress() < 1.0f) {
                 foreach (Part p in g.Configuration) {
                     if (p.mStatus == StatusOfPart.Assembled && p.IsRemoveFirstAllRemoved && p.CanBeDisassembled) {
                         p.mInfo.SetFaults(g.mQuest);
                         Lock(p.mMesh);
+                        last = p;
 
                         p.Focus(0.1f);
                         // Focus runs again after one second, so the camera lands on the part even
@@ -451,6 +453,10 @@ namespace UserInterface {
                 yield return null;
             }
             Lock(null);
+            // The phase change that the last removal sets off (Player.TrackDisassembly counts a part
+            // on its way to the table) lays the parts out anew and cuts that part's move short before
+            // it reports, so its row in the list is crossed out here.
+            if (last) ManageEvents.PartActionFinished.Invoke(last);
 
             // After disassembly, every broken part is recorded as one that needs to be dumped,
             // ready for the procurement step.
@@ -501,6 +507,8 @@ namespace UserInterface {
 
             // Leaving is disabled until every part is clean. CleaningFinished turns it back on.
             Workspaces.Cleaning.INSTANCE.AllowAbort = false;
+            // The table blocks its rag when a tutorial takes over its entry; the player picks it up here.
+            Workspaces.Cleaning.INSTANCE.mRag.BlockTool(false);
 
             mPrompts.SetPrompt("Clean dirty part");
             Workspaces.Cleaning.INSTANCE.ShowTutorialPartsWindow(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_CLEAN_PARTS")), null);
@@ -617,6 +625,8 @@ namespace UserInterface {
 
             Player.INSTANCE.ProgressionSubLevel = 5;
 
+            // The table blocks its rag on entry and unblocks it only in its own oiling task.
+            mOilRag.BlockRag(false);
             Lock(mOilRag);
             // Any tool in hand counts, but only the oil rag is unlocked at this point.
             while (Tool.IN_HAND_TOOL == null) {
@@ -1133,6 +1143,8 @@ namespace UserInterface {
 
             Player.INSTANCE.ProgressionSubLevel = 5;
 
+            // The table blocks its rag on entry and unblocks it only in its own oiling task.
+            mOilRag.BlockRag(false);
             Lock(mOilRag);
             while (Tool.IN_HAND_TOOL == null) {
                 yield return null;

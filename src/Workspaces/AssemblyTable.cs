@@ -424,6 +424,8 @@ namespace Workspaces {
 
 		public void ShowTutorialDisassemblyParts(UserInterface.QuestTaskDisplayData taskData, System.Action onDisable) {
 			List<Part> parts = GunManager.INSTANCE.PartsToDisassembly(Quest.CURRENT_GUN);
+			// The list's completion waits for WorkFinished, which reads the phase shown here.
+			currentPhase = Phase.Disassembly;
 
 			var onComplete = new Action(() => ManageEvents.ShowPartsSummary.Invoke(onDisable));
 			var onPatialComplete = new Action(() => Quest.CURRENT_QUEST.GunDisassembled());

@@ -69,7 +69,7 @@ namespace Start
             tut.EnableDetailedTutorial = true;
 
             // The PC in the tutorial: the home page gives way to the tutorial's page, whose button takes the first contract
-            // and brings the home page back; later the tutorial opens the page that leads to the parts shop.
+            // and brings the home page back; later the tutorial opens its buy page.
             Browser browser = Object.FindObjectOfType<Browser>(true);
             tut.NormalPCUI = browser.HomeTab.gameObject;
             tut.TutorialPCUI = Make.Hidden("TutorialPC", browser.transform);
@@ -80,14 +80,19 @@ namespace Start
                 tut.NormalPCUI.SetActive(true);
                 tut.UserTakesFirstQuest();
             });
+            // The tutorial's buy page: its Buy hands the gun's broken or removed parts over new, straight into the parts
+            // (the tutorial then locks all but the assembly table, so a box on the shipping table could not be unpacked), and
+            // calls the tutorial's BuyTutPart, which shows them as new parts and leaves the PC.
             tut.TutBuyPCUI = Make.Hidden("TutorialShop", browser.transform);
             Make.Text("Text", tut.TutBuyPCUI.transform, "Tutorials/PC_BUY_PART");
-            Tab partsShop = Object.FindObjectOfType<ShopForBasicParts>(true).ShopTab;
-            Make.Button("TutorialPartsShop", tut.TutBuyPCUI.transform, "UI_PC/B_PC_PARTS_SHOP", () =>
+            Make.Button("BuyTutorialPart", tut.TutBuyPCUI.transform, "Tutorials/B_BUY_PART", () =>
             {
+                foreach (Part p in Quest.CURRENT_GUN.Configuration)
+                    if (p.IsBroken || p.mStatus == StatusOfPart.Removed)
+                        Inventory.STORE(new InfoOnPart(p.mTemplate, p.mTemplate.Price));
                 tut.TutBuyPCUI.SetActive(false);
                 tut.NormalPCUI.SetActive(true);
-                browser.GoTo(partsShop);
+                tut.BuyTutPart();
             });
 
             TutorialWindowParts(Make.Get<UserInterface.TutorialWindow>(gameUI, "tutorialWindow"));
