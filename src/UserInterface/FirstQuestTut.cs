@@ -699,6 +699,9 @@ namespace UserInterface {
 
             Player.BLOCK_TO_WORKSPACE(null);
 
+            // Finish takes the gun along; the table shows it when its own assembly list completes,
+            // which the task override below cuts short.
+            ManageEvents.EnableFinishWorkButton.Invoke(true);
             ManageEvents.OverrideQuestTask.Invoke(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_LEAVE_ASSEMBLY_TABLE")));
             ManageEvents.InvokeTutorial.AddListener(GoToPaintingTable);
         }
@@ -735,7 +738,6 @@ namespace UserInterface {
         }
 
         void GoToCustomizationTable() {
-            ManageEvents.InvokeTutorial.RemoveListener(GoToPaintingTable);
             ManageEvents.OverrideQuestTask.Invoke(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_GO_TO_PAINTING")));
 
             Lock(Workspaces.PaintingTable.INSTANCE);
