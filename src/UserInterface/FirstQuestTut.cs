@@ -110,8 +110,9 @@ namespace UserInterface {
         /// <summary>
         /// A non-null quest means a contract is in progress, so the sub-level is set to 2. A null
         /// quest means the contract was shelved, which ends the current tutorial: level 0 moves to
-        /// 1 and starts tutorial 2, and any other level moves to 2 and prepares the shooting range.
-        /// The sub-level is then reset.
+        /// 1 and starts tutorial 2, and level 1 moves to 2 and prepares the shooting range (at level 2
+        /// the own gun shelved in the truck must not be stored in the safe again). The sub-level is
+        /// then reset.
         /// </summary>
         void OnQuestChangedTutorial(Quest q) {
             if (q) {
@@ -125,7 +126,7 @@ namespace UserInterface {
                     Player.INSTANCE.ProgressionLevel = 1;
 
                     StartCoroutine(WaitForUIThenStartTut2());
-                } else {
+                } else if (Player.INSTANCE.ProgressionLevel == 1) {
                     Debug.Log("Finished tutorial 2");
                     Player.INSTANCE.ProgressionLevel = 2;
 

@@ -806,7 +806,8 @@ namespace Workspaces {
 		}
 
 		protected void PutDown(System.Action onComplete = null) {
-			if ( CurrentlyWorkedOnGun ) {
+			// Only a held part is put down (the tutorial asks for it after oiling, when the part is already back).
+			if ( CurrentlyWorkedOnGun && CurrentlyWorkedOnPart ) {
 				PutDown(CurrentlyWorkedOnPart, onComplete);
 			}
 		}
