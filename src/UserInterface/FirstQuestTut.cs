@@ -1146,8 +1146,6 @@ namespace UserInterface {
 
             Player.INSTANCE.ProgressionSubLevel = 5;
 
-            // The table blocks its rag on entry and unblocks it only in its own oiling task.
-            mOilRag.BlockRag(false);
             Lock(mOilRag);
             while (Tool.IN_HAND_TOOL == null) {
                 yield return null;
