@@ -110,8 +110,9 @@ namespace UserInterface {
         /// <summary>
         /// A non-null quest means a contract is in progress, so the sub-level is set to 2. A null
         /// quest means the contract was shelved, which ends the current tutorial: level 0 moves to
-        /// 1 and starts tutorial 2, and any other level moves to 2 and prepares the shooting range.
-        /// The sub-level is then reset.
+        /// 1 and starts tutorial 2, and level 1 moves to 2 and prepares the shooting range (at level 2
+        /// the own gun shelved in the truck must not be stored in the safe again). The sub-level is
+        /// then reset.
         /// </summary>
         void OnQuestChangedTutorial(Quest q) {
             if (q) {
@@ -125,7 +126,7 @@ namespace UserInterface {
                     Player.INSTANCE.ProgressionLevel = 1;
 
                     StartCoroutine(WaitForUIThenStartTut2());
-                } else {
+                } else if (Player.INSTANCE.ProgressionLevel == 1) {
                     Debug.Log("Finished tutorial 2");
                     Player.INSTANCE.ProgressionLevel = 2;
 
@@ -429,11 +430,13 @@ namespace UserInterface {
             // Parts that can be removed next are guided one at a time. Faults are applied as each
             // part is reached, and the coroutine waits until that part leaves the Assembled state.
             // The outer loop then rescans, because removing one part can free others.
+            Part last = null;
             while (g.DisassemblyProgress() < 1.0f) {
                 foreach (Part p in g.Configuration) {
                     if (p.mStatus == StatusOfPart.Assembled && p.IsRemoveFirstAllRemoved && p.CanBeDisassembled) {
                         p.mInfo.SetFaults(g.mQuest);
                         Lock(p.mMesh);
+                        last = p;
 
                         p.Focus(0.1f);
                         // Focus runs again after one second, so the camera lands on the part even
@@ -451,6 +454,10 @@ namespace UserInterface {
                 yield return null;
             }
             Lock(null);
+            // The phase change that the last removal sets off (Player.TrackDisassembly counts a part
+            // on its way to the table) lays the parts out anew and cuts that part's move short before
+            // it reports, so its row in the list is crossed out here.
+            if (last) ManageEvents.PartActionFinished.Invoke(last);
 
             // After disassembly, every broken part is recorded as one that needs to be dumped,
             // ready for the procurement step.
@@ -501,6 +508,8 @@ namespace UserInterface {
 
             // Leaving is disabled until every part is clean. CleaningFinished turns it back on.
             Workspaces.Cleaning.INSTANCE.AllowAbort = false;
+            // The table blocks its rag when a tutorial takes over its entry; the player picks it up here.
+            Workspaces.Cleaning.INSTANCE.mRag.BlockTool(false);
 
             mPrompts.SetPrompt("Clean dirty part");
             Workspaces.Cleaning.INSTANCE.ShowTutorialPartsWindow(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_CLEAN_PARTS")), null);
@@ -617,6 +626,8 @@ namespace UserInterface {
 
             Player.INSTANCE.ProgressionSubLevel = 5;
 
+            // The table blocks its rag on entry and unblocks it only in its own oiling task.
+            mOilRag.BlockRag(false);
             Lock(mOilRag);
             // Any tool in hand counts, but only the oil rag is unlocked at this point.
             while (Tool.IN_HAND_TOOL == null) {
@@ -689,6 +700,9 @@ namespace UserInterface {
 
             Player.BLOCK_TO_WORKSPACE(null);
 
+            // Finish takes the gun along; the table shows it when its own assembly list completes,
+            // which the task override below cuts short.
+            ManageEvents.EnableFinishWorkButton.Invoke(true);
             ManageEvents.OverrideQuestTask.Invoke(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_LEAVE_ASSEMBLY_TABLE")));
             ManageEvents.InvokeTutorial.AddListener(GoToPaintingTable);
         }
@@ -725,7 +739,6 @@ namespace UserInterface {
         }
 
         void GoToCustomizationTable() {
-            ManageEvents.InvokeTutorial.RemoveListener(GoToPaintingTable);
             ManageEvents.OverrideQuestTask.Invoke(new QuestTaskDisplayData(new LocalizeConfig("Tutorials/FIRST_TUT_GO_TO_PAINTING")));
 
             Lock(Workspaces.PaintingTable.INSTANCE);

@@ -424,6 +424,8 @@ namespace Workspaces {
 
 		public void ShowTutorialDisassemblyParts(UserInterface.QuestTaskDisplayData taskData, System.Action onDisable) {
 			List<Part> parts = GunManager.INSTANCE.PartsToDisassembly(Quest.CURRENT_GUN);
+			// The list's completion waits for WorkFinished, which reads the phase shown here.
+			currentPhase = Phase.Disassembly;
 
 			var onComplete = new Action(() => ManageEvents.ShowPartsSummary.Invoke(onDisable));
 			var onPatialComplete = new Action(() => Quest.CURRENT_QUEST.GunDisassembled());
@@ -804,7 +806,8 @@ namespace Workspaces {
 		}
 
 		protected void PutDown(System.Action onComplete = null) {
-			if ( CurrentlyWorkedOnGun ) {
+			// Only a held part is put down (the tutorial asks for it after oiling, when the part is already back).
+			if ( CurrentlyWorkedOnGun && CurrentlyWorkedOnPart ) {
 				PutDown(CurrentlyWorkedOnPart, onComplete);
 			}
 		}
