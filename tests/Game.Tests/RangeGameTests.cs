@@ -14,31 +14,12 @@ namespace Game.Tests
 {
     public class RangeGameTests
     {
-        /// <summary>A new game whose three contracts, taken on the job board (the third, then the second, then the first on
-        /// offer: a pistol, the shotgun, a pistol), ride to the range: each gun is put in the player's hands (no command does
-        /// it: a contract's gun can be carried only to its next table until its job is done) and into the truck, which
-        /// refuses to leave with two. There the first is reloaded and the player strafes along the firing line to a post's x
-        /// (a second a metre), if asked. Random is seeded: the shots' spread.</summary>
+        /// <summary>The prologue played to the range (Random seeded), where the first gun, the slim pistol, is reloaded
+        /// and the player strafes along the firing line to a post's x (a second a metre), if asked.</summary>
         internal static void ToRange(string strafe = null)
         {
-            Random.InitState(19);
-            NewGame();
-            Run("click PC", "click JobsLink", "click Accept 3", "click Yes", "click BrowseJobs", "click Accept 2", "click Yes", "click BrowseJobs", "click Accept",
-                "click Yes", "click LeavePC", "wait 1");
-            Walk(-6f, 3f);
-            for (int i = 0; i < 3; i++)
-            {
-                Quest.ACTIVE_QUESTS[i].mGun.UnFreeze();
-                Assert.True(Player.INSTANCE.PickGun(Quest.ACTIVE_QUESTS[i].mGun, Vector3.zero));
-                Run("wait 1", "click PickupDrawer", "wait 1", "click LeaveWorkspace", "wait 1");
-                if (i == 1)
-                {
-                    Run("click SteeringWheel");
-                    Assert.Contains("Put three guns in the truck before you drive to the range.", Host.Screen());
-                    Run("click Ok");
-                }
-            }
-            Run("click SteeringWheel", "click Location", "wait 13", "key R", "wait 3");
+            TutorialTests.ToRange();
+            Run("key R", "wait 3");
             if (strafe != null)
                 Run("hold " + strafe[0], "wait " + strafe.Substring(1), "release " + strafe[0], "wait 2");
         }
@@ -114,17 +95,15 @@ namespace Game.Tests
             Assert.Contains($"Score\n  Targets hit: {hits}. Points: {points}.", Screen);
         });
 
-        /// <summary>A new game whose first contract, taken on the job board, has its gun put in the player's hands (as for the
-        /// range) and carried into the CQB scene, loaded as the truck has the scene switcher load it (no command does: the
-        /// truck's places shut the killhouse in the prologue, which never ends); there he starts the killhouse's fixed
-        /// targets game at its board, steps to the start, starts the run and enters the first room.</summary>
+        /// <summary>A new game at progression level 2, whose own shotgun, taken from the safe, is carried into the CQB scene
+        /// (from the workshop: at the range a direct load skips the pickup's trip, which hands the range's singletons over);
+        /// there he starts the killhouse's fixed targets game at its board, steps to the start, starts the run and enters
+        /// the first room.</summary>
         private static void ToKillhouse()
         {
-            NewGame();
-            Run("click PC", "click JobsLink", "click Accept", "click Yes", "click LeavePC", "wait 1");
-            Gun gun = Quest.ACTIVE_QUESTS[0].mGun;
-            gun.UnFreeze();
-            Assert.True(Player.INSTANCE.PickGun(gun, Vector3.zero));
+            NewGame(before: "type DevSetProgress 2");
+            Run("click Ok", "wait 1", "hold D", "wait 7", "release D", "click SafeDoor", "wait 1", "click SelectSafeGun", "click TakeGunFromSafe", "wait 2");
+            // A direct load: no command reaches the killhouse, which the prologue (this build) keeps locked as for the demo.
             Assert.True(PersistingSceneSwitcher.INSTANCE.LoadCQBRange());
             Run("wait 13", "key R", "wait 3", "click KillhouseBoard", "wait 2", "click KillhouseStatic", "click CloseInfo", "wait 2",
                 "hold W", "wait 3", "release W", "wait 1", "key E", "wait 3.5", "hold W", "wait 5", "release W", "wait 1");
