@@ -1183,8 +1183,9 @@ public class Gun : MonoBehaviour
     }
 
     /// <summary>
-    /// Share of disassemblable non-root parts that are no longer assembled. With no such parts the
-    /// phase counts as complete (1).
+    /// Share of disassemblable non-root parts that are no longer assembled and not on their way
+    /// (a part still moving to the table counts once it lands). With no such parts the phase
+    /// counts as complete (1).
     /// </summary>
     public float DisassemblyProgress()
     {
@@ -1199,7 +1200,7 @@ public class Gun : MonoBehaviour
 
                 if (p.mStatus != StatusOfPart.Assembled)
                 {
-                    if (p.mStatus == StatusOfPart.Removed || p.mStatus != StatusOfPart.Assembled)
+                    if (p.mStatus == StatusOfPart.Removed || p.mStatus != StatusOfPart.InTransit)
                         stepsPassed++;
                 }
             }

@@ -430,13 +430,11 @@ namespace UserInterface {
             // Parts that can be removed next are guided one at a time. Faults are applied as each
             // part is reached, and the coroutine waits until that part leaves the Assembled state.
             // The outer loop then rescans, because removing one part can free others.
-            Part last = null;
             while (g.DisassemblyProgress() < 1.0f) {
                 foreach (Part p in g.Configuration) {
                     if (p.mStatus == StatusOfPart.Assembled && p.IsRemoveFirstAllRemoved && p.CanBeDisassembled) {
                         p.mInfo.SetFaults(g.mQuest);
                         Lock(p.mMesh);
-                        last = p;
 
                         p.Focus(0.1f);
                         // Focus runs again after one second, so the camera lands on the part even
@@ -454,10 +452,6 @@ namespace UserInterface {
                 yield return null;
             }
             Lock(null);
-            // The phase change that the last removal sets off (Player.TrackDisassembly counts a part
-            // on its way to the table) lays the parts out anew and cuts that part's move short before
-            // it reports, so its row in the list is crossed out here.
-            if (last) ManageEvents.PartActionFinished.Invoke(last);
 
             // After disassembly, every broken part is recorded as one that needs to be dumped,
             // ready for the procurement step.
@@ -823,13 +817,15 @@ namespace UserInterface {
         }
 
         void ReadyForShootingRange() {
-            // Quest.ACTIVE_QUESTS holds the two contracts and, if it was spawned earlier, the
-            // player's own gun at index 2. Fewer than three entries (also none, when OnGameReady
-            // calls this for a game loaded at this stage) means the own gun still has to be
-            // spawned; otherwise the store path reads index 2 directly.
-            Debug.Log(String.Format("<b>Ready for shooting range!</b> Spawn: {0}", Quest.ACTIVE_QUESTS.Count < 3)); // because one was already spawned at this point
+            // Quest.ACTIVE_QUESTS holds the two contracts and, if it was spawned earlier and taken
+            // out of the safe, the player's own gun at index 2. Fewer than three entries means the
+            // own gun still has to be spawned, except in a game loaded at this stage (OnGameReady
+            // calls this before the load clears IsGameLoading): the save has brought the own gun back
+            // into the safe, its quest among Quest.OWNED_QUESTS, which this count does not see.
+            // Otherwise the store path reads index 2 directly.
+            Debug.Log(String.Format("<b>Ready for shooting range!</b> Spawn: {0}", Quest.ACTIVE_QUESTS.Count < 3 && !Player.INSTANCE.IsGameLoading)); // because one was already spawned at this point
             if (Quest.ACTIVE_QUESTS.Count < 3) {
-                SpawnAndStoreWinchester();
+                if (!Player.INSTANCE.IsGameLoading) SpawnAndStoreWinchester();
             } else {
                 StoreAlreadySpawnedWinchester();
             }

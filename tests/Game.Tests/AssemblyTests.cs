@@ -42,6 +42,8 @@ namespace Game.Tests
             Hold("grips MinorScrew", 0f);
             Hold("grips MinorPunch", 2.5f);
             Assert.Equal(Phase.DumpToConfig, quest.CurrentPhase);
+            // The stripping's notice, then its parts summary, show by themselves; the summary is closed.
+            Run("wait 3", "click SummaryButton", "wait 1");
             Hold("grips mesh");
 
             // The damaged barrel is replaced by the bought one, which is oiled with the rag (after the table is left and re-entered).

@@ -45,9 +45,11 @@ namespace Game.Tests
                 Hold(part + " mesh");
             Assert.Contains("Take the gun apart\n  Hold on a part to take it off, in the order the gun allows.\n  Barrel\n  Help", Host.Screen());
             Hold("barrel mesh");
-            // The damaged barrel, held on again, is replaced by the bought one; the parts summary closes the stripping.
+            // The stripping's notice, then its parts summary, show by themselves; the damaged barrel, held on again, is
+            // replaced by the bought one.
+            Run("wait 3", "click SummaryButton", "wait 1");
             Hold("barrel mesh", 0.5f);
-            Run("click ConfirmReplacement", "wait 6", "click SummaryButton", "wait 1", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
+            Run("click ConfirmReplacement", "wait 6", "click OilRag", "wait 3", "click barrel mesh", "wait 5");
             foreach (string part in new[] { "barrel", "recoil_spring", "slide", "magazine" })
                 Hold(part + " mesh");
             Run("wait 4", "click FinishWork", "wait 3");

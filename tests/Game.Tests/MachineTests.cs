@@ -26,7 +26,8 @@ namespace Game.Tests
         }
 
         /// <summary>The contract's case unpacked, the job started, the configuration that the client wants mounted, the gun
-        /// stripped at the assembly table of the parts named (each held), the table left for now.</summary>
+        /// stripped at the assembly table of the parts named (each held), the parts summary that then shows closed, the table
+        /// left for now.</summary>
         private static Quest Start(Quest q, params string[] strip)
         {
             Walk(2f, 0f);
@@ -37,7 +38,7 @@ namespace Game.Tests
             foreach (string part in strip)
                 Hold(part + " mesh");
             Assert.Equal(q.DesiredSubConfigIndex > 0 ? Phase.RemoveModify : Phase.Procurement, q.CurrentPhase);
-            Run("click LeaveForNow", "wait 2");
+            Run("wait 5", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2");
             return q;
         }
 

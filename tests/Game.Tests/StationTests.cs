@@ -24,14 +24,14 @@ namespace Game.Tests
         }
 
         /// <summary>... and its gun stripped at the assembly table (each part held on till it comes off; a pin or a screw takes
-        /// a hold of its own); then procurement.</summary>
+        /// a hold of its own), the parts summary that then shows closed; then procurement.</summary>
         private static Quest Stripped(string key, params string[] parts)
         {
             Quest q = Contract(key);
             Run("click AssemblyTable", "wait 3");
             foreach (string part in parts)
                 Hold(part);
-            Run("click LeaveForNow", "wait 2");
+            Run("wait 5", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2");
             Assert.Equal(Phase.Procurement, q.CurrentPhase);
             return q;
         }
