@@ -39,7 +39,7 @@ namespace Game.Tests
             Walk(2f, 0f);
             Run("click " + q.mCase.transform.parent.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3");
             Hold("magazine mesh");
-            Run("click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2", "click CleaningPart",
+            Run("wait 3", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2", "click CleaningPart",
                 "hold Mouse0", "wait 8", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2", "click AssemblyTable", "wait 3", "click OilRag", "wait 3",
                 "click magazine mesh", "wait 5");
             Hold("magazine mesh");

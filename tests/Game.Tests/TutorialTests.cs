@@ -73,7 +73,7 @@ namespace Game.Tests
                 "hold W", "wait 4", "release W", "click Case shotgun(Clone)", "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3",
                 "click AssemblyTable", "wait 3", "click SettingToggle 3", "wait 1", "click SettingToggle 4", "wait 1");
             Holds(3, "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh", "stock MinorScrew");
-            Run("click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
+            Run("wait 5", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
                 "click CleaningPart", "hold Mouse0", "wait 12", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2",
                 "click AssemblyTable", "wait 3", "click OilRag", "wait 3");
             foreach (string part in new[] { "receiver mesh", "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh" })
