@@ -43,13 +43,7 @@ namespace Game.Tests
             NewGame();
             // The good pistol (on offer with this seed) won at auction, raising whenever outbid, taken out of its case and put
             // in the safe.
-            int good = Internetz.INSTANCE.AvailableItemsForPurchase.FindIndex(a => a.NameKey == "Auctions/PISTOL_GOOD") + 1;
-            Run("click PC", "click AuctionsLink", "click OpenAuction " + good, "click JoinAuction");
-            Auction(true);
-            Quest gun = Quest.ACTIVE_QUESTS.Single();
-            Run("click LeavePC", "wait 1");
-            Walk(2f, 0f);
-            Run("click " + gun.mCase.name, "click Yes", "wait 5", "click TakeGun", "wait 3");
+            Quest gun = WinGoodPistol();
             Walk(7f, 0f);
             Run("click SafeDoor", "click Yes", "wait 1");
             Walk(0f, 0f);

@@ -1,6 +1,8 @@
 // The start's commands as the tests give them: each must find what it names. A new game, a contract's Accept on the job
-// board, a hold on a world object, a walk and an auction run to its end, as a player does them with the commands.
+// board, a hold on a world object, a walk, an auction run to its end and the good pistol won at one, as a player does them
+// with the commands.
 using System.Globalization;
+using System.Linq;
 using Start;
 using UnityEngine;
 using Xunit;
@@ -52,6 +54,22 @@ namespace Game.Tests
                     Run("click Bid5");
                 Run("wait 1");
             }
+        }
+
+        /// <summary>The good pistol (on offer when Random was seeded with 2 before the new game) won at auction on the PC,
+        /// raising whenever outbid: its case opened at the shipping area and the gun taken in hand (the player then stands
+        /// at the entrance).</summary>
+        public static Quest WinGoodPistol()
+        {
+            int good = Internetz.INSTANCE.AvailableItemsForPurchase.FindIndex(a => a.NameKey == "Auctions/PISTOL_GOOD") + 1;
+            Run("click PC", "click AuctionsLink", "click OpenAuction " + good, "click JoinAuction");
+            Auction(true);
+            Quest won = Quest.ACTIVE_QUESTS.Last();
+            Run("click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            Run("click " + won.mCase.transform.parent.name, "click Yes", "wait 5", "click TakeGun", "wait 3");
+            Assert.Same(won.mGun, Player.INSTANCE.CarriedGun);
+            return won;
         }
 
         private static string Number(float f) => f.ToString(CultureInfo.InvariantCulture);

@@ -14,22 +14,6 @@ namespace Game.Tests
 {
     public class TestingTableTests
     {
-        /// <summary>The good pistol (on offer when Random was seeded with 2 before the new game) won at auction on the PC,
-        /// raising whenever outbid: its case opened at the shipping area and the gun taken in hand (the player then stands
-        /// at the entrance).</summary>
-        private static Gun OwnedGun()
-        {
-            int good = Internetz.INSTANCE.AvailableItemsForPurchase.FindIndex(a => a.NameKey == "Auctions/PISTOL_GOOD") + 1;
-            Run("click PC", "click AuctionsLink", "click OpenAuction " + good, "click JoinAuction");
-            Auction(true);
-            Quest won = Quest.ACTIVE_QUESTS.Last();
-            Run("click LeavePC", "wait 1");
-            Walk(2f, 0f);
-            Run("click " + won.mCase.transform.parent.name, "click Yes", "wait 5", "click TakeGun", "wait 3");
-            Assert.Same(won.mGun, Player.INSTANCE.CarriedGun);
-            return won.mGun;
-        }
-
         [Fact]
         public void TheRifleContractPassesItsTestsOnceItsDirtyMagazineIsClean() => Isolated.Run(() =>
         {
@@ -69,7 +53,7 @@ namespace Game.Tests
             Walk(2f, 0f);
             Run("click BoxWithAttachments", "wait 2");
             Walk(0f, 0f);
-            Gun gun = OwnedGun();
+            Gun gun = WinGoodPistol().mGun;
             Run("hold D", "wait 5.5", "release D", "click CustomizationTable", "wait 3");
             Run("click Shelf Laser Sight", "hold Mouse0", "wait 1", "release Mouse0", "wait 3");
             Assert.Equal(AtTemplate.LaserSight1, gun.Ports[0].AttTemplAttached);
@@ -90,7 +74,7 @@ namespace Game.Tests
         {
             Random.InitState(2);
             NewGame();
-            Gun pistol = OwnedGun();
+            Gun pistol = WinGoodPistol().mGun;
             Run("hold D", "wait 7", "release D", "click SafeDoor");
             Assert.Contains("Put the Service Pistol in the safe?", Host.Screen());
             Run("click Yes", "wait 1");
