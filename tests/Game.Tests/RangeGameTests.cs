@@ -1,8 +1,11 @@
 // The range games, each started at its board and played to the window that ends it: target shooting's minute counts
-// the targets hit and their points; trap (with the second gun, the shotgun, after the warning for the first, no shotgun)
+// the targets hit and their points, and its sharpshooter game, with the rifle brought as the prologue's second contract,
+// plays its three rounds of one round each at the 200 m targets; trap (with the second gun, the shotgun, after the warning for the first, no shotgun)
 // counts the discs hit of twenty and rates them, then competitive skeet's first station scores hits; the indoor lanes'
 // minute adds up the hanging targets' points; the killhouse, in the CQB scene, takes the run's time less the points of
 // the targets hit; and leaving the killhouse mid-run warns, then ends the run.
+using System.Linq;
+using System.Text.RegularExpressions;
 using Controllers;
 using Shooting;
 using Start;
@@ -14,14 +17,63 @@ namespace Game.Tests
 {
     public class RangeGameTests
     {
-        /// <summary>The prologue played to the range (Random seeded), where the first gun, the slim pistol, is reloaded
-        /// and the player strafes along the firing line to a post's x (a second a metre), if asked.</summary>
-        internal static void ToRange(string strafe = null)
+        /// <summary>The prologue played to the range (Random seeded; the tutorial's, or the one given), where the gun in hand
+        /// is reloaded and the player strafes along the firing line to a post's x (a second a metre), if asked.</summary>
+        internal static void ToRange(string strafe = null, System.Action prologue = null)
         {
-            TutorialTests.ToRange();
+            (prologue ?? TutorialTests.ToRange)();
             Run("key R", "wait 3");
             if (strafe != null)
                 Run("hold " + strafe[0], "wait " + strafe.Substring(1), "release " + strafe[0], "wait 2");
+        }
+
+        /// <summary>The prologue to the range with the rifle contract (RIFLE_SIGHTING) taken as the "one more contract" instead of
+        /// the tutorial's shotgun: the tutorial's pistol as in TutorialTests.ToRange; the rifle's dirty magazine stripped,
+        /// cleaned, oiled and put back, the rifle tested and put in the truck; the own shotgun from the safe, and the drive.
+        /// The tutorial's pistol, in the truck, also has a "magazine mesh": the rifle's is the first in the hierarchy.</summary>
+        private static void ToRangeWithTheRifle()
+        {
+            Random.InitState(19);
+            NewGame();
+            Run("click Ok", "wait 1", "click TourPC", "click TourAssemblyTable", "click TourCleaning", "click TourPaintingTable", "wait 1", "click Ok", "click PC", "wait 1",
+                "click TakeTutorialJob", "wait 2", "hold D", "wait 3.93", "release D", "wait 1", "hold S", "wait 2.33", "release S", "wait 1", "click Case pistol(Clone)", "wait 1",
+                "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3", "click SelectConfiguration 2", "click MountConfiguration", "wait 2",
+                "click frame mesh", "hold Mouse0", "wait 1", "click PC", "wait 12", "key Mouse1", "wait 3");
+            foreach (string part in new[] { "recoil_spring mesh", "magazine mesh", "grips mesh", "grips MinorScrew", "grips MinorPunch", "slide mesh", "barrel mesh" })
+                Hold(part);
+            Run("wait 7", "click SummaryButton", "wait 2");
+            Hold("magazine mesh");
+            Run("click LeaveForNow", "wait 3", "click FirstCleaning", "wait 2", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2", "click CleaningPart", "hold Mouse0",
+                "wait 8", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2", "click PC", "wait 2", "click BuyTutorialPart", "wait 2", "hold S", "wait 2", "release S",
+                "hold D", "wait 2", "release D", "click AssemblyTable", "wait 3");
+            Hold("magazine mesh");
+            Run("click ReplacementPart(Clone) 2", "click ConfirmReplacement", "wait 3", "click OilRag", "wait 3", "click slide mesh", "wait 5", "click magazine mesh", "wait 5");
+            foreach (string part in new[] { "slide mesh", "barrel mesh", "recoil_spring mesh", "magazine mesh" })
+                Hold(part);
+            Run("wait 3", "click FinishWork", "wait 3", "click PaintingTable", "wait 3", "click FinishWork", "wait 3", "click Yes", "wait 3", "click PaintingTable", "wait 3",
+                "click FinishWork", "wait 1", "click Yes", "wait 5", "hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh", "wait 2",
+                "click slide mesh", "wait 1", "click frame mesh", "wait 1", "click barrel mesh", "wait 1", "click frame mesh", "wait 31", "click barrel mesh", "wait 3",
+                "click FinishWork", "wait 3", "click Pickup", "hold W", "wait 8", "release W", "click Pickup", "wait 3", "click PickupDrawer", "wait 3");
+            Assert.Contains("Well done! Take one more contract on the PC.", Host.Screen());
+
+            Run("click Ok", "wait 1", "click PC", "hold W", "wait 3", "release W", "click PC", "wait 1", "click JobsLink", "wait 1", Accept("RIFLE_SIGHTING"), "wait 1",
+                "click Yes", "wait 1", "click LeavePC", "wait 2", "hold W", "wait 4", "release W", "click Case AK47(Clone)", "wait 1", "click Yes", "wait 5", "click StartJob",
+                "wait 3", "click AssemblyTable", "wait 3");
+            Hold("magazine mesh 1");
+            Run("wait 3", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
+                "click CleaningPart", "hold Mouse0", "wait 8", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2", "click AssemblyTable", "wait 3", "click OilRag",
+                "wait 3", "click magazine mesh 1", "wait 5");
+            Hold("magazine mesh 1");
+            Run("wait 4", "click FinishWork", "wait 3", "hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh 1", "wait 2",
+                "click bolt_carrier mesh", "wait 1", "click trigger_group mesh", "wait 1", "click receiver mesh", "wait 1", "click trigger_group mesh", "wait 31",
+                "click receiver mesh", "wait 1", "click receiver mesh", "wait 3", "click FinishWork", "wait 3", "click Pickup", "hold W", "wait 8", "release W", "click Pickup",
+                "wait 3", "click PickupDrawer", "wait 3");
+            Assert.Contains("Your own gun is in the safe. Take it and the finished guns to the truck.", Host.Screen());
+
+            Run("click Ok", "wait 1", "click SafeDoor", "hold W", "wait 12", "release W", "click SafeDoor", "wait 2", "click SelectSafeGun", "click TakeGunFromSafe", "wait 2",
+                "click Pickup", "hold W", "wait 12", "release W", "click Pickup", "wait 3", "click Ok", "wait 1", "click PickupDrawer", "wait 3", "click SteeringWheel", "wait 2",
+                "click Location", "wait 20");
+            Assert.StartsWith("scenes: Player ShootingRange", Host.Screen());
         }
 
         private static float Points => CombatPlayer.INSTANCE.CurrentGun.mQuest.PointsFromShooting;
@@ -29,9 +81,9 @@ namespace Game.Tests
         private static string Screen => Host.Screen().Replace("\r", "");
 
         [Fact]
-        public void TargetShootingMinuteCountsTheTargetsHit() => Isolated.Run(() =>
+        public void TargetShootingMinuteCountsTheTargetsHitAndTheRifleShootsSharpshooter() => Isolated.Run(() =>
         {
-            ToRange("D40");
+            ToRange("D40", ToRangeWithTheRifle);
             Run("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key H", "wait 1", "key E", "wait 5");
             float before = Points;
             FoldableTarget up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown && t.ShootingDistance == 20)
@@ -39,6 +91,29 @@ namespace Game.Tests
             Run("click " + up.name, "wait 30", "click Backstop", "wait 32");
             Assert.True(Points > before);
             Assert.Contains($"Shooting result\n  Targets hit: 1. Points: {Points - before}.", Screen);
+            Run("click CloseInfo");
+            Assert.False(TargetShootingGameController.INSTANCE.isTargetGamePlaying);
+
+            // Sharpshooter offers the rifle alone. Its magazine takes one round a reload: the game starts once one is loaded,
+            // each round shows one 200 m target and ends with the shot; R loads the next round's.
+            Run("click TargetShootingBoard", "wait 2", "click TargetSharpshooter");
+            Assert.Contains("buttons: TargetOneMag, TargetOneMinute, TargetSharpshooter, TargetFreeShooting, Gun(Clone), LeaveTargetShooting", Screen);
+            Run("click Gun(Clone)", "click StartTargetShooting", "wait 2", "key H", "wait 1", "key R", "wait 3", "key E", "wait 5");
+            Assert.Equal("AK47", CombatPlayer.INSTANCE.CurrentGun.mTemplate.GunID);
+            before = Points;
+            for (int round = 0; round < 3; round++)
+            {
+                up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown && t.ShootingDistance == 200);
+                Run("click " + up.name, "wait 3");
+                if (round < 2)
+                    Run("key R", "wait 6");
+            }
+            Assert.True(Points > before);
+            // The result window lists the three rounds, whose points add up to what the rifle's quest gained.
+            Assert.Contains("Shooting result\n  Round 1: ", Screen);
+            MatchCollection rounds = Regex.Matches(Screen, @"Round (\d): (\d+) points in [\d.]+ s, score -?[\d.]+ /");
+            Assert.Equal(new[] { "1", "2", "3" }, rounds.Select(m => m.Groups[1].Value));
+            Assert.Equal(Points - before, rounds.Sum(m => int.Parse(m.Groups[2].Value)));
             Run("click CloseInfo");
             Assert.False(TargetShootingGameController.INSTANCE.isTargetGamePlaying);
         });
