@@ -17,48 +17,22 @@ namespace Game.Tests
 {
     public class RangeGameTests
     {
-        /// <summary>The prologue played to the range (Random seeded; the tutorial's, or the one given), where the gun in hand
-        /// is reloaded and the player strafes along the firing line to a post's x (a second a metre), if asked.</summary>
-        internal static void ToRange(string strafe = null, System.Action prologue = null)
+        /// <summary>The prologue played to the range (Random seeded; its second job the tutorial's, or the one given), where the
+        /// gun in hand is reloaded and the player strafes along the firing line to a post's x (a second a metre), if asked.</summary>
+        internal static void ToRange(string strafe = null, System.Action secondJob = null)
         {
-            (prologue ?? TutorialTests.ToRange)();
+            TutorialTests.ToRange(secondJob);
             Run("key R", "wait 3");
             if (strafe != null)
                 Run("hold " + strafe[0], "wait " + strafe.Substring(1), "release " + strafe[0], "wait 2");
         }
 
-        /// <summary>The prologue to the range with the rifle contract (RIFLE_SIGHTING) taken as the "one more contract" instead of
-        /// the tutorial's shotgun: the tutorial's pistol as in TutorialTests.ToRange; the rifle's dirty magazine stripped,
-        /// cleaned, oiled and put back, the rifle tested and put in the truck; the own shotgun from the safe, and the drive.
-        /// The tutorial's pistol, in the truck, also has a "magazine mesh": the rifle's is the first in the hierarchy.</summary>
-        private static void ToRangeWithTheRifle()
+        /// <summary>The rifle contract (RIFLE_SIGHTING) taken as the prologue's "one more contract": its dirty magazine stripped,
+        /// cleaned, oiled and put back, the rifle tested. The tutorial's pistol, in the truck, also has a "magazine mesh": the
+        /// rifle's is the first in the hierarchy.</summary>
+        private static void RifleJob()
         {
-            Random.InitState(19);
-            NewGame();
-            Run("click Ok", "wait 1", "click TourPC", "click TourAssemblyTable", "click TourCleaning", "click TourPaintingTable", "wait 1", "click Ok", "click PC", "wait 1",
-                "click TakeTutorialJob", "wait 2", "hold D", "wait 3.93", "release D", "wait 1", "hold S", "wait 2.33", "release S", "wait 1", "click Case pistol(Clone)", "wait 1",
-                "click Yes", "wait 5", "click StartJob", "wait 3", "click AssemblyTable", "wait 3", "click SelectConfiguration 2", "click MountConfiguration", "wait 2",
-                "click frame mesh", "hold Mouse0", "wait 1", "click PC", "wait 12", "key Mouse1", "wait 3");
-            foreach (string part in new[] { "recoil_spring mesh", "magazine mesh", "grips mesh", "grips MinorScrew", "grips MinorPunch", "slide mesh", "barrel mesh" })
-                Hold(part);
-            Run("wait 7", "click SummaryButton", "wait 2");
-            Hold("magazine mesh");
-            Run("click LeaveForNow", "wait 3", "click FirstCleaning", "wait 2", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2", "click CleaningPart", "hold Mouse0",
-                "wait 8", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2", "click PC", "wait 2", "click BuyTutorialPart", "wait 2", "hold S", "wait 2", "release S",
-                "hold D", "wait 2", "release D", "click AssemblyTable", "wait 3");
-            Hold("magazine mesh");
-            Run("click ReplacementPart(Clone) 2", "click ConfirmReplacement", "wait 3", "click OilRag", "wait 3", "click slide mesh", "wait 5", "click magazine mesh", "wait 5");
-            foreach (string part in new[] { "slide mesh", "barrel mesh", "recoil_spring mesh", "magazine mesh" })
-                Hold(part);
-            Run("wait 3", "click FinishWork", "wait 3", "click PaintingTable", "wait 3", "click FinishWork", "wait 3", "click Yes", "wait 3", "click PaintingTable", "wait 3",
-                "click FinishWork", "wait 1", "click Yes", "wait 5", "hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh", "wait 2",
-                "click slide mesh", "wait 1", "click frame mesh", "wait 1", "click barrel mesh", "wait 1", "click frame mesh", "wait 31", "click barrel mesh", "wait 3",
-                "click FinishWork", "wait 3", "click Pickup", "hold W", "wait 8", "release W", "click Pickup", "wait 3", "click PickupDrawer", "wait 3");
-            Assert.Contains("Well done! Take one more contract on the PC.", Host.Screen());
-
-            Run("click Ok", "wait 1", "click PC", "hold W", "wait 3", "release W", "click PC", "wait 1", "click JobsLink", "wait 1", Accept("RIFLE_SIGHTING"), "wait 1",
-                "click Yes", "wait 1", "click LeavePC", "wait 2", "hold W", "wait 4", "release W", "click Case AK47(Clone)", "wait 1", "click Yes", "wait 5", "click StartJob",
-                "wait 3", "click AssemblyTable", "wait 3");
+            TutorialTests.ToTheAssemblyTable("RIFLE_SIGHTING", "Case AK47(Clone)");
             Hold("magazine mesh 1");
             Run("wait 3", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
                 "click CleaningPart", "hold Mouse0", "wait 8", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2", "click AssemblyTable", "wait 3", "click OilRag",
@@ -66,14 +40,7 @@ namespace Game.Tests
             Hold("magazine mesh 1");
             Run("wait 4", "click FinishWork", "wait 3", "hold D", "wait 2", "release D", "click TestingTable", "wait 3", "click magazine mesh 1", "wait 2",
                 "click bolt_carrier mesh", "wait 1", "click trigger_group mesh", "wait 1", "click receiver mesh", "wait 1", "click trigger_group mesh", "wait 31",
-                "click receiver mesh", "wait 1", "click receiver mesh", "wait 3", "click FinishWork", "wait 3", "click Pickup", "hold W", "wait 8", "release W", "click Pickup",
-                "wait 3", "click PickupDrawer", "wait 3");
-            Assert.Contains("Your own gun is in the safe. Take it and the finished guns to the truck.", Host.Screen());
-
-            Run("click Ok", "wait 1", "click SafeDoor", "hold W", "wait 12", "release W", "click SafeDoor", "wait 2", "click SelectSafeGun", "click TakeGunFromSafe", "wait 2",
-                "click Pickup", "hold W", "wait 12", "release W", "click Pickup", "wait 3", "click Ok", "wait 1", "click PickupDrawer", "wait 3", "click SteeringWheel", "wait 2",
-                "click Location", "wait 20");
-            Assert.StartsWith("scenes: Player ShootingRange", Host.Screen());
+                "click receiver mesh", "wait 1", "click receiver mesh", "wait 3", "click FinishWork", "wait 3");
         }
 
         private static float Points => CombatPlayer.INSTANCE.CurrentGun.mQuest.PointsFromShooting;
@@ -83,7 +50,7 @@ namespace Game.Tests
         [Fact]
         public void TargetShootingMinuteCountsTheTargetsHitAndTheRifleShootsSharpshooter() => Isolated.Run(() =>
         {
-            ToRange("D40", ToRangeWithTheRifle);
+            ToRange("D40", RifleJob);
             Run("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key H", "wait 1", "key E", "wait 5");
             float before = Points;
             FoldableTarget up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown && t.ShootingDistance == 20)

@@ -23,9 +23,9 @@ namespace Game.Tests
         /// <summary>The prologue as a player plays it, to the shooting range: the workshop's tour (only its places answer); the
         /// tutorial's pistol stripped, its dirty part cleaned, the broken one bought and replaced, oiled, put back together
         /// slim, painted, tested and put in the truck; the second contract's shotgun likewise (its configuration's settings
-        /// toggled); the truck refuses to leave with two guns; the own shotgun from the safe, and the drive. Key texts are
-        /// checked on the way. Random is seeded: the shots' spread at the range.</summary>
-        internal static void ToRange()
+        /// toggled), or the job given in its place; the truck refuses to leave with two guns; the own shotgun from the safe,
+        /// and the drive. Key texts are checked on the way. Random is seeded: the shots' spread at the range.</summary>
+        internal static void ToRange(System.Action secondJob = null)
         {
             Random.InitState(19);
             NewGame();
@@ -69,18 +69,7 @@ namespace Game.Tests
 
             Run("click Ok", "wait 1");
             WalkTo("PC", 3);
-            Run("wait 1", "click JobsLink", "wait 1", Accept("TUTORIAL_SECOND"), "wait 1", "click Yes", "wait 1", "click LeavePC", "wait 2",
-                "hold W", "wait 4", "release W", "click Case shotgun(Clone)", "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3",
-                "click AssemblyTable", "wait 3", "click SettingToggle 3", "wait 1", "click SettingToggle 4", "wait 1");
-            Holds(3, "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh", "stock MinorScrew");
-            Run("wait 5", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
-                "click CleaningPart", "hold Mouse0", "wait 12", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2",
-                "click AssemblyTable", "wait 3", "click OilRag", "wait 3");
-            foreach (string part in new[] { "receiver mesh", "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh" })
-                Run("click " + part, "wait 4");
-            Holds(3, "trigger_group mesh", "forend mesh", "stock mesh", "stock MinorScrew", "barrel mesh 1", "magazine_cap mesh");
-            Run("wait 3", "click FinishWork", "wait 3", "hold D", "wait 2", "release D");
-            Test("magazine_cap mesh", "forend mesh", "trigger_group mesh", "receiver mesh");
+            (secondJob ?? ShotgunJob)();
             ToTruck(8);
             Assert.Contains("Your own gun is in the safe. Take it and the finished guns to the truck.", Host.Screen());
             Run("click Ok", "wait 1", "click SteeringWheel");
@@ -92,6 +81,29 @@ namespace Game.Tests
             WalkTo("Pickup", 12);
             Run("wait 3", "click Ok", "wait 1", "click PickupDrawer", "wait 3", "click SteeringWheel", "wait 2", "click Location", "wait 20");
             Assert.StartsWith("scenes: Player ShootingRange", Host.Screen());
+        }
+
+        /// <summary>From the PC's home page, the contract taken on the job board and its gun, out of the case at the shipping
+        /// table, brought to the assembly table.</summary>
+        internal static void ToTheAssemblyTable(string contract, string gunCase) =>
+            Run("wait 1", "click JobsLink", "wait 1", Accept(contract), "wait 1", "click Yes", "wait 1", "click LeavePC", "wait 2",
+                "hold W", "wait 4", "release W", "click " + gunCase, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3",
+                "click AssemblyTable", "wait 3");
+
+        /// <summary>The tutorial's second contract, a shotgun: stripped completely, cleaned, oiled, put back together and tested.</summary>
+        private static void ShotgunJob()
+        {
+            ToTheAssemblyTable("TUTORIAL_SECOND", "Case shotgun(Clone)");
+            Run("click SettingToggle 3", "wait 1", "click SettingToggle 4", "wait 1");
+            Holds(3, "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh", "stock MinorScrew");
+            Run("wait 5", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
+                "click CleaningPart", "hold Mouse0", "wait 12", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2",
+                "click AssemblyTable", "wait 3", "click OilRag", "wait 3");
+            foreach (string part in new[] { "receiver mesh", "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh" })
+                Run("click " + part, "wait 4");
+            Holds(3, "trigger_group mesh", "forend mesh", "stock mesh", "stock MinorScrew", "barrel mesh 1", "magazine_cap mesh");
+            Run("wait 3", "click FinishWork", "wait 3", "hold D", "wait 2", "release D");
+            Test("magazine_cap mesh", "forend mesh", "trigger_group mesh", "receiver mesh");
         }
 
         /// <summary>Holds on each part in turn, waiting so long after each.</summary>
