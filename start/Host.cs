@@ -149,7 +149,6 @@ namespace Start
             }
             if (collider == null || camera == null)
                 return "nothing to click: " + text;
-            Vector3 point = camera.WorldToScreenPoint(collider.bounds.center);
             if (Controllers.CombatPlayer.INSTANCE && Controllers.CombatPlayer.INSTANCE.CurrentGun && !Player.CURRENT_WORKSPACE && !Player.CURRENT_POST)
             {
                 UIInput.Exit();
@@ -158,6 +157,7 @@ namespace Start
                 return "";
             }
             // Walking, the player turns the view onto an object out of sight before clicking it.
+            Vector3 point = camera.WorldToScreenPoint(collider.bounds.center);
             if ((point.z <= 0f || point.x < 0f || point.y < 0f || point.x > camera.pixelWidth || point.y > camera.pixelHeight) && Player.FPP_CONTROL_ENABLED)
             {
                 Aim(camera, collider);

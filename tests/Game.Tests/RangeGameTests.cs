@@ -32,7 +32,7 @@ namespace Game.Tests
         /// rifle's is the first in the hierarchy.</summary>
         private static void RifleJob()
         {
-            TutorialTests.ToTheAssemblyTable("RIFLE_SIGHTING", "Case AK47(Clone)");
+            TutorialTests.ContractToTheAssemblyTable("RIFLE_SIGHTING", "Case AK47(Clone)");
             Hold("magazine mesh 1");
             Run("wait 3", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
                 "click CleaningPart", "hold Mouse0", "wait 8", "release Mouse0", "wait 4", "click LeaveWorkspace", "wait 2", "click AssemblyTable", "wait 3", "click OilRag",

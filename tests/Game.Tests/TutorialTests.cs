@@ -85,7 +85,7 @@ namespace Game.Tests
 
         /// <summary>From the PC's home page, the contract taken on the job board and its gun, out of the case at the shipping
         /// table, brought to the assembly table.</summary>
-        internal static void ToTheAssemblyTable(string contract, string gunCase) =>
+        internal static void ContractToTheAssemblyTable(string contract, string gunCase) =>
             Run("wait 1", "click JobsLink", "wait 1", Accept(contract), "wait 1", "click Yes", "wait 1", "click LeavePC", "wait 2",
                 "hold W", "wait 4", "release W", "click " + gunCase, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3",
                 "click AssemblyTable", "wait 3");
@@ -93,7 +93,7 @@ namespace Game.Tests
         /// <summary>The tutorial's second contract, a shotgun: stripped completely, cleaned, oiled, put back together and tested.</summary>
         private static void ShotgunJob()
         {
-            ToTheAssemblyTable("TUTORIAL_SECOND", "Case shotgun(Clone)");
+            ContractToTheAssemblyTable("TUTORIAL_SECOND", "Case shotgun(Clone)");
             Run("click SettingToggle 3", "wait 1", "click SettingToggle 4", "wait 1");
             Holds(3, "magazine_cap mesh", "barrel mesh 1", "forend mesh", "trigger_group mesh", "stock mesh", "stock MinorScrew");
             Run("wait 5", "click SummaryButton", "wait 1", "click LeaveForNow", "wait 2", "click Cleaning", "wait 1", "click ConfirmParts", "wait 2", "click CleaningRag", "wait 2",
