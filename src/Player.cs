@@ -1537,9 +1537,9 @@ public class Player : MonoBehaviour
 
     public void ReceiveLetter(PlayerLetter l)
     {
-        // A null letter or one already present is rejected; new letters go to the front so the
-        // newest is shown first.
-        if (l != null && !letters.Contains(l))
+        // A null letter or one already present (the same title and text) is rejected; new letters
+        // go to the front so the newest is shown first.
+        if (l != null && !letters.Exists(o => o.letterTitleKey == l.letterTitleKey && o.letterMessageKey == l.letterMessageKey))
         {
             letters.Insert(0, l);
             SetNotification(PcNotificationType.mail);

@@ -1874,6 +1874,8 @@ public class Quest : MonoBehaviour {
 		
 		questToFinish.SetQuestPhasesStatus();
 		questToFinish.mCase.DestroyGun();
+		// The gun goes at the frame's end: the statuses captured above are the ones kept and saved.
+		questToFinish.mCase = null;
 		
 		if (CURRENT_QUEST == questToFinish) {
 			CURRENT_QUEST = null;

@@ -163,7 +163,8 @@ namespace Start
                 part.mMesh.mPart = part;
                 part.renderersToPaint = new List<Renderer>();
 
-                part.locatorOnTable = Locator("table " + s.ID, locators, new Vector3(parts.Count * 0.1f - 0.25f, 0f, -0.15f));
+                // The root part lies in the front row, the other parts in a row behind it, clear of the parts that stay on it.
+                part.locatorOnTable = Locator("table " + s.ID, locators, new Vector3(parts.Count * 0.1f - 0.25f, 0f, parent == null ? -0.15f : -0.3f));
                 part.locatorExploaded = Locator("exploded " + s.ID, locators, s.Offset * 2f + new Vector3(0f, 0.1f, 0f));
                 part.locatorExtraction = Locator("extraction", part.transform, new Vector3(0f, 0.05f, 0f));
                 foreach (System.Type kind in s.Minors)

@@ -36,6 +36,8 @@ namespace Start
             Template shotgunBarrel = PartTemplate(Shotgun, "barrel");
             ShotgunChokeBarrel = Modified(shotgunBarrel, "choke", 190);
             ShotgunLightTrigger = Modified(trigger, "light", 140);
+            // The lightened trigger group fires the gun at the testing table as the trigger group does.
+            Shotgun.GunAnimationData.testFire.partsToTest.Add(ShotgunLightTrigger);
             Shotgun.Configurations.Add(new TemplGun.ConfigForGun { ID = 1, configNameLocKey = "Guns/CONFIG_SPORTING", configDescriptionLocKey = "Guns/CONFIG_SPORTING_DESC", gunConfigBaseValue = 380,
                 UISprite = BlankSprite, statisticsModificators = new GunStatistics[0], ReplaceMeshes = { OnMachine(shotgunBarrel, ShotgunChokeBarrel), OnMachine(trigger, ShotgunLightTrigger) } });
             ShotgunSporting = Contract("SHOTGUN_SPORTING", Shotgun, 450, 80, Quest.Skill.Repair);

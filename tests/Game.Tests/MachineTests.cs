@@ -1,10 +1,14 @@
 // The machines, each driven to the end of one job: the lathe recrowns a pistol's dinged barrel step by step; a painting
-// contract sent brings the first level's progression letter, whose button has the CNC mill's new control panel delivered
-// with a contract: the panel must replace the broken one before anything else answers, then the mill makes the
-// contract's new trigger group for its cost and teaches milling; both machines modify a shotgun for the sporting
-// configuration that its client wants (the lathe threads its barrel, the CNC mill lightens its trigger group); the
+// contract sent (its autosave keeping its work) brings the first level's progression letter, whose button has the CNC
+// mill's new control panel delivered with a contract: the panel must replace the broken one before anything else answers,
+// then the mill makes the contract's new trigger group for its cost and teaches milling, and the part, blued, oiled and
+// put in, is tested, packed and sent for its pay; both machines modify a shotgun for the sporting configuration that its
+// client wants (the lathe threads its barrel, the CNC mill lightens its trigger group), and the gun, sent, brings no
+// second progression letter; the
 // woodworking machine makes a new forend (marker, template off, band saw, file, sandpaper), its state surviving a save;
 // the bench drill, with no job for a gun, shows its help and its switch works.
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using Quests;
 using Start;
@@ -57,19 +61,35 @@ namespace Game.Tests
             Run("click " + paint.mCase.transform.parent.name, "wait 1", "click Yes", "wait 5", "click StartJob", "wait 3", "click PaintingTable", "wait 3",
                 "click NewPaint", "wait 1", "click PickPlainColor", "click CreatePaint", "wait 2", "click receiver mesh", "wait 1", "click StickersTool", "wait 1",
                 "click barrel mesh", "wait 1", "click FinishWork", "wait 1", "click Yes", "wait 3");
-            Walk(3.9f, -1.2f);
-            Run("click TestingTable", "wait 3", "click magazine_cap mesh", "wait 2", "click forend mesh", "wait 1", "click trigger_group mesh", "wait 1",
-                "click receiver mesh", "wait 1", "click trigger_group mesh", "wait 31", "click receiver mesh", "wait 3", "click FinishWork", "wait 3",
-                "click ShippingTable", "wait 7", "key Mouse1", "wait 1", "click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
+            TestPackAndSend();
             Assert.Contains(paint, Quest.FINISHED_QUESTS);
+            // The autosave after the payment keeps the work that the contract took, as the job history shows it.
+            Assert.DoesNotContain("Autosave failed", Host.Screen());
+            Run("click JobsLink", "click HistoryLink");
+            Assert.Contains("Shotgun paint job", Host.Screen());
+            Assert.Contains("Painting\n  Testing", Host.Screen());
+            string save = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "SavedGame/Tester"), "autosave_*.sgx").OrderBy(File.GetLastWriteTimeUtc).Last();
+            using (GZipStream zip = new GZipStream(File.OpenRead(save), CompressionMode.Decompress))
+                Assert.Contains("<Phase>CustomPainting</Phase>", new StreamReader(zip).ReadToEnd());
+            Run("click BrowserBack", "click BrowserBack");
             Assert.Equal(1, Player.INSTANCE.ProgressionSubLevel);
             Assert.False(Player.INSTANCE.IsCNCUnlocked);
-            Run("click BrowserBack", "click MailLink");
+            Run("click MailLink");
             Assert.Contains("I ordered a new control panel for your CNC mill. Replace the broken one and mill a trigger group for this client.\n  Take the job and the panel", Host.Screen());
             Run("click LetterButton(Clone)", "wait 2", "click LeavePC", "wait 1");
             Quest cnc = Quest.ACTIVE_QUESTS.Single(q => q.mQuestID == QuestID.CNC);
             Assert.Equal("Quests/PROGRESSION_CNC", cnc.localizationKeyTitle);
             return cnc;
+        }
+
+        /// <summary>The gun, finished at its table, tested at the testing table, packed at the shipping table and sent from the
+        /// PC.</summary>
+        private static void TestPackAndSend()
+        {
+            Walk(3.9f, -1.2f);
+            Run("click TestingTable", "wait 3", "click magazine_cap mesh", "wait 2", "click forend mesh", "wait 1", "click trigger_group mesh", "wait 1",
+                "click receiver mesh", "wait 1", "click trigger_group mesh", "wait 31", "click receiver mesh", "wait 3", "click FinishWork", "wait 3",
+                "click ShippingTable", "wait 7", "key Mouse1", "wait 1", "click PC", "click JobsLink", "click CurrentJobsLink", "click Send", "wait 1");
         }
 
         /// <summary>Clicks each (a world object or a button), holds on those ending in '|', waits for "wait n".</summary>
@@ -127,6 +147,23 @@ namespace Game.Tests
             Assert.Same(made, trigger.mInfo);
             Assert.False(trigger.IsBroken);
             Assert.Equal(Surface.Rough, made.mSurface);
+            // The new part, bare, is blued (the tanks prepared first), then oiled and put in at the assembly table; the gun is
+            // tested, packed and sent for its pay.
+            Run("key Escape", "wait 1");
+            Walk(2f, 0f);
+            Run("click AssemblyTable", "wait 3", "click LeaveForNow", "wait 2", "click OxidationBath", "wait 1", "click Yes", "wait 1",
+                "click GasTank", "wait 1", "click Yes", "wait 1", "click NewGasTank", "wait 1", "click GasTank", "wait 1", "click TankHeating",
+                "click BluingGloves", "click BluingApron", "click BluingFaceShield", "wait 2", "click OxidationBath", "wait 1", "click ConfirmParts", "wait 2");
+            foreach (string tank in new[] { "SoapTank", "ColdWaterTank", "OxidationTank", "ColdWaterTank", "HotWaterTank" })
+                Run("click " + tank, "wait 7");
+            Run("wait 2", "click BasketHandle", "wait 2", "click LeaveWorkspace", "wait 2", "click AssemblyTable", "wait 3", "click OilRag", "wait 3",
+                "click trigger_group mesh", "wait 5");
+            Hold("trigger_group mesh");
+            Run("wait 4", "click FinishWork", "wait 3");
+            money = Player.INSTANCE.Money;
+            TestPackAndSend();
+            Assert.Contains(q, Quest.FINISHED_QUESTS);
+            Assert.Equal(money + q.Reward, Player.INSTANCE.Money);
         });
 
         [Fact]
@@ -153,6 +190,19 @@ namespace Game.Tests
             Assert.Equal(1, q.mGun.CurrentConfig);
             Assert.Equal(Phase.Maintenance, q.CurrentPhase);
             Assert.Equal(money, Player.INSTANCE.Money);
+            // Oiled where modified, put together, tested, packed and sent: the first level's progression letter, already in the
+            // mailbox, doesn't come again, nor its contract.
+            Run("key Escape", "wait 1");
+            Walk(2f, 0f);
+            Run("click AssemblyTable", "wait 3", "click OilRag", "wait 3", "click barrel mesh", "wait 5", "click trigger_group mesh", "wait 5");
+            foreach (string part in new[] { "trigger_group", "barrel", "magazine_cap" })
+                Hold(part + " mesh");
+            Run("wait 4", "click FinishWork", "wait 3");
+            TestPackAndSend();
+            Assert.Contains(q, Quest.FINISHED_QUESTS);
+            Run("click MailLink");
+            Assert.Single(Host.Screen().Split('\n'), line => line == "  A new control panel");
+            Assert.Single(Quest.ACTIVE_QUESTS, c => c.mQuestID == QuestID.CNC);
         });
 
         [Fact]

@@ -2,7 +2,7 @@
 // the first contract's pistol and a second contract's shotgun to the truck, which takes the own gun from the safe as
 // the third to the range, where a hit with each gun scores into its quest, and the truck saves the points, then
 // finishes the prologue into the main menu; at progression level 2 a new game prepares the range trip (the own gun in the
-// safe); the assembly table's tutorial shows once per player, not again after a restart, and its page comes after the
+// safe, named among the current jobs once taken out); the assembly table's tutorial shows once per player, not again after a restart, and its page comes after the
 // table's own in the Help; the Help key opens the workshop's pages (a tutorial page is skipped away from its table; the
 // video page plays its clip).
 using System.IO;
@@ -160,6 +160,13 @@ namespace Game.Tests
             Gun gun = Assert.Single(Storage.INSTANCE.Guns);
             Assert.Equal("shotgun", gun.mTemplate.GunID);
             Assert.Contains(gun.mQuest, Quest.OWNED_QUESTS);
+            // Taken from the safe and put on the assembly table, it is listed among the current jobs under its own name.
+            Run("click Ok", "wait 1");
+            Walk(6.5f, 0f);
+            Run("click SafeDoor", "wait 2", "click SelectSafeGun", "click TakeGunFromSafe", "wait 2");
+            Walk(2f, 0f);
+            Run("click AssemblyTable", "wait 3", "click LeaveForNow", "wait 2", "click PC", "wait 1", "click JobsLink", "click CurrentJobsLink");
+            Assert.Contains("Your own shotgun\n  Contract: / The shotgun from your safe, to be tested at the range.", Host.Screen());
         });
 
         /// <summary>A new game for the profile (chosen by the line), a contract taken on the job board and its pistol brought
