@@ -241,9 +241,11 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>Calls the message on the behaviours active and enabled when the pass begins: one switched on during the
+        /// pass gets it from the next pass on, as in Unity.</summary>
         private static void RunMessage(string name)
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
+            foreach (MonoBehaviour mb in behaviours.Where(b => b.isActiveAndEnabled).ToArray())
                 if (mb.started && mb.isActiveAndEnabled && !mb.go.isAsset)
                     CallMessage(mb, name);
         }
