@@ -73,6 +73,7 @@ namespace Start
             rag.layer = 11;
             CyriLin.OilRag oilRag = rag.GetComponent<CyriLin.OilRag>();
             oilRag.mAssemblyTable = table;
+            oilRag.mHelpSet = table.mHelpSet;
             oilRag.mOutline = rag.GetComponent<Outlinable>();
             oilRag.mCursorTex = oilRag.mCursorIcon = GameData.BlankSprite;
             Make.Set(table, "mRag", oilRag);

@@ -266,11 +266,13 @@ namespace Start
             manager.SetActive(true);
         }
 
-        /// <summary>A blend tool that the player picks up at its station (BeadblasterBlend is internal: by type).</summary>
+        /// <summary>A blend tool that the player picks up at its station, with the station's help (BeadblasterBlend is internal:
+        /// by type).</summary>
         private static Component Tool(Type type, string name, Transform parent, Vector3 position, Workspace workspace)
         {
             Component tool = Thing(name, parent, position, ItemLayer, Vector3.one * 0.06f, typeof(MeshRenderer), type).GetComponent(type);
             ((BlendTools.Tool)tool).mWorkspace = workspace;
+            ((BlendTools.Tool)tool).mHelpSet = workspace.mHelpSet;
             return tool;
         }
 

@@ -59,10 +59,11 @@ namespace Start
             tut.WorkshopTour = tour;
             tut.mOilRag = Object.FindObjectOfType<CyriLin.OilRag>(true);
             // The tutorial puts its cleaning rag (a CyriLin tool, put down only when in hand) down after the cleaning: a
-            // rag beside the cleaning table, left of the table's own (a blend tool).
+            // rag beside the cleaning table, left of the table's own (a blend tool), with the table's help.
             GameObject rag = Thing("TutorialCleaningRag", cleaning.transform.parent, Along(cleaning.transform.position, 0.75f, -0.3f, -0.05f), ItemLayer,
                 Vector3.one * 0.06f, typeof(MeshRenderer), GameType("CyriLin.CleaningRag"));
             tut.mCleaningRag = Visible(rag, "Rag").GetComponent<CyriLin.Tool>();
+            tut.mCleaningRag.mHelpSet = cleaning.mHelpSet;
             tut.QuestPrefab = GameData.TutorialContract;
             tut.QuestPrefab2 = GameData.SecondTutorialContract;
             tut.QuestOwnGunPrefab = GameData.OwnGun;

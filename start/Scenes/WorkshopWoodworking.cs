@@ -62,11 +62,17 @@ namespace Start
                 },
             };
 
-            // The saw: its lever turns it on; the marker, the file and the sandpaper lie in front of the blank.
+            // The saw: its lever turns it on; the marker, the file and the sandpaper lie in front of the blank, blocked (their
+            // box off) till the machine's operation comes to each, with the table's help.
             ops.SawBladeCtrl = Handle("SawLever", t, o + new Vector3(0.6f, 1f, -0.3f), false, false, Spinner<FreeRotate>("SawLeverArm", t, o + new Vector3(0.6f, 1f, -0.25f)),
                 Spinner<ContinuousRotation>("SawBlade", t, o + new Vector3(0.5f, 1.1f, 0f)));
             T WoodTool<T>(string name, float x) where T : CyriLin.HandTool
-                => Visible(Fixture(name, t, o + new Vector3(x, 0.92f, -0.4f), 0.05f, ToolLayer, typeof(MeshRenderer), typeof(Outlinable), typeof(T)), "Tool").GetComponent<T>();
+            {
+                T tool = Visible(Fixture(name, t, o + new Vector3(x, 0.92f, -0.4f), 0.05f, ToolLayer, typeof(MeshRenderer), typeof(Outlinable), typeof(T)), "Tool").GetComponent<T>();
+                tool.GetComponent<BoxCollider>().enabled = false;
+                tool.mHelpSet = table.mHelpSet;
+                return tool;
+            }
             ops.mMarker = WoodTool<Marker>("WoodMarker", -0.4f);
             ops.mMarker.mMarkerModifier.TargetChannel = ColChannel.red_coating;
             ops.mFile = WoodTool<FileForWoodShaping>("WoodFile", -0.25f);

@@ -1,7 +1,8 @@
 // The stations where a contract's parts are treated, each driven as a player does from a new game: the contract taken
 // on the PC, its case unpacked, the gun stripped at the assembly table (or carried to the painting table); then the
 // station's steps, with a step tried out of the code's order (refused). The parts' state and the quest's tasks change
-// as the station's code says.
+// as the station's code says. The Help key opens and closes a station's page, again and at the next station, the tool in
+// hand's too; the woodworking machine's tools wait for its operation.
 using System.Linq;
 using I2.Loc;
 using Start;
@@ -154,6 +155,36 @@ namespace Game.Tests
             Run("click FinishWork", "wait 1", "click Yes", "wait 3");
             Assert.Contains(Term("PhaseData/PHASE_QUEST_TEST_GUN"), Host.Screen());
             Assert.Contains(paint, Player.INSTANCE.Paints);
+        });
+
+        [Fact]
+        public void HelpKeyOpensAndClosesEachStationsPageAndTheToolsInHand() => Isolated.Run(() =>
+        {
+            string errors = "";
+            Application.logMessageReceived += (message, stackTrace, type) => errors += type == LogType.Error ? message + "\n" : "";
+            Pistol();
+            Run("click Cleaning", "wait 1", "click ConfirmParts", "wait 2");
+            foreach (bool open in new[] { true, false, true })
+            {
+                Run("key H", "wait 1");
+                Assert.Equal(open, Host.Screen().Contains(Term("Help/CLEANING")));
+            }
+            // The rag in hand gives the station's page.
+            Run("key H", "wait 1", "click CleaningRag", "wait 2", "key H", "wait 1");
+            Assert.Contains(Term("Help/CLEANING"), Host.Screen());
+            Assert.DoesNotContain("help window assigned", errors);
+            Run("key H", "wait 1", "click LeaveWorkspace", "wait 2", "click Sandblasting", "wait 1", "click ConfirmParts", "wait 2", "key H", "wait 1");
+            Assert.Contains(Term("Help/SANDBLASTING"), Host.Screen());
+        });
+
+        [Fact]
+        public void WoodworkingToolsWaitForTheMachinesOperation() => Isolated.Run(() =>
+        {
+            NewGame();
+            Walk(2.5f, -3f);
+            Run("click WoodworkingTable", "wait 1.5");
+            foreach (string tool in new[] { "WoodMarker", "WoodFile", "WoodSandPaper" })
+                Assert.Equal("nothing to click: " + tool, Host.Execute("click " + tool));
         });
     }
 }
