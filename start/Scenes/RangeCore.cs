@@ -28,7 +28,7 @@ namespace Start
             Block("Ground", null, "Ground", new Vector3(0f, -0.5f, 20f), new Vector3(60f, 1f, 60f));
             Block("Backstop", null, "Ground", new Vector3(0f, 3f, 30f), new Vector3(60f, 8f, 1f));
 
-            // A lane: the target 10 m down range, folded up at the start; the button on the firing line raises it.
+            // A lane: the target 10 m down range, folded up at the start behind its baffle; the button on the firing line raises it.
             FoldableTarget target = Make.Go<FoldableTarget>("Lane1Target");
             target.transform.position = new Vector3(0f, 1f, 10f);
             target.Target = Block("Face", target.transform, "Target", target.transform.position, new Vector3(1.8f, 1.8f, 0.05f));
@@ -36,6 +36,7 @@ namespace Start
             target.Bullseye = Place("Bullseye", target.transform.position + new Vector3(0f, 0f, -0.03f), target.Target.transform);
             target.BulletTex = GameData.BlankSprite.texture;
             target.ShootingDistance = 10;
+            Baffle("Lane1Baffle", 0f, 10f, 0f);
             // The bench on the firing line lowers the gun (BlockShooting) while the player looks at its button.
             Block("Bench", null, "Wood", new Vector3(0.5f, 0.6f, 1.2f), new Vector3(2f, 0.7f, 0.6f)).layer = 15;
             GameObject button = Block("Lane1Button", null, "Metal", new Vector3(0.8f, 0.97f, 1.2f), new Vector3(0.1f, 0.05f, 0.1f));

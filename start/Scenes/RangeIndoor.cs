@@ -1,8 +1,9 @@
 // The ShootingRange scene's indoor lanes, far east of the start: the board that opens the game's selection window
 // (IndoorShootingBoardActivator), the firing position, three rows of hanging targets at 20, 30 and 40 m that slide and
 // bob (IndoorShootingTarget, grouped by IndoorShootingMovingTargets; the rows stand apart so that none hides another),
-// the zones whose leaving warns and then ends the game (IndoorShootingArea), the game (IndoorShootingGameController),
-// and the range UI's selection window of the lanes (a button per mode, which starts it).
+// each with a baffle that hides its raised sheets, the zones whose leaving warns and then ends the game
+// (IndoorShootingArea), the game (IndoorShootingGameController), and the range UI's selection window of the lanes (a
+// button per mode, which starts it).
 using System.Collections.Generic;
 using Controllers;
 using Shooting;
@@ -22,6 +23,10 @@ namespace Start
                 List<IndoorShootingTarget> targets = new List<IndoorShootingTarget>();
                 foreach (float x in xs)
                     targets.Add(HangingTarget($"Indoor{distance}m{targets.Count + 1}", row.transform, new Vector3(x, 1.3f, distance), targets.Count % 2 == 0));
+                // The row's baffle, just before the raised sheets (the hanger 1.2 m up) and above the line of fire to the lowered ones,
+                // which slide 0.75 m either way and bob up to 0.35 m: a shot at a sheet raised out of view ends in it.
+                Block("IndoorBaffle" + distance + "m", null, "Metal", new Vector3((xs[0] + xs[xs.Length - 1]) / 2f, 2.7f, distance - 0.3f),
+                    new Vector3(xs[xs.Length - 1] - xs[0] + 3f, 1.24f, 0.05f));
                 return Make.Set(row, "targets", targets);
             }
             IndoorShootingGameController game = Make.Go<IndoorShootingGameController>("IndoorShootingGame");

@@ -1,9 +1,10 @@
 // The ShootingRange scene's target shooting, east of the start: the board that opens the game's selection window
 // (TargetShootingBoardActivator), the firing position and the free shooting panel (the waypoints; the panel's buttons
 // raise a row of targets), the foldable targets at 20 and 50 m (the timed games) and at 100 and 200 m (the
-// sharpshooter's), the zones whose leaving warns and then ends the game (TargetShootingArea), the game
-// (TargetShootingGameController, with a help page per timed game), and the range UI's windows that the games share
-// (the info window that opens and ends each game, the timer) and this game's selection window.
+// sharpshooter's), each row with a baffle that stops the shots at its folded targets, the zones whose leaving warns and
+// then ends the game (TargetShootingArea), the game (TargetShootingGameController, with a help page per timed game), and
+// the range UI's windows that the games share (the info window that opens and ends each game, the timer) and this game's
+// selection window.
 using System;
 using System.Collections.Generic;
 using Controllers;
@@ -26,6 +27,7 @@ namespace Start
                 List<Shooting.FoldableTarget> list = new List<Shooting.FoldableTarget>();
                 foreach (float x in xs)
                     list.Add(Foldable($"Target{distance}m{list.Count + 1}", new Vector3(x, 1f, distance), distance));
+                Baffle($"Baffle{distance}m", (xs[0] + xs[xs.Length - 1]) / 2f, distance, xs[xs.Length - 1] - xs[0]);
                 return list;
             }
             List<Shooting.FoldableTarget> near = Targets(20, 30f, 32f, 34f, 36f, 38f), far = Targets(50, 42f, 44f, 46f, 48f, 50f);
@@ -152,6 +154,14 @@ namespace Start
             zone.GetComponent<BoxCollider>().isTrigger = true;
             zone.layer = 2;
             return Make.Set(zone.AddComponent<T>(), "areaPhase", phase);
+        }
+
+        /// <summary>The baffle of a row of foldable targets (its middle at x, that far down range, the outer targets that far
+        /// apart): a steel screen just before where they fold away to (FoldableTarget lifts them to a height of 5.35 m), above the
+        /// line of fire to the raised ones, so that a shot at a folded target ends in it.</summary>
+        private static void Baffle(string name, float x, float z, float width)
+        {
+            Block(name, null, "Metal", new Vector3(x, 5.35f, z - 0.5f), new Vector3(width + 2.4f, 3f, 0.1f));
         }
 
         /// <summary>A foldable target (1.8 m face) at that place, shown at the start and folded away by itself.</summary>

@@ -1,9 +1,11 @@
 // The range games, each started at its board and played to the window that ends it: target shooting's minute counts
 // the targets hit and their points, and its sharpshooter game, with the rifle brought as the prologue's second contract,
-// plays its three rounds of one round each at the 200 m targets; trap (with the second gun, the shotgun, after the warning for the first, no shotgun)
+// plays its three rounds of one round each at the 200 m targets, then a shot at a target folded away scores nothing in a
+// minute or with one magazine; trap (with the second gun, the shotgun, after the warning for the first, no shotgun)
 // counts the discs hit of twenty and rates them, then competitive skeet's first station scores hits; the indoor lanes'
-// minute adds up the hanging targets' points; the killhouse, in the CQB scene, takes the run's time less the points of
-// the targets hit; and leaving the killhouse mid-run warns, then ends the run.
+// minute adds up the hanging targets' points, a shot at a sheet raised out of view hitting nothing; the killhouse, in the
+// CQB scene, takes the run's time less the points of the targets hit; and leaving the killhouse mid-run warns, then ends
+// the run.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Controllers;
@@ -83,6 +85,27 @@ namespace Game.Tests
             Assert.Equal(Points - before, rounds.Sum(m => int.Parse(m.Groups[2].Value)));
             Run("click CloseInfo");
             Assert.False(TargetShootingGameController.INSTANCE.isTargetGamePlaying);
+
+            // A shot at a target folded away (under its row's baffle) scores nothing, in a minute or with one magazine; a
+            // raised one scores.
+            Run("click TargetShootingBoard", "wait 2", "click TargetOneMinute", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key R", "wait 3",
+                "key E", "wait 4");
+            before = Points;
+            FoldableTarget folded = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => !t.IsShown && t.ShootingDistance == 20);
+            Run("click " + folded.name, "wait 2");
+            Assert.Equal(before, Points);
+            Run("wait 60");
+            Assert.Contains("Shooting result\n  Targets hit: 0. Points: 0.", Screen);
+            Run("click CloseInfo", "click TargetShootingBoard", "wait 2", "click TargetOneMag", "click Gun(Clone)", "click StartTargetShooting", "wait 2", "key H", "wait 1",
+                "key R", "wait 3", "key E", "wait 6");
+            folded = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => !t.IsShown && t.ShootingDistance == 20);
+            Run("click " + folded.name, "wait 2");
+            Assert.Equal(before, Points);
+            Assert.Contains("Targets hit\n  0 / 5", Screen);
+            up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown);
+            Run("click " + up.name, "wait 2");
+            Assert.True(Points > before);
+            Assert.Contains("Targets hit\n  1 / 5", Screen);
         });
 
         [Fact]
@@ -119,6 +142,8 @@ namespace Game.Tests
         [Fact]
         public void IndoorLanesMinuteAddsUpTheTargetsPoints() => Isolated.Run(() =>
         {
+            string errors = "";
+            Application.logMessageReceived += (message, stackTrace, type) => errors += type == LogType.Error ? message + "\n" : "";
             ToRange("D70");
             // The game's first target comes down as the countdown ends (the targets' reset and the countdown take 7.5 s):
             // it is shot as it comes to rest, another one 30 s later while it slides.
@@ -128,6 +153,9 @@ namespace Game.Tests
             {
                 IndoorShootingTarget up = System.Array.Find(Object.FindObjectsOfType<IndoorShootingTarget>(), t => t.isTargetShown && !t.isTargetShotted);
                 Run("click " + up.name, "wait 30");
+                // A shot at a sheet still raised out of view hits nothing.
+                if (i == 0)
+                    Run("click " + System.Array.Find(Object.FindObjectsOfType<IndoorShootingTarget>(), t => !t.isTargetShown && !t.isTargetShotted).name);
             }
             Run("wait 5");
             int hits = (int)(Points - before) / 10, points = 0;
@@ -135,6 +163,7 @@ namespace Game.Tests
                 points += target.Points;
             Assert.InRange(hits, 1, 2);
             Assert.Contains($"Score\n  Targets hit: {hits}. Points: {points}.", Screen);
+            Assert.DoesNotContain("Hited target not exist in list", errors);
         });
 
         /// <summary>A new game at progression level 2, whose own shotgun, taken from the safe, is carried into the CQB scene
