@@ -291,6 +291,7 @@ namespace BlendTools
             {
                 if (IN_HAND_TOOL == this)
                 {
+                    isPicking = false;
                     yield break;
                 }
                 IN_HAND_TOOL.PutDown();
@@ -340,7 +341,7 @@ namespace BlendTools
 
         public static void TAKE_TOOL(Tool tool)
         {
-            if (IN_HAND_TOOL != null && IN_HAND_TOOL == tool)
+            if (IN_HAND_TOOL != null && IN_HAND_TOOL != tool)
             {
                 IN_HAND_TOOL.PutDown();
             }
@@ -413,12 +414,20 @@ namespace BlendTools
 
         public void DestroyTool()
         {
-            IN_HAND_TOOL = null;
+            if (IN_HAND_TOOL == this)
+            {
+                IN_HAND_TOOL = null;
+            }
             transform.SetParent(null);
             gameObject.SetActive(false);
             // Cancelling tweens keeps pick-up or put-down callbacks from firing after
             // deactivation.
             LeanTween.cancel(gameObject);
+            if (isPicking)
+            {
+                Player.UNBLOCK_TRANSITIONS(this);
+                isPicking = false;
+            }
         }
 
         protected virtual void PutDownAction(Action onComplete)
