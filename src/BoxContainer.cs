@@ -22,7 +22,7 @@ public class BoxContainer : Container
     }
 
     /// <summary>
-    /// Starts from a 1 cm box at the world origin, then grows it to hold every part's collider.
+    /// Starts from a 1 cm box at the container's origin, then grows it to hold every part's collider.
     /// </summary>
     protected override void SetCollider(Gun g)
     {
@@ -30,14 +30,15 @@ public class BoxContainer : Container
         mCollider.center = Vector3.zero;
         mCollider.size = Vector3.one * 0.01f;
         Bounds b = mCollider.bounds;
-        b.center = Vector3.zero;
+        b.center = transform.position;
         b.size = Vector3.one * 0.01f;
         foreach (Part p in g.Configuration)
         {
             b.Encapsulate(p.mMesh.mCollider.bounds);
         }
-        // Extents are half the size, so the box gets half the encapsulated span, with its center
-        // at zero.
-        mCollider.size = transform.InverseTransformVector(b.extents);
+        // The box gets the full encapsulated span, centered on the encapsulated bounds,
+        // in local space.
+        mCollider.center = transform.InverseTransformPoint(b.center);
+        mCollider.size = transform.InverseTransformVector(b.size);
     }
 }
