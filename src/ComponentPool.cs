@@ -49,10 +49,10 @@ public class ComponentPool<T> where T : Component
         }
         catch (Exception e)
         {
-            // A pooled object destroyed elsewhere throws on access; the pool is then forgotten and
-            // rebuilt, leaving surviving instances untracked.
+            // A pooled object destroyed elsewhere throws on access; destroyed entries are then
+            // dropped, and surviving instances stay tracked.
             Debug.LogError(string.Format("Failed to get obj from component pool! {0}", e));
-            pooled.Clear();
+            pooled.RemoveAll(p => p == null);
         }
 
         var instance = GameObject.Instantiate(mPrefab);
