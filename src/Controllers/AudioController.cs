@@ -273,7 +273,7 @@ namespace Controllers
         }
         /// <summary>
         /// Run as a coroutine; after delay seconds, plays the sound once at g's position. The
-        /// instance is never released and follows g only at start.
+        /// instance is released once started, so FMOD frees it when it stops; it follows g only at start.
         /// </summary>
         public IEnumerator PlayEventInstance(WorkshopSounds sound, GameObject g, float delay)
         {
@@ -283,6 +283,7 @@ namespace Controllers
             playEventInstance = RuntimeManager.CreateInstance(workshopSoundsDictionary[sound]);
             playEventInstance.set3DAttributes(RuntimeUtils.To3DAttributes(g));
             playEventInstance.start();
+            playEventInstance.release();
         }
         /// <summary>
         /// Same as the overload above, with one named event parameter set before the sound starts.
@@ -295,6 +296,7 @@ namespace Controllers
             playEventInstance.setParameterByName(paramName, parameter);
             playEventInstance.set3DAttributes(RuntimeUtils.To3DAttributes(g));
             playEventInstance.start();
+            playEventInstance.release();
         }
     }
 }
