@@ -657,7 +657,8 @@ namespace Controllers
 
             gunLocator.position = Vector3.Lerp(start, end, f);
 
-            // Unlike the position above, this line reads CurrentGun without a null check.
+            // Like the position above, the rotation is only driven while a gun is held.
+            if (!CurrentGun) return;
             Quaternion startEulers = Quaternion.Euler(CurrentGun.GetGunWhileRunRot);
             Quaternion endEulers = Quaternion.Euler(new Vector3(-90f, 0f,
                 88f)); //this is to bring max run position short range gun straight
@@ -1025,9 +1026,11 @@ namespace Controllers
 
 			if (g)
 			{
+                bool couldDraw = canCycleAim;
                 DrawGun(g);
-                // The container is hidden only after a gun has been drawn from it.
-                c.gameObject.SetActive(false);
+                // The container is hidden once its gun is drawn, or when the draw waits for the
+                // aimed gun to be lowered; a refused draw leaves it.
+                if (CurrentGun == g || couldDraw && !canCycleAim) c.gameObject.SetActive(false);
 			}
             else
 			{
