@@ -104,8 +104,8 @@ namespace Controllers{
 			MoveSpeed = combatPlayer.isRunningPos ? (mCharC.isGrounded ? RunSpeed : WalkSpeed) : WalkSpeed;
 
 			CharacterVelocity = mCharC.velocity.magnitude;
-			// Distance accumulates only above NormalStepVelocity; between the two thresholds only
-			// the step length changes.
+			// Distance accumulates above ShortStepVelocity; between the two thresholds the shorter
+			// step length is used.
 			if(CharacterVelocity > NormalStepVelocity)
 			{
 				currentStepDistance = NormalStepDistance;
@@ -114,6 +114,7 @@ namespace Controllers{
 			else if(CharacterVelocity > ShortStepVelocity)
 			{
 				currentStepDistance = ShortStepDistance;
+				DistanceT += (transform.position - prevPos).magnitude;
 			}
 			// StepRandom adds up to MaxRandom so steps are not evenly spaced, e.g. 2 + 0.1 gives a
 			// step after 2.1 units.

@@ -73,7 +73,9 @@ namespace Game.Tests
             for (int round = 0; round < 3; round++)
             {
                 up = System.Array.Find(Object.FindObjectsOfType<FoldableTarget>(), t => t.IsShown && t.ShootingDistance == 200);
-                Run("click " + up.name, "wait 3");
+                // Aimed down the sights (the right button; a reload ends the aim): from the hip the spread is wider than a
+                // target at 200 m.
+                Run("key Mouse1", "wait 2", "click " + up.name, "wait 3");
                 if (round < 2)
                     Run("key R", "wait 6");
             }
