@@ -95,6 +95,7 @@ namespace Controllers{
 				// Outside a workspace the approach eases back to zero.
 				TargetApproach = 0;
 				SetApproach = Mathf.MoveTowards(SetApproach, TargetApproach, ZoomReactionSpeed * Time.deltaTime * Settings.FOCUS_ZOOM_SPEED);
+				transform.localPosition = Vector3.MoveTowards(transform.localPosition, new Vector3(0,0,SetApproach), Time.deltaTime * ZoomReactionSpeed * Settings.FOCUS_ZOOM_SPEED);
 			}
 		}
 
