@@ -16,6 +16,11 @@ namespace Controllers
             SceneManager.sceneLoaded += OnSceneLoaded;
         }
 
+        void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= OnSceneLoaded;
+        }
+
         /// <summary>
         /// Shooting scenes get the wider field of view; every other loaded scene, including
         /// additive ones, gets the workshop value.
