@@ -201,9 +201,12 @@ namespace Controllers
                         additionalMiniGameCoroutine = null;
                     }
 
-                    // If no targets are up, no callback runs, and the wait for Game below never
-                    // ends unless something else sets the phase.
-                    actualTargets.ForEach(target => target.ResetTarget(delegate { currentIndoorShootingPhase = IndoorShootingPhase.Game; }));
+                    // If no targets are up, no callback runs, so the Game phase is set here
+                    // directly.
+                    if (actualTargets.Count == 0)
+                        currentIndoorShootingPhase = IndoorShootingPhase.Game;
+                    else
+                        actualTargets.ForEach(target => target.ResetTarget(delegate { currentIndoorShootingPhase = IndoorShootingPhase.Game; }));
                     break;
                 }
                 else
