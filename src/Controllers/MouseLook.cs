@@ -103,6 +103,11 @@ namespace Controllers {
         }
 
         void OnDestroy() {
+            ManageEvents.UIFeatureUpdatesEvent.RemoveListener(OnUIFeatureUpdates);
+            ManageEvents.CameraFocusEvent.RemoveListener(OnFocusRequest);
+            ManageEvents.ManipulatingAnObjectEvent.RemoveListener(OnManipulatingAnObject);
+            ManageEvents.ScopeFoV.RemoveListener(OnScopeFoV);
+            ManageEvents.GunIsAimed.RemoveListener(OnGunAimed);
         }
 
         private void OnUIFeatureUpdates() {
@@ -154,7 +159,9 @@ namespace Controllers {
                 } else {
                     // A focusFactor of 0 gives pure mouse look and 1 gives pure focus. The focus
                     // tween caps it at FocusMaxFactor.
-                    lerped = Vector2.Lerp(FreeLook(inputLocked), focus, focusFactor);
+                    Vector2 free = FreeLook(inputLocked);
+                    focus.y = free.y + Mathf.DeltaAngle(free.y, focus.y);
+                    lerped = Vector2.Lerp(free, focus, focusFactor);
 
                 }
 

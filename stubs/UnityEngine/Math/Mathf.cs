@@ -145,6 +145,17 @@ namespace UnityEngine
             return Clamp(t - MathF.Floor(t / length) * length, 0f, length);
         }
 
+        /// <summary>The shortest difference from current to target, in degrees (-180 to 180).</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            if (delta > 180f)
+            {
+                delta -= 360f;
+            }
+            return delta;
+        }
+
         public static float PingPong(float t, float length)
         {
             t = Repeat(t, length * 2f);
