@@ -48,8 +48,8 @@ namespace Controllers {
         public void Init(Transform newActivePt) {
             Reset();
             LeanTween.cancel(gameObject);
-            // activePt is set only when the approach tween completes. Until then, Update keeps
-            // writing startPosition.
+            // activePt is set only when the approach tween completes. Until then, Update leaves
+            // the position to the tween.
             LeanTween.move(gameObject, newActivePt.position - newActivePt.forward * MaxPush, tweenTime).setEase(tweenEase).setOnComplete(() => {
                 activePt = newActivePt;
             });
@@ -81,7 +81,7 @@ namespace Controllers {
                 // moveFactor carries over between frames and is not reset by Init.
                 moveFactor = Mathf.Clamp(moveFactor + hor, -MaxMove, MaxMove);
                 transform.position += activePt.right * moveFactor;
-            } else {
+            } else if (!LeanTween.isTweening(gameObject)) {
                 transform.position = startPosition;
             }
         }

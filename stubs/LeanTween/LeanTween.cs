@@ -112,6 +112,8 @@ public static class LeanTween
 
     public static bool isTweening(int uniqueId) => LeanTweenRunner.tweens.Exists(t => t.id == uniqueId);
 
+    public static bool isTweening(GameObject gameObject) => gameObject != null && LeanTweenRunner.tweens.Exists(t => ReferenceEquals(t.target, gameObject));
+
     public static void cancel(GameObject gameObject) => cancel(gameObject, false);
 
     /// <summary>Stops the object's tweens; with callOnComplete their onComplete runs, as in LeanTween.</summary>
