@@ -176,7 +176,7 @@ namespace Controllers
 
             ManageEvents.CameraFocusEvent.AddListener(OnCameraFocus);
 
-            ManageEvents.UIFeatureUpdatesEvent.AddListener(() => this.uiUpdating = true);
+            ManageEvents.UIFeatureUpdatesEvent.AddListener(OnUIFeatureUpdates);
 
             mWorkspace.PlayerEnteredEvent.AddListener(OnPlayerEntered);
             mWorkspace.PlayerLeftEvent.AddListener(OnPlayerLeft);
@@ -187,7 +187,7 @@ namespace Controllers
                 SurfaceOfWorkspace = mWorkspace.transform;
             }
 
-            Settings.FOCUS_MOVE_SPEED_.Subscribe(f => this.SnapLerp = f, true);
+            Settings.FOCUS_MOVE_SPEED_.Subscribe(OnFocusMoveSpeed, true);
             Settings.IS_EXPLOADED_MODE_ENABLED_.Subscribe(this.OnExploadedModeEnabled, false);
 
             mOrbitalTransposer = CVCOrbit.GetCinemachineComponent<CinemachineOrbitalTransposer>(); 
@@ -203,8 +203,8 @@ namespace Controllers
 
             Settings.CAMERA_FOLLOW_.Subscribe(OnCameraFollow, true);
 
-            ManageEvents.BlockCameraMove.AddListener(() => this.blockCameraMove = true);
-            ManageEvents.ManipulatingAnObjectEvent.AddListener(() => this.manipulatingAnObject = true);
+            ManageEvents.BlockCameraMove.AddListener(OnBlockCameraMove);
+            ManageEvents.ManipulatingAnObjectEvent.AddListener(OnManipulatingAnObject);
 
             // Disable camera on awake, as PlayerEntered will enable it. We don't want both cameras running at the same time.
             CVCOrbit.enabled = false;
@@ -252,9 +252,44 @@ namespace Controllers
             orbitOffsetY = orbitOffsetYBase;
             orbitOffsetZ = orbitOffsetZBase;
         }
+        private void OnFocusMoveSpeed(float f)
+        {
+            this.SnapLerp = f;
+        }
+
+        private void OnUIFeatureUpdates()
+        {
+            this.uiUpdating = true;
+        }
+
+        private void OnBlockCameraMove()
+        {
+            this.blockCameraMove = true;
+        }
+
+        private void OnManipulatingAnObject()
+        {
+            this.manipulatingAnObject = true;
+        }
+
         private void OnDestroy()
         {
             ManageEvents.CameraFocusEvent.RemoveListener(OnCameraFocus);
+
+            // Awake returned before subscribing anything else when there was no workspace.
+            if (mWorkspace == null)
+            {
+                return;
+            }
+
+            ManageEvents.UIFeatureUpdatesEvent.RemoveListener(OnUIFeatureUpdates);
+            ManageEvents.BlockCameraMove.RemoveListener(OnBlockCameraMove);
+            ManageEvents.ManipulatingAnObjectEvent.RemoveListener(OnManipulatingAnObject);
+            mWorkspace.PlayerEnteredEvent.RemoveListener(OnPlayerEntered);
+            mWorkspace.PlayerLeftEvent.RemoveListener(OnPlayerLeft);
+            Settings.FOCUS_MOVE_SPEED_.OnValueChanged.RemoveListener(OnFocusMoveSpeed);
+            Settings.IS_EXPLOADED_MODE_ENABLED_.OnValueChanged.RemoveListener(OnExploadedModeEnabled);
+            Settings.CAMERA_FOLLOW_.OnValueChanged.RemoveListener(OnCameraFollow);
         }
 
         public override void Init()
@@ -605,6 +640,7 @@ namespace Controllers
 
                 // Any manual pan offset is dropped so the new zoom frames the target itself.
                 mPanTransposer.m_TrackedObjectOffset = Vector3.zero;
+                panDelta = Vector3.zero;
             }
         }
 
