@@ -844,9 +844,19 @@ namespace Controllers
                     int rnd = UnityEngine.Random.Range(0, availableGameTargets.Count - 1);
 
                     // Picks again until it finds a target that is not currently shown, not used
-                    // recently and not already shot down. This spins forever if no such target
-                    // exists, so the pool must stay larger than maxTargetsInOneMoment plus four
-                    // recent picks.
+                    // recently and not already shot down. When no such target is left, the recent
+                    // picks are cleared, and if that is not enough, the pick waits a frame for the
+                    // shot-down targets to fold away.
+                    if (!HasOneMinuteCandidate(recentlyUsedIndexes))
+                    {
+                        recentlyUsedIndexes.Clear();
+                        if (!HasOneMinuteCandidate(recentlyUsedIndexes))
+                        {
+                            yield return null;
+                            continue;
+                        }
+                    }
+
                     while (shownTargets.Contains(availableGameTargets[rnd]) || recentlyUsedIndexes.Contains(rnd) || availableGameTargets[rnd].GameTarget.IsShotDown)
                     {
                         rnd = UnityEngine.Random.Range(0, availableGameTargets.Count - 1);
@@ -859,6 +869,18 @@ namespace Controllers
             }
 
             additionalMiniGameCoroutine = null;
+        }
+
+        private bool HasOneMinuteCandidate(List<int> recentlyUsedIndexes)
+        {
+            for (int i = 0; i < availableGameTargets.Count - 1; i++)
+            {
+                if (!shownTargets.Contains(availableGameTargets[i]) && !recentlyUsedIndexes.Contains(i) && !availableGameTargets[i].GameTarget.IsShotDown)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         #endregion
