@@ -28,6 +28,7 @@ namespace CyriLin
         public void Reset()
         {
             mSRenderer = GetComponent<SpriteRenderer>();
+            w = 0;
             mSRenderer.size = new Vector2(0, h);
         }
 
