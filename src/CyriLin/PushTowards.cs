@@ -62,6 +62,8 @@ public class PushTowards : Tool
     {
         mManipulator.Deinit();
         client = null;
+        if (mEffectsOnUseObject)
+            mEffectsOnUseObject.SetActive(false);
     }
 
     void Update()
