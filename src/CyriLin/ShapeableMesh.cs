@@ -260,9 +260,9 @@ namespace CyriLin{
 					}else if (dist < MaxDist){
 						// mix ratio should be <0;1>; 0-cant move; 1-fully moved
 						var mixRatio = delta * (MaxDist/dist);
-						// Green grows from the vertex's current red value, not its green, and is
+						// Green grows from the vertex's current green value and is
 						// clamped to a byte.
-						var rIntensity = (byte) Mathf.Clamp(colors[i].r + (SurfaceSpeed*mixRatio), 0, 255);
+						var rIntensity = (byte) Mathf.Clamp(colors[i].g + (SurfaceSpeed*mixRatio), 0, 255);
 						colors[i] = new Color32(255, rIntensity, 0, 0);
 					}
 					if (dist < minDist){
