@@ -24,6 +24,7 @@ namespace CyriLin{
         bool[] affectable;
         Vector3 lastPoint;
         Vector3 currentPoint;
+        bool hasPoint;
         int lastDone;
 
         void Awake()
@@ -73,6 +74,8 @@ namespace CyriLin{
         public void SetShapingActive(bool active)
         {
             isActive = active;
+            // Each start of shaping sweeps from where the drill is then, not from where it stopped.
+            hasPoint = false;
         }
 
         void Update()
@@ -86,7 +89,8 @@ namespace CyriLin{
             int done = 0;
             // The box spans the previous and current drill positions so fast moves do not skip
             // vertices between frames.
-            lastPoint = currentPoint;
+            lastPoint = hasPoint ? currentPoint : DrillPoint.position;
+            hasPoint = true;
             currentPoint = DrillPoint.position;
             // Depth is the drill height in the block's local space; every hit vertex is flattened
             // to that one height.
@@ -100,8 +104,9 @@ namespace CyriLin{
                 for (int i = 0; i < vertices.Length; i++)
                 {
                     done++;
-                    if (affectable[i] && PointEnveloped(vertices[i]))
+                    if (affectable[i] && PointEnveloped(transform.TransformPoint(vertices[i])))
                     {
+                        lastDone++;
                         vertices[i] = new Vector3(vertices[i].x, l, vertices[i].z);
                         if (!affected[i])
                         {
@@ -168,8 +173,7 @@ namespace CyriLin{
 
             if (UseBox)
             {
-                // The box bounds are in world space while the vertex coordinates are local mesh
-                // values.
+                // The box bounds and the vertex coordinates are both in world space.
                 if (v1 > boxMaxX)
                 {
                     return false;
