@@ -177,7 +177,10 @@ namespace CyriLin
                 // Clicking the tool already in hand does nothing; any other tool in hand is put
                 // down first.
                 if (IN_HAND_TOOL == this)
+                {
+                    isPicking = false;
                     yield break;
+                }
             
                 IN_HAND_TOOL.PutDown();
             }
@@ -204,6 +207,10 @@ namespace CyriLin
                     SetToolCursor();
                     isPicking = false;
                 });
+            }
+            else
+            {
+                isPicking = false;
             }
         }
 
