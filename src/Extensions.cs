@@ -742,7 +742,7 @@ public static class Extensions
     public static Quaternion StripZRotation(this Quaternion q)
     {
         var euler = q.eulerAngles;
-        return Quaternion.Euler(euler.x, euler.y, euler.z);
+        return Quaternion.Euler(euler.x, euler.y, 0f);
     }
     /// <summary>
     /// If current and target are more than 180 apart, the value jumps to the opposite end once a
@@ -758,6 +758,7 @@ public static class Extensions
                 {
                     return -180;
                 }
+                return Mathf.MoveTowards(current, 180, delta);
             }
             else
             {
@@ -765,6 +766,7 @@ public static class Extensions
                 {
                     return 180;
                 }
+                return Mathf.MoveTowards(current, -180, delta);
             }
         }
         return Mathf.MoveTowards(current, target, delta);
