@@ -11,13 +11,18 @@ public class ForceUI : MonoBehaviour
     [SerializeField]
     private RectMask2D mask;
     private Vector2 originSize;
+    private bool originCaptured;
 
 
     void OnEnable()
     {
-        // Captured on enable, so re-enabling after a forced change stores the forced size as the
-        // origin.
-        originSize = uiToForce.sizeDelta;
+        // Captured on the first enable only, so re-enabling after a forced change keeps the real
+        // size as the origin.
+        if (!originCaptured)
+        {
+            originSize = uiToForce.sizeDelta;
+            originCaptured = true;
+        }
         Settings.FORCE_UI_AR_.Subscribe(ChangeUIAR, false);
     }
 
