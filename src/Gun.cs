@@ -394,8 +394,8 @@ public class Gun : MonoBehaviour
         StartCoroutine(OnAttachmentChangedRoutine(o));
     }
     /// <summary>
-    /// Waits at most one frame for the quest to be assigned. With no quest after that, the loop
-    /// below would still dereference mQuest.
+    /// Waits at most one frame for the quest to be assigned. With no quest after that, the
+    /// routine logs an error and stops.
     /// </summary>
     IEnumerator OnAttachmentChangedRoutine(Port o)
     {
@@ -406,6 +406,7 @@ public class Gun : MonoBehaviour
         if (mQuest == null)
         {
             Debug.LogError(string.Format("{0} still has no quest after a frame-long wait!", this));
+            yield break;
         }
 
         // Only features that this port can hold are updated; other ports' requirements keep their
