@@ -27,9 +27,9 @@ public class ChildPositionToBounds : MonoBehaviour
                 Renderer _renderer = lastChild.GetComponent<Renderer>();
                 if (_renderer)
                 {
-                    // The offset is converted into the child's local space before being used as a
-                    // local position.
-                    lastChild.transform.LeanMoveLocal(lastChild.InverseTransformVector(transform.position - _renderer.bounds.center), EaseTime).setEase(EaseType);
+                    // The offset is converted into this transform's local space and added to the
+                    // child's current local position.
+                    lastChild.transform.LeanMoveLocal(lastChild.localPosition + transform.InverseTransformVector(transform.position - _renderer.bounds.center), EaseTime).setEase(EaseType);
                 }
             }
         }
