@@ -24,6 +24,11 @@ class PresentPartsOfGun : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        ManageEvents.QuestChangedEvent.RemoveListener(OnQuestChanged);
+    }
+
     private void OnQuestChanged(Quest q)
     {
         if(q == null)
