@@ -170,7 +170,7 @@ namespace Helpers
             {
                 Debug.Log("Missing a_part for: " + gameObject.name);
                 gameObject.transform.localPosition = gameObjectPos;
-                gameObject.transform.eulerAngles = gameObjectRot;
+                gameObject.transform.localEulerAngles = gameObjectRot;
             }
         }
     }
