@@ -74,6 +74,7 @@ public class InfoOnPart : IEquatable<InfoOnPart>, IComparable<InfoOnPart>, IChec
             this.mTemplate = replaceTemplate;
         }
         mSurface = i.mSurface;
+        mCoating = i.mCoating;
         this.mMainPaint = i.mMainPaint;
         mBasicSubstance = i.mBasicSubstance;
         mSpecificSubstance = i.mSpecificSubstance;
@@ -83,6 +84,7 @@ public class InfoOnPart : IEquatable<InfoOnPart>, IComparable<InfoOnPart>, IChec
         foreach (var pair in i.faults) {
             faults.Add(pair.Key, pair.Value);
         }
+        faultsSet = i.faultsSet;
     }
     
     public static InfoOnPart CREATE_BY_ID(string gunID, string partID) {
