@@ -148,7 +148,7 @@ public class MeshOfPart : MonoBehaviour, IClickable, IGrabPartTarget
     /// </summary>
     public bool OnPress(int id)
     {
-        if (mContainer != null && mPart.enabled) //aby se nemohl meshOfPart zvednout bez odstraneni
+        if (mContainer != null && mPart && mPart.enabled) //aby se nemohl meshOfPart zvednout bez odstraneni
         {
             return false;
         }
