@@ -333,7 +333,7 @@ public class Part : MonoBehaviour, IComparable<Part>
     public void FlashBadPart(float time)
     {
         LeanTween.scale(gameObject, Vector3.one, time)
-                .setOnUpdate(FlashBadPart);
+                .setOnUpdate((float f) => FlashBadPart());
     }
 
     #endregion Flashes
@@ -959,6 +959,8 @@ public class Part : MonoBehaviour, IComparable<Part>
                 topModule = null;
                 topModule = newModulePart;
             }
+            else
+                break;
         }
 
         return topModule.mPart;
@@ -1235,7 +1237,7 @@ public class Part : MonoBehaviour, IComparable<Part>
         Part[] allSubParts = part.GetComponentsInChildren<Part>();
         for (int i = 0; i < allSubParts.Length; i++)
         {
-            if (allSubParts[i].mStatus == StatusOfPart.Assembled)
+            if (allSubParts[i] != part && allSubParts[i].mStatus == StatusOfPart.Assembled)
                 if (ArePartParentsAssembled(allSubParts[i], part))
                     list.Add(allSubParts[i]);
         }
