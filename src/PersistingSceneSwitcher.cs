@@ -290,6 +290,12 @@ public class PersistingSceneSwitcher : MonoBehaviour
 
     private IEnumerator ReloadScene(string sceneName, System.Action onFailure)
     {
+        if (loadTime != 0)
+        {
+            Debug.LogError("Trying to reload while a scene is already loading!");
+            onFailure?.Invoke();
+            yield break;
+        }
         // The unload must finish first, because OnSceneLoaded would otherwise try to unload the
         // same scene again.
         var async = SceneManager.UnloadSceneAsync(sceneName);
