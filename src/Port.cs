@@ -350,6 +350,11 @@ public class Port : MonoBehaviour
             // SetTo runs first because the transforms below need attachedToMe. If the inventory
             // refuses, attachedToMe can be null here.
             SetTo(attachment);
+            if (!attachedToMe)
+            {
+                isMoving = false;
+                return;
+            }
             attachedToMe.transform.rotation = onTableLocator.transform.rotation;
             attachedToMe.transform.position = onTableLocator.transform.position;
 
@@ -402,6 +407,11 @@ public class Port : MonoBehaviour
         {
             var onTableLocator = CustomizationTableShootingRange.INSTANCE.allAttachments.Where(att => att.mTemplate == attachment).Single().transform;
             SetTo(attachment);
+            if (!attachedToMe)
+            {
+                isMovingSR = false;
+                return;
+            }
             attachedToMe.transform.rotation = onTableLocator.transform.rotation;
             attachedToMe.transform.position = onTableLocator.transform.position;
 
