@@ -34,6 +34,10 @@ public class PositionChangingSound : MonoBehaviour
                 // the sound starts, so reversing direction mid-sound does not change it.
                 bool sound = Vector3.Distance(this.transform.position, MaxFactor.position) < Vector3.Distance(basePosition, MaxFactor.position);
 
+                if (soundInstance.isValid())
+                {
+                    soundInstance.release();
+                }
                 soundInstance = RuntimeManager.CreateInstance(Controllers.AudioController.workshopSoundsDictionary[machineSound]);
                 soundInstance.AttachInstanceToGameObject(this.transform);
                 soundInstance.setParameterByName("MinMax", (sound) ? 1 : 0);
@@ -49,5 +53,14 @@ public class PositionChangingSound : MonoBehaviour
         // basePosition keeps last frame's position, so "moving" means the position changed since
         // the previous frame.
         basePosition = this.transform.position;
+    }
+
+    void OnDestroy()
+    {
+        if (soundInstance.isValid())
+        {
+            soundInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+            soundInstance.release();
+        }
     }
 }
