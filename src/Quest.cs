@@ -844,7 +844,7 @@ public class Quest : MonoBehaviour {
 	/// cleared.
 	/// </summary>
 	public static void CLEAR_ACTIVE_QUESTS() {
-		for (int i = 0; i < ACTIVE_QUESTS.Count; i++) {
+		for (int i = ACTIVE_QUESTS.Count - 1; i >= 0; i--) {
 			DestroyImmediate(ACTIVE_QUESTS[i].gameObject);
 		}
 		ACTIVE_QUESTS.Clear();
@@ -1060,7 +1060,7 @@ public class Quest : MonoBehaviour {
 
 	private bool ContainsRequiredPhase(List<QuestPhaseStatus> status) {
 		for (int i = 0; i < status.Count; i++) {
-			if (status[i].Status == PhaseStatus.Required) {
+			if (status[i].Status == PhaseStatus.Required && !status[i].IsDone) {
 				return true;
 			}
 		}
