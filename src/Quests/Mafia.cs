@@ -218,6 +218,7 @@ namespace Quests
                     {
                         PlayerLetter letter = new PlayerLetter(SpecialOffer);
                         Player.INSTANCE.ReceiveLetter(letter);
+                        TimerOnShakedown = 0;
                     }
                     else if(IsFinished == false)
                     {
