@@ -33,9 +33,9 @@ namespace Quests
         {
             List<AuctionItem> availableItems = new List<AuctionItem>(AuctionPrefabs);
 
-            // With 10 prefabs, 5 per generate and 4 used, 9 < 10 so filtering runs; with 5 used it
+            // With 10 prefabs, 5 per generate and 5 used, 10 <= 10 so filtering runs; with 6 used it
             // repeats the pool.
-            if (used.Count + AuctionsPerGenerate < availableItems.Count)
+            if (used.Count + AuctionsPerGenerate <= availableItems.Count)
             {
                 // The outer loop repeats the same removal; after the first pass the rest change
                 // nothing.
