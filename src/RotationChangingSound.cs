@@ -36,6 +36,7 @@ public class RotationChangingSound : MonoBehaviour
                 // as 340 apart.
                 bool sound = Vector3.Distance(this.transform.localRotation.eulerAngles, maxRotate) < Vector3.Distance(baseRotation.eulerAngles, maxRotate);
 
+                if (soundInstance.isValid()) soundInstance.release();
                 soundInstance = RuntimeManager.CreateInstance(Controllers.AudioController.workshopSoundsDictionary[machineSound]);
                 soundInstance.AttachInstanceToGameObject(this.transform);
                 soundInstance.setParameterByName("MinMax", (sound) ? 1 : 0);
@@ -49,5 +50,14 @@ public class RotationChangingSound : MonoBehaviour
         }
 
         baseRotation = this.transform.localRotation;
+    }
+
+    void OnDestroy()
+    {
+        if (soundInstance.isValid())
+        {
+            soundInstance.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
+            soundInstance.release();
+        }
     }
 }
