@@ -121,7 +121,7 @@ public class SafeGunSelectorWindow : MonoBehaviour
 
     private void OnDisable()
     {
-        ManageEvents.EnablePins.Invoke(false);
+        ManageEvents.EnablePins.Invoke(true);
 
         // Closing always brings back the current quest's task window, whichever way the window was
         // closed.
