@@ -603,9 +603,16 @@ namespace Save
                     SaveFile safe;
                     // Files that fail to load are skipped, so the list can be shorter than the
                     // file count.
-                    if (LoadGame(profileName, Path.GetFileNameWithoutExtension(files[i].Name), out safe))
+                    try
                     {
-                        saveList.Add(safe.saveData);
+                        if (LoadGame(profileName, Path.GetFileNameWithoutExtension(files[i].Name), out safe))
+                        {
+                            saveList.Add(safe.saveData);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogError("Failed to load save: " + files[i].Name + ", " + e.Message);
                     }
                 }
             }
@@ -647,7 +654,7 @@ namespace Save
                 }).ToArray<FileInfo>();
 
                 // When exactly maxFiles autosaves exist, the oldest is deleted and its name
-                // reused; with more than maxFiles, a new name from the count is returned instead.
+                // reused; otherwise the name starts from the count and moves past any name in use.
                 if (autoSaves.Length == maxFiles)
                 {
                     //get filename w/o extension
@@ -655,8 +662,10 @@ namespace Save
                     RemoveGameSave(profileName, fname);
                     return fname;
                 }
-                else
-                    return "autosave_" + autoSaves.Length.ToString();
+                int index = autoSaves.Length;
+                while (File.Exists(PROFILE_PATH(profileName, "autosave_" + index.ToString())))
+                    index++;
+                return "autosave_" + index.ToString();
             }
             return "autosave_0";
         }
@@ -666,9 +675,11 @@ namespace Save
             if (Directory.Exists(PROFILE_DIR(profileName)))
             {
                 string[] manualSaves = Directory.GetFiles(PROFILE_DIR(profileName), "manual_save_*");
-                // The name comes from the file count, so after deleting one manual save the next
-                // name can match an existing file and overwrite it.
-                return "manual_save_" + manualSaves.Length.ToString();
+                // The name starts from the file count and moves past any name already in use.
+                int index = manualSaves.Length;
+                while (File.Exists(PROFILE_PATH(profileName, "manual_save_" + index.ToString())))
+                    index++;
+                return "manual_save_" + index.ToString();
             }
             return "manual_save_0";
         }
