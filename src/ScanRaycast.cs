@@ -389,15 +389,14 @@ internal class ScanRaycast : MonoBehaviour {
 						// Drag the any part onto another target, send the event and leave!
 						foreach (ClickableHit s in hitsWhenThisCompletes) {
 
-							// The loop returns after the first hit whether or not it is an
-							// IGrabPartTarget, so only the nearest target is offered the dropped
-							// part.
+							// The loop returns after the first hit that is an IGrabPartTarget,
+							// so only the nearest such target is offered the dropped part.
 							IGrabPartTarget gpt = s.mClickable as IGrabPartTarget;
 
 							if (gpt != null) {
 								gpt.OnGrabEnded (Current.Part);
+								return;
 							}
-							return;
 						}
 					} else {
 
@@ -566,8 +565,8 @@ internal class ScanRaycast : MonoBehaviour {
 			hits.Add (hit);
 		}
 
-		// List.Sort is not stable, so hits on the same layer may lose their distance order.
-		hits.Sort (LayerSort);
+		// OrderByDescending is stable, so hits on the same layer keep their distance order.
+		hits = hits.OrderByDescending (h => LayerVal (h.collider.gameObject.layer)).ToList ();
 		return hits;
 	}
 
