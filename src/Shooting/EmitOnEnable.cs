@@ -7,11 +7,11 @@ namespace Shooting
         public int NumberToEmit;
         public ParticleSystem mPartSys;
         [Range(0, 10)]
-        public float Randomize = 50;
+        public float Randomize = 0.5f;
         void OnEnable()
         {
             // Randomize scales the extra count: at 0.5, 10 particles become 10 to 15. The field's
-            // default of 50 lies outside its 0 to 10 slider range.
+            // default of 0.5 lies within its 0 to 10 slider range.
             float emits = NumberToEmit * (1 + Random.value * Randomize);
             mPartSys.Emit(Mathf.RoundToInt(emits));
         }
