@@ -223,7 +223,6 @@ public class PickupStorage: GunworkWorkspace {
 	public void PutGunInCar (Gun gun) {
 
 		if (StoreGunInCar (gun)) {
-			gun.mQuest.PutIntoPickup ();
 			ManageEvents.ShowGunsInTruck.Invoke (GunsInTruck (), CloseTrunk);
 			ShowTasks ();
 
