@@ -199,8 +199,9 @@ namespace Shooting
                 {
                     if (AvailableGuns[i].mTemplate.HasEveryTag(tags))
                     {
-                        // DrawGun runs before RequiredTags is set, so the tag check inside DrawGun
-                        // still uses the previous requirement.
+                        // RequiredTags is set before DrawGun, so the tag check inside DrawGun
+                        // uses the new requirement.
+                        RequiredTags = tags;
                         DrawGun(i);
                         found = true;
                         break;
