@@ -50,9 +50,8 @@ namespace Shooting
             {
                 if (g.mQuest.FieldTestProgress() < 1.0f)
                 {
-                    // This value is already translated, but it is then passed on as a
-                    // LocalizeConfig key.
-                    confirmText = I2.Loc.LocalizationManager.GetTranslation("ShootingRange/L_SHOOTING_RANGE_NOT_FINISHED_FIELD_TEST");
+                    // This key is passed on to LocalizeConfig, which translates it.
+                    confirmText = "ShootingRange/L_SHOOTING_RANGE_NOT_FINISHED_FIELD_TEST";
                     break;
                 }
             }
