@@ -60,6 +60,8 @@ public class ShowPartAssembly : MonoBehaviour
     public void Deinit()
     {
         transform.SetParent(originalParent);
+        currentPart = null;
+        currentParent = null;
         gameObject.SetActive(false);
     }
 }
