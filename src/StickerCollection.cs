@@ -14,9 +14,8 @@ class StickerCollection : MonoBehaviour {
 
     private void Awake () {
         for (int i = 0; i < Stickers.Count; i++) {
-            // Stops at the first duplicate, so later stickers in this list are not registered at
-            // all.
-            if (LOADED_STICKERS.ContainsKey(Stickers[i].ToString())) break;
+            // Skips each duplicate, so later stickers in this list are still registered.
+            if (LOADED_STICKERS.ContainsKey(Stickers[i].ToString())) continue;
             LOADED_STICKERS.Add(Stickers[i].ToString(), Stickers[i]);
         }
     }
