@@ -38,11 +38,7 @@ namespace UserInterface
             int set;
             if (int.TryParse(s, out set))
             {
-                // A parsed number is written straight into the basket, which skips the shop's
-                // helper methods. The early return also skips Refresh, so the field keeps what the
-                // user typed.
-                Shop.Basket[currentTemplate] = set;
-                return;
+                Shop.SetAmtInBasket(currentTemplate, set);
             }
             else
             {
