@@ -143,6 +143,7 @@ namespace UserInterface
             }
 
             if (back.Count < 1) { return; }
+            if (lockedContent.Count > 0 && !lockedContent.ContainsKey(back[back.Count - 1])) { return; }
             // When this is the last back entry, the button is turned off before the entry is used.
             if (back.Count == 1) { BtBack.interactable = false; }
             Tab nextTab = back[back.Count - 1];
@@ -156,6 +157,7 @@ namespace UserInterface
             {
                 BtFwd.interactable = true;
             }
+            MarkLockedTab(nextTab);
             nextTab.Open();
             CurrentTab = nextTab;
             TxtAddress.text = nextTab.GetAddress();
@@ -164,6 +166,7 @@ namespace UserInterface
         public void Forward()
         {
             if (forward.Count < 1) { return; }
+            if (lockedContent.Count > 0 && !lockedContent.ContainsKey(forward[forward.Count - 1])) { return; }
             if (forward.Count == 1) { BtFwd.interactable = false; }
             Tab nextTab = forward[forward.Count - 1];
             forward.RemoveAt(forward.Count - 1);
@@ -176,6 +179,7 @@ namespace UserInterface
             {
                 BtBack.interactable = true;
             }
+            MarkLockedTab(nextTab);
             nextTab.Open();
             CurrentTab = nextTab;
             TxtAddress.text = nextTab.GetAddress();
@@ -184,6 +188,13 @@ namespace UserInterface
         private bool IsTabIgnored(Tab tab)
         {
             return ignore.Contains(tab);
+        }
+
+        private void MarkLockedTab(Tab nextTab)
+        {
+            if (lockedContent.Count == 0) { return; }
+            if (lockedContent.ContainsKey(CurrentTab)) { lockedContent[CurrentTab].color = Color.white; }
+            lockedContent[nextTab].color = Color.green;
         }
 
         /// <summary>
