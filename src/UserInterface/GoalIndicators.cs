@@ -22,6 +22,14 @@ namespace UserInterface
             ManageEvents.InteractionUnlockEvent.AddListener(DisablePin);
         }
 
+        void OnDestroy()
+        {
+            ManageEvents.UpdatePins.RemoveListener(UpdatePins);
+            ManageEvents.AddPin.RemoveListener(AddPin);
+            ManageEvents.EnablePins.RemoveListener(EnablePinsForWorkspace);
+            ManageEvents.InteractionUnlockEvent.RemoveListener(DisablePin);
+        }
+
         private List<GoalIndicatorPin> pins = new List<GoalIndicatorPin>();
         /// <summary>
         /// Replaces the whole pin set: every pooled pin is hidden and forgotten first, so a null or
