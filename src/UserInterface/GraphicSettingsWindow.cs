@@ -222,15 +222,24 @@ namespace UserInterface
             Settings.LEVEL_TEXTURE_QUALITY = currentLevelTextureQuality;
             Settings.LEVEL_SHADOWS_QUALITY = currentLevelShadowsType;
             Settings.LEVEL_SHADOWS_RESOLUTION = currentLevelShadowsLevel;
-            // Returns -1 when the preset's lodBias is not an exact entry in biasValues.
-            Settings.LEVEL_LOD_BIAS = Settings.biasValues.IndexOf(currentLevelLodBias);
+            // Stores the closest entry when the preset's lodBias is not an exact entry in biasValues.
+            Settings.LEVEL_LOD_BIAS = ClosestBiasIndex(currentLevelLodBias);
 
             // The texture option is inverted: option index = maxTextureQualityIndex -
             // masterTextureLimit, so a higher option index means a lower limit and sharper
             // textures.
             GetSelectionOfType(SettingType.textureQuality).SetHorizontalValue(Settings.maxTextureQualityIndex - currentLevelTextureQuality);
             GetSelectionOfType(SettingType.shadows).SetHorizontalValue(ShadowLevel);
-            GetSelectionOfType(SettingType.lodBias).SetHorizontalValue(Settings.biasValues.IndexOf(currentLevelLodBias));
+            GetSelectionOfType(SettingType.lodBias).SetHorizontalValue(Settings.LEVEL_LOD_BIAS);
+        }
+        /// <summary>Index of the biasValues entry closest to the given bias.</summary>
+        private static int ClosestBiasIndex(float bias)
+        {
+            int closest = 0;
+            for (int i = 1; i < Settings.biasValues.Count; ++i)
+                if (Math.Abs(Settings.biasValues[i] - bias) < Math.Abs(Settings.biasValues[closest] - bias))
+                    closest = i;
+            return closest;
         }
         /// <summary>
         /// Maps shadows to one option index: 0 means disabled, otherwise the shadow resolution
