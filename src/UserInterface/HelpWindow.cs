@@ -171,12 +171,23 @@ namespace UserInterface
             if (content[index].linkedTutorial != null)
             {
                 // Tutorial pages blocked outside the workspace hide their toggle and move on to
-                // the next page. A blocked last page is clamped back to itself, which calls this
-                // again.
+                // the next page. A blocked last page steps back to the nearest page that is not
+                // blocked.
                 if(content[index].linkedTutorial.BlockTutorialOutOfWorkspace())
                 {
                     mToggles[index].gameObject.SetActive(false);
-                    Display(index + 1);
+                    if (index + 1 < content.Count)
+                    {
+                        Display(index + 1);
+                        return;
+                    }
+                    int previous = index - 1;
+                    while (previous >= 0 && content[previous].linkedTutorial != null && content[previous].linkedTutorial.BlockTutorialOutOfWorkspace())
+                        previous--;
+                    if (previous >= 0)
+                        Display(previous);
+                    else
+                        gameObject.SetActive(false);
                     return;
                 }
 
