@@ -52,6 +52,8 @@ namespace UserInterface
         public void DisableAllNotifications()
         {
             notifications.Clear();
+            currentData = null;
+            disableAction = null;
             gameObject.SetActive(false);
         }
 
