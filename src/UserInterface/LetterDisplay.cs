@@ -46,7 +46,7 @@ namespace UserInterface
                     b.onClick.RemoveAllListeners();
                     // Copied to a local so each listener captures its own button.
                     Quests.Mail.MailButton mailBtn = letter.buttons[i];
-                    b.onClick.AddListener(() => ButtonClick(letter, mailBtn));
+                    b.onClick.AddListener(() => { ButtonClick(letter, mailBtn); b.interactable = mailBtn.Active; });
                     // A button already used, or disabled by another, stays non-interactive when
                     // the letter is reopened.
                     b.interactable = mailBtn.Active;
