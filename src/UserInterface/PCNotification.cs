@@ -19,6 +19,11 @@ namespace UserInterface
             ManageEvents.UpdatePcNotifications.AddListener(UpdateNotification);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.UpdatePcNotifications.RemoveListener(UpdateNotification);
+        }
+
         private void OnEnable()
         {
             UpdateNotification();
