@@ -299,7 +299,8 @@ namespace UserInterface
 
         private void SelectPartToSell(InfoOnPart part, bool isSelected)
         {
-            // Selecting the same part twice adds it twice, and deselecting removes only one entry.
+            // A part listed in several sections is added once per section it is selected in, and
+            // each deselection removes one entry; it is counted and sold once.
             if (isSelected)
                 partsToSell.Add(part);
             else if (partsToSell.Contains(part))
@@ -326,6 +327,8 @@ namespace UserInterface
             {
                 for (int i = 0; i < partsToSell.Count; i++)
                 {
+                    if (partsToSell.IndexOf(partsToSell[i]) != i)
+                        continue;
                     // Each part sells for half its price rounded up, e.g. a price of 15 gives 8.
                     partsToSellValue += Mathf.CeilToInt(partsToSell[i].mTemplate.Price / 2f);
                 }
@@ -366,7 +369,8 @@ namespace UserInterface
         {
             for (int i = 0; i < partsToSell.Count; i++)
             {
-                Inventory.INSTANCE.SellPart(partsToSell[i]);
+                if (partsToSell.IndexOf(partsToSell[i]) == i)
+                    Inventory.INSTANCE.SellPart(partsToSell[i]);
             }
             foreach (var item in attachmentsToSell)
             {
