@@ -355,6 +355,7 @@ namespace UserInterface
             // paint lands at the position IndexOf returns, which is assumed to be the end of the
             // list.
             AddSelector(result, Player.INSTANCE.Paints.IndexOf(result));
+            currentPaint = null;
             UpdatePatternPainter(result, Player.INSTANCE.Paints.IndexOf(result));
             StartCoroutine(RecalculateWindowSize());
         }
