@@ -46,6 +46,8 @@ namespace UserInterface
                 currentButtons.Clear();
                 
                 currentSelectedButton = 0;
+                minIndexToShow = 0;
+                maxIndexToShow = 0;
                 // Rounds up, e.g. 45 quests at 20 a page gives 3 buttons.
                 allButtonsCount = Mathf.CeilToInt(questsToShow / (float)maxQuestInPage);
 
