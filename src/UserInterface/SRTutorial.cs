@@ -180,11 +180,13 @@ namespace UserInterface
 			// releases the wait.
 			this.RB20m.ExtraActionOnClick = delegate()
 			{
+				this.RB20m.ExtraActionOnClick = null;
 				this.RB20m.SetInteractive(false);
 				this.RB300m.SetInteractive(true);
 				this.RB300m.Focus();
 				this.RB300m.ExtraActionOnClick = delegate()
 				{
+					this.RB300m.ExtraActionOnClick = null;
 					this.RB300m.SetInteractive(false);
 					this.wait = false;
 				};
@@ -194,7 +196,7 @@ namespace UserInterface
 			{
 				yield return null;
 			}
-			this.currentTask = 0;
+			this.currentTask = 1;
 			this.points = 0f;
 			this.maxPoints = 50;
 			this.updateQuestTask = true;
