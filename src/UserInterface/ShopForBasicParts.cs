@@ -130,11 +130,12 @@ namespace UserInterface
 			if (g == null) {
 				return false;
 			}
+			searched.Clear ();
 			foreach (var p in g.Configuration) {
 				if (p.mStatus == StatusOfPart.Removed) {
 					var tmpl = p.mTemplate.ShopTemplate;
 					if (tmpl != null) {
-						// searched is not cleared first, so repeated calls append to earlier
+						// searched is cleared first, so repeated calls do not append to earlier
 						// results.
 						searched.Add (tmpl);
 					}
