@@ -60,7 +60,23 @@ namespace UserInterface
 
             // On feature updates the bar is fully hidden but the keep condition is kept, so Update
             // can bring it back.
-            ManageEvents.UIFeatureUpdatesEvent.AddListener(() => HideProgressBar(true, true));
+            ManageEvents.UIFeatureUpdatesEvent.AddListener(OnFeatureUpdates);
+        }
+
+        private void OnFeatureUpdates()
+        {
+            HideProgressBar(true, true);
+        }
+
+        private void OnDestroy()
+        {
+            ManageEvents.ShowProgressIcon.RemoveListener(OnIconProgress);
+            ManageEvents.ReserveToolIconCursor.RemoveListener(SetIconCursorForTool);
+            ManageEvents.ShowProgressBar.RemoveListener(OnStandardProgress);
+            ManageEvents.ResetCursorProgress.RemoveListener(ResetProgress);
+            ManageEvents.EnableUiVisibility.RemoveListener(EnableVisibility);
+            ManageEvents.ResetCursorReservations.RemoveListener(ResetProgressBar);
+            ManageEvents.UIFeatureUpdatesEvent.RemoveListener(OnFeatureUpdates);
         }
 
         private void Update()

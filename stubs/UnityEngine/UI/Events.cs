@@ -94,6 +94,8 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => Add(call);
 
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+
         public void Invoke(T0 arg0, T1 arg1) => Run<UnityAction<T0, T1>>(a => a(arg0, arg1));
     }
 
