@@ -42,8 +42,10 @@ namespace UserInterface
         private void UpdateHue(float value)
         {
             hue = value;
-            // Alpha is dropped here, since HSVToRGB returns an opaque color.
+            // HSVToRGB returns an opaque color, so the current alpha is restored after it.
+            float alpha = currentColor.a;
             currentColor = Color.HSVToRGB(hue, saturation, brightness);
+            currentColor.a = alpha;
             onColorUpdate?.Invoke(currentColor);
             // Regenerates the square so its gradient matches the new hue.
             colorPicker.RegenerateColorPicker(value);
@@ -59,7 +61,9 @@ namespace UserInterface
         {
             this.saturation = saturation;
             this.brightness = brightness;
+            float alpha = currentColor.a;
             currentColor = Color.HSVToRGB(hue, saturation, brightness);
+            currentColor.a = alpha;
             onColorUpdate?.Invoke(currentColor);
         }
     }
