@@ -37,6 +37,7 @@ namespace UserInterface
             this.onHoover = onHoover;
             onClickPart = null;
             onClickPart = onClick;
+            onClickAttachment = null;
             attachment = null;
             gunName.text = iop.mTemplate.GunName;
             partName.text = iop.mTemplate.PartName;
@@ -57,8 +58,8 @@ namespace UserInterface
             this.onHoover = null;
             this.onHoover = onHoover;
             onClickPart = null;
-            // onClickAttachment is not cleared in SetPart, so an attachment handler set before
-            // stays in place after a row becomes a part.
+            // onClickAttachment is cleared in SetPart as well, so an attachment handler set before
+            // does not stay in place after a row becomes a part.
             onClickAttachment = null;
             onClickAttachment = onClick;
             gunName.text = "";
