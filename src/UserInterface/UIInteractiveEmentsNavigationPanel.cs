@@ -63,7 +63,7 @@ public class UIInteractiveEmentsNavigationPanel : MonoBehaviour
         {
             // Falls back to the first active entry in list order; if none is active this becomes
             // null.
-            if (!firstSelected.IsActive())
+            if (firstSelected == null || !firstSelected.IsActive())
             {
                 firstSelected = GetFirstEnabledSelectable;
             }
@@ -71,6 +71,10 @@ public class UIInteractiveEmentsNavigationPanel : MonoBehaviour
             lastSelected = firstSelected;
         }
 
+        if (lastSelected == null)
+        {
+            yield break;
+        }
         lastSelected.Select();
         // OnSelect is called by hand as well, so the highlight visuals refresh even when the
         // EventSystem already had this object selected.
