@@ -23,7 +23,7 @@ namespace Workspaces
             target = Mathf.Clamp(target, min, max);
 
             // An opTarget of exactly 0 stops the motion, as does the -1 that Reset sets.
-            if (opTarget != 0)
+            if (opTarget != 0 && opTarget != -1)
             {
                 transform.position = Vector3.Lerp(starPos, starPos + Move, Mathf.PingPong(Time.timeSinceLevelLoad * Speed, max) * target);
             }
