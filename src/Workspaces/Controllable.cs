@@ -193,7 +193,7 @@ namespace Workspaces
                     Debug.Log($"Dir forward, trg: {target}, position: {position}, delta: {Time.deltaTime * Speed * speedMod}.");
                 }
             }
-            else
+            else if (direction == Direction.Backward)
             {
                 target = Mathf.Clamp(target - Time.deltaTime * Speed * speedMod, min, max);
 
