@@ -228,8 +228,10 @@ namespace Workspaces
             }
             
 
-            // Assumes a gun is still held when leaving.
-            Quest.ACTIVATE_QUEST(CombatPlayer.INSTANCE.CurrentGun.mQuest);
+            // Restores the held gun's quest when a gun is still held.
+            if (CombatPlayer.INSTANCE.CurrentGun != null) {
+                Quest.ACTIVATE_QUEST(CombatPlayer.INSTANCE.CurrentGun.mQuest);
+            }
             ManageEvents.QuestRestored?.Invoke(Quest.CURRENT_QUEST);
         }
 
