@@ -222,8 +222,9 @@ namespace Workspaces
                 };
 
                 // Assumes the gun holds a part with the original template. If it does not,
-                // GetPartByTemplate's result is dereferenced here.
-                if (currentGun.GetPartByTemplate(modifies[modIndex].modifyPart.OriginalTemplate).NeedsModification)
+                // the operation is shown as unavailable.
+                Part modPart = currentGun.GetPartByTemplate(modifies[modIndex].modifyPart.OriginalTemplate);
+                if (modPart != null && modPart.NeedsModification)
                 {
                     ui.isOperationAvailable = true;
                 }
