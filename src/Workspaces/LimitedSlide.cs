@@ -21,7 +21,7 @@ namespace Workspaces
             if (LimitMin)
                 min = Mathf.Max(MinFactor, LimitedBy.Factor - MaxDifference);
             if (LimitMax)
-                max = Mathf.Min(MaxFactor, MaxDifference - LimitedBy.Factor);
+                max = Mathf.Min(MaxFactor, LimitedBy.Factor + MaxDifference);
         }
     }
 }
