@@ -133,12 +133,14 @@ namespace Workspaces {
 
             ObjOutline.enabled = false;
             LeanTween.move(ObjToMove, Points[moveToIndex], tweenTime).setEase(tweenEase).setOnComplete(onMoveFinished);
+            targetOnPath = toPointFromBeginning[moveToIndex];
             moveToIndex = -1;
         }
 
         public void MoveBackToStart() {
             ObjOutline.enabled = false;
             LeanTween.move(ObjToMove, originalObjPos, tweenTime).setEase(tweenEase);
+            targetOnPath = 0f;
         }
     }
 }
