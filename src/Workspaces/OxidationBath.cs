@@ -540,9 +540,9 @@ namespace Workspaces
 			BasketOutline.enabled = false;
 			BasketThrowInCollider.enabled = false;
 
-			// Running tweens are cancelled with their callbacks fired, so a pending completion
+			// Running tweens are cancelled without their callbacks fired, so a pending completion
 			// cannot move the basket after the reset.
-			LeanTween.cancel(Basket.gameObject, true);
+			LeanTween.cancel(Basket.gameObject, false);
 
 			if (Basket.position != basketPos)
 			{
