@@ -217,13 +217,21 @@ namespace Workspaces
                 List<TaskDisplayData> tasks = PaintingTasks(quest);
                 if (tasks != null && tasks.Count > 0) {
                     // The completion callbacks are added only when open tasks exist. Because
-                    // ClearPart calls this method on every clear, each call appends them again.
+                    // ClearPart calls this method on every clear, each call removes them first so
+                    // they are held only once.
+                    onPaintingCompleted -= CurrentlyWorkedOnGun.mQuest.GunPainted;
                     onPaintingCompleted += CurrentlyWorkedOnGun.mQuest.GunPainted;
-                    onPaintingCompleted += () => ManageEvents.EnableFinishWorkButton.Invoke(true);
+                    onPaintingCompleted -= EnableFinishButton;
+                    onPaintingCompleted += EnableFinishButton;
                 }
                 ManageEvents.EnableFinishWorkButton.Invoke(Quest.CURRENT_QUEST.IsOwnedGun || Quest.CURRENT_GUN.IsGunPainted());
                 ManageEvents.ShowQuestTaskWithSubTasksInWorkspaceWindow.Invoke(this, phase, tasks, onPaintingCompleted);
             }
+        }
+
+        private void EnableFinishButton()
+        {
+            ManageEvents.EnableFinishWorkButton.Invoke(true);
         }
 
         private List<TaskDisplayData> PaintingTasks(Quest quest)
