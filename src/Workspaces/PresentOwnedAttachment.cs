@@ -123,7 +123,7 @@ namespace Workspaces
             {
                 // While the gun still lies on the table, the player has to pick it up before
                 // fitting anything.
-                if (CustomizationTable.INSTANCE.CurrentlyWorkedOnGun.mRootPart.mStatus == StatusOfPart.OnTable)
+                if (CustomizationTable.INSTANCE.CurrentlyWorkedOnGun == null || CustomizationTable.INSTANCE.CurrentlyWorkedOnGun.mRootPart.mStatus == StatusOfPart.OnTable)
                     return false;
             }
             else
@@ -150,7 +150,7 @@ namespace Workspaces
             {
                 // The gun has to be picked up first, so the hint asks for that and the item stays
                 // unhighlighted.
-                if (CustomizationTable.INSTANCE.CurrentlyWorkedOnGun.mRootPart.mStatus == StatusOfPart.OnTable)
+                if (CustomizationTable.INSTANCE.CurrentlyWorkedOnGun != null && CustomizationTable.INSTANCE.CurrentlyWorkedOnGun.mRootPart.mStatus == StatusOfPart.OnTable)
                 {
                     ManageEvents.ShowCursorHints.Invoke(new List<KeyDisplayData>() { new KeyDisplayData(RedefinableID.Use, new LocalizeConfig("GAME_UI/L_NOTIFICATION_FIRST_PICK_UP_GUN")) });
                     return false;
