@@ -55,9 +55,12 @@ namespace Workspaces
             overheat = 0;
             DrillRenderer.material.SetColor(IDEmissionColor, Color.black);
             BrokenBitOutline.enabled = false;
-            // Interrupts a running replacement, though replaceBitRoutine keeps its reference.
+            // Interrupts a running replacement and clears replaceBitRoutine.
             if (replaceBitRoutine != null)
+            {
                 StopCoroutine(replaceBitRoutine);
+                replaceBitRoutine = null;
+            }
         }
 
         public void DrillHeating()
