@@ -219,7 +219,7 @@ namespace Workspaces
                 {
                     // Shows the remaining fill as a whole percent rounded down, e.g. a value of
                     // 0.456 shows as 45.
-                    var config = new LocalizeConfig("Worksapce/BLUING_GAS_TANK_CONTENT");
+                    var config = new LocalizeConfig("Workspace/BLUING_GAS_TANK_CONTENT");
                     config.localizationParams.Add(new LocalizationParamsManager.ParamValue() { Name = "PERCENT", Value = Mathf.FloorToInt(100f * mConsumer.Value).ToString() });
                     return new List<KeyDisplayData>() { new KeyDisplayData(config) };
                 }
