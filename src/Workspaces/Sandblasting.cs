@@ -336,7 +336,6 @@ namespace Workspaces
             {
                 ManageEvents.PartActionFinished.Invoke(part.Value);
             }
-            ManageEvents.PartActionFinished.Invoke(part.Value);
             yield return waitOnOpen;
             ManageEvents.ResetCursorProgress.Invoke();
             ManageEvents.HidePartDetails.Invoke();
