@@ -500,14 +500,10 @@ namespace Workspaces
                     // The lever callback moves the state to partsCut; the click listener starts
                     // the saw sound attached to the bandsaw.
                     machine.SetOnTarget(SawTurnedOn);
-                    // This listener is added again each time this state is shown and is never
-                    // removed here, so repeated visits can start more than one saw sound.
-                    machine.AdditionalOnClickEvent.AddListener(() =>
-                    {
-                        sawSound = RuntimeManager.CreateInstance(AudioController.workshopSoundsDictionary[WorkshopSounds.woodworkingSaw]);
-                        sawSound.AttachInstanceToGameObject(bandsaw);
-                        sawSound.start();
-                    });
+                    // The listener is removed before it is added, so repeated visits keep a single
+                    // saw sound listener.
+                    machine.AdditionalOnClickEvent.RemoveListener(StartSawSound);
+                    machine.AdditionalOnClickEvent.AddListener(StartSawSound);
 
                     CVTopCam.Priority = 0;
                     CVBandsawLeverCam.Priority = 200;
@@ -755,6 +751,13 @@ namespace Workspaces
             SawBladeCtrl.SetControl(0, 0, 0, false);
             CVBandsawCam.Priority = 0;
             StopSawSound();
+        }
+
+        private void StartSawSound()
+        {
+            sawSound = RuntimeManager.CreateInstance(AudioController.workshopSoundsDictionary[WorkshopSounds.woodworkingSaw]);
+            sawSound.AttachInstanceToGameObject(bandsaw);
+            sawSound.start();
         }
 
         /// <summary>
