@@ -153,9 +153,12 @@ namespace Workspaces
             }
             
             // A reusable window is re-armed when the player leaves, so the next visit shows it
-            // again; the lambda captures the field, which is read before it is nulled just below.
+            // again; the lambda captures a copy of the window taken before the field is nulled.
             if(!requestedWindowOneUse)
-                PlayerLeftEvent.AddListener(()=>RenewRequest(requestedInfoWindow));
+            {
+                var window = requestedInfoWindow;
+                PlayerLeftEvent.AddListener(()=>RenewRequest(window));
+            }
             requestedInfoWindow = null;
             OnClick();
         }
@@ -181,6 +184,7 @@ namespace Workspaces
             requestedInfoWindow = window;
             requestedByQuest = null;
             requestedByQuest = q;
+            requestedWindowOneUse = oneUse;
             // This removal builds a new delegate instance, so it does not match the lambda added
             // in WaitToWorkUntilWindowIsClosed.
             PlayerLeftEvent.RemoveListener(()=>RenewRequest(window));
@@ -321,7 +325,7 @@ namespace Workspaces
             if (minZoom == -1000f)
                 minZoom = InitialZoom;
 
-            ManageEvents.CameraFocusEvent.Invoke(t, -1f, time);
+            ManageEvents.CameraFocusEvent.Invoke(t, minZoom, time);
         }
 
         protected virtual List<WorkspaceSettings> GetWorkspaceSettings()
