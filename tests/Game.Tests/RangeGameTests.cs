@@ -205,5 +205,13 @@ namespace Game.Tests
             Assert.Contains("The game ended: you left its area.", Screen);
             Assert.False(KillhouseGameController.INSTANCE.isKillhouseGamePlaying);
         });
+
+        [Fact]
+        public void IndoorLanesMinuteStartsWhenStartIsPressedBeforeAnyTargetIsUp() => Isolated.Run(() =>
+        {
+            ToRange("D70");
+            Run("click IndoorBoard", "wait 2", "click IndoorOneMinute", "click CloseInfo", "wait 2", "key E", "key E", "wait 70");
+            Assert.Contains("Score\n  Targets hit: 0.", Screen);
+        });
     }
 }
