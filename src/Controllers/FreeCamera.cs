@@ -84,11 +84,30 @@ namespace Controllers
         void Start()
         {
             ManageEvents.CameraFocusEvent.AddListener(OnCameraFocus);
-            ManageEvents.UIFeatureUpdatesEvent.AddListener(() => { uiFeatureIsUpdating = true; });
-            ManageEvents.BlockCameraMove.AddListener(() => { blockCameraMove = true; });
+            ManageEvents.UIFeatureUpdatesEvent.AddListener(OnUIFeatureUpdates);
+            ManageEvents.BlockCameraMove.AddListener(OnBlockCameraMove);
 
             AssemblyTable.INSTANCE.PlayerEnteredEvent.AddListener(OnPlayerEnterAT);
             AssemblyTable.INSTANCE.PlayerLeftEvent.AddListener(OnPlayerLeftAT);
+        }
+
+        private void OnUIFeatureUpdates()
+        {
+            uiFeatureIsUpdating = true;
+        }
+
+        private void OnBlockCameraMove()
+        {
+            blockCameraMove = true;
+        }
+
+        private void OnDestroy()
+        {
+            Settings.FIELD_OF_VIEW_.OnValueChanged.RemoveListener(OnFieldOfView);
+            Settings.IS_EXPLOADED_MODE_ENABLED_.OnValueChanged.RemoveListener(OnExploadedModeEnabled);
+            ManageEvents.CameraFocusEvent.RemoveListener(OnCameraFocus);
+            ManageEvents.UIFeatureUpdatesEvent.RemoveListener(OnUIFeatureUpdates);
+            ManageEvents.BlockCameraMove.RemoveListener(OnBlockCameraMove);
         }
 
         private void OnPlayerEnterAT()
