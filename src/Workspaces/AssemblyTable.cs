@@ -149,6 +149,12 @@ namespace Workspaces {
 		}
 		#endregion
 
+		void OnDestroy() {
+			ManageEvents.MinorElementActiveEvent.RemoveListener(FocusMinors);
+			ManageEvents.AssemblyPhaseEvent.RemoveListener(OnAssemblyPhase);
+			Settings.IS_EXPLOADED_MODE_ENABLED_.OnValueChanged.RemoveListener(OnExploadedEnabled);
+		}
+
 		void OnPlayerEnterAT() {
 			mRag.BlockRag(true);
 
