@@ -2,6 +2,7 @@
 // back after a restart; the autosaves take turns; a save removed from the load window, or missing, doesn't load; a
 // second new game in one run offers only its own contracts.
 using System.IO;
+using System.Linq;
 using System.Text;
 using Start;
 using UnityEngine;
@@ -131,6 +132,24 @@ namespace Game.Tests
             Run("click ConfirmOk", "click Back", "click NewGame", "click SelectProfile1", "wait 15");
             Assert.StartsWith("scenes: Player Workshop", Host.Screen());
             Assert.Equal(GameData.StartingContracts.Count, Internetz.INSTANCE.AvailableQuests.Count);
+        });
+
+        /// <summary>An earlier manual save removed in the load window, the game continued and saved again: the new save
+        /// takes a name of its own and the later save stays. A truncated save file beside them leaves the others listed.</summary>
+        [Fact]
+        public void ManualSaveAfterARemovalKeepsTheOtherSaves() => Isolated.Run(() =>
+        {
+            NewGame();
+            string saves = Path.Combine(Application.persistentDataPath, "SavedGame/Tester");
+            Run("key F5", "wait 1", "key F5", "wait 1", "key Escape", "click Exit", "click ConfirmYes", "wait 15", "click LoadGame", "wait 1",
+                "click Remove 2", "click ConfirmYes");
+            Assert.Equal(new[] { "manual_save_1.sgx" }, Directory.GetFiles(saves).Select(Path.GetFileName));
+            Run("click Back", "click Continue", "wait 15", "key F5", "wait 1");
+            Assert.Equal(2, Directory.GetFiles(saves, "manual_save_*.sgx").Length);
+
+            File.WriteAllBytes(Path.Combine(saves, "manual_save_5.sgx"), new byte[] { 31, 139, 8 });
+            Run("key Escape", "click Exit", "click ConfirmYes", "wait 15", "click LoadGame", "wait 1");
+            Assert.Contains("buttons: SavedGameSlot(Clone), Remove, SavedGameSlot(Clone), Remove, Profile, Back", Host.Screen());
         });
     }
 }
