@@ -85,5 +85,15 @@ namespace Game.Tests
             Assert.Equal(money + spring + laser, Player.INSTANCE.Money);
             Assert.Equal(0, Inventory.COUNT_STORED_ATTACHMENTS());
         });
+
+        /// <summary>An amount typed into a basket row updates the basket's count, the row's price and the total.</summary>
+        [Fact]
+        public void ATypedAmountUpdatesTheBasketsPrices() => Isolated.Run(() =>
+        {
+            NewGame();
+            Run("click PC", "click PartsShopLink", "type PartsSearch receiver", "click AddToCart", "type Amount 6");
+            int total = 6 * Price("shotgun", "receiver");
+            Assert.Contains($"Basket\n  6\n  Receiver\n  {total}\n  {total}\n", Host.Screen().Replace("\r", ""));
+        });
     }
 }
