@@ -95,5 +95,19 @@ namespace Game.Tests
             int total = 6 * Price("shotgun", "receiver");
             Assert.Contains($"Basket\n  6\n  Receiver\n  {total}\n  {total}\n", Host.Screen().Replace("\r", ""));
         });
+
+        /// <summary>A sell window's row that showed an attachment, shown again for a part, is picked as that part alone.</summary>
+        [Fact]
+        public void ARowThatShowedAnAttachmentSellsAPartWhenReused() => Isolated.Run(() =>
+        {
+            NewGame();
+            Run("click PC", "click PartsShopLink", "type PartsSearch recoil spring", "click AddToCart", "click Order", "click BrowserBack", "click BrowserBack",
+                "click AttachmentShopLink", "click GunGroup(Clone)", "click AttListing(Clone)", "click BuyAttachment", "click ConfirmBuy", "click LeavePC", "wait 1");
+            Walk(2f, 0f);
+            // The laser sight alone is listed first, then the window is left and the recoil spring unpacked.
+            Run("click BoxWithAttachments", "wait 2", "click SellParts", "wait 1", "click SummaryButton", "wait 1", "click BoxWithParts", "wait 2",
+                "click SellParts", "wait 1", "click SummaryPart(Clone)");
+            Assert.Contains($"Sell for ${(Price("pistol", "recoil_spring") + 1) / 2}", Host.Screen());
+        });
     }
 }
