@@ -6,7 +6,7 @@
 // client wants (the lathe threads its barrel, the CNC mill lightens its trigger group), and the gun, sent, brings no
 // second progression letter; the
 // woodworking machine makes a new forend (marker, template off, band saw, file, sandpaper), its state surviving a save;
-// the bench drill, with no job for a gun, shows its help and its switch works.
+// the bench drill, with no job for a gun, shows its help and its switch works, and its held lever moves the quill.
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -238,6 +238,16 @@ namespace Game.Tests
             Assert.Contains("nothing to do", Host.Screen());
             Steps("BenchDrill", "DrillPower", "wait 1");
             Assert.Equal(1f, GameObject.Find("DrillSwitch").GetComponent<FreeRotate>().Factor);
+        });
+
+        [Fact]
+        public void TheBenchDrillsLeverMovesTheQuillWhileHeld() => Isolated.Run(() =>
+        {
+            NewGame();
+            Walk(5f, -3f);
+            Steps("BenchDrill");
+            Run("click DrillLever", "hold Mouse0", "wait 1", "release Mouse0", "wait 1");
+            Assert.True(GameObject.Find("DrillQuill").GetComponent<FreeSlide>().Factor > 0f);
         });
     }
 }
