@@ -242,6 +242,10 @@ public class MinorElement : MonoBehaviour, IClickable
     {
         if (!minorSound.IsPlaying())
         {
+            if (minorSound.isValid())
+            {
+                minorSound.release();
+            }
             minorSound = FMODUnity.RuntimeManager.CreateInstance(Controllers.AudioController.workshopSoundsDictionary[WorkshopSounds.bolt]);
             minorSound.AttachInstanceToGameObject(gameObject.transform);
             minorSound.setParameterByName("MinorSize", GetMinorSize);

@@ -49,6 +49,10 @@ public class MinorScrew : MinorElement
         pausedSound = paused;
         if (!minorSound.IsPlaying() && !pausedSound)
         {
+            if (minorSound.isValid())
+            {
+                minorSound.release();
+            }
             minorSound = FMODUnity.RuntimeManager.CreateInstance(Controllers.AudioController.workshopSoundsDictionary[WorkshopSounds.screw]);
             minorSound.AttachInstanceToGameObject(gameObject.transform);
             minorSound.setParameterByName("MinorSound", GetMinorSize);

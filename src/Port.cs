@@ -516,6 +516,10 @@ public class Port : MonoBehaviour
     {
         if (!soundInstance.IsPlaying())
         {
+            if (soundInstance.isValid())
+            {
+                soundInstance.release();
+            }
             soundInstance = FMODUnity.RuntimeManager.CreateInstance(soundPath);
             soundInstance.AttachInstanceToGameObject(transform, default);
             soundInstance.setParameterByName("PartSize", 2);
