@@ -295,6 +295,17 @@ namespace Controllers
             Settings.ANTI_ALIASING_.Subscribe(SetAntiAliasing, true);
         }
 
+        private void OnDestroy()
+        {
+            Settings.VIGNETTE_.OnValueChanged.RemoveListener(SetVignette);
+            Settings.BLOOM_.OnValueChanged.RemoveListener(SetBloom);
+            Settings.MOTION_BLUR_.OnValueChanged.RemoveListener(SetMotion);
+            Settings.CHROMATIC_ABERRATION_.OnValueChanged.RemoveListener(SetChromaticAb);
+            Settings.FILM_GRAIN_.OnValueChanged.RemoveListener(SetGrain);
+            Settings.DEPTH_OF_FIELD_.OnValueChanged.RemoveListener(SetDoF);
+            Settings.ANTI_ALIASING_.OnValueChanged.RemoveListener(SetAntiAliasing);
+        }
+
         /// <summary>
         /// The profile is set on the volume, and each effect reference is cleared before being
         /// looked up again, so effects missing from the new profile are skipped by the setters.
@@ -890,6 +901,11 @@ namespace Controllers
             {
                 Debug.LogError(string.Format("{0} couldn't find focus!", this));
             }
+        }
+
+        protected virtual void OnDestroy()
+        {
+            ManageEvents.CursorGrabPanEvent.RemoveListener(OnGrabPan);
         }
 
         private void OnGrabPan(Vector3 v, List<IClickable> clickables)

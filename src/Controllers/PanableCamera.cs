@@ -272,8 +272,9 @@ namespace Controllers
             this.manipulatingAnObject = true;
         }
 
-        private void OnDestroy()
+        protected override void OnDestroy()
         {
+            base.OnDestroy();
             ManageEvents.CameraFocusEvent.RemoveListener(OnCameraFocus);
 
             // Awake returned before subscribing anything else when there was no workspace.
