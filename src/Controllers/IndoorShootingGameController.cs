@@ -81,6 +81,11 @@ namespace Controllers
             ManageEvents.IndoorHitEvent.AddListener(OnTargetHit);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.IndoorHitEvent.RemoveListener(OnTargetHit);
+        }
+
         void OnTargetHit(IndoorShootingTarget hitedTarget)
         {
             // Each hit is counted, but an unlisted target only logs an error.
