@@ -105,6 +105,11 @@ namespace Controllers
             killhouseStartGate.SetBool(true);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.KillhouseHitEvent.RemoveListener(OnTargetHit);
+        }
+
         #region Game Logic Methods
 
         public void StartKillhouseGame(ShootingRangePost post, KillhouseMode gameMode)
