@@ -54,6 +54,20 @@ namespace Controllers
             mWorkspace.PlayerLeftEvent.AddListener(ResetRotation);
         }
 
+        private void OnDestroy()
+        {
+            // Awake returned before subscribing when there was no workspace.
+            if (mWorkspace == null)
+            {
+                return;
+            }
+
+            ManageEvents.PartGrabbedEvent.RemoveListener(OnPartPressed);
+            ManageEvents.MinorElementActiveEvent.RemoveListener(OnMinorActive);
+            ManageEvents.GrabEvent.RemoveListener(OnAnyGrab);
+            ManageEvents.BlockCameraMove.RemoveListener(OnBlockCameraMove);
+        }
+
         private void OnBlockCameraMove()
         {
             blockCameraMove = true;
