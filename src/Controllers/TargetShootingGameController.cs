@@ -114,6 +114,11 @@ namespace Controllers
             SetAllTargets();
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.FoldableTargetHitEvent.RemoveListener(OnTargetHit);
+        }
+
         public void StartTargetShootingGame(ShootingRangePost post, TargetShootingMode gameMode)
         {
             BeginGame();
