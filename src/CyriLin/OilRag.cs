@@ -48,6 +48,11 @@ public class OilRag : Tool
         BlockRag(true);
     }
 
+    private void OnDestroy()
+    {
+        ManageEvents.AssemblyPhaseEvent.RemoveListener(OnAssemblyPhase);
+    }
+
     /// <summary>
     /// Drops the rag when the player leaves the assembly table; the outline shows only when usable
     /// and not held.
