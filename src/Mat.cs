@@ -9,6 +9,10 @@ public class Mat : MonoBehaviour {
         gameObject.SetActive(false);
     }
 
+    private void OnDestroy () {
+        ManageEvents.QuestChangedEvent.RemoveListener(OnQuestChanged);
+    }
+
     private void OnQuestChanged(Quest quest) {
         if (!quest) {
             gameObject.SetActive(false);
