@@ -74,6 +74,10 @@ public class MenuCamera : MonoBehaviour {
         MoveCamera(entryCameraPostProcessValues, 0);
     }
 
+    private void OnDestroy () {
+        ManageEvents.MenuCameraDoFRequest.RemoveListener(EnableDof);
+    }
+
 
     private void Start () {
 
