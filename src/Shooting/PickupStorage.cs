@@ -62,6 +62,15 @@ public class PickupStorage: GunworkWorkspace {
 
 	}
 
+	void OnDestroy () {
+		// Awake returned before subscribing unless this is the instance.
+		if (INSTANCE != this) {
+			return;
+		}
+
+		ManageEvents.CaseShippedEvent.RemoveListener (RestoreGun);
+	}
+
 	protected override void Update () {
 		base.Update ();
 		if (Input.GetKeyDown (KeyCode.Alpha5)) {
