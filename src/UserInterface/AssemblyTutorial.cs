@@ -40,6 +40,11 @@ namespace UserInterface
         {
             ManageEvents.AssemblyPhaseEvent.AddListener(OnAssemblyPhase);
         }
+
+        private void OnDestroy()
+        {
+            ManageEvents.AssemblyPhaseEvent.RemoveListener(OnAssemblyPhase);
+        }
         private void Update()
         {
             // Step 2 re-sends the root part details every frame so the part window stays filled
