@@ -40,10 +40,17 @@ namespace UserInterface
         private void Start()
         {
             mInternet = Internetz.INSTANCE;
-            ManageEvents.AuctionFinished.AddListener(() =>
-            {
-                browser.GoTo(playerAuctionMainWindow);
-            });
+            ManageEvents.AuctionFinished.AddListener(OnAuctionFinished);
+        }
+
+        private void OnAuctionFinished()
+        {
+            browser.GoTo(playerAuctionMainWindow);
+        }
+
+        private void OnDestroy()
+        {
+            ManageEvents.AuctionFinished.RemoveListener(OnAuctionFinished);
         }
 
         private void OnEnable()
