@@ -53,6 +53,14 @@ namespace UserInterface
             ManageEvents.ShowAttachmentsBudgetWindow.AddListener(questbudgetItemsSelection.SetAttachmentsWindow);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.ShowPCConfirmWindow.RemoveListener(confirmWindow.ShowConfirmMessage);
+            ManageEvents.ShowPCInformationWindow.RemoveListener(confirmWindow.ShowInformationMessage);
+            ManageEvents.ShowPartsBudgetWindow.RemoveListener(questbudgetItemsSelection.SetPartsWindow);
+            ManageEvents.ShowAttachmentsBudgetWindow.RemoveListener(questbudgetItemsSelection.SetAttachmentsWindow);
+        }
+
         private void OnEnable()
         {
             // Back is bound to the player's cancel input only while the browser is enabled.
