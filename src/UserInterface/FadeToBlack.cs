@@ -16,6 +16,11 @@ namespace UserInterface
             mRect = GetComponent<RectTransform>();
             ManageEvents.FadeToBlackEvent.AddListener(OnFTB);
         }
+
+        private void OnDestroy()
+        {
+            ManageEvents.FadeToBlackEvent.RemoveListener(OnFTB);
+        }
         
         /// <summary>
         /// Fades to opaque black over time, holds black for a third of time, then fades back to
