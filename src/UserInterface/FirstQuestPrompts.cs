@@ -18,6 +18,11 @@ namespace UserInterface
             ManageEvents.ShowProgressBar.AddListener(OnAnyProgress);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.ShowProgressBar.RemoveListener(OnAnyProgress);
+        }
+
         void OnAnyProgress(float f, string reason, System.Func<bool> keep)
         {
             // Any progress bar pushes the next reminder back by the full delay.
