@@ -79,7 +79,7 @@ namespace UserInterface
             ManageEvents.ShowSellParts.AddListener(ShowSellPartsWindow);
             ManageEvents.ShowPartDetails.AddListener(partDetailsStateWindow.ShowPartWindow);
             // Only the details panel is hidden; other windows stay as they are.
-            ManageEvents.HidePartDetails.AddListener(() => { partDetailsStateWindow.gameObject.SetActive(false); });
+            ManageEvents.HidePartDetails.AddListener(OnHidePartDetails);
             ManageEvents.ShowPartsSelection.AddListener(partsSelectionWindow.ShowPartsSelection);
             ManageEvents.ShowQuestNotification.AddListener(ShowQuestNotification);
             ManageEvents.ShowPartReplaceWindow.AddListener(partReplaceWindow.ShowParts);
@@ -111,13 +111,12 @@ namespace UserInterface
             ManageEvents.ShowHint.AddListener(hintWindow.ShowHint);
             ManageEvents.HelpRequest.AddListener(ShowHelp);
             ManageEvents.OverrideQuestWindowHeader.AddListener(questInstructionsWindow.SetWindowHeader);
-            // The lambda drops the event's arguments and calls the method with no window to keep,
-            // so every window closes.
-            ManageEvents.DisableUI.AddListener(() => { DisableAllWindows(); });
+            // OnDisableUI calls the method with no window to keep, so every window closes.
+            ManageEvents.DisableUI.AddListener(OnDisableUI);
             ManageEvents.EnableUiVisibility.AddListener(EnableUiVisibility);
             // Two listeners run on the same event: the UI fade first, then the new item
             // notifications follow the requested visibility.
-            ManageEvents.EnableUiVisibility.AddListener((show, _) => { newItemNotificationWindow.ShowNotifications(show); });
+            ManageEvents.EnableUiVisibility.AddListener(OnEnableUiVisibilityNotifications);
             ManageEvents.OverrideQuestTasksWindow.AddListener(questInstructionsWindow.OverrideQuestTasksWindow);
             ManageEvents.OverrideIgnoreDefaultTask.AddListener(questInstructionsWindow.OverrideIgnoreDefaultTask);
             ManageEvents.AddQuestTask.AddListener(questInstructionsWindow.AddQuestTask);
@@ -139,6 +138,89 @@ namespace UserInterface
             // Cached here so EnableUiVisibility can change ignoreParentGroups without searching
             // for the component each time.
             helpIgnoreVisibility = helpWindow.GetComponent<CanvasGroup>();
+        }
+
+        private void OnHidePartDetails()
+        {
+            partDetailsStateWindow.gameObject.SetActive(false);
+        }
+
+        private void OnDisableUI()
+        {
+            DisableAllWindows();
+        }
+
+        private void OnEnableUiVisibilityNotifications(bool show, bool _)
+        {
+            newItemNotificationWindow.ShowNotifications(show);
+        }
+
+        private void OnDestroy()
+        {
+            ManageEvents.QuestAcceptedEvent.RemoveListener(ShowStartQuestWindow);
+            ManageEvents.ShowTableQuests.RemoveListener(ShowTableQuestsWindow);
+            ManageEvents.ShowConfirmWindowEvent.RemoveListener(confirmWindow.ShowConfirmMessage);
+            ManageEvents.ShowInformationWindowEvent.RemoveListener(confirmWindow.ShowInformationMessage);
+            ManageEvents.OnUserLeftTable.RemoveListener(UserLeftTable);
+            ManageEvents.ShowTableDescription.RemoveListener(workspaceDescription.ShowWorkspaceDescription);
+            ManageEvents.ShowMachineDescription.RemoveListener(workspaceDescription.ShowMachineDescription);
+            ManageEvents.PartActionFinished.RemoveListener(questInstructionsWindow.CrossOutTask);
+            ManageEvents.FinishQuestTask.RemoveListener(questInstructionsWindow.CrossOutTask);
+            ManageEvents.CrossOutTask.RemoveListener(questInstructionsWindow.CrossOutTask);
+            ManageEvents.ShowPartsSummary.RemoveListener(partsSummaryWindow.ShowPartsSummary);
+            ManageEvents.ShowSellParts.RemoveListener(ShowSellPartsWindow);
+            ManageEvents.ShowPartDetails.RemoveListener(partDetailsStateWindow.ShowPartWindow);
+            ManageEvents.HidePartDetails.RemoveListener(OnHidePartDetails);
+            ManageEvents.ShowPartsSelection.RemoveListener(partsSelectionWindow.ShowPartsSelection);
+            ManageEvents.ShowQuestNotification.RemoveListener(ShowQuestNotification);
+            ManageEvents.ShowPartReplaceWindow.RemoveListener(partReplaceWindow.ShowParts);
+            ManageEvents.ShowGunConfigurationManager.RemoveListener(ShowConfigurationManager);
+            ManageEvents.ShowCustomizationWindows.RemoveListener(ShowCustomizationWindows);
+            ManageEvents.ShowAttachmentWindow.RemoveListener(ShowAttachmentWindow);
+            ManageEvents.ShowTestingWindow.RemoveListener(ShowGunTesting);
+            ManageEvents.UpdateTestingWindow.RemoveListener(UpdateGunTesting);
+            ManageEvents.GameReadyEvent.RemoveListener(SetTaskForCurrentQuest);
+            ManageEvents.ShowCurrentQuestTasksWindow.RemoveListener(questInstructionsWindow.ShowCurrentQuestTasksWindow);
+            ManageEvents.ShowQuestTaskInWorkspace.RemoveListener(ShowTaskQuest);
+            ManageEvents.ShowQuestTasksInWorkspace.RemoveListener(ShowTasksQuest);
+            ManageEvents.ShowQuestTaskWithSubTasksInWorkspaceWindow.RemoveListener(
+                questInstructionsWindow.ShowQuestTaskWithSubTasksInWorkspaceWindow);
+            ManageEvents.ShowQuestTaskWithSubTasksInMachineWindow.RemoveListener(
+                questInstructionsWindow.ShowQuestTaskWithSubTasksInMachineWindow);
+            ManageEvents.OverrideQuestTasks.RemoveListener(questInstructionsWindow.OverrideQuestTasks);
+            ManageEvents.OverrideQuestTask.RemoveListener(questInstructionsWindow.OverrideQuestTask);
+            ManageEvents.OverrideSpecificQuestTask.RemoveListener(questInstructionsWindow.OverrideSpecificQuestTask);
+            ManageEvents.OverrideSpecificQuestTaskDescription.RemoveListener(
+                questInstructionsWindow.OverrideSpecificQuestTaskDescription);
+            ManageEvents.ShowPainting.RemoveListener(paintingWindow.ShowPaintingWindow);
+            ManageEvents.ShowQuestEndWindow.RemoveListener(ShowEndingQuestWindow);
+            ManageEvents.QuestRestored.RemoveListener(UserLeftTable);
+            ManageEvents.RequestNavigation.RemoveListener(gameNavigation.RequestNavigation);
+            ManageEvents.UpdateGunStats.RemoveListener(UpdateGunStats);
+            ManageEvents.ShowHint.RemoveListener(hintWindow.ShowHint);
+            ManageEvents.HelpRequest.RemoveListener(ShowHelp);
+            ManageEvents.OverrideQuestWindowHeader.RemoveListener(questInstructionsWindow.SetWindowHeader);
+            ManageEvents.DisableUI.RemoveListener(OnDisableUI);
+            ManageEvents.EnableUiVisibility.RemoveListener(EnableUiVisibility);
+            ManageEvents.EnableUiVisibility.RemoveListener(OnEnableUiVisibilityNotifications);
+            ManageEvents.OverrideQuestTasksWindow.RemoveListener(questInstructionsWindow.OverrideQuestTasksWindow);
+            ManageEvents.OverrideIgnoreDefaultTask.RemoveListener(questInstructionsWindow.OverrideIgnoreDefaultTask);
+            ManageEvents.AddQuestTask.RemoveListener(questInstructionsWindow.AddQuestTask);
+            ManageEvents.UpdateTaskAdditionalValue.RemoveListener(questInstructionsWindow.UpdateTaskAdditionalValue);
+            ManageEvents.ShowCursorHints.RemoveListener(cursorHintsDisplay.ShowCursorHints);
+            ManageEvents.AddNewItemNotification.RemoveListener(newItemNotificationWindow.AddNewItemNotification);
+            ManageEvents.ShowItemsNotifications.RemoveListener(newItemNotificationWindow.ShowNotifications);
+            ManageEvents.ShowGunDetails.RemoveListener(ShowGunDetails);
+            ManageEvents.ShowGunsInTruck.RemoveListener(ShowGunsInTruck);
+            ManageEvents.ShowGunsInSafe.RemoveListener(ShowGunsInSafe);
+            ManageEvents.ShowLocationsSelection.RemoveListener(ShowLocationsSelection);
+            ManageEvents.SetWorkspaceButtons.RemoveListener(workspaceButtons.SetButtons);
+            ManageEvents.ShowMachineWindow.RemoveListener(ShowMachineWindow);
+            ManageEvents.ShowSavingIndicator.RemoveListener(ShowSavingIndicator);
+            ManageEvents.SetWorkspaceSettings.RemoveListener(workspaceSettings.ShowSettings);
+            ManageEvents.ShowWorkspaceSettings.RemoveListener(workspaceSettings.ShowSettings);
+            ManageEvents.ShowNewSkillWindow.RemoveListener(newSkillWindow.ShowNewSkill);
+            ManageEvents.ShowTutorial.RemoveListener(tutorialWindow.ShowTutorial);
         }
 
         private void Start()

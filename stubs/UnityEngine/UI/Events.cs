@@ -114,6 +114,8 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
 
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
+
         public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) => Run<UnityAction<T0, T1, T2, T3>>(a => a(arg0, arg1, arg2, arg3));
     }
 }
