@@ -24,6 +24,11 @@ namespace UserInterface
             OnQuestChanged(Quest.CURRENT_QUEST);
         }
 
+        void OnDestroy()
+        {
+            ManageEvents.QuestChangedEvent.RemoveListener(OnQuestChanged);
+        }
+
         void OnQuestChanged(Quest q)
         {
             // With no quest, the toggle keeps its previous state.
