@@ -27,6 +27,14 @@ namespace UserInterface
             transform.localScale = new Vector3(1f, 0f, 1f);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.ShowCursorPan.RemoveListener(Show);
+            ManageEvents.ShowCursorPicker.RemoveListener(ShowPicker);
+            ManageEvents.BlockCameraMove.RemoveListener(Discard);
+            ManageEvents.SuppressCameraIndicators.RemoveListener(Discard);
+        }
+
         private void Show()
         {
             show = true;
