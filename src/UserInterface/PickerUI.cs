@@ -20,6 +20,11 @@ namespace UserInterface
             transform.localScale = new Vector3(1f, 0f, 1f);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.ShowCursorPicker.RemoveListener(ShowPicker);
+        }
+
         private void ShowPicker(Vector3 pos)
         {
             show = true;
