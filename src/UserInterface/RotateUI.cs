@@ -26,6 +26,14 @@ namespace UserInterface
             transform.localScale = new Vector3(1f, 0f, 1f);
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.ShowCursorRotate.RemoveListener(Show);
+            ManageEvents.ManipulatingAnObjectEvent.RemoveListener(Discard);
+            ManageEvents.BlockCameraMove.RemoveListener(Discard);
+            ManageEvents.SuppressCameraIndicators.RemoveListener(Discard);
+        }
+
         private void Show()
         {
             show = true;
