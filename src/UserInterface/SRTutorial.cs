@@ -32,6 +32,11 @@ namespace UserInterface
 			this.GenerateTasks();
 		}
 
+		private void OnDestroy()
+		{
+			ManageEvents.HitEvent.RemoveListener(new UnityAction<global::Gun, float>(this.OnTargetHit));
+		}
+
 		private void GenerateTasks()
 		{
 			this.tasksToDisplay.Add(new TaskDisplayData(LocalizationManager.GetTranslation("Tutorials/SRTUT_TASKT_TARGET_20", true, 0, true, false, null, null, true), "0/100"));
