@@ -13,10 +13,7 @@ namespace UserInterface
 	{
 		private void Awake()
 		{
-			ManageEvents.UIFeatureUpdatesEvent.AddListener(delegate()
-			{
-				this.uiUpdating = true;
-			});
+			ManageEvents.UIFeatureUpdatesEvent.AddListener(this.OnUIFeatureUpdates);
 			foreach (TutInteractive tutInteractive in this.TutorialAreas)
 			{
 				string workspace;
@@ -32,6 +29,16 @@ namespace UserInterface
 			}
 			// Stays disabled until Init, so Update does not count down before the tour begins.
 			base.enabled = false;
+		}
+
+		private void OnUIFeatureUpdates()
+		{
+			this.uiUpdating = true;
+		}
+
+		private void OnDestroy()
+		{
+			ManageEvents.UIFeatureUpdatesEvent.RemoveListener(this.OnUIFeatureUpdates);
 		}
 
 		private void Update()
