@@ -111,7 +111,7 @@ namespace UserInterface
             ManageEvents.UpdateSkeetHits.AddListener(skeetPositionInfo.UpdateHits);
             // Hides only the position and hits panel. The next position or hits update shows it
             // again.
-            ManageEvents.DisableSkeetInfo.AddListener(() => skeetPositionInfo.gameObject.SetActive(false));
+            ManageEvents.DisableSkeetInfo.AddListener(DisableSkeetInfo);
             ManageEvents.ShowHint.AddListener(hintWindow.ShowHint);
 
             ManageEvents.HelpRequest.AddListener(ShowHelp);
@@ -132,6 +132,63 @@ namespace UserInterface
             // Read at the end of Awake. EnableUiVisibility dereferences this field, so it must run
             // after Awake.
             helpIgnoreVisibility = helpWindow.GetComponent<CanvasGroup>();
+        }
+
+        void DisableSkeetInfo()
+        {
+            skeetPositionInfo.gameObject.SetActive(false);
+        }
+
+        private void OnDestroy()
+        {
+            ManageEvents.OnUserLeftTable.RemoveListener(UserLeftPost);
+            ManageEvents.ShowSkeetSelector.RemoveListener(ShowSkeetSelector);
+            ManageEvents.ShowKillhouseSelector.RemoveListener(ShowKillhouseSelector);
+            ManageEvents.ShowIndoorShootingSelector.RemoveListener(ShowIndoorShootingSelector);
+            ManageEvents.ShowPostQuestsWindow.RemoveListener(ShowPostQuestWindow);
+            ManageEvents.ShowAttachmentWindow.RemoveListener(ShowAttachmentWindow);
+            ManageEvents.OverrideQuestTasksWindow.RemoveListener(questInstructionsWindow.OverrideQuestTasksWindow);
+            ManageEvents.OverrideQuestTaskListItem.RemoveListener(questInstructionsWindow.OverrideQuestTaskListItem);
+            ManageEvents.OverrideResetQuestParts.RemoveListener(questInstructionsWindow.ResetAllPartsInTask);
+            ManageEvents.OnChangeDistanceRange.RemoveListener(distanceRangeDisplay.UpdateDistance);
+            ManageEvents.ShowShootingRangePostDescription.RemoveListener(workspaceDescription.ShowShootingRangePostDescription);
+            ManageEvents.ShowWindowDescription.RemoveListener(workspaceDescription.ShowWindowDescription);
+            ManageEvents.OnChangeAmmoAmount.RemoveListener(ammunitionTray.UpdateAmmoAmount);
+            ManageEvents.OnChangeFireMode.RemoveListener(ammunitionTray.UpdateFireSelectorState);
+            ManageEvents.ShowShootingRangeGuns.RemoveListener(availableGunsDisplay.ShowAvailableGunsDisplays);
+            ManageEvents.SelectGunDisplay.RemoveListener(availableGunsDisplay.SelectGunDisplay);
+            ManageEvents.ShowInfoWindow.RemoveListener(ShowInfoWindow);
+            ManageEvents.FoldableTargetHitEvent.RemoveListener(sportShootingTarget.DrawTargetHits);
+            ManageEvents.EnableSportShootingTarget.RemoveListener(sportShootingTarget.EnableShootingTarget);
+            ManageEvents.QuestRestored.RemoveListener(UserLeftPost);
+            ManageEvents.OverrideQuestTask.RemoveListener(questInstructionsWindow.OverrideQuestTask);
+            ManageEvents.OverrideSpecificQuestTask.RemoveListener(questInstructionsWindow.OverrideSpecificQuestTask);
+            ManageEvents.OverrideSpecificQuestTaskDescription.RemoveListener(questInstructionsWindow.OverrideSpecificQuestTaskDescription);
+            ManageEvents.FinishQuestTask.RemoveListener(questInstructionsWindow.CrossOutTask);
+            ManageEvents.CrossOutTask.RemoveListener(questInstructionsWindow.CrossOutTask);
+            ManageEvents.ShowConfirmWindowEvent.RemoveListener(confirmWindow.ShowConfirmMessage);
+            ManageEvents.ShowInformationWindowEvent.RemoveListener(confirmWindow.ShowInformationMessage);
+            ManageEvents.ResetShootingTarget.RemoveListener(sportShootingTarget.ResetTarget);
+            ManageEvents.StartSkeetTimer.RemoveListener(skeetTimer.StartTimer);
+            ManageEvents.ShowSkeetResult.RemoveListener(skeetResultWindow.ShowResultWindow);
+            ManageEvents.UpdateSkeetInfo.RemoveListener(skeetPositionInfo.UpdateInfo);
+            ManageEvents.UpdateSkeetPosition.RemoveListener(skeetPositionInfo.UpdatePosition);
+            ManageEvents.UpdateSkeetHits.RemoveListener(skeetPositionInfo.UpdateHits);
+            ManageEvents.DisableSkeetInfo.RemoveListener(DisableSkeetInfo);
+            ManageEvents.ShowHint.RemoveListener(hintWindow.ShowHint);
+            ManageEvents.HelpRequest.RemoveListener(ShowHelp);
+            ManageEvents.ShowNotification.RemoveListener(notifications.ShowNotification);
+            ManageEvents.DisableNotification.RemoveListener(notifications.DisableNotification);
+            ManageEvents.EnableUiVisibility.RemoveListener(EnableUiVisibility);
+            ManageEvents.RequestNavigation.RemoveListener(gameNavigation.RequestNavigation);
+            ManageEvents.GameTargetHitEvent.RemoveListener(sportShootingTarget.DrawTargetHits);
+            ManageEvents.ShowTargetShootingSelector.RemoveListener(ShowTargetShooting);
+            ManageEvents.StartStopwatch.RemoveListener(skeetTimer.StartStopwatch);
+            ManageEvents.StopStopwatch.RemoveListener(skeetTimer.StopStopwatch);
+            ManageEvents.ShowCursorHints.RemoveListener(cursorHintsDisplay.ShowCursorHints);
+            ManageEvents.ShowLocationsSelection.RemoveListener(ShowLocationsSelection);
+            ManageEvents.ShowTutorial.RemoveListener(tutorialWindow.ShowTutorial);
+            ManageEvents.PauseTimer.RemoveListener(skeetTimer.PauseTimer);
         }
 
         /// <summary>
