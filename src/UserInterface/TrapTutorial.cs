@@ -30,6 +30,11 @@ namespace UserInterface
 			base.StartCoroutine(this.TutorialRoutine());
 		}
 
+		private void OnDestroy()
+		{
+			ManageEvents.FinishTrapSkeetTutorial.RemoveListener(new UnityAction(this.TrapGameFinished));
+		}
+
 		private IEnumerator TutorialRoutine()
 		{
 			Debug.Log("Trap tutorial starting");
