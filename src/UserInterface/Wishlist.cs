@@ -53,6 +53,12 @@ namespace UserInterface
             ManageEvents.AttachmentBought.AddListener(AttachmentBought);
         }
 
+        void OnDestroy()
+        {
+            ManageEvents.PartsBoughtEvent.RemoveListener(PartsBought);
+            ManageEvents.AttachmentBought.RemoveListener(AttachmentBought);
+        }
+
         void OnEnable()
         {
             // Listings are rebuilt from scratch on every enable, so previous entries are
