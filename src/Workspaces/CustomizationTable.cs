@@ -50,6 +50,18 @@ namespace Workspaces
 			manipulateObj = InteractionLocator.GetComponent<ManipulateObject>();
 		}
 
+		private void OnDestroy()
+		{
+			// Awake returned before subscribing when there was no interaction locator.
+			if (InteractionLocator == null)
+			{
+				return;
+			}
+
+			ManageEvents.OnAttachmentMounted.RemoveListener(UpdateCustomization);
+			ManageEvents.LastTaskCrossed.RemoveListener(LastTaskCrossed);
+		}
+
 		private void ShowCustomizationWindow()
 		{
 			GunManager.INSTANCE.UpdateWorkspace(this);
