@@ -64,6 +64,11 @@ namespace Workspaces
             base.Awake();
         }
 
+        private void OnDestroy()
+        {
+            ManageEvents.QuestRestored.RemoveListener(OnGameLoaded);
+        }
+
         public override bool OnNothingPresented()
         {
             // Requests apply only to a fully empty tank; a partly filled one ignores the click.
