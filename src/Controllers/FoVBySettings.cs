@@ -13,8 +13,13 @@ namespace Controllers{
 			CVC = GetComponent<CinemachineVirtualCamera>();
 			// The true flag presumably applies the current setting at once; the offset lets
 			// cameras differ from the chosen field of view.
-			Settings.FIELD_OF_VIEW_.Subscribe((s)=>SetFoV(s), true);
+			Settings.FIELD_OF_VIEW_.Subscribe(SetFoV, true);
 
+		}
+
+		void OnDestroy()
+		{
+			Settings.FIELD_OF_VIEW_.OnValueChanged.RemoveListener(SetFoV);
 		}
 
 		void SetFoV(float fov)
