@@ -45,6 +45,11 @@ namespace UserInterface
             Settings.MUSIC_VOLUME_.Subscribe(musicVolumeSlider.SetValueWithoutNotify, false);
         }
 
+        private void OnDestroy()
+        {
+            Settings.MUSIC_VOLUME_.OnValueChanged.RemoveListener(musicVolumeSlider.SetValueWithoutNotify);
+        }
+
 
         public void ShowRadioWindow()
         {
