@@ -33,6 +33,11 @@ namespace Helpers
             OnBoxesEnableChanged(Settings.ENABLE_BOXES);
         }
 
+        private void OnDestroy()
+        {
+            Settings.ENABLE_BOXES_.OnValueChanged.RemoveListener(OnBoxesEnableChanged);
+        }
+
         void OnBoxesEnableChanged(bool b)
         {
             if (b)
