@@ -1,53 +1,36 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using I2.Loc;
 
 namespace UserInterface
 {
     /// <summary>
-    /// In a tutorial only the button for the tutorial mode can be clicked, and it is outlined;
-    /// outside a tutorial every button works.
+    /// Shows an outline on hover, only while the derived class marks the button as interactable.
     /// </summary>
-    public class IndoorTypeSelectionButton : MiniGameTypeSelectionButton
+    public class MiniGameTypeSelectionButton : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
-        [SerializeField] private Controllers.IndoorShootingMode mode;
-        private System.Action<Controllers.IndoorShootingMode> onClick;
+        [SerializeField] protected Button button = null;
+        [SerializeField] protected Image buttonOutline = null;
 
-        public void SetButton(System.Action<Controllers.IndoorShootingMode> onClick, bool inTutorial, Controllers.IndoorShootingMode tutorialMode)
-        {
-            this.onClick = onClick;
-            interactable = inTutorial ? tutorialMode == mode : true;
-            button.interactable = interactable;
-            buttonOutline.enabled = inTutorial && tutorialMode == mode;
-        }
+        /// <summary>
+        /// Stays false unless a derived class sets it, and then hovering has no effect.
+        /// </summary>
+        protected bool interactable;
 
-        public void SelectMode()
+        public void OnPointerEnter(PointerEventData eventData)
         {
             if (interactable)
-                onClick?.Invoke(mode);
-        }
-    }
-
-    /// <summary>
-    /// Same rules as the indoor button, applied to killhouse modes.
-    /// </summary>
-    public class KillhouseTypeSelectionButton : MiniGameTypeSelectionButton
-    {
-        [SerializeField] private Controllers.KillhouseMode mode;
-        private System.Action<Controllers.KillhouseMode> onClick;
-
-        public void SetButton(System.Action<Controllers.KillhouseMode> onClick, bool inTutorial, Controllers.KillhouseMode tutorialMode)
-        {
-            this.onClick = onClick;
-            interactable = inTutorial ? tutorialMode == mode : true;
-            button.interactable = interactable;
-            buttonOutline.enabled = inTutorial && tutorialMode == mode;
+            {
+                buttonOutline.enabled = true;
+            }
         }
 
-        public void SelectMode()
+        public void OnPointerExit(PointerEventData eventData)
         {
             if (interactable)
-                onClick?.Invoke(mode);
+            {
+                buttonOutline.enabled = false;
+            }
         }
     }
 }
