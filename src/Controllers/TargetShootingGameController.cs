@@ -1003,7 +1003,7 @@ namespace Controllers
                 this.time = roundTime;
                 // The score is points minus half a point per second of shooting time; for example,
                 // 40 points in 12.5 s gives 40 - 6.25 = 33.75.
-                this.score = (float)points - ((time) * 0.5f);
+                this.score = points - ((time) * 0.5f);
             }
 
             /// <summary>
@@ -1013,7 +1013,7 @@ namespace Controllers
             /// </summary>
             public override string ToString()
             {
-                return $"<b>{roundKey} {roundIndex}:</b> {pointsKey}: {points} {timeKey} {time}<br>{scoreKey} {(float)points - ((time))*0.5f:F1}<br>";
+                return $"<b>{roundKey} {roundIndex}:</b> {pointsKey}: {points} {timeKey} {time}<br>{scoreKey} {points - ((time))*0.5f:F1}<br>";
             }
         }
     }

@@ -45,7 +45,7 @@ namespace UserInterface
                     {
                         // Pixel i holds hue i/360, so 180 is hue 0.5 and a slider value lines up
                         // with the hue that RGBToHSV returns.
-                        colors[i] = (Color32)Color.HSVToRGB((float)(1f * i) / textureSize, 1, 1);
+                        colors[i] = (Color32)Color.HSVToRGB((1f * i) / textureSize, 1, 1);
                     }
                     break;
                 case ColorSliderType.alpha:

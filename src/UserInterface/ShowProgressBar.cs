@@ -212,7 +212,7 @@ namespace UserInterface
         /// </summary>
         private void EnableVisibility(bool enabled, bool include)
         {
-            visibility.alpha = (float)(enabled ? 1 : 0);
+            visibility.alpha = enabled ? 1 : 0;
         }
 
         private void ResetProgress()

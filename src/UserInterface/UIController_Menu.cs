@@ -236,7 +236,7 @@ namespace UserInterface
             inputKey.fontSize = isMouseKey ? mouseKeyFontSize : standardKeyFontSize;
 
             // KeyCode value 0 (None) counts as unbound and shows an empty label.
-            inputKey.text = ((method.IsKey && (int)method.Key != 0) || method.IsAxis) ? method.GetUIString() : "";
+            inputKey.text = ((method.IsKey && method.Key != KeyCode.None) || method.IsAxis) ? method.GetUIString() : "";
         }
 
         public void ResetKey()

@@ -1208,7 +1208,7 @@ namespace Workspaces {
 
 
 			var phase = Quest.CURRENT_PHASE;
-			Debug.Log($"Player at AT presses at: {((UnityEngine.Object)p).name} status: {p.mStatus} context: {phase}");
+			Debug.Log($"Player at AT presses at: {p.name} status: {p.mStatus} context: {phase}");
 
 			// Blockers and the held state are checked on the topmost assembled ancestor, because a
 			// sub-part is held through that ancestor.

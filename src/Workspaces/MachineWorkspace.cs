@@ -15,7 +15,7 @@ namespace Workspaces
         protected override void Awake()
         {
             base.Awake();
-            (this as Workspace).PlayerLeftEvent.AddListener(PlayerLeft);
+            PlayerLeftEvent.AddListener(PlayerLeft);
         }
 
         public override bool OnUserCancel()
