@@ -315,8 +315,7 @@ public class PersistingSceneSwitcher : MonoBehaviour
     {
         get
         {
-            float p = fakedLoadingProgress;
-            return p;
+            return fakedLoadingProgress;
         }
     }
 }

@@ -116,8 +116,7 @@ namespace UserInterface
 
         float ClampValue(float input)
         {
-            float newValue = Mathf.Clamp(input, minValue, maxValue);
-            return newValue;
+            return Mathf.Clamp(input, minValue, maxValue);
         }
 
         void SetX(float input)

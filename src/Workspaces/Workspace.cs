@@ -385,8 +385,7 @@ namespace Workspaces
 
         public override bool InteractiveWithNothing()
         {
-            var interactive = mOperations && mOperations.CanWorkIn();
-            return interactive;
+            return mOperations && mOperations.CanWorkIn();
         }
 
         public override void ClickWhenNotInteractive()
