@@ -991,11 +991,11 @@ public class Part : MonoBehaviour, IComparable<Part>
         Part part = this;
         // The 100-step cap stops the climb on a cyclic or very deep hierarchy. It reports as not
         // disassemblable.
-        int nulI = 100;
+        int stepsLeft = 100;
 
-        while (nulI > 0)
+        while (stepsLeft > 0)
         {
-            nulI--;
+            stepsLeft--;
 
             if (part.IsRootPart)
             {
@@ -1028,11 +1028,11 @@ public class Part : MonoBehaviour, IComparable<Part>
     public bool CanAssembledParentBeDisassembled()
     {
         Part part = this;
-        int nulI = 100;
+        int stepsLeft = 100;
 
-        while (nulI > 0)
+        while (stepsLeft > 0)
         {
-            nulI--;
+            stepsLeft--;
 
             if (part.IsRootPart)
             {
@@ -1067,11 +1067,11 @@ public class Part : MonoBehaviour, IComparable<Part>
         topPart = null;
 
         Part part = this;
-        int nulI = 100;
+        int stepsLeft = 100;
 
-        while (nulI > 0)
+        while (stepsLeft > 0)
         {
-            nulI--;
+            stepsLeft--;
 
             if (part.IsRootPart)
             {
@@ -1107,11 +1107,11 @@ public class Part : MonoBehaviour, IComparable<Part>
         Part highestPart = null;
 
         Part part = this;
-        int nulI = 100;
+        int stepsLeft = 100;
 
-        while (nulI > 0)
+        while (stepsLeft > 0)
         {
-            nulI--;
+            stepsLeft--;
 
             if (part.IsRootPart)
             {
