@@ -565,16 +565,10 @@ internal class ScanRaycast : MonoBehaviour {
 			hits.Add (hit);
 		}
 
+		// Higher LayerVal first, so the order is Priority, then GunPart, then Item, then the rest.
 		// OrderByDescending is stable, so hits on the same layer keep their distance order.
 		hits = hits.OrderByDescending (h => LayerVal (h.collider.gameObject.layer)).ToList ();
 		return hits;
-	}
-
-	int LayerSort(RaycastHit h1, RaycastHit h2) {
-
-		// Sorts higher LayerVal first, so the order is Priority, then GunPart, then Item, then the
-		// rest.
-		return LayerVal (h2.collider.gameObject.layer) - LayerVal (h1.collider.gameObject.layer);
 	}
 
 

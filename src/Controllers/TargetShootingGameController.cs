@@ -862,7 +862,7 @@ namespace Controllers
                         }
                     }
 
-                    while (shownTargets.Contains(availableGameTargets[rnd]) || recentlyUsedIndexes.Contains(rnd) || availableGameTargets[rnd].GameTarget.IsShotDown)
+                    while (!IsOneMinuteCandidate(rnd, recentlyUsedIndexes))
                     {
                         rnd = UnityEngine.Random.Range(0, availableGameTargets.Count - 1);
                     }
@@ -880,12 +880,17 @@ namespace Controllers
         {
             for (int i = 0; i < availableGameTargets.Count - 1; i++)
             {
-                if (!shownTargets.Contains(availableGameTargets[i]) && !recentlyUsedIndexes.Contains(i) && !availableGameTargets[i].GameTarget.IsShotDown)
+                if (IsOneMinuteCandidate(i, recentlyUsedIndexes))
                 {
                     return true;
                 }
             }
             return false;
+        }
+
+        private bool IsOneMinuteCandidate(int index, List<int> recentlyUsedIndexes)
+        {
+            return !shownTargets.Contains(availableGameTargets[index]) && !recentlyUsedIndexes.Contains(index) && !availableGameTargets[index].GameTarget.IsShotDown;
         }
 
         #endregion

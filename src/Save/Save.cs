@@ -662,10 +662,7 @@ namespace Save
                     RemoveGameSave(profileName, fname);
                     return fname;
                 }
-                int index = autoSaves.Length;
-                while (File.Exists(PROFILE_PATH(profileName, "autosave_" + index.ToString())))
-                    index++;
-                return "autosave_" + index.ToString();
+                return FIRST_FREE_NAME(profileName, "autosave_", autoSaves.Length);
             }
             return "autosave_0";
         }
@@ -676,12 +673,19 @@ namespace Save
             {
                 string[] manualSaves = Directory.GetFiles(PROFILE_DIR(profileName), "manual_save_*");
                 // The name starts from the file count and moves past any name already in use.
-                int index = manualSaves.Length;
-                while (File.Exists(PROFILE_PATH(profileName, "manual_save_" + index.ToString())))
-                    index++;
-                return "manual_save_" + index.ToString();
+                return FIRST_FREE_NAME(profileName, "manual_save_", manualSaves.Length);
             }
             return "manual_save_0";
+        }
+
+        /// <summary>
+        /// The prefix with the first number from index on whose save file does not exist yet.
+        /// </summary>
+        static string FIRST_FREE_NAME(string profileName, string prefix, int index)
+        {
+            while (File.Exists(PROFILE_PATH(profileName, prefix + index.ToString())))
+                index++;
+            return prefix + index.ToString();
         }
 
         /// <summary>
