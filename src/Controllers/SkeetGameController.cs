@@ -196,15 +196,16 @@ namespace Controllers
             {
                 this.canThrowDiscs = false;
                 ManageEvents.DisableNotification.Invoke(this.staticThrowDiscNotification);
-                // The hit count is taken now; the 3-second wait lets discs still in the air land
-                // before the summary opens.
-                StartCoroutine(WaitToEndGameMode(this.scores.DestroyedDiscs, 3f));
+                // The 3-second wait lets discs still in the air be hit or land before the hit count
+                // is taken for the summary.
+                StartCoroutine(WaitToEndGameMode(3f));
             }
         }
 
-        private IEnumerator WaitToEndGameMode(int shootedDiscs, float time)
+        private IEnumerator WaitToEndGameMode(float time)
         {
             yield return new WaitForSeconds(time);
+            int shootedDiscs = this.scores.DestroyedDiscs;
 
             string text = LocalizationManager.GetTranslation("GAME_UI/L_SKEET_SUMMARY");
             Dictionary<string, object> dict = new Dictionary<string, object>

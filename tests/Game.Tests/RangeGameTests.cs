@@ -120,10 +120,11 @@ namespace Game.Tests
             Run("click No", "click Gun(Clone) 2", "click StartSkeet", "click CloseInfo", "wait 2", "click CloseInfo");
             Assert.Contains("Discs\n  0/20", Screen);
             float before = Points;
+            // The last disc is hit too: after the twentieth throw the summary waits for the discs still in the air.
             for (int i = 0; i < 20; i++)
             {
                 Run("key E");
-                if (i < 4)
+                if (i < 4 || i == 19)
                     Run("wait 0.3", "click Disc(Clone)");
                 Run("wait " + (i < 4 ? 30 : 1));
             }
@@ -132,8 +133,9 @@ namespace Game.Tests
             Assert.InRange(hits, 1, 9);
             Assert.Contains($"Discs hit: {hits} of 20. / Keep practising.", Screen);
 
-            // Competitive skeet: at the first station's waypoint E calls the high house's disc, thrown after a countdown.
-            Run("click CloseInfo", "click SkeetBoard", "wait 2", "click SkeetCompetitive", "click Gun(Clone) 2", "click StartSkeet", "click CloseInfo", "wait 2");
+            // Competitive skeet, with the shotgun reloaded: at the first station's waypoint E calls the high house's disc, thrown
+            // after a countdown.
+            Run("click CloseInfo", "key R", "wait 3", "click SkeetBoard", "wait 2", "click SkeetCompetitive", "click Gun(Clone) 2", "click StartSkeet", "click CloseInfo", "wait 2");
             Walk(-58f, 13f);
             before = Points;
             Run("click CloseInfo", "wait 1", "key E", "wait 3.3", "click Disc(Clone)", "wait 5");
