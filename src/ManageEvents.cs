@@ -53,21 +53,21 @@ public class ManageEvents : MonoBehaviour
     }
 
     /// <summary>
-    /// The first instance claims INSTANCE and returns at once, so the code below the if block only
-    /// ever runs for a duplicate, which has just been disabled.
+    /// The first instance claims INSTANCE and clears its lists on each scene load; a duplicate is
+    /// disabled.
     /// </summary>
     private void Awake()
     {
         if (INSTANCE == null)
         {
             INSTANCE = this;
+            SceneManager.sceneLoaded += OnSceneLoaded;
             return;
         }
         else
         {
             enabled = false;
         }
-        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     /// <summary>

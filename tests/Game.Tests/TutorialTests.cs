@@ -150,6 +150,8 @@ namespace Game.Tests
             Assert.Contains("You have finished the prologue. Thank you for playing!", Host.Screen());
             Run("click PrologueToMenu", "wait 20");
             Assert.StartsWith("scenes: Player MainMenu", Host.Screen());
+            // The range's points of interest went with its scene.
+            Assert.Empty(ManageEvents.POINTS_OF_INTERESTS);
         });
 
         [Fact]
