@@ -89,7 +89,7 @@ public class Inventory
     public bool CanTakeOut(Part p)
     {
         // Exact match only. Identical templates are not considered.
-        return storedParts.Contains(p);
+        return storedParts.Contains(p.mInfo);
     }
 
     /// <summary>
