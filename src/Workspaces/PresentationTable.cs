@@ -16,6 +16,9 @@ namespace Workspaces
 
         public override bool OnGunPresented(Gun g)
         {
+            // Entering fails only while transitions are blocked; the gun then stays in hand.
+            if (Player.TRANSITIONS_BLOCKED)
+                return false;
             Player.INSTANCE.DropGun();
             Init(g);
             return true;
