@@ -72,11 +72,11 @@ namespace UserInterface
         }
 
         /// <summary>
-        /// With no current letter, the letter passed in is ignored and the empty view is shown.
+        /// With no letter passed in, the empty view is shown.
         /// </summary>
         private void OpenLetter(PlayerLetter letter)
         {
-            if (currentLetter != null)
+            if (letter != null)
             {
                 if(currentLetter != letter)
                 {
