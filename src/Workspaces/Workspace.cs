@@ -53,9 +53,9 @@ namespace Workspaces
         public string WorkspaceDescription => LocalizationManager.GetTranslation(workspaceDescriptionLocalizationKey);
         protected override void Awake()
         {
-            // WorkspaceName translates NameKey, so this stores the translation of the current key
-            // back into NameKey before base.Awake runs.
-            NameKey = WorkspaceName;
+            // WorkspaceName translates NameKey, so the workspace's name key is stored in NameKey
+            // before base.Awake runs.
+            NameKey = workspaceNameLocalizationKey;
             base.Awake();
             mColliders = GetComponents<Collider>();
             // Without colliders the workspace can't be clicked or toggled, so the component
