@@ -40,8 +40,8 @@ namespace UserInterface
             current.enabled = true;
             if (tutorial.GetStep(0, out var step, this))
             {
-                DisplayTutorialWindow(step);
                 gameObject.SetActive(true);
+                DisplayTutorialWindow(step);
             }
             else
             {

@@ -39,11 +39,9 @@ namespace UserInterface
                 case WorkspaceSettings.SettingType.slider:
                     Slider sldr = slider.GetComponentInChildren<Slider>();
                     DisplaySliderValue(settings.currentSlideValue);
-                    // The value is set before min and max are updated, so the old range may clamp
-                    // it.
-                    sldr.SetValueWithoutNotify(settings.currentSlideValue);
                     sldr.minValue = settings.minSlideValue;
                     sldr.maxValue = settings.maxSlideValue;
+                    sldr.SetValueWithoutNotify(settings.currentSlideValue);
                     sldr.onValueChanged.RemoveAllListeners();
                     sldr.onValueChanged.AddListener(value =>
                     {
