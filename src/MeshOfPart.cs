@@ -194,12 +194,12 @@ public class MeshOfPart : MonoBehaviour, IClickable, IGrabPartTarget
         transform.rotation = m.transform.rotation;
     }
     /// <summary>
-    /// Each array must hold at least three values.
+    /// Each array must hold at least three values; the rotation's are Euler angles.
     /// </summary>
     public void Mimic(float[] pos, float[] rot)
     {
         transform.position = new Vector3(pos[0], pos[1], pos[2]);
-        transform.rotation = new Quaternion(rot[0], rot[1], rot[2], 0);
+        transform.rotation = Quaternion.Euler(rot[0], rot[1], rot[2]);
     }
 
     /// <summary>

@@ -111,9 +111,7 @@ namespace CyriLin{
                         if (!affected[i])
                         {
                             affected[i] = true;
-                            // 255 / 255 is integer division giving 1, so milled vertices get red
-                            // and green of 1, not 255.
-                            colors[i] = new Color32(255 / 255, 255 / 255, 0, 0);
+                            colors[i] = new Color32(255, 255, 0, 0);
                         }
                     }
                 }
@@ -147,7 +145,7 @@ namespace CyriLin{
                         if (!affected[i])
                         {
                             affected[i] = true;
-                            colors[i] = new Color32(255 / 255, 255 / 255, 0, 0);
+                            colors[i] = new Color32(255, 255, 0, 0);
                         }
                     }
                 }
