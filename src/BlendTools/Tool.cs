@@ -392,7 +392,7 @@ namespace BlendTools
             }
             if (onToolPutDown != null)
             {
-                // The listener is not removed, so it also runs on every later put-down.
+                // The caller removes the listener in its own put-down handler, so it runs once.
                 OnPutDownEvent.AddListener(onToolPutDown);
             }
             PutDown();

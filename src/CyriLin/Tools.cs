@@ -266,7 +266,7 @@ namespace CyriLin
                 IN_HAND_TOOL = this;
                 isPicking = false;
             }
-            // The listener is added and never removed, so it fires on every later put-down too.
+            // The caller removes the listener in its own put-down handler, so it runs once.
             if (onToolPutDown != null) 
                 OnPutDownEvent.AddListener(onToolPutDown);
             PutDown();

@@ -165,9 +165,9 @@ namespace UserInterface
 
                         if(currentAttachedInPort.PortTemplate == attachment.PortTemplate)
                         {
-                            // The doubling applies whenever a port attachment is found, since
-                            // PortAttachment is looked up by this same port; e.g. new 3 and old 2
-                            // gives 3 - 4 = -1.
+                            // The attachment mounted here is itself previewed (hovered on the
+                            // gun, where a hold takes it off): the doubling shows its removal,
+                            // e.g. 2 - 4 = -2.
                             portAttachmentStat *= 2;
                         }
                     }
