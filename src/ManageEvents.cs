@@ -62,7 +62,6 @@ public class ManageEvents : MonoBehaviour
         {
             INSTANCE = this;
             SceneManager.sceneLoaded += OnSceneLoaded;
-            return;
         }
         else
         {
